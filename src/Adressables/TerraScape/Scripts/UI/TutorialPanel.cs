@@ -1,0 +1,21 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace TerraScape.UI
+{
+    public class TutorialPanel : Panel
+    {
+
+        public void ShowTutorial(bool show = true)
+        {
+            ActivateContent(show, persistent: true);
+        }
+        
+        public void TriggerTutorial()
+        {
+            ActivateContent(!isActive, persistent: true);
+        }
+
+    }
+}

@@ -1,0 +1,45 @@
+using UnityEngine;
+
+using TerraScape.GameEvents;
+using TerraScape.Configs;
+using TerraScape.Gameplay;
+
+namespace TerraScape.HintSystem
+{
+    public class BuildingOnHandHintCondition : HintCondition
+    {
+        #region Fields
+
+        [SerializeField]
+        private BuildingType buildingType;
+
+        [SerializeField]
+        private int amount = 1;
+
+        #endregion
+
+        public override void Initialize(GameEvent gameEvent)
+        {
+            waitCondition = true;
+            base.Initialize(gameEvent);
+        }
+        public override bool ConditionCheck()
+        {
+            if(Game.currentGame == null )
+                return false;
+
+            var buildings = Game.currentGame.localPlayer.GetCurrentSelectableBuildings();
+            if(buildings != null && buildings.Count > 0 && CanComplete() )
+            {
+                int count = 0;
+                for (int i = 0; i < buildings.Count; i++)
+                    if(buildings[i].buildingType == buildingType )
+                        count = buildings[i].count;
+                
+                if(count >= amount )
+                    return true;
+            }
+            return false;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using Abnormals._VFX.Scripts.VFX;
+using MyBox;
+using UnityEngine;
+using UnityEngine.VFX;
+
+namespace TerraScape.Animations
+{
+    [System.Serializable]
+    public struct VfxElement
+    {
+        public string id;
+        public VisualEffect effect;
+    }
+} // namespace TerraScape.Animations

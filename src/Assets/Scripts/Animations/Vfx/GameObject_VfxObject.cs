@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.Serialization;
+
+namespace TerraScape.Animations
+{
+    [System.Serializable]
+    public struct VfxObject
+    {
+        public string id;
+        public GameObject gameobject;
+    }
+} // namespace TerraScape.Animations

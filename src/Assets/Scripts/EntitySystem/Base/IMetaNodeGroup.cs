@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+using TerraScape.Configs;
+
+namespace TerraScape.EntitySystem
+{
+    public interface IMetaNodeGroup
+    {
+        IMetaNode FindChildByID(int id);
+        List<IMetaNode> GetChildNodes();
+    }
+} // namespace TerraScape.EntitySystem

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace TerraScape.Loca
+{
+    public interface IDynamicLocaTags
+    {
+        List<LocaTag> GetLocaTags();
+    }
+} // namespace TerraScape.Loca

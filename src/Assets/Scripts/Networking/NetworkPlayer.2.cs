@@ -1,0 +1,674 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using TerraScape.Gameplay;
+using TerraScape.GameUI;
+using TerraScape.Grid;
+using TerraScape.GridSystem;
+using TerraScape.Objectives;
+using TerraScape.Player;
+using TerraScape.PlayerProfile;
+using TerraScape.Services;
+using TerraScape.UI;
+using UnityEngine;
+using Mirror;
+using Random = UnityEngine.Random;
+
+namespace TerraScape.Networking
+{
+	public partial class NetworkPlayer : NetworkBehaviour
+	{
+	       [Client]
+	       public GameOverState GetGameOverState()
+	       {
+		       if (!NetworkClient.active)
+		       {
+			       Debug.LogWarning("[Client] function 'TerraScape.Gameplay.GameOverState TerraScape.Networking.NetworkPlayer::GetGameOverState()' called when client was not active");
+			       return default;
+		       }
+		       
+		       return gameOverState;
+	       }
+
+	       [Client]
+	       public void SetGameOverState(GameOverState gameOver)
+	       {
+		       if (!NetworkClient.active)
+		       {
+			       Debug.LogWarning("[Client] function 'System.Void TerraScape.Networking.NetworkPlayer::SetGameOverState(TerraScape.Gameplay.GameOverState)' called when client was not active");
+			       return;
+		       }
+		       
+		       Debug.LogFormat("NETWORK PLAYER: SetGameOverState {0} [displayName = {1}, playerId = {2}]", gameOver, playerData.displayName, playerData.playerId);
+          
+		       if (gameOverState != gameOver)
+		       {
+	               gameOverState = gameOver;
+	               GameData.loadedData.SetGameOverState(gameOver);
+	      
+	               Game.currentGame.SetLocalPlayerGameOverState(gameOver);
+
+	               if (GameData.loadedData.IsCurrentGameModeMultiplayer())
+	               {
+		               CmdSetGameOverState(playerData.playerId, gameOver);
+	               }
+		       }
+	       }
+	       [Command]
+	       public void CmdSetGameOverState(string playerId, GameOverState gameOver)
+	       {
+		       playerGameOvers[playerId] = gameOver;
+	       }
+
+	       [ClientRpc]
+	       public void RpcSetGameOverState(GameOverState gameOver)
+	       {
+	       }
+	       
+	       [ClientRpc]
+	       public void RpcSetGameOver(List<NetworkPlayer> players)
+	       {
+		       Debug.LogFormat("NETWORK PLAYER: RpcSetGameOver {0} [displayName = {1}, playerId = {2}]", isHost ? " [HOST]" : "", playerData.displayName, playerData.playerId);
+		       if (players == null || players.Count == 0)
+		       {
+			       return;
+		       }
+
+		       if (GameData.loadedData.gameMode == GameMode.MultiplayerCoopHard)
+		       {
+			       NetworkPlayer lowestScorePlayer = players.ToList().OrderBy((player) => -player.GetPlayerPoints()).FirstOrDefault();
+			       if (lowestScorePlayer.gameOverState.hasWon)
+			       {
+      
+				       if (GameData.loadedData.IsCurrentGameModeMultiplayer())
+				       {
+					       NetworkManager._networkManager.TargetRpcSetGameOver(playerData.playerId, true);
+				       }
+				       else
+				       {
+					       MultiplayerRow mapCompleted = GameData.loadedData.GetMultiplayerMapCompleted();
+						   if (mapCompleted == null || mapCompleted.IsComplete())
+						   {
+							   while (GameData.loadedData.currentCampaign.worldPoints.Count > GameData.loadedData.multiplayerMapCompleted.v2Ceil + 1)
+							   {
+							   		GameData.loadedData.currentCampaign.worldPoints.RemoveAt(GameData.loadedData.multiplayerMapCompleted.v2Ceil + 1);
+							   }
+							   GameData.loadedData.currentCampaign.unlockedWorldPoints.RemoveAll((world) => world == V2Int.down);
+							   GameData.loadedData.currentCampaign.unlockedWorldPoints.Add(GameData.loadedData.multiplayerMapCompleted.v2Ceil);
+							   
+							   GameData.loadedData.currentCampaign.RefreshDataUnlocks();
+							   GameData.loadedData.currentCampaign.RefreshStatus();
+							   ProfileManager.currentProfile.SaveCurrentCampaign();
+						   }
+				       }
+			       }
+		       }
+		       else if (GameData.loadedData.gameMode == GameMode.MultiplayerVS)
+		       {
+			       if (players[0].playerData.points == players[1].playerData.points)
+			       {
+				       return;
+			       }
+
+			       NetworkPlayer winner = players.OrderByDescending(player => player.playerData.points).ToList()[0];
+
+			       if (GameData.loadedData.IsCurrentGameModeMultiplayer())
+			       {
+				       NetworkManager._networkManager.TargetRpcSetGameOver(winner.playerData.playerId, true); 
+			       }
+			       else
+			       {
+				       winner.playerData.CurrentMultiplayerPointsWon()?.IncreaseProgress(1);
+			       }
+			       
+			       
+		       }
+	       }
+	       
+           [Server]
+           public void EndCurrentTurnOnServer()
+           {
+	           if (!NetworkServer.active)
+	           {
+		           Debug.LogWarning("[Server] function 'System.Void TerraScape.Networking.NetworkPlayer::EndCurrentTurnOnServer()' called when server was not active");
+		           return;
+	           }
+	           
+	           NetworkturnData = new TurnData(false, turnData.turn, turnData.overallTurn, turnData.overallTurn, turnData.isLastTurn, turnData.checkGameOverStateAtStart);
+           }
+
+	       [Server]
+	       public void StartNextTurnOnServer(TurnData prevPlayerTurnData)
+	       {
+		       if (!NetworkServer.active)
+		       {
+			       Debug.LogWarning("[Server] function 'System.Void TerraScape.Networking.NetworkPlayer::StartNextTurnOnServer(TerraScape.Networking.NetworkPlayer/TurnData)' called when server was not active");
+			       return;
+		       }
+		       
+			   bool lastTurn = false;
+			   bool checkGameOverStateAtStart = false;
+	           foreach (NetworkPlayer player in NetworkManager._networkManager.connectedPlayers)
+	           {
+		           if (GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS)
+		           {
+			           if (player.hasWonMultiplayer || GameData.loadedData.GetMultiplayerMapGoal() > 0 && player.playerData.points >= GameData.loadedData.GetMultiplayerMapGoal())
+				        {
+					        lastTurn = true;
+				        }
+		           }
+
+		           if (GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
+		           {
+			           if (player.isMapFullMultiplayer || player.cannotBuildMultiplayer)
+			           {
+				           checkGameOverStateAtStart = true;
+			           }
+		           }
+	           }
+	           
+	           NetworkturnData = new TurnData(true, turnData.turn + 1, prevPlayerTurnData.overallTurn + 1, turnData.overallTurn, lastTurn, checkGameOverStateAtStart);
+	       }
+	       
+           void TurnDataChangedHook(TurnData oldTurnData, TurnData newTurnData)
+           {
+	           Debug.LogFormat("NETWORK PLAYER: TurnDataChangedHook - hasTurn: {0}, turn: {1}, someoneWon: {2} [displayName = {3}, playerId = {4}]",
+		           newTurnData.hasTurn,
+		           newTurnData.turn, 
+		           newTurnData.isLastTurn, 
+		           playerData.displayName, 
+		           playerData.playerId);
+          
+	   	       if (Game.currentGame != null)
+	   	       {
+		           if (newTurnData.hasTurn)
+		           {
+			           IngameMultiplayerPanel.Instance?.SetPlayersTurn(playerData.playerId);
+			           
+			           if (isLocalPlayer)
+			           {
+				           Game.currentGame.StartLocalPlayerNextTurn(newTurnData.overallTurn, newTurnData.lastOverallTurn, newTurnData.isLastTurn, newTurnData.checkGameOverStateAtStart);
+			           }
+		           }
+		           else
+		           {
+			           if (isLocalPlayer)
+			           {
+				           Game.currentGame.EndLocalPlayerTurn();
+				           
+				           if (GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS && hasWonMultiplayer)
+				           {
+				           	   Game.currentGame.DisableMultiplayerComponents();
+				           }
+			           }
+		           }  
+	   	       }
+           }
+
+           public TurnData GetTurnData()
+           {
+	           return turnData;
+           }
+           
+	       
+	       
+	       public PlayerGameData GetPlayerGameData()
+	       {
+		       return playerGameData;
+	       }
+	       
+	       [Client]
+		public void UpdatePoints(int currentPoints, int previousDeckThreshhold, int currentDeckThreshhold)
+		{
+		       if (!NetworkClient.active)
+		       {
+			       Debug.LogWarning("[Client] function 'System.Void TerraScape.Networking.NetworkPlayer::UpdatePoints(System.Int32,System.Int32,System.Int32)' called when client was not active");
+			       return;
+		       }
+		       
+		       Debug.LogFormat("NETWORK PLAYER: UpdatePoints [displayName = {0}, playerId = {1}]", playerData.displayName, playerData.playerId);
+  
+			   this.currentPoints = currentPoints;
+			   this.previousDeckThreshhold = previousDeckThreshhold;
+			   this.currentDeckThreshhold = currentDeckThreshhold;
+	           			
+			   SetPlayerPoints(currentPoints);
+			   onPointsChanged?.Invoke(this, previousDeckThreshhold, currentDeckThreshhold);
+  
+			   CmdUpdatePoints(this, currentPoints, previousDeckThreshhold, currentDeckThreshhold);
+		}
+		
+		[Command]
+		public void CmdUpdatePoints(NetworkPlayer player, int currentPoints, int previousDeckThreshhold, int currentDeckThreshhold)
+		{
+		}
+	       
+	       [Client]
+	       public void UpdateIsCheating(bool isCheating)
+	       {
+		       if (!NetworkClient.active)
+		       {
+			       Debug.LogWarning("[Client] function 'System.Void TerraScape.Networking.NetworkPlayer::UpdateIsCheating(System.Boolean)' called when client was not active");
+			       return;
+		       }
+		       
+		       Debug.LogFormat("NETWORK PLAYER: UpdateIsCheating [displayName = {0}, playerId = {1}]", playerData.displayName, playerData.playerId);
+  
+		       this.isCheating = isCheating;
+		       onIsCheatingChanged?.Invoke(this, isCheating);
+  
+		       CmdUpdateIsCheating(this, isCheating);
+	       }
+		
+		[Command]
+		public void CmdUpdateIsCheating(NetworkPlayer player, bool isCheating)
+		{
+		       RpcUpdateIsCheating(player, isCheating);
+		}
+		
+		[ClientRpc]
+		public void RpcUpdateIsCheating(NetworkPlayer player, bool isCheating)
+		{
+		}
+		
+	       [ClientRpc]
+	       public void RpcSetPlayerIsCheating(NetworkPlayer player, bool isCheating)
+	       {
+			   player.SetPlayerIsCheating(isCheating);
+	       }
+	       
+	       [Client]
+	       public List<Deterministics> GetDeckDeterministics()
+	       {
+		       if (!NetworkClient.active)
+		       {
+			       Debug.LogWarning("[Client] function 'System.Collections.Generic.List`1<TerraScape.Gameplay.Deterministics> TerraScape.Networking.NetworkPlayer::GetDeckDeterministics()' called when client was not active");
+			       return default;
+		       }
+		       
+		       return deckDeterministics;
+	       }
+	       
+	        [Command]
+	        void CmdSetDeckDeterministics(List<Deterministics> deckDeterministics)
+	        {
+	        }
+	       
+	       [Client]
+	       public List<Deterministics> GetDeckBudgetDeterministics()
+	       {
+		       if (!NetworkClient.active)
+		       {
+			       Debug.LogWarning("[Client] function 'System.Collections.Generic.List`1<TerraScape.Gameplay.Deterministics> TerraScape.Networking.NetworkPlayer::GetDeckBudgetDeterministics()' called when client was not active");
+			       return default;
+		       }
+		       
+		       return deckBudgetDeterministics;
+	       }
+	       
+	        [Command]
+	        void CmdSetDeckBudgetDeterministics(List<Deterministics> deckBudgetDeterministics)
+	        {
+	        }
+	       
+	       [Client]
+	       public List<Deterministics> GetBuildingDeterministics()
+	       {
+		       if (!NetworkClient.active)
+		       {
+			       Debug.LogWarning("[Client] function 'System.Collections.Generic.List`1<TerraScape.Gameplay.Deterministics> TerraScape.Networking.NetworkPlayer::GetBuildingDeterministics()' called when client was not active");
+			       return default;
+		       }
+		       
+		       return buildingDeterministics;
+	       }
+	       
+	        [Command]
+	        void CmdSetBuildingDeterministics(List<Deterministics> buildingDeterministics)
+	        {
+	        }
+	       
+	       [Client]
+	       public List<Deterministics> GetExtraCategoryDeterministics()
+	       {
+		       if (!NetworkClient.active)
+		       {
+			       Debug.LogWarning("[Client] function 'System.Collections.Generic.List`1<TerraScape.Gameplay.Deterministics> TerraScape.Networking.NetworkPlayer::GetExtraCategoryDeterministics()' called when client was not active");
+			       return default;
+		       }
+		       
+		       return extraCategoryDeterministics;
+	       }
+
+	       [Command]
+	       void CmdSetExtraCategoryDeterministics(List<Deterministics> extraCategoryDeterministics)
+	       {
+	       }
+	       
+	       [Client]
+	       public List<Deterministics> GetExtraDeterministics()
+	       {
+		       if (!NetworkClient.active)
+		       {
+			       Debug.LogWarning("[Client] function 'System.Collections.Generic.List`1<TerraScape.Gameplay.Deterministics> TerraScape.Networking.NetworkPlayer::GetExtraDeterministics()' called when client was not active");
+			       return default;
+		       }
+		       
+		       return extraDeterministics;
+	       }
+	       
+	       [Command]
+	        void CmdSetExtraDeterministics(List<Deterministics> extraDeterministics)
+	        {
+	        }
+	       
+	       [ClientRpc]
+	       public void RpcAddNotificationEntryData(NotificationEntryData notificationEntryData)
+	       {
+	       }
+	       
+	       [Command]
+		public void AddNotificationEntryData(NotificationEntryData notificationEntryData)
+		{
+		}
+	       
+	       [Client]
+	       public List<NotificationEntryData> GetNotificationEntryData()
+	       {
+		       if (!NetworkClient.active)
+		       {
+			       Debug.LogWarning("[Client] function 'System.Collections.Generic.List`1<TerraScape.Gameplay.NotificationEntryData> TerraScape.Networking.NetworkPlayer::GetNotificationEntryData()' called when client was not active");
+			       return default;
+		       }
+		       
+		       return notificationEntryDatas;
+	       }
+	       
+	        [ClientRpc]
+	        public void RpcAddLog(LogData logData)
+	        {
+	        }
+
+	       [Client]
+	       public List<ObjectiveData> GetObjectives()
+	       {
+		       if (!NetworkClient.active)
+		       {
+			       Debug.LogWarning("[Client] function 'System.Collections.Generic.List`1<TerraScape.Objectives.ObjectiveData> TerraScape.Networking.NetworkPlayer::GetObjectives()' called when client was not active");
+			       return default;
+		       }
+		       
+		       return objectives;
+	       }
+	       
+	       [Command]
+	        public void SetObjective(ObjectiveData objective)
+	        {
+	        }
+
+		public void SetObjectiveLocal(ObjectiveData objective)
+		{
+			for (int i = 0; i < objectives.Count; i++)
+			{
+				if (objectives[i].uniqueID == objective.uniqueID)
+				{
+					objectives[i].state = objective.state;
+					objectives[i].progress = objective.progress;
+					return;
+				}
+			}
+								
+			objectives.Add(objective);
+		}
+							
+	        [ClientRpc]
+	        public void RpcUpdateObjective(ObjectiveData objective)
+	        {
+	        }
+
+	       void PlayerDataChangedHook(NetworkPlayerData oldPlayerData, NetworkPlayerData newPlayerData)
+	       {
+		       Debug.LogFormat("NETWORK PLAYER: PlayerDataChangedHook displayName = {0}, steamId = {1} playerId = {2} [displayName = {3}, steamId = {4}, playerId = {5}]\n{6}",
+			       newPlayerData.playerName,
+			       newPlayerData.steamId,
+			       newPlayerData.playerId,
+			       newPlayerData.playerName, 
+			       newPlayerData.steamId, 
+			       newPlayerData.playerId,
+			       JsonUtility.ToJson(newPlayerData));
+		      
+		       NetworkManager._networkManager.OnClientPlayerDataChanged(newPlayerData);
+
+		       if (oldPlayerData.points != newPlayerData.points)
+		       {
+			       if (Game.currentGame != null)
+			       {
+				       Game.currentGame.OnPlayerPointsChanged(this, 0, 0);
+			       }
+		       }
+	       }
+	      
+	       [Client]
+	       public void OnPlayerDataChanged(NetworkPlayerData playerData)
+	       {
+		       if (!NetworkClient.active)
+		       {
+			       Debug.LogWarning("[Client] function 'System.Void TerraScape.Networking.NetworkPlayer::OnPlayerDataChanged(TerraScape.Networking.NetworkPlayer/NetworkPlayerData)' called when client was not active");
+			       return;
+		       }
+		       
+		       if (isLocalPlayer)
+		       {
+			       Debug.LogFormat("NETWORK PLAYER: OnPlayerDataChanged displayName = {0}, steamId = {1} playerId = {2} [displayName = {3}, steamId = {4}, playerId = {5}]\n{6}",
+				       playerData.playerName,
+				       playerData.steamId,
+				       playerData.playerId,
+				       this.playerData.playerName, 
+				       this.playerData.steamId, 
+				       this.playerData.playerId,
+				       JsonUtility.ToJson(playerData));
+			      
+			       NetworkManager._networkManager.OnClientPlayerDataChanged(playerData);
+   
+			       onPlayerDataChanged?.Invoke(playerData);
+			       CmdOnPlayerDataChanged(playerData);
+		       }
+	       }
+	       
+	       [Command]
+	       public void CmdOnPlayerDataChanged(NetworkPlayerData playerData)
+	       {
+	       }
+
+	       public void SetPlayerId(string playerId)
+	       {
+		       if (!String.IsNullOrEmpty(playerId) && !playerId.Equals(playerData.playerId))
+		       {
+			       Debug.LogFormat("NETWORK PLAYER: SetPlayerId {0} -> {1} [playerName = {2}, steamId = {3}]",
+				       playerData.playerId, 
+				       playerId, 
+				       playerData.playerName,
+				       playerData.steamId);
+
+			       playerData.playerId = playerId;
+  
+			       OnPlayerDataChanged(playerData);
+		       }
+	       }
+	       
+	       public string GetPlayerId()
+	       {
+		       return playerData.playerId;
+	       }
+	     
+	       public void SetPlayerSteamId(ulong steamId)
+	       {
+		       if (steamId != 0 && !steamId.Equals(playerData.steamId))
+		       {
+			       Debug.LogFormat("NETWORK PLAYER: SetPlayerSteamId {0} -> {1} [playerName = {2}, playerId = {3}]",
+				       playerData.steamId, 
+				       steamId, 
+				       playerData.playerName,
+				       playerData.playerId);
+						
+			       playerData.steamId = steamId;
+  
+			       OnPlayerDataChanged(playerData);
+		       }
+	       }
+	       
+	       public ulong GetPlayerSteamId()
+	       {
+		       return playerData.steamId;
+	       }
+
+	       public string GetPlayerSteamName()
+	       {
+		       return playerData.displayName;
+	       }
+
+	       public void SetPlayerName(string playerName)
+	       {
+		       if (!String.IsNullOrEmpty(playerName) && !playerName.Equals(playerData.playerName))
+		       {
+			       Debug.LogFormat("NETWORK PLAYER: playerName {0} -> {1} [steamId = {2}, playerId = {3}]",
+				       playerData.playerName,
+				       playerName,
+				       playerData.steamId,
+				       playerData.playerId);
+
+			       playerData.playerName = playerName;
+  
+			       OnPlayerDataChanged(playerData);
+		       }
+	       }
+	       
+	       public string GetPlayerName()
+	       {
+		       return playerData.playerName;
+	       }
+
+	       public string GetPlayerDisplayName()
+	       {
+		       return playerData.displayName;
+	       }
+
+	       public void SetPlayerIsHost(bool isHost)
+	       {
+		       Debug.LogFormat("NETWORK PLAYER: playerName {0} is host: {1} [steamId = {2}, playerId = {3}]",
+			       playerData.playerName,
+			       isHost,
+			       playerData.steamId,
+			       playerData.playerId);
+			
+		       playerData.isHost = isHost;
+
+		       OnPlayerDataChanged(playerData);
+	       }
+	       
+	       public bool GetPlayerIsHost()
+	       {
+		       return playerData.isHost;
+	       }
+	       
+	       public void SetPlayerPoints(int points)
+	       {
+		       Debug.LogFormat("NETWORK PLAYER: playerName {0} points: {1} [steamId = {2}, playerId = {3}]",
+			       playerData.playerName,
+			       points,
+			       playerData.steamId,
+			       playerData.playerId);
+			
+		       playerData.points = points;
+
+		       OnPlayerDataChanged(playerData);
+	       }
+	       
+	       public int GetPlayerPoints()
+	       {
+		       return playerData.points;
+	       }
+
+	       public string GetPlayerTitleID()
+	       {
+		       return playerData.playerTitleID;
+	       }
+
+	       public void SetPlayerTitleID(string playerTitleId)
+	       {
+		       Debug.LogFormat("NETWORK PLAYER: playerName {0} titleID: {1} [steamId = {2}, playerId = {3}]",
+			       playerData.playerName,
+			       playerTitleId,
+			       playerData.steamId,
+			       playerData.playerId);
+			
+		       playerData.playerTitleID = playerTitleId;
+
+		       OnPlayerDataChanged(playerData);
+	       }
+	       
+	       public MetaBannerData GetMetaBannerData()
+	       {
+		       return playerData.metaBannerData;
+	       }
+
+	       public void SetMetaBannerData(MetaBannerData metaBannerData)
+	       {
+		       Debug.LogFormat("NETWORK PLAYER: playerName {0} metaBannerData: {1} [steamId = {2}, playerId = {3}]",
+			       playerData.playerName,
+			       metaBannerData.ToString(),
+			       playerData.steamId,
+			       playerData.playerId);
+			
+		       playerData.metaBannerData = metaBannerData;
+
+		       OnPlayerDataChanged(playerData);
+	       }
+
+	       public void SetPlayerIsCheating(bool isCheating)
+	       {
+		       Debug.LogFormat("NETWORK PLAYER: playerName {0} isCheating: {1} [steamId = {2}, playerId = {3}]",
+			       playerData.playerName,
+			       isCheating,
+			       playerData.steamId,
+			       playerData.playerId);
+			
+		       playerData.isCheating = isCheating;
+
+		       OnPlayerDataChanged(playerData);
+	       }
+	       
+	       public bool GetPlayerIsCheating()
+	       {
+		       return playerData.isCheating;
+	       }
+
+	       [Client]
+	       public void UpdatePlayersList()
+	       {
+		       if (!NetworkClient.active)
+		       {
+			       Debug.LogWarning("[Client] function 'System.Void TerraScape.Networking.NetworkPlayer::UpdatePlayersList()' called when client was not active");
+			       return;
+		       }
+		       
+		       Debug.LogFormat("NETWORK PLAYER: UpdatePlayersList");
+		       CmdUpdatePlayersList();
+	       }
+
+	       [Command]
+	       public void CmdUpdatePlayersList()
+	       {
+	       }
+
+	       [ClientRpc]
+	       public void RpcUpdatePlayersList(List<NetworkPlayer> players)
+	       {
+	       }
+	       
+	       [ClientRpc]
+	       public void RpcClientUpdateWaitingForReconnectionCountdown(float waitingForReconnectCountdown)
+	       {
+	       }
+	}
+}

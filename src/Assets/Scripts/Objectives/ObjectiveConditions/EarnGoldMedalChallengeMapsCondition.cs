@@ -1,0 +1,18 @@
+using TerraScape.Configs;
+using TerraScape.Gameplay;
+using TerraScape.Loca;
+using UnityEngine;
+
+namespace TerraScape.Objectives
+{
+    public class EarnGoldMedalChallengeMapsCondition : ObjectiveCondition
+    {
+        [SerializeField]
+        private int requiredAmount;
+
+        public override bool CanCreate()
+        {
+            return GlobalStatsTracker.GetValue(GlobalStatType.TotalGoldChallengeMapRanking) >= requiredAmount;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace TerraScape.UI
+{
+    public interface IBackHandler
+    {
+        void OnBack();
+    }
+} // namespace TerraScape.UI

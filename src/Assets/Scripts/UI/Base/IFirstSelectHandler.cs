@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace TerraScape.UI
+{
+    public interface IFirstSelectHandler
+    {
+        GameObject GetFirstSelection();
+    }
+} // namespace TerraScape.UI

@@ -1,0 +1,9 @@
+using UnityEngine;
+using TerraScape.Gameplay;
+
+namespace TerraScape.UI
+{
+    public class CreditsPanel : TabPanel
+    {
+    }
+}

@@ -1,0 +1,33 @@
+using System;
+using Abnormals._VFX.Scripts.VFX;
+using DG.Tweening;
+using MyBox;
+using Sirenix.OdinInspector;
+using TerraScape.Animations;
+using TerraScape.Audio;
+using TerraScape.Combat;
+using TerraScape.Configs;
+using TerraScape.Input;
+using TerraScape.Map;
+using TerraScape.Networking;
+using TerraScape.PlayerProfile;
+using TerraScape.Utility;
+using TerraScape.Utilities;
+using UnityEngine;
+using UnityEngine.Events;
+
+namespace TerraScape.UI
+{
+    public enum PointsLabelBuildingType
+    {
+        Building,
+        SpecialBuilding,
+    }
+
+    [System.Serializable]
+    public struct QualityElement
+    {
+        public BuildingValue buildingValue;
+        public GameObject frame;
+    }
+} // namespace TerraScape.UI

@@ -1,0 +1,17 @@
+using TerraScape.Audio;
+using TerraScape.GameEvents;
+using TerraScape.Configs.Objectives;
+using MPUIKIT;
+using TerraScape.Networking.Internal;
+
+namespace TerraScape.Objectives
+{
+    public class UnlockObjective : MetaObjective
+    {
+        public override void Initialize()
+        {
+            this.objectiveType = ObjectiveType.Unlock;
+            base.Initialize();
+        }
+    }
+}

@@ -1,0 +1,63 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace TerraScape.Loca
+{
+    [RequireComponent(typeof(Text))]
+    public class TextLocalization : Localization<Text>
+    {
+        Text _component;
+
+        Text component
+        {
+            get
+            {
+                if (_component == null)
+                {
+                    _component = GetComponent<Text>();
+                }
+                return _component;
+            }
+        }
+
+        protected override string GetText()
+        {
+            return component == null ? null : component.text;
+        }
+
+        protected override void SetText(string text)
+        {
+            if (component != null)
+            {
+                component.text = text;
+            }
+        }
+
+        public override void SetLoca(string loca)
+        {
+            useTags = false;
+
+            locaId = loca;
+
+            UpdateLoca();
+        }
+        public override void SetLoca(string loca, LocaTag[] locaTags)
+        {
+            useTags = true;
+
+            locaId = loca;
+            locaParams = locaTags;
+
+            UpdateLoca();
+        }
+
+        public override void SetParams(LocaTag[] locaParams)
+        {
+            useTags = true;
+
+            this.locaParams = locaParams;
+
+            UpdateLoca();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace TerraScape.Settings
+{
+    public class SettingsBuildHelper : MonoBehaviour
+    {
+        [SerializeField] GraphicQualities graphicQualitySettings;
+    }
+}

@@ -1,0 +1,7 @@
+namespace TerraScape.Gameplay
+{
+    public class UIOverlayScreenSpaceElement : UIOverlayCanvasGroupElement
+    {
+
+    }
+}

@@ -1,0 +1,6 @@
+namespace TerraScape.UI
+{
+    public abstract class NotificationData
+    {
+    }
+}

@@ -1,0 +1,43 @@
+using TerraScape.Configs;
+using UnityEngine;
+
+namespace TerraScape.EntitySystem
+{
+    public struct DespawnNode : IMetaNode
+    {
+        public int ID { get; set; }
+        public NodeBehaviorType BehaviorType { get; set; }
+        public int HashCode { get; set; }
+        public bool IsOccupied { get; set; }
+        public Vector3 WorldPosition { get; set; }
+
+        public DespawnNode(int id, Vector3 worldPosition, NodeBehaviorType behaviorType, int hashCode)
+        {
+            ID = id;
+            WorldPosition = worldPosition;
+            BehaviorType = behaviorType;
+            IsOccupied = false;
+            HashCode = hashCode;
+        }
+
+        public void Take()
+        {
+            IsOccupied = true;
+        }
+
+        public void Release()
+        {
+            IsOccupied = false;
+        }
+
+        public IFSMState GetState()
+        {
+            return new KillEntityState();
+        }
+
+        public int GetStateID()
+        {
+            return KillEntityState.ID;
+        }
+    }
+}

@@ -1,0 +1,49 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace TerraScape.UI
+{
+    public class NavigationBlocker : MonoBehaviour
+    {
+        private Selectable[] selectables;
+        private Navigation[] navigations;
+        private void Awake()
+        {
+            var panel = GetComponent<Panel>();
+            if (panel != null)
+            {
+                panel.SetSubPanelState(false);
+            }
+
+            selectables = GetComponentsInChildren<Selectable>();
+            navigations = new Navigation[selectables.Length];
+            var startNavigation = Navigation.defaultNavigation;
+            startNavigation.mode = Navigation.Mode.None;
+            for (int i = 0; i < selectables.Length; i++)
+            {
+                if (selectables[i].navigation.mode != Navigation.Mode.None)
+                {
+                    navigations[i] = selectables[i].navigation;
+                    selectables[i].navigation = startNavigation;
+                }
+            }
+
+            if (panel != null)
+            {
+                panel.SetSubPanelState(true);
+            }
+        }
+
+        private void OnDisable()
+        {
+            for (int i = 0; i < selectables.Length; i++)
+            {
+                if(selectables[i] == null)
+                {
+                    continue;
+                }
+                selectables[i].navigation = navigations[i];
+            }
+        }
+    }
+}
