@@ -18,9 +18,9 @@ namespace TerraScape.Gameplay
 {
 	public static class GameOver
 	{
-		public static int threeStarMapRankingPoints => GameData.loadedData.GetCurrentGameMode().Equals(GameMode.Challenge) ? GameData.loadedData.challengeData.GetChallengeRankingValue(MapRanking.Three) : 0;
-		public static int twoStarMapRankingPoints => GameData.loadedData.GetCurrentGameMode().Equals(GameMode.Challenge) ? GameData.loadedData.challengeData.GetChallengeRankingValue(MapRanking.Two) : 0;
-		public static int oneStarMapRankingPoints => GameData.loadedData.GetCurrentGameMode().Equals(GameMode.Challenge) ? GameData.loadedData.challengeData.GetChallengeRankingValue(MapRanking.One) : 0;
+		public static int threeStarMapRankingPoints => GameData.loadedData.GetCurrentGameMode().Equals(GameMode.Challenge) ? GameData.loadedData.challengeData.GetChallengeRankingValue(MapRanking.Gold) : 0;
+		public static int twoStarMapRankingPoints => GameData.loadedData.GetCurrentGameMode().Equals(GameMode.Challenge) ? GameData.loadedData.challengeData.GetChallengeRankingValue(MapRanking.Silver) : 0;
+		public static int oneStarMapRankingPoints => GameData.loadedData.GetCurrentGameMode().Equals(GameMode.Challenge) ? GameData.loadedData.challengeData.GetChallengeRankingValue(MapRanking.Bronze) : 0;
 		public static int multiplayerMapGoal => GameData.loadedData.GetMultiplayerMapGoal();
 
 		private static List<GameOverState> freeWinningStates = new List<GameOverState> { GameOverState.SPWon, GameOverState.SPCannotBuildWon };

@@ -37,7 +37,7 @@ namespace TerraScape.Leaderboards
 
         private string userName = string.Empty;
 
-        private Map mapConfig;
+        private Configs.Map mapConfig;
 
         private List<UiLeaderboardEntry> uiEntries = new List<UiLeaderboardEntry>();
 
@@ -108,7 +108,7 @@ namespace TerraScape.Leaderboards
             }
         }
 
-        public void OnMapPresetSelected(Map mapConfig)
+        public void OnMapPresetSelected(Configs.Map mapConfig)
         {
             if (this.mapConfig != mapConfig)
             {

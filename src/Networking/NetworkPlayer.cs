@@ -530,7 +530,7 @@ namespace TerraScape.Networking
                 gameStats.builtBuildings.Add(new BuildingCount() { buildingType = buildingType, count = 1, highestPoints = points, overallPoints = points });
             }
 
-            if (buildingType != BuildingType.Lab) // not lab
+            if (buildingType != BuildingType.Keep) // not lab
             {
                 int qualityPoints = building.QualityPoints;
 

@@ -6,6 +6,7 @@ using UnityEngine.UI;
 
 namespace TerraScape.UI
 {
+    using Map = TerraScape.Configs.Map;
     public class UnlockableDeckIcon : MonoBehaviour
     {
         [SerializeField] private string lockedLocaId = "ui_locked";

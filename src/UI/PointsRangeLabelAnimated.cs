@@ -104,13 +104,13 @@ namespace TerraScape.UI
             }
         }
 
-        public void SetBuildingRangePoints(int buildingPoints, BuildingType buildingType = BuildingType.Default)
+        public void SetBuildingRangePoints(int buildingPoints, BuildingType buildingType = BuildingType.None)
         {
             if (buildingPoints != 0)
             {
                 rangeBuildingPoints = buildingPoints;
 
-                if (buildingType != BuildingType.Default)
+                if (buildingType != BuildingType.None)
                 {
                     var building = Configurations._configs.buildings.GetBuildingByType(buildingType);
                     buildingImage.sprite = building.Image;
@@ -143,13 +143,13 @@ namespace TerraScape.UI
             }
         }
 
-        public void SetMergedBuildingRangePoints(int mergedBuildingPoints, MergedBuildingType mergedBuildingType = MergedBuildingType.Default)
+        public void SetMergedBuildingRangePoints(int mergedBuildingPoints, MergedBuildingType mergedBuildingType = MergedBuildingType.None)
         {
             if (mergedBuildingPoints != 0)
             {
                 rangeMergedBuildingPoints = mergedBuildingPoints;
 
-                if (mergedBuildingType != MergedBuildingType.Default)
+                if (mergedBuildingType != MergedBuildingType.None)
                 {
                     var mergedBuilding = Configurations._configs.mergedBuildings.GetMergedBuildingByType(mergedBuildingType);
                     mergedBuildingImage.sprite = mergedBuilding.Image;

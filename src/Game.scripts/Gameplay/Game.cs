@@ -361,11 +361,11 @@ namespace TerraScape.Gameplay
         {
             CheckNewlyUnlockedBuildings(building, increasedPoints);
             
-            if (!currentGame.localPlayer.GetUnlockedDecks().Contains(deck.deckType))
+            if (!currentGame.localPlayer.GetUnlockedDecks().Contains(deck.DeckType))
             {
                 localPlayer.AddUnlockedDeck(deck.DeckType);
-                localPlayer.AddGuaranteedDeck(deck.deckType);
-                localPlayer.AddNewlyUnlockedDeck(deck.deckType);
+                localPlayer.AddGuaranteedDeck(deck.DeckType);
+                localPlayer.AddNewlyUnlockedDeck(deck.DeckType);
                 currentNewlyUnlockedDecks.Add(deck.DeckType);
 
                 onDeckUnlockedUpdateGlossary?.Invoke(deck.DeckType);
@@ -682,7 +682,7 @@ namespace TerraScape.Gameplay
                 {
                     gameMenu.SelectBuildingCardButtonByType(type, legendaryBuildingType);
 
-                    BuildingVariant specialVariant = BuildingVariant.Normal;
+                    BuildingVariant specialVariant = BuildingVariant.Base;
                     if (type == BuildingType.Keep)
                     {
                         KeepUpgradeStep currentKeepUpgradeStep;

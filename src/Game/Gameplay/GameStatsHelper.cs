@@ -16,42 +16,42 @@ namespace TerraScape.Gameplay
 
             switch (type)
             {
-                case GameStatType.time:
+                case GameStatType.PlayTime:
                     return GetTime(gameStat);
-                case GameStatType.keepLevel:
+                case GameStatType.KeepLevl:
                     return GetKeepLevel();   
-                case GameStatType.buildingCount:
+                case GameStatType.BuildingsBuiltTotal:
                     return GetBuildingCount(gameStat);
-                case GameStatType.mostPointsBuildingAmount:
+                case GameStatType.MostPointsBuilding:
                     return GetMostPointsBuildingAmount(gameStat);
-                case GameStatType.totalDecksDrawn:
+                case GameStatType.DeckDrawnTotal:
                     return GetDecksDrawnTotal(gameStat);
-                case GameStatType.mostDrawnDeck:
+                case GameStatType.MostDrawnDeck:
                     return GetMostDrawnDeckAmount(gameStat);
-                case GameStatType.mostPointsDeck:
+                case GameStatType.MostPointsDeck:
                     return GetMostPointsDeckAmount(gameStat);
-                case GameStatType.mergedBuildings:
+                case GameStatType.MergedBuildingsTotal:
                     return GetMergedBuildingsCount(gameStat);
-                case GameStatType.mostPointsBuildingType:
+                case GameStatType.MostPointsBuildingType:
                     return 0;
-                case GameStatType.coverage:
+                case GameStatType.Coverage:
                     return GetCoverageAmount(gameStat);
-                case GameStatType.averageRating:
+                case GameStatType.BuildingAverageRating:
                     return GetAverageBuildingRatingAmount(gameStat);
                 case GameStatType.mostPointsBuildingMoodType:
                     return GetMostPointsBuildingTypeAmount(gameStat);
-                case GameStatType.extraCards:
+                case GameStatType.DecksInDeckManager:
                     return GetExtraCardsCount(gameStat);
-                case GameStatType.mostBuiltBuilding:
+                case GameStatType.MostBuiltBuilding:
                     return GetMostBuiltBuildingIndex(gameStat);
-                case GameStatType.pointsGold:
-                    return GetBuildingQualityByPointsQuality(gameStat, PointsQuality.gold).count;
-                case GameStatType.pointsSilver:
-                    return GetBuildingQualityByPointsQuality(gameStat, PointsQuality.silver).count;
-                case GameStatType.pointsBronze:
-                    return GetBuildingQualityByPointsQuality(gameStat, PointsQuality.bronze).count;  
+                case GameStatType.BuildingQualityGoldCount:
+                    return GetBuildingQualityByPointsQuality(gameStat, PointsQuality.Gold).count;
+                case GameStatType.BuildingQualitySilverCount:
+                    return GetBuildingQualityByPointsQuality(gameStat, PointsQuality.Silver).count;
+                case GameStatType.BuildingQualityBronzeCount:
+                    return GetBuildingQualityByPointsQuality(gameStat, PointsQuality.Bronze).count;  
                 case GameStatType.pointsNeutral:
-                    return GetBuildingQualityByPointsQuality(gameStat, PointsQuality.neutral).count;
+                    return GetBuildingQualityByPointsQuality(gameStat, PointsQuality.Neutral).count;
                 default:
                     return 0;
             }
@@ -118,7 +118,7 @@ namespace TerraScape.Gameplay
 
         public static string GetExtraCardsCountString(GameStats gameStats)
         {
-            return gameStats.GetStatByType(GameStatType.extraCards).ToString();
+            return gameStats.GetStatByType(GameStatType.DecksInDeckManager).ToString();
         }
 
         public static string GetMostPointsBuildingType(GameStats gameStats)
@@ -171,9 +171,9 @@ namespace TerraScape.Gameplay
 
         public static string GetBuildingRating(GameStats gameStats, string goldRatingLocaID, string silverRatingLocaID, string bronzeRatingLocaID)
         {
-            int goldCount = GetBuildingQualityByPointsQuality(gameStats, PointsQuality.gold).count;
-            int silverCount = GetBuildingQualityByPointsQuality(gameStats, PointsQuality.silver).count;
-            int bronzeCount = GetBuildingQualityByPointsQuality(gameStats, PointsQuality.bronze).count;
+            int goldCount = GetBuildingQualityByPointsQuality(gameStats, PointsQuality.Gold).count;
+            int silverCount = GetBuildingQualityByPointsQuality(gameStats, PointsQuality.Silver).count;
+            int bronzeCount = GetBuildingQualityByPointsQuality(gameStats, PointsQuality.Bronze).count;
 
             string gold = LocaDB.Get(goldRatingLocaID, CurrentSettings.currentLanguage);
             string silver = LocaDB.Get(silverRatingLocaID, CurrentSettings.currentLanguage);
@@ -318,7 +318,7 @@ namespace TerraScape.Gameplay
 
         public static int GetExtraCardsCount(GameStats gameStats)
         {
-            return gameStats.GetStatByType(GameStatType.extraCards);
+            return gameStats.GetStatByType(GameStatType.DecksInDeckManager);
         }
 
         private static int GetMostBuiltBuildingIndex(GameStats gameStats)
@@ -382,7 +382,7 @@ namespace TerraScape.Gameplay
 
         private static int GetMergedBuildingsCount(GameStats gameStats)
         {
-            return gameStats.GetStatByType(GameStatType.mergedBuildings);
+            return gameStats.GetStatByType(GameStatType.MergedBuildingsTotal);
         }
 
         private static int GetMostDrawnDeckAmount(GameStats gameStats)
@@ -409,7 +409,7 @@ namespace TerraScape.Gameplay
 
         private static int GetDecksDrawnTotal(GameStats gameStats)
         {
-            return gameStats.GetStatByType(GameStatType.totalDecksDrawn);
+            return gameStats.GetStatByType(GameStatType.DeckDrawnTotal);
         }
 
         private static int GetMostPointsBuildingAmount(GameStats gameStats)
@@ -436,7 +436,7 @@ namespace TerraScape.Gameplay
 
         private static int GetBuildingCount(GameStats gameStats)
         {
-            return gameStats.GetStatByType(GameStatType.buildingCount);
+            return gameStats.GetStatByType(GameStatType.BuildingsBuiltTotal);
         }
 
         private static int GetTime(GameStats gameStats)

@@ -26,14 +26,14 @@ public class Challenge3D : MonoBehaviour
         this.challenge = challenge;
         this.onPresetSelected = onPresetSelected;
 
-        if (challengeData != null && challengeData.ranking > MapRanking.Unknown)
+        if (challengeData != null && challengeData.ranking > MapRanking.None)
         {
             SetRanking(challengeData.ranking);
             SetHighscore(challengeData.highscore);
         }
         else
         {
-            SetRanking(MapRanking.Unknown);
+            SetRanking(MapRanking.None);
             SetHighscore(0);
         }
     }

@@ -7,7 +7,7 @@ namespace TerraScape.Gameplay
     {
         void Start()
         {
-            Configurations._configs.gameCursorIcons.SetHardwareCursor(GameCursorIcons.CursorType.Default);
+            Configurations._configs.gameCursorIcons.SetHardwareCursor(GameCursorIcons.CursorType.Main);
         }
     }
 }

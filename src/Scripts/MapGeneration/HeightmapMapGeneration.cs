@@ -270,8 +270,8 @@ namespace TerraScape.Map
             int cellYCoords = (coordinates.X - coordinates.Y) / 2;
 
             int elevation = 1;
-            HexCellBiome currentBiome = HexCellBiome.NONE;
-            HexCellBiome biome = HexCellBiome.NONE;
+            HexCellBiome currentBiome = HexCellBiome.None;
+            HexCellBiome biome = HexCellBiome.None;
 
             bool isGhostCell = false;
             if (islandMaskMap.GetPixel(x, z).r < 1 || coordinates.Z >= chunkCount * 4 - 1 || cellYCoords >= chunkCount * 4 - 1 || coordinates.Z < 1 || cellYCoords < 1)
@@ -294,13 +294,13 @@ namespace TerraScape.Map
             cellData.biome = biome;
             cellData.currentBiome = currentBiome;
 
-            if (cellData.currentBiome != HexCellBiome.NONE)
+            if (cellData.currentBiome != HexCellBiome.None)
             {
                 cellData.vertexColor = Configurations._configs.mapBiomes.GetBiomeVertexColor(cellData.biome, cellData.currentBiome);
             }
             else
             {
-                cellData.vertexColor = Configurations._configs.mapBiomes.GetBiomeVertexColor(cellData.biome, HexCellBiome.NONE);
+                cellData.vertexColor = Configurations._configs.mapBiomes.GetBiomeVertexColor(cellData.biome, HexCellBiome.None);
             }
 
             return cellData;
@@ -482,7 +482,7 @@ namespace TerraScape.Map
             {
                 if (cells[i] != null && !cells[i].IsGhostCell)
                 {
-                    if (cells[i].BlockerType == HexCellFeature.NONE || cells[i].BlockerType == HexCellFeature.RIVER)
+                    if (cells[i].BlockerType == HexCellFeature.None || cells[i].BlockerType == HexCellFeature.River)
                     {
                         bool canSpawn = false;
                         for (int j = 0; j < spawnBiomes.Length; j++)
@@ -576,9 +576,9 @@ namespace TerraScape.Map
                 {
                     if (!cell.IsUnderwater)
                     {
-                        if (!(cell.Elevation < 5) && !cell.HasRiver && !(cell.GetNeighborsWithBlocker(HexCellFeature.ROCK).Count >= maxMountainNeighborCount))
+                        if (!(cell.Elevation < 5) && !cell.HasRiver && !(cell.GetNeighborsWithBlocker(HexCellFeature.Rocks).Count >= maxMountainNeighborCount))
                         {
-                            blocker = HexCellFeature.ROCK;
+                            blocker = HexCellFeature.Rocks;
                         }
                     }
                     cell.SetBlocker(blocker);
@@ -603,7 +603,7 @@ namespace TerraScape.Map
 
                 if ((int)mapShapeConfig.mapShape < 1000 && !cell.IsGhostCell)
                 {
-                    if (cell.FeatureType == HexCellFeature.NONE)
+                    if (cell.FeatureType == HexCellFeature.None)
                     {
                         Dictionary<int, List<MapFeature>> features = Configurations._configs.mapFeatures.GetSpawnableFeaturesTypesForBiomeAndBlocker(cell.CurrentBiome, cell.BlockerType);
                         if (features.Count > 0)
@@ -746,14 +746,14 @@ namespace TerraScape.Map
                             int neighborMountainCount = 0;
                             for (int j = 0; j < cellDatas[i].neighbors.Length; j++)
                             {
-                                if (cellDatas[i].neighbors[j] != null && GetCellData(cellDatas, cellDatas[i].neighbors[j]).blockerType == HexCellFeature.ROCK)
+                                if (cellDatas[i].neighbors[j] != null && GetCellData(cellDatas, cellDatas[i].neighbors[j]).blockerType == HexCellFeature.Rocks)
                                 {
                                     neighborMountainCount++;
                                 }
                             }
                             if (neighborMountainCount < maxMountainNeighborCount)
                             {
-                                blocker = HexCellFeature.ROCK;
+                                blocker = HexCellFeature.Rocks;
                             }
                         }
                     }
@@ -820,13 +820,13 @@ namespace TerraScape.Map
                 GetCellData(cellDatas, cellDataWaterWithClusters[i]).biome = GetCellData(cellDatas, cellDataWaterWithClusters[i]).waterCluster.Count <= maxLakeSize ? HexCellBiome.LAKE : HexCellBiome.SEA;
                 GetCellData(cellDatas, cellDataWaterWithClusters[i]).currentBiome = GetCellData(cellDatas, cellDataWaterWithClusters[i]).waterCluster.Count <= maxLakeSize ? HexCellBiome.LAKE : HexCellBiome.SEA;
 
-                if (GetCellData(cellDatas, cellDataWaterWithClusters[i]).currentBiome != HexCellBiome.NONE)
+                if (GetCellData(cellDatas, cellDataWaterWithClusters[i]).currentBiome != HexCellBiome.None)
                 {
-                    GetCellData(cellDatas, cellDataWaterWithClusters[i]).vertexColor = Configurations._configs.mapBiomes.GetBiomeVertexColor(GetCellData(cellDatas, cellDataWaterWithClusters[i]).currentBiome, HexCellBiome.NONE);
+                    GetCellData(cellDatas, cellDataWaterWithClusters[i]).vertexColor = Configurations._configs.mapBiomes.GetBiomeVertexColor(GetCellData(cellDatas, cellDataWaterWithClusters[i]).currentBiome, HexCellBiome.None);
                 }
                 else
                 {
-                    GetCellData(cellDatas, cellDataWaterWithClusters[i]).vertexColor = Configurations._configs.mapBiomes.GetBiomeVertexColor(GetCellData(cellDatas, cellDataWaterWithClusters[i]).biome, HexCellBiome.NONE);
+                    GetCellData(cellDatas, cellDataWaterWithClusters[i]).vertexColor = Configurations._configs.mapBiomes.GetBiomeVertexColor(GetCellData(cellDatas, cellDataWaterWithClusters[i]).biome, HexCellBiome.None);
                 }
             }
 
@@ -945,13 +945,13 @@ namespace TerraScape.Map
                 if (!cellDatas[i].isGhostCell || cellDatas[i].isHalfOrThirdCell)
                     cellDatas[i].currentBiome = biome;
 
-                if (cellDatas[i].currentBiome != HexCellBiome.NONE)
+                if (cellDatas[i].currentBiome != HexCellBiome.None)
                 {
                     cellDatas[i].vertexColor = Configurations._configs.mapBiomes.GetBiomeVertexColor(cellDatas[i].biome, cellDatas[i].currentBiome);
                 }
                 else
                 {
-                    cellDatas[i].vertexColor = Configurations._configs.mapBiomes.GetBiomeVertexColor(cellDatas[i].biome, HexCellBiome.NONE);
+                    cellDatas[i].vertexColor = Configurations._configs.mapBiomes.GetBiomeVertexColor(cellDatas[i].biome, HexCellBiome.None);
                 }
             }
 
@@ -990,7 +990,7 @@ namespace TerraScape.Map
             {
                 if (cellDatas[i] != null && !cellDatas[i].isGhostCell)
                 {
-                    if (cellDatas[i].blockerType == HexCellFeature.NONE || cellDatas[i].blockerType == HexCellFeature.RIVER)
+                    if (cellDatas[i].blockerType == HexCellFeature.None || cellDatas[i].blockerType == HexCellFeature.River)
                     {
                         bool canSpawn = false;
                         for (int j = 0; j < spawnBiomes.Length; j++)
@@ -1032,13 +1032,13 @@ namespace TerraScape.Map
                     cellDatas[cellIndex].biome = biome;
                     cellDatas[cellIndex].currentBiome = biome;
 
-                    if (cellDatas[cellIndex].currentBiome != HexCellBiome.NONE)
+                    if (cellDatas[cellIndex].currentBiome != HexCellBiome.None)
                     {
                         cellDatas[cellIndex].vertexColor = Configurations._configs.mapBiomes.GetBiomeVertexColor(cellDatas[cellIndex].biome, cellDatas[cellIndex].currentBiome);
                     }
                     else
                     {
-                        cellDatas[cellIndex].vertexColor = Configurations._configs.mapBiomes.GetBiomeVertexColor(cellDatas[cellIndex].biome, HexCellBiome.NONE);
+                        cellDatas[cellIndex].vertexColor = Configurations._configs.mapBiomes.GetBiomeVertexColor(cellDatas[cellIndex].biome, HexCellBiome.None);
                     }
 
                     for (int i = 1; i < clusterRange; i++)
@@ -1072,13 +1072,13 @@ namespace TerraScape.Map
                                         cellDatas[grassSpawnCellIndex].biome = biome;
                                         cellDatas[grassSpawnCellIndex].currentBiome = biome;
 
-                                        if (cellDatas[grassSpawnCellIndex].currentBiome != HexCellBiome.NONE)
+                                        if (cellDatas[grassSpawnCellIndex].currentBiome != HexCellBiome.None)
                                         {
                                             cellDatas[grassSpawnCellIndex].vertexColor = Configurations._configs.mapBiomes.GetBiomeVertexColor(cellDatas[grassSpawnCellIndex].biome, cellDatas[grassSpawnCellIndex].currentBiome);
                                         }
                                         else
                                         {
-                                            cellDatas[grassSpawnCellIndex].vertexColor = Configurations._configs.mapBiomes.GetBiomeVertexColor(cellDatas[grassSpawnCellIndex].biome, HexCellBiome.NONE);
+                                            cellDatas[grassSpawnCellIndex].vertexColor = Configurations._configs.mapBiomes.GetBiomeVertexColor(cellDatas[grassSpawnCellIndex].biome, HexCellBiome.None);
                                         }
                                     }
                                 }
@@ -1099,7 +1099,7 @@ namespace TerraScape.Map
 
                 if ((int)mapShapeConfig.mapShape < 1000 && !cellDatas[i].isGhostCell)
                 {
-                    if (cellDatas[i].featureType == HexCellFeature.NONE)
+                    if (cellDatas[i].featureType == HexCellFeature.None)
                     {
                         Dictionary<int, List<MapFeature>> features = Configurations._configs.mapFeatures.GetSpawnableFeaturesTypesForBiomeAndBlocker(cellDatas[i].currentBiome, cellDatas[i].blockerType);
                         if (features.Count > 0)

@@ -225,7 +225,7 @@ namespace TerraScape.Networking
             {
                 if (!isLocalPlayer)
                 {
-                    if (placedMarker.markerType == MapMarkerType.ClearFog)
+                    if (placedMarker.markerType == MapMarkerType.Delete)
                     {
                         var fetchedMarker = GameData.loadedData.placedMarkers.GetByHexCellCoordinates(placedMarker.coordinates, false);
                         if (fetchedMarker.HasValue)
@@ -273,7 +273,7 @@ namespace TerraScape.Networking
             if (isLocalPlayer && !playerData.playerId.Equals(builtPlayerId) && placedMarker.markerType != MapMarkerType.None)
             {
                 Debug.LogFormat("NETWORK PLAYER: RpcOnPlayerPlacedMarker {0} at {1} [playerId = {2}]", placedMarker.markerType, placedMarker.coordinates, builtPlayerId);
-                if (placedMarker.markerType == MapMarkerType.ClearFog)
+                if (placedMarker.markerType == MapMarkerType.Delete)
                 {
                     var fetchedMarker = GameData.loadedData.placedMarkers.GetByHexCellCoordinates(placedMarker.coordinates, false);
                     if (fetchedMarker.HasValue)
@@ -298,7 +298,7 @@ namespace TerraScape.Networking
             if (isLocalPlayer && !playerData.playerId.Equals(builtPlayerId) && placedMarker.markerType != MapMarkerType.None)
             {
                 Debug.LogFormat("NETWORK PLAYER: RpcOnPlayerRemovedPlacedMarker {0} at {1} [playerId = {2}]", placedMarker.markerType, placedMarker.coordinates, builtPlayerId);
-                if (placedMarker.markerType != MapMarkerType.ClearFog)
+                if (placedMarker.markerType != MapMarkerType.Delete)
                 {
                     GameData.loadedData.RemovePlacedMarker(placedMarker);
                 }

@@ -1,5 +1,4 @@
 using LumenWorks.Framework.IO.Csv;
-using MirrorExtension;
 using MyBox;
 using TerraScape.GameEvents;
 using UnityEngine;

@@ -74,7 +74,7 @@ namespace TerraScape.UI
                 loca.SetLoca("[NONE]");
                 toggle.onValueChanged.AddListener((isSelected) => 
                 {
-                    onValueChanged?.Invoke(HexCellFeature.Nothing, isSelected);
+                    onValueChanged?.Invoke(HexCellFeature.None, isSelected);
                 });
             }
         }

@@ -38,8 +38,8 @@ namespace TerraScape.UI
         {
             ActivateContent(true, null, true);
 
-            Building building = Configurations._configs.buildings.GetBuildingByType(BuildingType.Storehouse);
-            Deck deck = Configurations._configs.decks.GetDeckByType(DeckType.Special);
+            Building building = Configurations._configs.buildings.GetBuildingByType(BuildingType.Keep);
+            Deck deck = Configurations._configs.decks.GetDeckByType(DeckType.Keep);
 
             keepTooltipTrigger.OverrideLocaId(deck.TooltipLoca);
             upgradeText.SetLoca(keepUpgradeLocaId);
@@ -51,8 +51,8 @@ namespace TerraScape.UI
 
         public void KeepHasBeenUpgradedNotificationEntry(int level)
         {
-            Deck deck = Configurations._configs.decks.GetDeckByType(DeckType.Special);
-            Building building = Configurations._configs.buildings.GetBuildingByType(BuildingType.Storehouse);
+            Deck deck = Configurations._configs.decks.GetDeckByType(DeckType.Keep);
+            Building building = Configurations._configs.buildings.GetBuildingByType(BuildingType.Keep);
 
             LocaTagStyle[] locaTagStyles = new LocaTagStyle[]
             {

@@ -15,8 +15,8 @@ namespace TerraScape.UI
 
         public LocaTagStyle[] GetLocaTags()
         {
-            string buildingLocaId = Configurations._configs.buildings.GetBuildingByType(BuildingType.Storehouse).BuildingLoca;
-            Deck deck = Configurations._configs.decks.GetDeckByType(DeckType.Special);
+            string buildingLocaId = Configurations._configs.buildings.GetBuildingByType(BuildingType.Keep).BuildingLoca;
+            Deck deck = Configurations._configs.decks.GetDeckByType(DeckType.Keep);
 
             LocaTagStyle[] locaTags = new LocaTagStyle[]
             {

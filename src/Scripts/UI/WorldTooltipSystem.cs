@@ -368,7 +368,7 @@ namespace TerraScape.UI
         {
             tooltips.Clear();
 
-            if (hexCell.BuildingType != BuildingType.NONE)
+            if (hexCell.BuildingType != BuildingType.None)
             {
                 tooltips.Add(new TooltipInstance(TooltipType.Building, GetBuildingLocaID(), GetBuildingSprite()));
                 worldTooltipPanel.ShowTooltip(tooltips, GetPosition(hexCell));
@@ -376,7 +376,7 @@ namespace TerraScape.UI
                 return;
             }
 
-            if (hexCell.MergedBuildingType != MergedBuildingType.NONE)
+            if (hexCell.MergedBuildingType != MergedBuildingType.None)
             {
                 tooltips.Add(new TooltipInstance(TooltipType.MergedBuilding, GetMergedBuildingLocaID(), GetMergedBuildingSprite()));
                 worldTooltipPanel.ShowTooltip(tooltips, GetPosition(hexCell));
@@ -625,7 +625,7 @@ namespace TerraScape.UI
 
         public Sprite GetFeatureSprite()
         {
-            if(hoveredCell.CurrentFeatureType == HexCellFeature.NONE)
+            if(hoveredCell.CurrentFeatureType == HexCellFeature.None)
             {
                 return null;
             }
@@ -635,7 +635,7 @@ namespace TerraScape.UI
 
         private string GetFeatureLocaID()
         {
-            if (hoveredCell.CurrentFeatureType == HexCellFeature.NONE)
+            if (hoveredCell.CurrentFeatureType == HexCellFeature.None)
             {
                 return null;
             }
@@ -645,7 +645,7 @@ namespace TerraScape.UI
 
         private string GetBlockerLocaID()
         {
-            if (hoveredCell.BlockerType == HexCellFeature.NONE)
+            if (hoveredCell.BlockerType == HexCellFeature.None)
             {
                 return null;
             }
@@ -655,7 +655,7 @@ namespace TerraScape.UI
 
         public Sprite GetBlockerSprite()
         {
-            if (hoveredCell.BlockerType == HexCellFeature.NONE)
+            if (hoveredCell.BlockerType == HexCellFeature.None)
             {
                 return null;
             }

@@ -1,4 +1,4 @@
-using TerraScape.Configs.Objectives;
+using static TerraScape.Configs.Objectives;
 using TerraScape.Gameplay;
 
 namespace TerraScape.Objectives
@@ -57,7 +57,7 @@ namespace TerraScape.Objectives
 
             for (int i = 0; i < highscores.challengeDatas.Count; i++)
             {
-                if (highscores.challengeDatas[i].ranking >= HighscoreRanking.Silver)
+                if (highscores.challengeDatas[i].ranking >= Configs.MapRanking.Silver)
                 {
                     count++;
                 }
@@ -73,7 +73,7 @@ namespace TerraScape.Objectives
 
             for (int i = 0; i < highscores.highscoreDatas.Count; i++)
             {
-                if (highscores.highscoreDatas[i].ranking >= HighscoreRanking.Silver)
+                if (highscores.highscoreDatas[i].ranking >= Configs.MapRanking.Silver)
                 {
                     count++;
                 }

@@ -18,6 +18,7 @@ using Debug = UnityEngine.Debug;
 
 namespace TerraScape.UI
 {
+    using Map = TerraScape.Configs.Map;
     public class MultiplayerHostPanel : TabPanel
     {
         [SerializeField] private string hostLanNameHeadingLoca = "ui_multiplayer_host_lan";

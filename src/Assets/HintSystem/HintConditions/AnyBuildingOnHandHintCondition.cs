@@ -43,7 +43,7 @@ namespace TerraScape.HintSystem
                     {
                         int iHaveCount = 0;
                         for (int i = 0; i < cards.Count; i++)
-                            if(cards[i].buildingType != BuildingType.TownHall )
+                            if(cards[i].buildingType != BuildingType.Keep )
                                 iHaveCount++;
                         
                         if((isExactAmount && iHaveCount == amount) || (!isExactAmount && iHaveCount >= amount) )
@@ -62,7 +62,7 @@ namespace TerraScape.HintSystem
                     int iHaveCount = 0;
                     for (int i = 0; i < cards.Count; i++)
                     {
-                        if(!excludeKeep || cards[i].buildingType != BuildingType.TownHall)
+                        if(!excludeKeep || cards[i].buildingType != BuildingType.Keep)
                             iHaveCount += cards[i].count;
                     }
                     

@@ -35,7 +35,7 @@ namespace TerraScape.HintSystem
                 {
                     int iHaveCount = 0;
                     for (int i = 0; i < buildings.Count; i++)
-                        if(buildings[i].buildingType != BuildingType.TownHall )
+                        if(buildings[i].buildingType != BuildingType.Keep )
                             iHaveCount++;
                         
                     if(iHaveCount >= amount )

@@ -36,7 +36,7 @@ namespace TerraScape.Gameplay
 
         public static bool IsUnlockable(this DeckType deckType, bool checkDeckDependencies = true)
         {
-            if (deckType != DeckType.NONE)
+            if (deckType != DeckType.None)
             {
                 return IsUnlockable(Configurations._configs.decks.GetDeckByType(deckType), checkDeckDependencies);
             }
@@ -47,7 +47,7 @@ namespace TerraScape.Gameplay
         {
             if (deck != null)
             {
-                DeckUnlockData? deckUnlockData = Game.currentGame.currentMapInfo.GetDeckUnlockDataByType(deck.deckType);
+                DeckUnlockData? deckUnlockData = Game.currentGame.currentMapInfo.GetDeckUnlockDataByType(deck.DeckType);
                 if (deckUnlockData != null)
                 {
                     if (deckUnlockData.Value.unlockByKeep)
@@ -65,7 +65,7 @@ namespace TerraScape.Gameplay
 
         public static bool IsUnlockableByDeckDependencies(this DeckType deckType)
         {
-            if (deckType != DeckType.NONE)
+            if (deckType != DeckType.None)
             {
                 return IsUnlockableByDeckDependencies(Configurations._configs.decks.GetDeckByType(deckType));
             }
@@ -107,7 +107,7 @@ namespace TerraScape.Gameplay
 
         public static bool IsPlaced(this BuildingType buildingType)
         {
-            return buildingType != BuildingType.NONE && Game.currentGame.localPlayer.GetAllPlacedBuildings().Contains(buildingType);
+            return buildingType != BuildingType.None && Game.currentGame.localPlayer.GetAllPlacedBuildings().Contains(buildingType);
         }
         
         public static bool IsPlaced(this Building building)
@@ -121,7 +121,7 @@ namespace TerraScape.Gameplay
 
         public static bool IsUnlocked(this BuildingType buildingType, bool ignoreIfDeckIsUnlocked = false)
         {
-            if (buildingType != BuildingType.NONE)
+            if (buildingType != BuildingType.None)
             {
                 return IsUnlocked(Configurations._configs.buildings.GetBuildingByType(buildingType), ignoreIfDeckIsUnlocked);
             }
@@ -140,7 +140,7 @@ namespace TerraScape.Gameplay
                     GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS ||
                     GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
                 {
-                    if (building.MainBuildingInDeck != DeckType.NONE)
+                    if (building.MainBuildingInDeck != DeckType.None)
                     {
                         if (ignoreDeckUnlockState)
                         {    
@@ -194,7 +194,7 @@ namespace TerraScape.Gameplay
 
         public static bool IsUnlockable(this BuildingType buildingType)
         {
-            if (buildingType != BuildingType.NONE)
+            if (buildingType != BuildingType.None)
             {
                 return IsUnlockable(Configurations._configs.buildings.GetBuildingByType(buildingType));
             }
@@ -209,7 +209,7 @@ namespace TerraScape.Gameplay
                     GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS ||
                     GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
                 {
-                    if (building.MainBuildingInDeck != DeckType.NONE)
+                    if (building.MainBuildingInDeck != DeckType.None)
                     {
                         return IsUnlockable(Configurations._configs.decks.GetDeckByType(building.MainBuildingInDeck), true);
                     }
@@ -789,7 +789,7 @@ namespace TerraScape.Gameplay
             List<InfluenceInfo> influenceInfos = new List<InfluenceInfo>();
             foreach (KeyValuePair<int, int> influenceData in building.GetBuildingInfluenceTable(legendaryBuildingType))
             {       
-                if (influenceData.Key != (int) BuildingType.NONE)
+                if (influenceData.Key != (int) BuildingType.None)
                 {
                     Building influencedBuilding = Configurations._configs.buildings.GetBuildingByType((BuildingType) influenceData.Key);
                     Deck deck = Configurations._configs.decks.GetDeckByType(influencedBuilding.MainBuildingInDeck);
@@ -806,15 +806,15 @@ namespace TerraScape.Gameplay
                     {
                         if ((sign == 0 && influenceData.Value != 0) || (sign > 0 && influenceData.Value > 0) || 
                             (sign < 0 && influenceData.Value < 0) || 
-                            (sign > 0 && influenceData.Value == 0 && legendaryBuildingType != LegendaryBuildingType.NONE))
+                            (sign > 0 && influenceData.Value == 0 && legendaryBuildingType != LegendaryBuildingType.None))
                         {
                             int influencePoints = influenceData.Value;
                             bool isDiffToHidden = false;
                             bool addInfluenceInfo = influenceData.Value != 0;
-                            if (legendaryBuildingType != LegendaryBuildingType.NONE)
+                            if (legendaryBuildingType != LegendaryBuildingType.None)
                             {
                                 influencePoints = building.GetInfluencePointsForBuilding(legendaryBuildingType, (BuildingType) influenceData.Key);
-                                int influencePointsToHidden = building.GetInfluencePointsForBuilding(LegendaryBuildingType.NONE, (BuildingType) influenceData.Key);
+                                int influencePointsToHidden = building.GetInfluencePointsForBuilding(LegendaryBuildingType.None, (BuildingType) influenceData.Key);
                                 isDiffToHidden = influencePoints != influencePointsToHidden;
                                 addInfluenceInfo |= isDiffToHidden;
                             }
@@ -852,7 +852,7 @@ namespace TerraScape.Gameplay
             List<InfluenceInfo> influenceInfos = new List<InfluenceInfo>();
             foreach (KeyValuePair<int, int> influenceData in building.GetMergedBuildingInfluenceTable(legendaryBuildingType))
             {        
-                if (influenceData.Key != (int) MergedBuildingType.NONE)
+                if (influenceData.Key != (int) MergedBuildingType.None)
                 {
                     MergedBuilding influencedBuilding = Configurations._configs.mergedBuildings.GetMergedBuildingByType((MergedBuildingType) influenceData.Key);
                     if (influencedBuilding != null)
@@ -860,7 +860,7 @@ namespace TerraScape.Gameplay
                         bool isMergedBuildingGlossaryUnlocked = MetaProgression.IsObjectiveCompleted(influencedBuilding.GlossaryUnlockID);
                         bool isMergedBuildingPlayerUnlocked = Game.currentGame.localPlayer.GetAdditionalUnlockedMergedBuildings().Contains(influencedBuilding.MergedBuildingType);
                         bool areMergedBuildingBuildingsUnlocked = true;
-                        BuildingType[] buildingTypes = influencedBuilding.GetBuildingsInFormation();
+                        List<BuildingType> buildingTypes = influencedBuilding.GetBuildingsInFormation();
                         foreach (BuildingType type in buildingTypes)
                         {
                             Building buildingCell = Configurations._configs.buildings.GetBuildingByType(type);
@@ -870,16 +870,16 @@ namespace TerraScape.Gameplay
                         {
                             if ((sign == 0 && influenceData.Value != 0) || (sign > 0 && influenceData.Value > 0) || 
                                 (sign < 0 && influenceData.Value < 0) || 
-                                (sign > 0 && influenceData.Value == 0 && legendaryBuildingType != LegendaryBuildingType.NONE))
+                                (sign > 0 && influenceData.Value == 0 && legendaryBuildingType != LegendaryBuildingType.None))
                             {
                                 int influencePoints = influenceData.Value;
                                 bool isDiffToHidden = false;
                                 bool addInfluenceInfo = influenceData.Value != 0;
-                                if (legendaryBuildingType != LegendaryBuildingType.NONE)
+                                if (legendaryBuildingType != LegendaryBuildingType.None)
                                 {
                                     influencePoints = building.GetInfluencePointsForMergedBuilding(legendaryBuildingType, (MergedBuildingType) influenceData.Key);
                                     int influencePointsToHidden = building.GetInfluencePointsForMergedBuilding(
-                                        LegendaryBuildingType.NONE, (MergedBuildingType) influenceData.Key);
+                                        LegendaryBuildingType.None, (MergedBuildingType) influenceData.Key);
                                     isDiffToHidden = influencePoints != influencePointsToHidden;
                                     addInfluenceInfo |= isDiffToHidden;
                                 }
@@ -911,20 +911,20 @@ namespace TerraScape.Gameplay
             List<InfluenceInfo> influenceInfos = new List<InfluenceInfo>();
             foreach (KeyValuePair<int, int> influenceData in building.GetFeatureInfluenceTable(legendaryBuildingType))
             {       
-                if (influenceData.Key != (int) HexCellFeature.NONE)
+                if (influenceData.Key != (int) HexCellFeature.None)
                 {
                     if ((sign == 0 && influenceData.Value != 0) || (sign > 0 && influenceData.Value > 0) || 
                         (sign < 0 && influenceData.Value < 0) || 
-                        (sign > 0 && influenceData.Value == 0 && legendaryBuildingType != LegendaryBuildingType.NONE))
+                        (sign > 0 && influenceData.Value == 0 && legendaryBuildingType != LegendaryBuildingType.None))
                     {
                         int influencePoints = influenceData.Value;
                         bool isDiffToHidden = false;
                         bool addInfluenceInfo = influenceData.Value != 0;
-                        if (legendaryBuildingType != LegendaryBuildingType.NONE)
+                        if (legendaryBuildingType != LegendaryBuildingType.None)
                         {
                             influencePoints = building.GetInfluencePointsForMapFeature(legendaryBuildingType, (HexCellFeature) influenceData.Key);
                             int influencePointsToHidden = building.GetInfluencePointsForMapFeature(
-                                    LegendaryBuildingType.NONE, (HexCellFeature) influenceData.Key);
+                                    LegendaryBuildingType.None, (HexCellFeature) influenceData.Key);
                             isDiffToHidden = influencePoints != influencePointsToHidden;
                             addInfluenceInfo |= isDiffToHidden;
                         }
@@ -955,20 +955,20 @@ namespace TerraScape.Gameplay
             List<InfluenceInfo> influenceInfos = new List<InfluenceInfo>();
             foreach (KeyValuePair<int, int> influenceData in building.GetBiomeInfluenceTable(legendaryBuildingType))
             {       
-                if (influenceData.Key != (int) HexCellBiome.NONE)
+                if (influenceData.Key != (int) HexCellBiome.None)
                 {
                     if ((sign == 0 && influenceData.Value != 0) || (sign > 0 && influenceData.Value > 0) || 
                         (sign < 0 && influenceData.Value < 0) || 
-                        (sign > 0 && influenceData.Value == 0 && legendaryBuildingType != LegendaryBuildingType.NONE))
+                        (sign > 0 && influenceData.Value == 0 && legendaryBuildingType != LegendaryBuildingType.None))
                     {
                         int influencePoints = influenceData.Value;
                         bool isDiffToHidden = false;
                         bool addInfluenceInfo = influenceData.Value != 0;
-                        if (legendaryBuildingType != LegendaryBuildingType.NONE)
+                        if (legendaryBuildingType != LegendaryBuildingType.None)
                         {
                             influencePoints = building.GetInfluencePointsForMapBiome(legendaryBuildingType, (HexCellBiome) influenceData.Key);
                             int influencePointsToHidden = building.GetInfluencePointsForMapBiome(
-                                    LegendaryBuildingType.NONE, (HexCellBiome) influenceData.Key);
+                                    LegendaryBuildingType.None, (HexCellBiome) influenceData.Key);
                             isDiffToHidden = influencePoints != influencePointsToHidden;
                             addInfluenceInfo |= isDiffToHidden;
                         }
@@ -1070,7 +1070,7 @@ namespace TerraScape.Gameplay
             List<MergedBuildingFormationOnMap> formationsOnMap = new List<MergedBuildingFormationOnMap>();
 
             // if center cell valid at all ?!?
-            if (hexCell != null && (!(hexCell.BuildingType == BuildingType.NONE && hexCell.BlockerType == HexCellFeature.NONE)
+            if (hexCell != null && (!(hexCell.BuildingType == BuildingType.None && hexCell.BlockerType == HexCellFeature.None)
                 || Configurations._configs.mergedBuildings.ValidBlockersForMBFormations.Contains(hexCell.BlockerType)))
             {
                 // fill up collection with cells to use as center cell

@@ -31,7 +31,7 @@ namespace TerraScape.Gameplay {
                 } else {
                     callback?.Invoke();
                 }
-            } else if (rangeReward.rewardType != RangeRewardType.Nothing) {
+            } else if (rangeReward.rewardType != RangeRewardType.None) {
                 if (cell.ExtraType == ExtraCardType.Mine) {
                     RemoveBuiltExtra(cell);
                 }
@@ -321,7 +321,7 @@ namespace TerraScape.Gameplay {
 
         private Buildings.PlacedBuilding PlaceObject(HexCell hexCell, GameObject prefab, GroundType groundType, HexCellBiome changedMapBiome, Rotation rotation,  bool byOtherPlayer = false) {
             Vector3 buildPosition;
-            if (groundType == GroundType.UnderWater) {
+            if (groundType == GroundType.Underwater) {
                 buildPosition = new Vector3(hexCell.Position.x, hexCell.WaterLevel * 2f -0.1f , hexCell.Position.z);
             } else {
                 buildPosition = hexCell.Position;

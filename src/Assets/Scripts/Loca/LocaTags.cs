@@ -131,13 +131,13 @@ namespace TerraScape {
         }
 
         public static string StyleText(string text, LocaStyleType locaStyle, Color color) {
-            if (locaStyle == LocaStyleType.BOLD) {
+            if (locaStyle == LocaStyleType.Bold) {
                 text = "<b>" + text + "</b>";
             } else if (locaStyle == LocaStyleType.ITALIC) {
                 text = "<i>" + text + "</i>";
             } else if (locaStyle == LocaStyleType.COLON) {
                 text += ":";
-            } else if (locaStyle == LocaStyleType.COLOR) {
+            } else if (locaStyle == LocaStyleType.Color) {
                 text = AddColorToText(text, color);
             } else if (locaStyle == LocaStyleType.UNDERLINE) {
                 text = "<u>" + text + "</u>";

@@ -224,7 +224,7 @@ namespace TerraScape.Map
                     else
                     {
                         if (IsGhostCell)
-                            this.CurrentBiome = HexCellBiome.Undefined;
+                            this.CurrentBiome = HexCellBiome.None;
                     }
                 }
             }
@@ -260,7 +260,7 @@ namespace TerraScape.Map
             else
             {
                 elevation = 1;
-                this.CurrentBiome = HexCellBiome.Undefined;
+                this.CurrentBiome = HexCellBiome.None;
             }
 
             if (elevation != Elevation)

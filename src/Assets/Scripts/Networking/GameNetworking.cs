@@ -613,7 +613,7 @@ namespace TerraScape.Networking
                 return;
             }
 
-            if (newBuilding.buildingType == BuildingType.UpgradedKeep)
+            if (newBuilding.buildingType == BuildingType.Keep)
             {
                 LogData log = new()
                 {

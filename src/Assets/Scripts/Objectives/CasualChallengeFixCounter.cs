@@ -17,7 +17,7 @@ namespace TerraScape.Objectives
 {
     public class CasualChallengeFixCounter : ObjectiveCounter, IGroupDescription
     {
-        [SerializeField] private PointsQuality quality = PointsQuality.Positive;
+        [SerializeField] private PointsQuality quality = PointsQuality.Bronze;
         [SerializeField, Tooltip("The ranking this counter in all same quality mode will complete at.")] private TierType tier = TierType.GoldFlask;
         [SerializeField] private bool sameQualityOrHigher;
         [SerializeField] private string completeIfObjectiveIsDone = string.Empty;
@@ -120,13 +120,13 @@ namespace TerraScape.Objectives
             {
                 GameData.loadedData.GetStatsFrom(saveGamePaths[index], (mapSize, mapShape, score, gameStats) =>
                 {
-                    Map currentMap = Configurations._configs.mapInfos.GetMapBySizeAndShape(mapSize, mapShape);
+                    Configs.Map currentMap = Configurations._configs.mapInfos.GetMapBySizeAndShape(mapSize, mapShape);
                     if (score > 0 && currentMap != null)
                     {
                         if (currentMap.IsScenarioTerra || currentMap.IsKingdomTerra)
                         {
                             float scorePointMultiplier = GameData.defaultGameSpeedPointsMultiplier;
-                            TierSetting tier = currentMap.GetCurrentReachedTierFromPoints(score, scorePointMultiplier);
+                            MapTier tier = currentMap.GetCurrentReachedTierFromPoints(score, scorePointMultiplier);
                             if (tier.tierType >= this.tier)
                             {
                                 if (this.HasOnlyRequiredQualities(gameStats))

@@ -243,7 +243,7 @@ namespace TerraScape.UI
 
         public void SetTierData(TierType currentTier)
         {
-            if (currentTier != TierType.NoTier)
+            if (currentTier != TierType.None)
             {
                 Tier tier = Configurations._configs.tiers.GetTierByType(currentTier);
 
@@ -374,7 +374,7 @@ namespace TerraScape.UI
             List<MapTier> allTierBefore = GameHelper.GetAllReachedMapTiersFromCurrentTier(currentReachedTier);
             for (int i = 0; i < allTierBefore.Count; i++)
             {
-                if(allTierBefore[i].tierType != TierType.NoTier)
+                if(allTierBefore[i].tierType != TierType.None)
                 {
                     Tier currentBeforeTier = Configurations._configs.tiers.GetTierByType(allTierBefore[i].tierType);
 
@@ -655,7 +655,7 @@ namespace TerraScape.UI
 
             if (GameData.loadedData.GetCurrentGameMode() == GameMode.NonBuilding)
             {
-                if(currentReachedTier != TierType.NoTier)
+                if(currentReachedTier != TierType.None)
                 {
                     var tier = Configurations._configs.tiers.GetTierByType(currentReachedTier);
                     bannerLoca.SetLoca(tier.TierLoca);
@@ -684,7 +684,7 @@ namespace TerraScape.UI
             }
             else if(GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
             {
-                if (currentReachedTier != TierType.NoTier)
+                if (currentReachedTier != TierType.None)
                 {
                     var tier = Configurations._configs.tiers.GetTierByType(currentReachedTier);
                     bannerLoca.SetLoca(tier.TierLoca);
@@ -1526,12 +1526,12 @@ namespace TerraScape.UI
                     DeckCount deckCount = new DeckCount();
                     for (int i = 0; i < gameStats.drawnDecks.Count; i++)
                     {
-                        if(gameStats.drawnDecks[i].deckType != DeckType.GemDeck && deckCount.count < gameStats.drawnDecks[i].count)
+                        if(gameStats.drawnDecks[i].deckType != DeckType.Keep && deckCount.count < gameStats.drawnDecks[i].count)
                         {
                             deckCount = gameStats.drawnDecks[i];
                         }
                     }
-                    if (deckCount.deckType != DeckType.NoDeck)
+                    if (deckCount.deckType != DeckType.None)
                     {
                         Deck deck = Configurations._configs.decks.GetDeckByType(deckCount.deckType);
                         return LocaDB.Get(deck.DeckLoca, Settings.CurrentSettings.currentLanguage);
@@ -1556,12 +1556,12 @@ namespace TerraScape.UI
                     BuildingCount buildingCount = new BuildingCount();
                     for (int i = 0; i < gameStats.builtBuildings.Count; i++)
                     {
-                        if(gameStats.builtBuildings[i].buildingType != BuildingType.Reroll && gameStats.builtBuildings[i].highestPoints > buildingCount.highestPoints)
+                        if(gameStats.builtBuildings[i].buildingType != BuildingType.Keep && gameStats.builtBuildings[i].highestPoints > buildingCount.highestPoints)
                         {
                             buildingCount = gameStats.builtBuildings[i];
                         }
                     }
-                    if (buildingCount.buildingType != BuildingType.NoBuilding)
+                    if (buildingCount.buildingType != BuildingType.None)
                     {
                         Building building = Configurations._configs.buildings.GetBuildingByType(buildingCount.buildingType);
                         return LocaDB.Get(building.BuildingLoca, Settings.CurrentSettings.currentLanguage) + " (" + buildingCount.highestPoints.ToString() + ")";
@@ -1577,12 +1577,12 @@ namespace TerraScape.UI
                     DeckCount deckCount = new DeckCount();
                     for (int i = 0; i < gameStats.drawnDecks.Count; i++)
                     {
-                        if (gameStats.drawnDecks[i].deckType != DeckType.GemDeck && gameStats.drawnDecks[i].overallPoints > deckCount.overallPoints)
+                        if (gameStats.drawnDecks[i].deckType != DeckType.Keep && gameStats.drawnDecks[i].overallPoints > deckCount.overallPoints)
                         {
                             deckCount = gameStats.drawnDecks[i];
                         }
                     }
-                    if (deckCount.deckType != DeckType.NoDeck)
+                    if (deckCount.deckType != DeckType.None)
                     {
                         Deck deck = Configurations._configs.decks.GetDeckByType(deckCount.deckType);
                         return LocaDB.Get(deck.DeckLoca, Settings.CurrentSettings.currentLanguage) + " (" + deckCount.overallPoints.ToString() + ")";
@@ -1598,12 +1598,12 @@ namespace TerraScape.UI
                     BuildingCount buildingCount = new BuildingCount();
                     for (int i = 0; i < gameStats.builtBuildings.Count; i++)
                     {
-                        if (gameStats.builtBuildings[i].buildingType != BuildingType.Reroll && gameStats.builtBuildings[i].count > buildingCount.count)
+                        if (gameStats.builtBuildings[i].buildingType != BuildingType.Keep && gameStats.builtBuildings[i].count > buildingCount.count)
                         {
                             buildingCount = gameStats.builtBuildings[i];
                         }
                     }
-                    if (buildingCount.buildingType != BuildingType.NoBuilding)
+                    if (buildingCount.buildingType != BuildingType.None)
                     {
                         Building building = Configurations._configs.buildings.GetBuildingByType(buildingCount.buildingType);
                         return LocaDB.Get(building.BuildingLoca, Settings.CurrentSettings.currentLanguage);
@@ -1619,12 +1619,12 @@ namespace TerraScape.UI
                     BuildingCount buildingCount = new BuildingCount();
                     for (int i = 0; i < gameStats.builtBuildings.Count; i++)
                     {
-                        if (gameStats.builtBuildings[i].buildingType != BuildingType.Reroll && gameStats.builtBuildings[i].overallPoints > buildingCount.overallPoints)
+                        if (gameStats.builtBuildings[i].buildingType != BuildingType.Keep && gameStats.builtBuildings[i].overallPoints > buildingCount.overallPoints)
                         {
                             buildingCount = gameStats.builtBuildings[i];
                         }
                     }
-                    if (buildingCount.buildingType != BuildingType.NoBuilding)
+                    if (buildingCount.buildingType != BuildingType.None)
                     {
                         Building building = Configurations._configs.buildings.GetBuildingByType(buildingCount.buildingType);
                         return LocaDB.Get(building.BuildingLoca, Settings.CurrentSettings.currentLanguage) + " (" + buildingCount.overallPoints.ToString() + ")";
@@ -1641,7 +1641,7 @@ namespace TerraScape.UI
                     float points = 0;
                     for (int i = 0; i < gameStats.builtBuildings.Count; i++)
                     {
-                        if (gameStats.builtBuildings[i].buildingType != BuildingType.Reroll)
+                        if (gameStats.builtBuildings[i].buildingType != BuildingType.Keep)
                         {
                             total += gameStats.builtBuildings[i].count;
                             points += gameStats.builtBuildings[i].overallPoints;

@@ -90,7 +90,7 @@ namespace TerraScape.UI {
         }
 
         public virtual void ShowBuildingInfo(BuildingType type, LegendaryBuildingType legendaryBuildingType) {
-            if (type == BuildingType.Empty) {
+            if (type == BuildingType.None) {
                 HideInfo();
                 return;
             }
@@ -211,7 +211,7 @@ namespace TerraScape.UI {
             RemoveInfluences();
 
             currentExtraCardType = type;
-            currentBuildingType = BuildingType.Empty;
+            currentBuildingType = BuildingType.None;
             currentLegendaryBuildingType = LegendaryBuildingType.None;
             currentDeckType = DeckType.None;
             var loca = extra.CardLoca;
@@ -245,7 +245,7 @@ namespace TerraScape.UI {
             RemoveInfluences();
 
             currentDeckType = type;
-            currentBuildingType = BuildingType.Empty;
+            currentBuildingType = BuildingType.None;
             currentLegendaryBuildingType = LegendaryBuildingType.None;
             currentExtraCardType = ExtraCardType.None;
 
@@ -463,7 +463,7 @@ namespace TerraScape.UI {
         }
 
         public void HideBuildingInfo(BuildingType type, LegendaryBuildingType legendaryBuildingType) {
-            if ((currentBuildingType == BuildingType.Empty || (currentBuildingType == type && currentLegendaryBuildingType == legendaryBuildingType))
+            if ((currentBuildingType == BuildingType.None || (currentBuildingType == type && currentLegendaryBuildingType == legendaryBuildingType))
                     && currentExtraCardType == ExtraCardType.None && currentDeckType == DeckType.None) {
                 HideInfo();
             }
@@ -471,14 +471,14 @@ namespace TerraScape.UI {
 
         public void HideExtraCardInfo(ExtraCardType type) {
             if ((currentExtraCardType == ExtraCardType.None || (currentExtraCardType == type))
-                    && currentBuildingType == BuildingType.Empty && currentDeckType == DeckType.None) {
+                    && currentBuildingType == BuildingType.None && currentDeckType == DeckType.None) {
                 HideInfo();
             }
         }
 
         public void HideDeckInfo(DeckType type) {
             if ((currentDeckType == DeckType.None || (currentDeckType == type))
-                    && currentBuildingType == BuildingType.Empty && currentExtraCardType == ExtraCardType.None) {
+                    && currentBuildingType == BuildingType.None && currentExtraCardType == ExtraCardType.None) {
                 HideInfo();
             }
         }
@@ -488,7 +488,7 @@ namespace TerraScape.UI {
         }
 
         public void RemoveInfluences() {
-            currentBuildingType = BuildingType.Empty;
+            currentBuildingType = BuildingType.None;
             currentLegendaryBuildingType = LegendaryBuildingType.None;
             currentDeckType = DeckType.None;
             currentExtraCardType = ExtraCardType.None;

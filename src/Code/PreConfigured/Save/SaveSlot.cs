@@ -129,7 +129,7 @@ namespace TerraScape.Save
                     }
 
                     dateText.text = basicInfos.Value.timestamp.dateTime.ToString(localizedTimestamp);
-                    Map mapInfo = Configurations._configs.mapInfos.GetMapBySizeAndShape(basicInfos.Value.mapSize, basicInfos.Value.mapShape);
+                    Configs.Map mapInfo = Configurations._configs.mapInfos.GetMapBySizeAndShape(basicInfos.Value.mapSize, basicInfos.Value.mapShape);
 
                     // Map, Tier
                     if (mapInfo != null)

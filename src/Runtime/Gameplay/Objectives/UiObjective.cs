@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using TerraScape.Configs;
-using TerraScape.Configs.Objectives;
+using static TerraScape.Configs.Objectives;
 using TerraScape.GameEvents;
 using TerraScape.Gameplay;
 using TerraScape.Loca;

@@ -66,7 +66,7 @@ namespace TerraScape.UI
                 Sprite image = building.Image != null ? building.Image : Configurations._configs.decks.DefaultImage;
                 string locaId = building.BuildingLoca;
                 string recycleText = "-";
-                if (building.BuildingType != BuildingType.RawStonePile)
+                if (building.BuildingType != BuildingType.Keep)
                 {
                     int recyclePoints = building.GetRecyclePoints(legendaryBuildingType);
                     recycleText = recyclePoints.ToString();
@@ -79,7 +79,7 @@ namespace TerraScape.UI
                     building.BuildingLoca,
                     buildingStack.count,
                     recycleText,
-                    building.BuildingType != BuildingType.RawStonePile,
+                    building.BuildingType != BuildingType.Keep,
                     buildingStack.infinite);
                 
                 if (showQualityStarsInsteadOfFrame)
@@ -204,7 +204,7 @@ namespace TerraScape.UI
 
         public override void TryActivateRecycleButton(bool activate)
         {
-            if (building.BuildingType != BuildingType.RawStonePile)
+            if (building.BuildingType != BuildingType.Keep)
             {
                 recycleButtonObject.SetActive(activate && !isInifnte);
             }

@@ -110,7 +110,7 @@ namespace TerraScape.UI
         {
             if(IsRadialButton && UiManager.TryGetActivePanel<RadialPanel>(out var radialPanel))
             {
-                if(markerType == MapMarkerType.MapPing || markerType == MapMarkerType.MapSelection)
+                if(markerType == MapMarkerType.Ping || markerType == MapMarkerType.Delete)
                 {
                     Game.currentGame.SelectAndPlaceMarker(radialPanel.HexCell, markerType);
 
@@ -153,7 +153,7 @@ namespace TerraScape.UI
 
         public void UpdateButtons(HexCell cell)
         {
-            if(MarkerType == MapMarkerType.MapPing)
+            if(MarkerType == MapMarkerType.Ping)
             {
                 var mapPing = Configurations._configs.markers.MapPing;
                 bool isValid = mapPing != null && Game.currentGame.CheckBuildableGround(mapPing.GroundType, cell);

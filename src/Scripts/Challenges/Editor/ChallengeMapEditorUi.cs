@@ -191,7 +191,7 @@ namespace TerraScape.Challenges.Editor
 		{
             foreach (MapRanking ranking in Enum.GetValues(typeof(MapRanking)))
 			{
-                if (ranking == MapRanking.Unknown)
+                if (ranking == MapRanking.None)
                     continue;
 
                 // Create Slot

@@ -74,11 +74,11 @@ namespace TerraScape.Optimizations
         }
         public float BiomeAlpha_A()
         {
-            return Configurations._configs.mapBiomes.GetBiomeByType(biomeA).biomeShaderInfos.vertextColorAlpha;
+            return Configurations._configs.mapBiomes.GetBiomeByType(biomeA).BiomeShaderInfos.vertextColorAlpha;
         }
         public float BiomeAlpha_B()
         {
-            return Configurations._configs.mapBiomes.GetBiomeByType(biomeB).biomeShaderInfos.vertextColorAlpha;
+            return Configurations._configs.mapBiomes.GetBiomeByType(biomeB).BiomeShaderInfos.vertextColorAlpha;
         }
         public bool HasSameMaterial(Material sharedMaterial)
         {

@@ -403,19 +403,19 @@ namespace TerraScape.Map.Editor
                     }
                     else if (elevation > 0 && cell.Elevation < 1) // if we raise above sea level the cell becomes land
                     {
-                        setGrassBiome = cell.CurrentBiome == HexCellBiome.DeepWaterBiome;
-                        setDesertBiome = cell.CurrentBiome == HexCellBiome.OceanBiome;
+                        setGrassBiome = cell.CurrentBiome == HexCellBiome.DeepWater;
+                        setDesertBiome = cell.CurrentBiome == HexCellBiome.Ocean;
                     }
                     else if (elevation > 1 && cell.Elevation == 1) // move ground upward to elevation 2 in sea level biome
                     {
-                        setGrassBiome = cell.CurrentBiome == HexCellBiome.DesertBiome;
+                        setGrassBiome = cell.CurrentBiome == HexCellBiome.Desert;
                     }
                     else if (elevation == 1 && cell.Elevation > 1)
                     {
                         List<HexCell> underWaterHexCells = cell.GetNeighborsThatAreUnderwater(true);
                         if (underWaterHexCells.Count > 0)
                         {
-                            setDesertBiome = cell.CurrentBiome != HexCellBiome.DesertBiome;
+                            setDesertBiome = cell.CurrentBiome != HexCellBiome.Desert;
                         }
                     }
                 }
@@ -427,15 +427,15 @@ namespace TerraScape.Map.Editor
 
                 if (turnIntoWater)
                 {
-                    SetWater(cell, HexCellBiome.OceanBiome, finishedCallback);
+                    SetWater(cell, HexCellBiome.Ocean, finishedCallback);
                 }
                 else if (setGrassBiome)
                 {
-                    SetBiome(cell, HexCellBiome.GrassBiome, finishedCallback);
+                    SetBiome(cell, HexCellBiome.GRASSLAND, finishedCallback);
                 }
                 else if (setDesertBiome)
                 {
-                    SetBiome(cell, HexCellBiome.DesertBiome, finishedCallback);
+                    SetBiome(cell, HexCellBiome.Desert, finishedCallback);
                 }
                 else
                 {
@@ -482,9 +482,9 @@ namespace TerraScape.Map.Editor
                         cell.SetCurrentBiome(biome);
                         switch (biome)
                         {
-                            case HexCellBiome.OceanBiome:
+                            case HexCellBiome.Ocean:
                                 break;
-                            case HexCellBiome.DeepWaterBiome:
+                            case HexCellBiome.DeepWater:
                                 break;
                             default:
                                 if (cell.Elevation < 1)
@@ -624,9 +624,9 @@ namespace TerraScape.Map.Editor
 
                             switch (currentBiome)
                             {
-                                case HexCellBiome.OceanBiome:
+                                case HexCellBiome.Ocean:
                                     break;
-                                case HexCellBiome.DeepWaterBiome:
+                                case HexCellBiome.DeepWater:
                                     break;
                                 default:
                                     if (cell.Elevation < 1)
@@ -1054,7 +1054,7 @@ namespace TerraScape.Map.Editor
                     case HexCellBiome.Mixed:
                         break;
                     default:
-                        if (cell.CurrentBiome != currentBiome && cell.CurrentBiome != HexCellBiome.OceanBiome && cell.CurrentBiome != HexCellBiome.DeepWaterBiome)
+                        if (cell.CurrentBiome != currentBiome && cell.CurrentBiome != HexCellBiome.Ocean && cell.CurrentBiome != HexCellBiome.DeepWater)
                         {
                             changedBiome = true;
                             cell.SetCurrentBiome(currentBiome);
@@ -1772,7 +1772,7 @@ namespace TerraScape.Map.Editor
         
         public void SetWater(HexCell cell, HexCellBiome waterBiome, Action finishedCallback = null)
         {
-            if (waterBiome == HexCellBiome.DeepWaterBiome || waterBiome == HexCellBiome.OceanBiome)
+            if (waterBiome == HexCellBiome.DeepWater || waterBiome == HexCellBiome.Ocean)
             {
                 if (cell.CurrentBiome != waterBiome)
                 {

@@ -37,7 +37,7 @@ namespace TerraScape.Objectives
 
 			Building buildingObject = GetBuilding();
 			Deck deck = GetDeck(buildingObject.MainBuildingInDeck);
-			DeckLevel currentDeckLevel = GetDeckLevel(deck.deckType);
+			DeckLevel currentDeckLevel = GetDeckLevel(deck.DeckType);
 
 			int unlockedLevel = deck.GetDeckUnlockLevelOfBuilding(this.buildingType, GameData.loadedData.gameSpeedPointsMultiplier);
 			int currentLevel = currentDeckLevel.level;

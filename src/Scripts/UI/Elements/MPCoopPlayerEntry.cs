@@ -35,7 +35,7 @@ namespace TerraScape.UI
 
             for (int i = 0; i < playerGameData.unlockedDecks.Count; i++)
             {   // Skip the Prepare Deck
-                if (playerGameData.unlockedDecks[i] != DeckType.Prepare)
+                if (playerGameData.unlockedDecks[i] != DeckType.Keep)
                 {
                     DeckIcon deckIcon = Instantiate(deckIconPrefab, decksContainer);
                     deckIcon.SetDeck(playerGameData.unlockedDecks[i], false);

@@ -101,7 +101,7 @@ namespace TerraScape.UI
                     return mapRankingDefinitions[i].mapRanking;
                 }
             }
-            return MapRanking.Blank;
+            return MapRanking.None;
         }
 
         public MapRanking GetHighestRanking()
@@ -122,7 +122,7 @@ namespace TerraScape.UI
         {
             if(instance == null)
             {
-                return MapRanking.Blank;
+                return MapRanking.None;
             }
 
             return instance.currentRanking;
@@ -132,7 +132,7 @@ namespace TerraScape.UI
         {
             if (instance == null)
             {
-                return MapRanking.Blank;
+                return MapRanking.None;
             }
 
             return instance.GetCurrentMapRanking_Internal(Game.currentGame.localPlayer.GetCurrentPoints());

@@ -105,9 +105,9 @@ namespace TerraScape.UI
             if (decks != null && decks.Count > 0)
             {
                 List<DeckType> unlockedDecks = new List<DeckType>(decks);
-                if (unlockedDecks.Contains(DeckType.Prepare))
+                if (unlockedDecks.Contains(DeckType.Keep))
                 {   // Remove Prepare, because its not a "real" Deck
-                    unlockedDecks.Remove(DeckType.Prepare);
+                    unlockedDecks.Remove(DeckType.Keep);
                 }
 
                 for (int i = 0; i < currentDeckIcons.Count; i++)

@@ -400,7 +400,7 @@ namespace TerraScape.UI
             }
             else
             {
-                centerBuildingIcon.SetBuilding(BuildingType.NONE, !show);
+                centerBuildingIcon.SetBuilding(BuildingType.None, !show);
             }
 
             for (int i = 0; i < 6; i++)
@@ -421,7 +421,7 @@ namespace TerraScape.UI
                 }
                 else
                 {
-                    outerBuildingIcons[i].SetBuilding(BuildingType.NONE, !show);
+                    outerBuildingIcons[i].SetBuilding(BuildingType.None, !show);
                 }
             }
         }
@@ -459,7 +459,7 @@ namespace TerraScape.UI
         
         private void OnBuildingUnlocked(BuildingType buildingType)
         {
-            if (buildingType != BuildingType.NONE && unlockedBuildings.Contains(buildingType) == false && BuildingIsUnlocked(buildingType))
+            if (buildingType != BuildingType.None && unlockedBuildings.Contains(buildingType) == false && BuildingIsUnlocked(buildingType))
             {
                 var allMergedBuildings = Configurations._configs.mergedBuildings.GetAllMergedBuildings();
                 for (int i = 0; i < allMergedBuildings.Count; i++)
@@ -558,7 +558,7 @@ namespace TerraScape.UI
             List<BuildingType> buildingsInFormation = mergedBuilding.GetBuildingsInFormation();
             for (int i = 0; i < buildingsInFormation.Count; i++)
             {
-                if (buildingsInFormation[i] != BuildingType.NONE)
+                if (buildingsInFormation[i] != BuildingType.None)
                 {
                     areAllUnlocked &= BuildingIsUnlocked(buildingsInFormation[i]);
                     hasUnlock |= buildingsInFormation[i].IsUnlocked();

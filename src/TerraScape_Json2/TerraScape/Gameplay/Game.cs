@@ -143,7 +143,7 @@ namespace TerraScape.Gameplay
                 }
 
                 // If has map unlock -> check
-                var unlockData = Game.currentGame.currentMapInfo.GetDeckUnlockDataByType(deck.deckType);
+                var unlockData = Game.currentGame.currentMapInfo.GetDeckUnlockDataByType(deck.DeckType);
                 if (unlockData != null && unlockData.Value.deckType != DeckType.None && unlockData.Value.unlockByKeep)
                 {
                     // no Unlock possible on later keep

@@ -208,7 +208,7 @@ namespace TerraScape.Gameplay
                         :
                         hexCell.BuildingType != BuildingType.None && hexCell.BuildingType != BuildingType.Keep;
                     case GroundType.MergedOnly: //just upgraded hexes
-                        return hexCell.MergedBuildingType != BuildingType.None;
+                        return hexCell.MergedBuildingType != MergedBuildingType.None;
                     case GroundType.Special:
                         return hexCell.ExtraType != ExtraCardType.None;
                     case GroundType.Undefined:
@@ -429,7 +429,7 @@ namespace TerraScape.Gameplay
                         {
                             cell.Highlight(false, new Color(1, 1, 1, 0), true);
                             cell.pointsLabel?.HidePooledObject();
-                            cell.PreviewBiome = HexCellBiome.Unassigned;
+                            cell.PreviewBiome = HexCellBiome.None;
                         }
                     }
                 }
@@ -498,7 +498,7 @@ namespace TerraScape.Gameplay
                             {
                                 cell.Highlight(false, new Color(1, 1, 1, 0), true);
                                 cell.pointsLabel?.HidePooledObject();
-                                cell.PreviewBiome = HexCellBiome.Unassigned;
+                                cell.PreviewBiome = HexCellBiome.None;
 
 
                                 if (currentBuildingData.HasValue)
@@ -561,11 +561,11 @@ namespace TerraScape.Gameplay
                 currentPreview.ResetPreview();
                 ObjectPool.Despawn(currentPreview.Prefab, currentPreview.gameObject);
             }
-            currentRotation = Rotation.None;
+            currentRotation = Rotation.Degree0;
             if (hexCell != null && currentBuildingData.HasValue)
             {
                 hexCell.onPreview?.Invoke(hexCell, true); //reset the view
-                hexCell.PreviewBiome = HexCellBiome.Unassigned;
+                hexCell.PreviewBiome = HexCellBiome.None;
                 if (currentBuildingData.Value.buildingType == BuildingType.Keep && Configurations._configs.buildings.KeepBuildingRange > 0)
                 {
                     hexCell.PreviewBiome = currentBuildingData.Value.building.ChangedMapBiome;

@@ -73,7 +73,7 @@ namespace TerraScape.Gameplay {
         BuildingData? currentBuildingData = null;
         ExtraCard currentExtraCard = null;
         BuildingPreview currentPreview = null;
-        Rotation currentRotation = null;
+        Rotation currentRotation = default;
         MapMarker currentMarker = null;
         MapMarkerType currentRadialMarkerType = MapMarkerType.None;
         MapMarkerColorType currentMarkerColorType = MapMarkerColorType.Yellow;
@@ -332,7 +332,7 @@ namespace TerraScape.Gameplay {
 
                 foreach (BuildingStack bs in buildingStacks) {
                     DeckType deck = Configs.Configurations._configs.buildings.GetBuildingByType(bs.buildingType).MainBuildingInDeck;
-                    if (deck != DeckType.Undefined && !unlockedDecks.Contains(deck)) {
+                    if (deck != DeckType.None && !unlockedDecks.Contains(deck)) {
                         unlockedDecks.Add(deck);
                     }
 
@@ -365,7 +365,7 @@ namespace TerraScape.Gameplay {
                 gameMenu.SortCards();
 
                 gameMenu.InitializePointsPanel(localPlayer.GetCurrentPoints());
-                gameMenu.SetTargetMapPoints(challengeData.GetChallengeRankingValue(MapRanking.Platinum));
+                gameMenu.SetTargetMapPoints(challengeData.GetChallengeRankingValue(MapRanking.Gold));
                 gameMenu.SetDeckAndKeepButtonActive(false);
 
                 gameMenu.InitNotificationPanel();
@@ -534,7 +534,7 @@ namespace TerraScape.Gameplay {
                         bool fullyUnlocked = true;
 
                         foreach (var building in mergedBuilding.GetBuildingsInFormation()) {
-                            if (building != BuildingType.Undefined) {
+                            if (building != BuildingType.None) {
                                 fullyUnlocked &= building.IsUnlocked();
                             }
                         }
@@ -563,7 +563,7 @@ namespace TerraScape.Gameplay {
                         bool fullyUnlocked = true;
 
                         foreach (var building in mergedBuildings[i].GetBuildingsInFormation()) {
-                            if (building != BuildingType.Undefined) {
+                            if (building != BuildingType.None) {
                                 fullyUnlocked &= building.IsUnlocked();
                             }
                         }

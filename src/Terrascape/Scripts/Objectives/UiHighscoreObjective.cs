@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using TerraScape.Configs.Objectives;
+using static TerraScape.Configs.Objectives;
 using TerraScape.GameEvents;
 using TerraScape.Loca;
 using TerraScape.Settings;

@@ -191,7 +191,7 @@ namespace TerraScape.UI
             UnlockDeckNotificationData unlockDeckNotification = (UnlockDeckNotificationData)notificationData;
             
             DeckType deckType = unlockDeckNotification.newlyUnlockedDeck;
-            DeckConfig deckConfig = Configurations._configs.decks.GetDeckByType(deckType);
+            Deck deckConfig = Configurations._configs.decks.GetDeckByType(deckType);
 
             unlockDeckAndBuildigNotification.ShowDeckUnlockNotification(unlockDeckNotification,
             () => 
@@ -210,7 +210,7 @@ namespace TerraScape.UI
         {
             UnlockBuildingNotificationData unlockBuildingNotification = (UnlockBuildingNotificationData) notificationData;
             
-            DeckConfig deckConfig = Configurations._configs.decks.GetDeckByType(unlockBuildingNotification.deckType);
+            Deck deckConfig = Configurations._configs.decks.GetDeckByType(unlockBuildingNotification.deckType);
 
             unlockDeckAndBuildigNotification.ShowBuildingUnlockNotification((UnlockBuildingNotificationData)notificationData,
             () => 
@@ -231,7 +231,7 @@ namespace TerraScape.UI
         {
             UpgradeKeepNotificationData unlockUpgradeKeepNotification = (UpgradeKeepNotificationData) notificationData;
             
-            DeckConfig deckConfig = Configurations._configs.decks.GetDeckByType(DeckType.Capital);
+            Deck deckConfig = Configurations._configs.decks.GetDeckByType(DeckType.Keep);
             AddNotificationEntry(NotificationType.KeepUpgrade, upgradeKeepNotification.NotificationLocaId, unlockUpgradeKeepNotification.GetLocaTags());
 
             upgradeKeepNotification.ShowUpgradeKeepNotification(unlockUpgradeKeepNotification,

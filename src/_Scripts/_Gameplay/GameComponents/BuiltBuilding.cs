@@ -31,10 +31,10 @@ namespace TerraScape.Gameplay
             this.points = points;
             this.hexcell = null;
             this.upgradeLevel = upgradeLevel;
-            this.legendaryBuildingType = LegendaryBuildingType.NONE;
+            this.legendaryBuildingType = LegendaryBuildingType.None;
         }
 
-        public BuiltBuilding(string playerId, string builingId, BuildingType buildingType, int prefabIndex, Rotation rotation, HexCoordinates coordinates, int points, LegendaryBuildingType legendaryBuildingType = LegendaryBuildingType.NONE, int upgradeLevel = 0)
+        public BuiltBuilding(string playerId, string builingId, BuildingType buildingType, int prefabIndex, Rotation rotation, HexCoordinates coordinates, int points, LegendaryBuildingType legendaryBuildingType = LegendaryBuildingType.None, int upgradeLevel = 0)
         {
             this.playerId = playerId;
             this.buildingId = string.IsNullOrEmpty(builingId) ? Helper.GetUniqueId() : builingId;

@@ -127,7 +127,7 @@ namespace TerraScape.Gameplay
                     }
                     else //Not Periodic Challenge
                     {
-                        MapRanking mapRanking = MapRanking.E;
+                        MapRanking mapRanking = MapRanking.None;
 
                         foreach (ChallengeRanking challengeRanking in gameData.challengeData.GetChallengeRankings())
                         {

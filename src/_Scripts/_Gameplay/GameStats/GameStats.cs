@@ -62,29 +62,29 @@ namespace TerraScape.Gameplay
             int count = 0;
             switch (gameStatType)
             {
-                case GameStatType.TOTAL_BUILDINGS:
+                case GameStatType.BuildingsBuiltTotal:
                     count = 0;
                     for (int i = 0; i < builtBuildings.Count; i++)
-                        if (builtBuildings[i].buildingType != BuildingType.KEEP)
+                        if (builtBuildings[i].buildingType != BuildingType.Keep)
                             count += builtBuildings[i].count;
                     break;
 
-                case GameStatType.TOTAL_MERGED_BUILDINGS:
+                case GameStatType.MergedBuildingsTotal:
                     count = 0;
                     for (int i = 0; i < builtMergedBuildings.Count; i++)
                         count += builtMergedBuildings[i].count;
                     break;
                 
-                case GameStatType.TOTAL_EXTRAS:
+                case GameStatType.DecksInDeckManager:
                     count = 0;
                     for (int i = 0; i < builtExtras.Count; i++)
                         count += builtExtras[i].count;
                     break;
                 
-                case GameStatType.TOTAL_CARDS:
+                case GameStatType.DeckDrawnTotal:
                     count = 0;
                     for (int i = 0; i < drawnDecks.Count; i++)
-                        if (drawnDecks[i].deckType != DeckType.STARTING)
+                        if (drawnDecks[i].deckType != DeckType.Keep)
                             count += drawnDecks[i].count;
                     break;
                 

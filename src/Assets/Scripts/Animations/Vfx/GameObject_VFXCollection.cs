@@ -1,4 +1,3 @@
-using Abnormals._VFX.Scripts.VFX;
 using MyBox;
 using UnityEngine;
 using UnityEngine.VFX;

@@ -134,7 +134,7 @@ namespace TerraScape.Map
                 if (cells[i] != null
                     && cells[i].IsGhostCell == false
                     && cells[i].GetNeighborCount(false) == 6
-                    && cells[i].BlockerType == HexCellFeature.Empty
+                    && cells[i].BlockerType == HexCellFeature.None
                     && cells[i].Elevation >= riverSpawnHeight
                     && cells[i].GetNeighborsWithBlockers().Count <= this.maxRiverNeighborBlocker)
                 {
@@ -148,7 +148,7 @@ namespace TerraScape.Map
                 int at = Helper.RandomRange(0, springs.Count);
                 HexCell pick = springs[Helper.RandomRange(0, springs.Count)];
                 springs.RemoveAt(at);
-                if(pick.BlockerType == HexCellFeature.Empty)
+                if(pick.BlockerType == HexCellFeature.None)
                 {
                     List<HexCell> neighborBlockers = pick.GetNeighborsWithBlocker(HexCellFeature.River);
                     if (neighborBlockers.Count == 0 && pick.GetNeighborsWithBlockers().Count <= this.maxRiverNeighborBlocker)
@@ -347,7 +347,7 @@ namespace TerraScape.Map
             {
                 if (cellDatas[i] != null
                     && cellDatas[i].isGhostCell == false
-                    && cellDatas[i].blockerType == HexCellFeature.Empty
+                    && cellDatas[i].blockerType == HexCellFeature.None
                     && cellDatas[i].elevation >= riverSpawnHeight)
                 {
                     int totalBlocker = 0;
@@ -356,7 +356,7 @@ namespace TerraScape.Map
                     {
                         if (cellDatas[i].neighbors[j] != null)
                         {
-                            if (GetCellData(cellDatas, cellDatas[i].neighbors[j]).blockerType != HexCellFeature.Empty)
+                            if (GetCellData(cellDatas, cellDatas[i].neighbors[j]).blockerType != HexCellFeature.None)
                             {
                                 totalBlocker++;
                             }
@@ -380,14 +380,14 @@ namespace TerraScape.Map
                 int pick = springs[Helper.RandomRange(0, springs.Count)];
                 springs.RemoveAt(at);
 
-                if(cellDatas[pick].blockerType == HexCellFeature.Empty)
+                if(cellDatas[pick].blockerType == HexCellFeature.None)
                 {
                     int neighborBlockerCount = 0;
                     int neighborRiverCount = 0;
                 
                     for (int j = 0; j < cellDatas[pick].neighbors.Length; j++)
                     {
-                        if (cellDatas[pick].neighbors[j] != null && GetCellData(cellDatas, cellDatas[pick].neighbors[j]).blockerType != HexCellFeature.Empty)
+                        if (cellDatas[pick].neighbors[j] != null && GetCellData(cellDatas, cellDatas[pick].neighbors[j]).blockerType != HexCellFeature.None)
                         {
                             neighborBlockerCount++;
                             if (GetCellData(cellDatas, cellDatas[pick].neighbors[j]).blockerType == HexCellFeature.River)
@@ -438,7 +438,7 @@ namespace TerraScape.Map
                             {
                                 if (GetCellData(cellDatas, candidateCell.neighbors[(int)direction]).neighbors[j] != null)
                                 {
-                                    if (GetCellData(cellDatas, GetCellData(cellDatas, candidateCell.neighbors[(int)direction]).neighbors[j]).blockerType != HexCellFeature.Empty)
+                                    if (GetCellData(cellDatas, GetCellData(cellDatas, candidateCell.neighbors[(int)direction]).neighbors[j]).blockerType != HexCellFeature.None)
                                     {
                                         totalBlocker++;
                                     }
@@ -542,7 +542,7 @@ namespace TerraScape.Map
                     HexCellData cellData = cellDatas[GetCellIndex(cellDatas, riverCellDatas[i].coordinates)]; 
                     cellData.hasIncomingRiver = false;
                     cellData.hasOutgoingRiver = false;
-                    cellData.blockerType = HexCellFeature.Empty;
+                    cellData.blockerType = HexCellFeature.None;
                 }
                 return null;
             }

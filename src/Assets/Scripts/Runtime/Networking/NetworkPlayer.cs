@@ -107,7 +107,7 @@ namespace TerraScape.Networking
 
         #region Extras
         [Client]
-        public void OnPlayerBuiltExtra(BuiltExtra builtExtra, BuildingType buildingType = BuildingType.NONE, MergedBuildingType mergedBuildingType = MergedBuildingType.NONE, HexCellFeature featureType = HexCellFeature.NONE)
+        public void OnPlayerBuiltExtra(BuiltExtra builtExtra, BuildingType buildingType = BuildingType.None, MergedBuildingType mergedBuildingType = MergedBuildingType.None, HexCellFeature featureType = HexCellFeature.None)
         {
             if (!NetworkClient.active) return;
 
@@ -169,14 +169,14 @@ namespace TerraScape.Networking
         {
             if (!NetworkClient.active) return;
 
-            if(placedMarker.markerType != MapMarkerType.NONE)
+            if(placedMarker.markerType != MapMarkerType.None)
             {
                 Debug.LogFormat("NETWORK PLAYER: OnPlayerPlacedMarker {0} at {1} [displayName = {2}, playerId = {3}]", placedMarker.markerType, placedMarker.coordinates, playerData.displayName, playerData.playerId);
 
-                if (placedMarker.markerType == MapMarkerType.DELETE)
+                if (placedMarker.markerType == MapMarkerType.Delete)
                 {
                     PlacedMapMarker? marker = GameData.loadedData.placedMarkers.GetByHexCellCoordinates(placedMarker.coordinates);
-                    if (marker != null && marker.Value.markerType != MapMarkerType.NONE)
+                    if (marker != null && marker.Value.markerType != MapMarkerType.None)
                     {
                         GameData.loadedData.RemovePlacedMarker(marker.Value);
                     }
@@ -207,11 +207,11 @@ namespace TerraScape.Networking
         {
             if (!NetworkClient.active) return;
 
-            if (placedMarker.markerType != MapMarkerType.NONE)
+            if (placedMarker.markerType != MapMarkerType.None)
             {
                 Debug.LogFormat("NETWORK PLAYER: OnPlayerRemovedPlacedMarker {0} at {1} [displayName = {2}, playerId = {3}]", placedMarker.markerType, placedMarker.coordinates, playerData.displayName, playerData.playerId);
 
-                if (placedMarker.markerType != MapMarkerType.DELETE)
+                if (placedMarker.markerType != MapMarkerType.Delete)
                 {
                     GameData.loadedData.RemovePlacedMarker(placedMarker);
                 }

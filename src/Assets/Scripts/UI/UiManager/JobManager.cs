@@ -1,8 +1,6 @@
 using System;
-using Abnormals._VFX.Scripts.VFX;
 using DG.Tweening;
 using MyBox;
-using Sirenix.OdinInspector;
 using TerraScape.Animations;
 using TerraScape.Audio;
 using TerraScape.Combat;

@@ -495,7 +495,7 @@ namespace TerraScape.Networking
         {
             if (!NetworkClient.active) { Debug.LogWarning("[Client] function 'TerraScape.Configs.DeckLevel TerraScape.Networking.NetworkPlayer::IncreaseDeckLevel(TerraScape.Configs.Building,System.Int32)' called when client was not active"); return default; }
 
-            if (building.MainBuildingInDeck != DeckType.NON)
+            if (building.MainBuildingInDeck != DeckType.None)
             {
                 DeckType deckType = building.MainBuildingInDeck;
                 int deckIndexInPlayer = -1;
@@ -609,9 +609,9 @@ namespace TerraScape.Networking
             if (!NetworkClient.active) { Debug.LogWarning("[Client] function 'System.Collections.Generic.List`1<TerraScape.Configs.DeckType> TerraScape.Networking.NetworkPlayer::GetUnlockedDecksWithoutKeep()' called when client was not active"); return default; }
 
             List<DeckType> unlockedDecksWithoutKeep = new List<DeckType>(unlockedDecks);
-            if (unlockedDecksWithoutKeep.Contains(DeckType.KEEP))
+            if (unlockedDecksWithoutKeep.Contains(DeckType.Keep))
             {
-                unlockedDecksWithoutKeep.Remove(DeckType.KEEP);
+                unlockedDecksWithoutKeep.Remove(DeckType.Keep);
             }
 
             return unlockedDecksWithoutKeep;

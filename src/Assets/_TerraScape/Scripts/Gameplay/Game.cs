@@ -69,16 +69,16 @@ namespace TerraScape.Gameplay {
 		}
 
 		public void RemoveMarker(PlacedMapMarker placedMarker, bool byOtherPlayer = false) {
-			if (placedMarker.markerType != MapMarkerType.NoMarker && placedMarker.markerType != MapMarkerType.Delete) {
+			if (placedMarker.markerType != MapMarkerType.None && placedMarker.markerType != MapMarkerType.Delete) {
 				HexCell hexCell = hexGrid.GetCell(placedMarker.coordinates);
 				RemoveMarker(hexCell, byOtherPlayer);
 			}
 		}
 
 		public void RemoveMarker(HexCell hexCell, bool byOtherPlayer = false) {
-			if (hexCell != null && hexCell.MapMarkerType != MapMarkerType.NoMarker && hexCell.MapMarkerType != MapMarkerType.Delete) {
+			if (hexCell != null && hexCell.MapMarkerType != MapMarkerType.None && hexCell.MapMarkerType != MapMarkerType.Delete) {
 				DestroyMapMarker(hexCell);
-				hexCell.SetMapMarker(MapMarkerType.NoMarker);
+				hexCell.SetMapMarker(MapMarkerType.None);
 				hexCell.placedMarker = null;
 			}
 		}
@@ -98,7 +98,7 @@ namespace TerraScape.Gameplay {
 
 		public PlacedBuilding PlacePing(HexCell hexCell, MapPing ping, bool byOtherPlayer = false) {
 			if (ping != null) {
-				var newPlacedMarker = PlaceMarkerOrPing(hexCell, ping.Prefab, false, MapMarkerColorType.Low, byOtherPlayer);
+				var newPlacedMarker = PlaceMarkerOrPing(hexCell, ping.Prefab, false, MapMarkerColorType.Board, byOtherPlayer);
 				if (byOtherPlayer && newPlacedMarker != null) {
 					newPlacedMarker.OnPlacedPing(byOtherPlayer);
 					newPlacedMarker.OnPlaced();

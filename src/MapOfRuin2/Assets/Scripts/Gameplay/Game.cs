@@ -14,11 +14,9 @@ using TerraScape.Crates;
 using TerraScape.Audio;
 using TerraScape.Profile;
 using TerraScape.WFC;
-using Demigiant.DemiTools;
 using TerraScape.Input;
 using TerraScape.Networking;
 using DG.Tweening;
-using Hextant.Samples;
 using MyBox;
 using TerraScape.Reflection;
 
@@ -57,7 +55,7 @@ namespace TerraScape.Gameplay
                             HexMapEditor.SetCurrentBiomeStatic(playerAction.cell, improvedBuildingConfig.ChangedMapBiome);
                         }
 
-                        HexMapEditor.SetCurrentFeatureStatic(playerAction.cell, HexCellFeature.NONE);
+                        HexMapEditor.SetCurrentFeatureStatic(playerAction.cell, HexCellFeature.None);
 
                         localPlayer.AddBuiltBuilding(improvedBuilding.Value, false,false);
                     }
@@ -84,7 +82,7 @@ namespace TerraScape.Gameplay
                     HexMapEditor.SetElevationStatic(playerAction.cell, playerAction.prevCellDatas[0].elevation);
                     break;
                 case ExtraCardType.LivingWall:
-                    AddBuilding(playerAction.cell.BuildingType,LegendaryBuildingType.NONE,-1);
+                    AddBuilding(playerAction.cell.BuildingType,LegendaryBuildingType.None,-1);
                     break;
                 case ExtraCardType.GreenRock:
                 case ExtraCardType.BorgeziaRock:
@@ -188,9 +186,9 @@ namespace TerraScape.Gameplay
 
                     if(prevBuiltBuilding != null){
                         HexCell cellToRemove = hexGrid.GetCell(prevBuiltBuilding.Value.coordinates);
-                        cellToRemove.SetMergedBuilding(MergedBuildingType.NONE);
+                        cellToRemove.SetMergedBuilding(MergedBuildingType.None);
 
-                        if(mergedBuilding.TerraceTransitionTye != MergedBuildingTerraTransition.NONE){
+                        if(mergedBuilding.TerraceTransitionTye != HexCellTransition.None){
                             hexGrid.RepaintAllTransitions(cellToRemove, true, null);
                         }
                     }
@@ -240,7 +238,7 @@ namespace TerraScape.Gameplay
                                             HexMapEditor.SetCurrentBiomeAndElevationStatic(builtCell, playerAction.prevCellDatas[k].currentBiome, playerAction.prevCellDatas[k].elevation, onLastCellUpdatedAction);
                                         }  
                                     }else{
-                                        if(mergedBuilding.TerraceTransitionTye != MergedBuildingTerraTransition.NONE && builtCell.CurrentBiome == playerAction.prevCellDatas[k].currentBiome){
+                                        if(mergedBuilding.TerraceTransitionTye != HexCellTransition.None && builtCell.CurrentBiome == playerAction.prevCellDatas[k].currentBiome){
                                             onLastCellUpdatedAction.Invoke();
                                         }else{
                                             HexMapEditor.SetCurrentBiomeStatic(builtCell, playerAction.prevCellDatas[k].currentBiome, true, onLastCellUpdatedAction);
@@ -254,7 +252,7 @@ namespace TerraScape.Gameplay
                     }
 
                     if(!mergedBuildingCenterWasPreviouslyEmpty){
-                        playerAction.cell.SetMergedBuilding(MergedBuildingType.NONE);
+                        playerAction.cell.SetMergedBuilding(MergedBuildingType.None);
 
                         for(int i = 0; i < playerAction.prevCellDatas.Count; i++){
                             if(playerAction.prevCellDatas[i].coordinates.Equals(playerAction.cell.Coordinates)){
@@ -263,7 +261,7 @@ namespace TerraScape.Gameplay
                                         HexMapEditor.SetCurrentFeatureStatic(playerAction.cell, playerAction.prevCellDatas[i].currentFeatureType);
                                     }));
                                 }else{
-                                     if(mergedBuilding.TerraceTransitionTye != MergedBuildingTerraTransition.NONE && playerAction.cell.CurrentBiome == playerAction.prevCellDatas[i].currentBiome){
+                                     if(mergedBuilding.TerraceTransitionTye != HexCellTransition.None && playerAction.cell.CurrentBiome == playerAction.prevCellDatas[i].currentBiome){
                                         hexGrid.RepaintAllTransitions(playerAction.cell, false, new Action(() => {
                                             HexMapEditor.SetCurrentFeatureStatic(playerAction.cell, playerAction.prevCellDatas[i].currentFeatureType);
                                         }));
@@ -296,7 +294,7 @@ namespace TerraScape.Gameplay
                 HexCell otherCell = hexGrid.GetCell(playerAction.prevCellDatas[i].coordinates);
 
                 if(!otherCell.Coordinates.Equals(playerAction.cell.Coordinates)){
-                    if(cell.BuildingType != BuildingType.NEXUS || otherCell.BuildingType != BuildingType.NEXUS){
+                    if(cell.BuildingType != BuildingType.Keep || otherCell.BuildingType != BuildingType.Keep){
                         bool foundBuiltBuildingOnCell = false;
 
                         for(int l = 0; playerAction.prevBuiltBuildings != null && l < playerAction.prevBuiltBuildings.Count; l++){
@@ -347,7 +345,7 @@ namespace TerraScape.Gameplay
                                 HexMapEditor.SetCurrentFeatureOrBlockerAndBiomeStatic(cellToSetElevation, prevCellData.currentFeatureType, prevCellData.currentBiome, doAfterCellUpdate);
                             }));
                         }else if(cellToSetElevation.BlockerType != prevCellData.blockerType){
-                            cellToSetElevation.SetMergedBuilding(MergedBuildingType.NONE);
+                            cellToSetElevation.SetMergedBuilding(MergedBuildingType.None);
 
                             HexMapEditor.SetElevationStatic(cellToSetElevation, prevCellData.elevation, false, new Action(() => {
                                 HexMapEditor.SetCurrentFeatureOrBlockerAndBiomeStatic(cellToSetElevation, prevCellData.blockerType, prevCellData.currentBiome, doAfterCellUpdate);
@@ -364,7 +362,7 @@ namespace TerraScape.Gameplay
                             HexMapEditor.SetCurrentFeatureOrBlockerAndBiomeStatic(cellToSetElevation, prevCellData.currentFeatureType, prevCellData.currentBiome, doAfterCellUpdate);
                         }));
                     }else if(cellToSetElevation.BlockerType != prevCellData.blockerType){
-                        cellToSetElevation.SetMergedBuilding(MergedBuildingType.NONE);
+                        cellToSetElevation.SetMergedBuilding(MergedBuildingType.None);
 
                         hexGrid.RepaintAllTransitions(cellToSetElevation, true, new Action(() => {
                             HexMapEditor.SetCurrentFeatureOrBlockerAndBiomeStatic(cellToSetElevation, prevCellData.blockerType, prevCellData.currentBiome, doAfterCellUpdate);
@@ -460,7 +458,7 @@ namespace TerraScape.Gameplay
 
         private void DoCoopBuiltBuildingAction(Building building, BuiltBuilding builtBuilding, bool isUpgrade = false)
         {
-            if (builtBuilding.buildingType == BuildingType.NEXUS && !isUpgrade)
+            if (builtBuilding.buildingType == BuildingType.Keep && !isUpgrade)
             {
                 KeepUpgradeStep upgradeStep = currentMapInfo.GetKeepUpgradeStepByKeepLevel(localPlayer.GetCurrentKeepLevel());
 
@@ -472,7 +470,7 @@ namespace TerraScape.Gameplay
 
             CheckGameOverAndCoopState();
 
-            if (building.MainBuildingInDeck != DeckType.NONE)
+            if (building.MainBuildingInDeck != DeckType.None)
             {
                 int pointsToIncreaseDeckLevel;
 
@@ -539,7 +537,7 @@ namespace TerraScape.Gameplay
                 gameMenu.SetUndoInteractable(false);
                 UpdateEndCurrentTurnButton();
                 IngameMultiplayerPanel.Instance.SetNextTurnButtonInteractable(false);
-                List<BuiltBuilding> keepBuilding = localPlayer.GetOwnBuiltBuildings().GetAllOwnByType(localPlayer.GetPlayerId(), BuildingType.NEXUS);
+                List<BuiltBuilding> keepBuilding = localPlayer.GetOwnBuiltBuildings().GetAllOwnByType(localPlayer.GetPlayerId(), BuildingType.Keep);
 
                 if(keepBuilding.Count == 1){
                     HexCell keepBuildingCell = hexGrid.GetCell(keepBuilding[0].coordinates);

@@ -13,7 +13,7 @@ namespace TerraScape.SeasonalEvents
 
         private void Start()
         {
-            if ((SeasonalEventManager.Instance != null ? SeasonalEventManager.Instance.CurrentSeasonalEventType : SeasonalEventType.Default) == seasonalEventType)
+            if ((SeasonalEventManager.Instance != null ? SeasonalEventManager.Instance.CurrentSeasonalEventType : SeasonalEventType.None) == seasonalEventType)
             {
                 if (enableIfSpecialEvent != null)
                 {

@@ -19,8 +19,8 @@ namespace TerraScape.SeasonalEvents
 
         public static SeasonalEventManager Instance;
         DateTime currentDateTimeUTC;
-        SeasonalEventType currentSeasonalEventType = SeasonalEventType.Default;
-        public SeasonalEventType CurrentSeasonalEventType => CurrentSettings.ReadSeasonalEventsToggledAsBoolean() ? currentSeasonalEventType : SeasonalEventType.Default;
+        SeasonalEventType currentSeasonalEventType = SeasonalEventType.None;
+        public SeasonalEventType CurrentSeasonalEventType => CurrentSettings.ReadSeasonalEventsToggledAsBoolean() ? currentSeasonalEventType : SeasonalEventType.None;
 
         private void Awake()
         {
@@ -67,7 +67,7 @@ namespace TerraScape.SeasonalEvents
                 }
             }
 
-            return SeasonalEventType.Default;
+            return SeasonalEventType.None;
         }
 
         public void InitializeMovingObject()

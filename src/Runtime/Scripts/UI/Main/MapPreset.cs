@@ -9,6 +9,7 @@ using UnityEngine.UI;
 
 namespace TerraScape.UI
 {
+    using Map = TerraScape.Configs.Map;
     public class MapPreset : MapToggleButton
     {
         [SerializeField] protected bool tintBackground = default;

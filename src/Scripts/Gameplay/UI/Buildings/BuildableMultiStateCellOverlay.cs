@@ -80,12 +80,12 @@ namespace TerraScape.Gameplay
 
 		private void TryDisableHighlight(HexCell hexCell, IOverlayElement overlayElement)
 		{
-			if (hexCell.BuildingType != BuildingType.none || hexCell.MergedBuildingType != MergedBuildingType.none || hexCell.BlockerType == HexCellFeature.placedRock || hexCell.BlockerType == HexCellFeature.rock) { overlayElement.Show(false); }
+			if (hexCell.BuildingType != BuildingType.None || hexCell.MergedBuildingType != MergedBuildingType.None || hexCell.BlockerType == HexCellFeature.placedRock || hexCell.BlockerType == HexCellFeature.Rocks) { overlayElement.Show(false); }
 		}
 
 		private Color GetHighlightColor(HexCell hexCell)
 		{
-			Color color = hexCell.BuildingType == BuildingType.none && hexCell.MergedBuildingType == MergedBuildingType.none && hexCell.BlockerType == HexCellFeature.none ? buildableColor : occupiedColor;
+			Color color = hexCell.BuildingType == BuildingType.None && hexCell.MergedBuildingType == MergedBuildingType.None && hexCell.BlockerType == HexCellFeature.None ? buildableColor : occupiedColor;
 			color = hexCell.BlockerType == HexCellFeature.placedRock ? blockedColor : color;
 			return color;
 		}

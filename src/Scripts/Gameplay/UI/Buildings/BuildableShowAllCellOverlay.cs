@@ -24,8 +24,8 @@ namespace TerraScape.Gameplay
 
 		private Color GetHighlightColor(HexCell hexCell)
 		{
-			if (hexCell.BlockerType == HexCellFeature.placedRock || hexCell.BlockerType == HexCellFeature.rock) { return blockedColor; }
-			else if (hexCell.BuildingType != BuildingType.none || hexCell.MergedBuildingType != MergedBuildingType.none) { return occupiedColor; }
+			if (hexCell.BlockerType == HexCellFeature.placedRock || hexCell.BlockerType == HexCellFeature.Rocks) { return blockedColor; }
+			else if (hexCell.BuildingType != BuildingType.None || hexCell.MergedBuildingType != MergedBuildingType.None) { return occupiedColor; }
 
 			return buildableColor;
 		}

@@ -24,8 +24,8 @@ namespace TerraScape.Gameplay
 		protected override bool IsValidCell(HexCell hexCell)
 		{
 			if (hexCell.IsGhostCell || hexCell.IsHalfOrThirdCell) { return false; }
-			if (hexCell.BuildingType != BuildingType.none) { return hexCell.BuildingType != BuildingType.inn || IsCenterCell(hexCell, true); }
-			if (hexCell.MergedBuildingType != MergedBuildingType.none) { return IsCenterCell(hexCell, false); }
+			if (hexCell.BuildingType != BuildingType.None) { return hexCell.BuildingType != BuildingType.Keep || IsCenterCell(hexCell, true); }
+			if (hexCell.MergedBuildingType != MergedBuildingType.None) { return IsCenterCell(hexCell, false); }
 			return false;
 		}
 
@@ -33,7 +33,7 @@ namespace TerraScape.Gameplay
 		{
 			if (keep)
 			{
-				return hexCell == gameData.GetBuiltBuildingCached(BuildingType.inn, hexCell.builtObjectId).GetHexCell();
+				return hexCell == gameData.GetBuiltBuildingCached(BuildingType.Keep, hexCell.builtObjectId).GetHexCell();
 			}
 			else
 			{
@@ -44,7 +44,7 @@ namespace TerraScape.Gameplay
 		protected override void SetElementWorldPosition(HexCell hexCell, IOverlayElement overlayElement)
 		{
 			Vector3 position = hexCell.WorldPosition;
-			if (hexCell.MergedBuildingType != MergedBuildingType.none)
+			if (hexCell.MergedBuildingType != MergedBuildingType.None)
 			{
 				position = gameData.GetBuiltMergedBuildingCached(hexCell.MergedBuildingType, hexCell.builtObjectId).GetCenterPosition();
 			}
@@ -69,7 +69,7 @@ namespace TerraScape.Gameplay
 		private bool TryGetIcon(HexCell hexCell, out Sprite sprite)
 		{
 			int hashCode;
-			if (hexCell.BuildingType != BuildingType.none)
+			if (hexCell.BuildingType != BuildingType.None)
 			{
 				hashCode = buildingHashcodePrefix + (int)hexCell.BuildingType;
 			}
@@ -147,12 +147,12 @@ namespace TerraScape.Gameplay
 		{
 			centerCell = null;
 
-			if (hexCell.BuildingType == BuildingType.inn)
+			if (hexCell.BuildingType == BuildingType.Keep)
 			{
 				centerCell = gameData.GetBuiltBuildingCached(hexCell.BuildingType, hexCell.builtObjectId).GetHexCell();
 				return true;
 			}
-			else if (hexCell.MergedBuildingType != MergedBuildingType.none)
+			else if (hexCell.MergedBuildingType != MergedBuildingType.None)
 			{
 				centerCell = gameData.GetBuiltMergedBuildingCached(hexCell.MergedBuildingType, hexCell.builtObjectId).GetCenterHexCell();
 				return true;

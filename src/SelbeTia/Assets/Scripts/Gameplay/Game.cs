@@ -100,7 +100,7 @@ namespace TerraScape.Gameplay
         public void OnMapMarkerColorSelected(MapMarkerColorType type)
         {
             currentMarkerColorType = type;
-            if(currentMarker != null && currentMarker.MarkerType != MapMarkerType.None && currentMarker.MarkerType != MapMarkerType.Eraser)
+            if(currentMarker != null && currentMarker.MarkerType != MapMarkerType.None && currentMarker.MarkerType != MapMarkerType.Delete)
             {
                 MapMarkerColor? markerColor = Configurations._configs.markers.GetMapMarkerColorByType(currentMarkerColorType);
                 if (markerColor != null)
@@ -142,7 +142,7 @@ namespace TerraScape.Gameplay
                 currentRotation = Rotation.Degree0;
                 CreatePreview(marker.Prefab);
 
-                if(type != MapMarkerType.Eraser)
+                if(type != MapMarkerType.Delete)
                 {
                     MapMarkerColor? markerColor = Configurations._configs.markers.GetMapMarkerColorByType(currentMarkerColorType);
                     if (markerColor != null)

@@ -116,7 +116,7 @@ namespace TerraScape.UI
                 BuildingType type = data.cell.BuildingType;
                 Sprite sprite = null;
 
-                if (type != BuildingType.NONE)
+                if (type != BuildingType.None)
                 {
                     sprite = Configurations._configs.buildings.GetBuildingByType(type).Image;
                 }
@@ -175,7 +175,7 @@ namespace TerraScape.UI
                 MergedBuildingType type = data.cell.MergedBuildingType;
                 Sprite sprite = null;
 
-                if (type != MergedBuildingType.NONE)
+                if (type != MergedBuildingType.None)
                 {
                     sprite = Configurations._configs.mergedBuildings.GetMergedBuildingByType(type).Image;
                 }

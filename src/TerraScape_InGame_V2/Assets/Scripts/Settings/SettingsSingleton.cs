@@ -1,5 +1,4 @@
 using System;
-using Demigiant.DemiLib;
 using DG.Tweening;
 using MyBox;
 using TerraScape.Cat;

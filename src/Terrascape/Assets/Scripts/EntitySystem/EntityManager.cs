@@ -845,7 +845,7 @@ namespace TerraScape.EntitySystem
 
         private bool IsKeep(HexCell cell)
         {
-            if(cell.BuildingType != BuildingType.ControlTower)
+            if(cell.BuildingType != BuildingType.Keep)
             {
                 return false;
             }
@@ -855,7 +855,7 @@ namespace TerraScape.EntitySystem
 
         private int GetKeepHashcode(HexCell cell)
         {
-            return GameData.loadedData.GetBuiltBuildingCached(BuildingType.ControlTower, cell.builtObjectId).GetHexCell().GetHashCode();
+            return GameData.loadedData.GetBuiltBuildingCached(BuildingType.Keep, cell.builtObjectId).GetHexCell().GetHashCode();
         }
 
         private bool IsMergedBuilding(HexCell cell)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using ZendeRix;
 
 using MyBox;
 
@@ -37,9 +36,9 @@ namespace TerraScape.Gameplay
                 bool checkAddTown = true;
 
                 if (GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop &&
-                    newBuilding.buildingType == BuildingType.Town)
+                    newBuilding.buildingType == BuildingType.Keep)
                 {
-                    List<BuiltBuilding> allTowns = localPlayer.GetBuiltBuildings().GetAllByType(BuildingType.Town);
+                    List<BuiltBuilding> allTowns = localPlayer.GetBuiltBuildings().GetAllByType(BuildingType.Keep);
                     int maxLevel = -1;
 
                     for (int i = 0; i < allTowns.Count; i++)
@@ -267,7 +266,7 @@ namespace TerraScape.Gameplay
                 }
                 else if (adjustTerrainHeight)
                 {
-                    if (cell.CurrentBiome == HexCellBiome.Empty)
+                    if (cell.CurrentBiome == HexCellBiome.None)
                     {
                         HexMapEditor.SetCurrentBiomeAndElevationStatic(cell, cell.OriginalBiome, actualMergedBuildingCellElevation, () =>
                         {
@@ -282,7 +281,7 @@ namespace TerraScape.Gameplay
                         });
                     }
                 }
-                else if (cell.CurrentBiome == HexCellBiome.Empty)
+                else if (cell.CurrentBiome == HexCellBiome.None)
                 {
                     HexMapEditor.SetCurrentBiomeStatic(cell, cell.OriginalBiome, false, () =>
                     {
@@ -355,7 +354,7 @@ namespace TerraScape.Gameplay
                 }
                 else
 
-                    if (centerHexCell.CurrentBiome == HexCellBiome.Empty)
+                    if (centerHexCell.CurrentBiome == HexCellBiome.None)
                     HexMapEditor.SetCurrentBiomeStatic(centerHexCell, centerHexCell.OriginalBiome, false);
 
                 List<HexCell> outerCells = new List<HexCell>();
@@ -385,7 +384,7 @@ namespace TerraScape.Gameplay
                             }
                             else
 
-                                if (outerCell.CurrentBiome == HexCellBiome.Empty)
+                                if (outerCell.CurrentBiome == HexCellBiome.None)
                                 HexMapEditor.SetCurrentBiomeStatic(outerCell, outerCell.OriginalBiome, false);
                         }
                     }

@@ -305,7 +305,7 @@ namespace TerraScape.Gameplay
             }
             if (_currentBuilding.BuildingType == BuildingType.Keep)
             {
-                _buildingRange = Mathf.Max(_currentBuilding.GetRange(LegendaryBuildingType.none)
+                _buildingRange = Mathf.Max(_currentBuilding.GetRange(LegendaryBuildingType.None)
                     , Configurations._configs.buildings.KeepBuildingRange);
                 return;
             }
@@ -527,7 +527,7 @@ namespace TerraScape.Gameplay
             int biomePoints = _currentBuilding.GetInfluencePointsForMapBiome(_currentLegendaryBuildingType, cell.CurrentBiome);
             Color color = _buildable ? _previewSettings.colorPreviewBuildable : _previewSettings.colorPreviewNotBuildable;
 
-            if (_buildable && cell.CurrentBiome != HexCellBiome.none && biomePoints != 0)
+            if (_buildable && cell.CurrentBiome != HexCellBiome.None && biomePoints != 0)
             {
                 _currentPoints += biomePoints;
                 if (biomePoints == 0)
@@ -587,7 +587,7 @@ namespace TerraScape.Gameplay
         {
             buildingPoints = 0;
 
-            if (cell.BuildingType == BuildingType.none)
+            if (cell.BuildingType == BuildingType.None)
             {
                 return false;
             }
@@ -645,7 +645,7 @@ namespace TerraScape.Gameplay
             featurePoints = 0;
             blockerPoints = 0;
 
-            if (cell.CurrentFeatureType == HexCellFeature.none && cell.BlockerType == HexCellFeature.none)
+            if (cell.CurrentFeatureType == HexCellFeature.None && cell.BlockerType == HexCellFeature.None)
             {
                 return false;
             }
@@ -689,7 +689,7 @@ namespace TerraScape.Gameplay
             mergedBuildingPoints = 0;
             customPosition = Vector3.zero;
 
-            if (cell.MergedBuildingType == MergedBuildingType.none)
+            if (cell.MergedBuildingType == MergedBuildingType.None)
             {
                 return false;
             }
@@ -759,7 +759,7 @@ namespace TerraScape.Gameplay
             {
                 if (reset)
                 {
-                    cell.PreviewBiome = HexCellBiome.none;
+                    cell.PreviewBiome = HexCellBiome.None;
                     return;
                 }
                 cell.PreviewBiome = _currentBuilding.ChangedMapBiome;

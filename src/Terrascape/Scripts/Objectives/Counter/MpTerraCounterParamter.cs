@@ -9,7 +9,7 @@ namespace TerraScape.Objectives
     {
         [SerializeField] private Option mapCounterType = Option.Any;
 
-        [SerializeField, MyBox.ConditionalField("mapCounterType", false, Option.Specific)] public MapSize mapSize = MapSize.Standard;
+        [SerializeField, MyBox.ConditionalField("mapCounterType", false, Option.Specific)] public MapSize mapSize = MapSize.MEDIUM;
         [SerializeField, MyBox.ConditionalField("mapCounterType", false, Option.Specific)] public MapShape mapShape = MapShape.Square;
         [SerializeField, MyBox.ConditionalField("mapCounterType", false, Option.Specific)] public LandscapeType landscape = LandscapeType.Countryside;
 

@@ -12,7 +12,7 @@ namespace TerraScape.Objectives
 
         [SerializeField, MyBox.ConditionalField("mapCounterType", false, Option.SpecificGroup)]
         private SpecificPresetOption specificPresetOption = SpecificPresetOption.Kingdom;
-        [SerializeField, MyBox.ConditionalField("mapCounterType", false, Option.Specific)] public MapSize mapSize = MapSize.Standard;
+        [SerializeField, MyBox.ConditionalField("mapCounterType", false, Option.Specific)] public MapSize mapSize = MapSize.MEDIUM;
         [SerializeField, MyBox.ConditionalField("mapCounterType", false, Option.Specific)] public MapShape mapShape = MapShape.Square;
 
         public override bool CanCreate()
@@ -40,7 +40,7 @@ namespace TerraScape.Objectives
                 MapData mapData = GameData.loadedData.mapData;
                 if (mapCounterType == Option.SpecificGroup)
                 {
-                    Map fetchMap = Configurations._configs.mapInfos.GetMapBySizeAndShape(mapData.mapSize, mapData.mapShape);
+                    Configs.Map fetchMap = Configurations._configs.mapInfos.GetMapBySizeAndShape(mapData.mapSize, mapData.mapShape);
                     if (specificPresetOption == SpecificPresetOption.Kingdom)
                     {
                         return fetchMap != null && fetchMap.IsKingdomTerra;
@@ -90,7 +90,7 @@ namespace TerraScape.Objectives
             {
                 for (int i = 0; i < highscores.Count; i++)
                 {
-                    Map fetchMap = Configurations._configs.mapInfos.GetMapBySizeAndShape(highscores[i].mapSize, highscores[i].mapShape);
+                    Configs.Map fetchMap = Configurations._configs.mapInfos.GetMapBySizeAndShape(highscores[i].mapSize, highscores[i].mapShape);
                     // It's a kingdom
                     if (fetchMap != null && specificPresetOption == SpecificPresetOption.Kingdom && fetchMap.IsKingdomTerra)
                     {

@@ -415,7 +415,7 @@ namespace TerraScape.UI
         public void AddMergedBuildingNotificationEntry(MergedBuilding mergedBuilding)
         {
             AddNotificationEntry(NotificationType.General, Configurations._configs.mergedBuildings.MergeNotificationLocaID,
-                new LocaTag[] { new LocaTagStyle(mergedBuilding.MergedBuildingLoca, LocaTagType.building, Color.white, true) });
+                new LocaTag[] { new LocaTagStyle(mergedBuilding.MergedBuildingLoca, LocaTagType.Building, Color.white, true) });
         }
 
         public void ShowMedalNotice(MapRanking ranking)

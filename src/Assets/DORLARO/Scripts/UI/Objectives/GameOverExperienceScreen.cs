@@ -197,7 +197,7 @@ namespace TerraScape.Objectives
                 SetProgressbar(MetaProgression.GetPlayerProfileData().Progress(targetXp));
                 SetHighlightedProgressbar(MetaProgression.GetPlayerProfileData().Progress(targetXp));
                 MetaProgression.GetPlayerProfileData().SetProgressText((int)targetXp, progressCurrentNumberField, progressTargetNumberField);
-                UpdateMergedBuildingsExp(Helper.ToLocaId(GameStatType.Buildings), 0.ToString(), 0.ToString());
+                UpdateMergedBuildingsExp(Helper.ToLocaId(GameStatType.BuildingsBuiltTotal), 0.ToString(), 0.ToString());
                 SetEndGameContainer(true);
                 xpRewardContainer.SetActive(true);
                 SetDecorations(true);
@@ -215,12 +215,12 @@ namespace TerraScape.Objectives
                 SetEndGameContainer(true);
                 xpRewardContainer.SetActive(true);
                 SetPoints(0);
-                UpdateMergedBuildingsExp(Helper.ToLocaId(GameStatType.Buildings), 0.ToString(), 0.ToString());
+                UpdateMergedBuildingsExp(Helper.ToLocaId(GameStatType.BuildingsBuiltTotal), 0.ToString(), 0.ToString());
                 SetPlayerLevel(MetaProgression.GetPlayerProfileData().GetLevel(targetXp));
                 MetaProgression.GetPlayerProfileData().SetProgressText((int)targetXp, progressCurrentNumberField, progressTargetNumberField);
                 SetProgressbar(MetaProgression.GetPlayerProfileData().Progress(targetXp));
                 SetHighlightedProgressbar(MetaProgression.GetPlayerProfileData().Progress(targetXp));
-                UpdateMapRating(Helper.ToLocaId(MapRanking.NeedMoreDecorations), 0.ToString());
+                UpdateMapRating(Helper.ToLocaId(MapRanking.None), 0.ToString());
 
                 StartStandardCounter();
                 StartMedalCounter(gameMode);
@@ -235,7 +235,7 @@ namespace TerraScape.Objectives
                 SetProgressbar(MetaProgression.GetPlayerProfileData().Progress(targetXp));
                 SetHighlightedProgressbar(MetaProgression.GetPlayerProfileData().Progress(targetXp));
                 MetaProgression.GetPlayerProfileData().SetProgressText((int)targetXp, progressCurrentNumberField, progressTargetNumberField);
-                UpdateMergedBuildingsExp(Helper.ToLocaId(GameStatType.Buildings), 0.ToString(), 0.ToString());
+                UpdateMergedBuildingsExp(Helper.ToLocaId(GameStatType.BuildingsBuiltTotal), 0.ToString(), 0.ToString());
                 SetEndGameContainer(true);
                 xpRewardContainer.SetActive(true);
                 SetDecorations(true);
@@ -358,7 +358,7 @@ namespace TerraScape.Objectives
         private void StartMergedBuildingsCounter()
         {
             int targetPoints = GetMergedBuildingsExperience(out RewardXP reward, out int count);
-            string locaID = Helper.ToLocaId(GameStatType.Buildings);
+            string locaID = Helper.ToLocaId(GameStatType.BuildingsBuiltTotal);
             UpdateMergedBuildingsExp(locaID, 0.ToString(), count.ToString());
 
             StartCoroutine(CounterRoutine(0, targetPoints, pointsAnimationTime, null,
@@ -644,7 +644,7 @@ namespace TerraScape.Objectives
         private void OnUpdateMedalCount(float value)
         {
             var mode = GameData.loadedData.GetCurrentGameMode();
-            MapRanking currentMapRanking = MapRanking.NeedMoreDecorations;
+            MapRanking currentMapRanking = MapRanking.None;
 
             if (mode == GameMode.Challenge)
             {
@@ -734,7 +734,7 @@ namespace TerraScape.Objectives
             }
 
             float currentTime = 0;
-            MapRanking lastMapRanking = MapRanking.NeedMoreDecorations;
+            MapRanking lastMapRanking = MapRanking.None;
 
             if (targetExperienceMedal > 0)
             {
@@ -750,7 +750,7 @@ namespace TerraScape.Objectives
                     currentExperience = Mathf.Lerp(0, targetExperienceMedal, (currentTime / pointsAnimationTime));
 
                     SetPoints((int)currentScore);
-                    MapRanking currentMapRanking = MapRanking.NeedMoreDecorations;
+                    MapRanking currentMapRanking = MapRanking.None;
 
                     if (mode == GameMode.Challenge)
                     {
@@ -838,7 +838,7 @@ namespace TerraScape.Objectives
 
             int targetPoints = GetMergedBuildingsExperience(out RewardXP reward, out int count);
             float currentCount = 0;
-            string locaID = Helper.ToLocaId(GameStatType.Buildings);
+            string locaID = Helper.ToLocaId(GameStatType.BuildingsBuiltTotal);
 
             float currentTime = 0;
             UpdateMergedBuildingsExp(locaID, 0.ToString(), count.ToString());
@@ -861,8 +861,8 @@ namespace TerraScape.Objectives
 
         private int GetMergedBuildingsExperience(out RewardXP reward, out int count)
         {
-            count = Game.currentGame.localPlayer.GetGameStats().GetStatByType(GameStatType.Buildings);
-            reward = Configurations._configs.rewardXPs.GetRewardByType(GameStatType.Buildings);
+            count = Game.currentGame.localPlayer.GetGameStats().GetStatByType(GameStatType.BuildingsBuiltTotal);
+            reward = Configurations._configs.rewardXPs.GetRewardByType(GameStatType.BuildingsBuiltTotal);
 
             return count * (reward.xp);
         }

@@ -275,7 +275,7 @@ namespace TerraScape.Map.Editor
 
             for (int i = 0; i < allBiomes.Count; i++)
             {
-                if(allBiomes[i].BiomeType != HexCellBiome.Default && allBiomes[i].BiomeType != HexCellBiome.OutOfBounds && allBiomes[i].BiomeType != HexCellBiome.Ocean && allBiomes[i].BiomeType != HexCellBiome.Lake)
+                if(allBiomes[i].BiomeType != HexCellBiome.None && allBiomes[i].BiomeType != HexCellBiome.OutOfBounds && allBiomes[i].BiomeType != HexCellBiome.Ocean && allBiomes[i].BiomeType != HexCellBiome.LAKE)
                 {
                     CreateToggleButton(toggleButtonPrefab, biomePanelContent, biomeToggleContainer).SetBiome(allBiomes[i], OnBiomeToggleChanged);
                 }
@@ -317,7 +317,7 @@ namespace TerraScape.Map.Editor
             if (isSelcted)
                 currentSelectedBiome = biome;
             else
-                currentSelectedBiome = HexCellBiome.Default;
+                currentSelectedBiome = HexCellBiome.None;
         }
 
         public void OnFeatureToggleChanged(HexCellFeature feature, bool isSelcted)
@@ -325,14 +325,14 @@ namespace TerraScape.Map.Editor
             if (isSelcted)
                 currentSelectedFeature = feature;
             else
-                currentSelectedFeature = HexCellFeature.Default;
+                currentSelectedFeature = HexCellFeature.None;
         }
 
         // quick fix since lake does not have biome type setting
         public void OnWaterTypeChanged(bool lake)
         {
             if (lake)
-                currentSelectedBiome = HexCellBiome.Lake;
+                currentSelectedBiome = HexCellBiome.LAKE;
             else
                 currentSelectedBiome = HexCellBiome.Ocean;
         }

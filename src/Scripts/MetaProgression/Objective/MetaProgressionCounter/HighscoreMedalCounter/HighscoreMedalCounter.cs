@@ -10,7 +10,7 @@ namespace TerraScape.Objectives
     public class HighscoreMedalCounter : ObjectiveCounter
     {
         [SerializeField]
-        private MapRanking mapRanking = MapRanking.IronMedal;
+        private MapRanking mapRanking = MapRanking.Bronze;
 
         [SerializeField]
         private TerraCounterParamter optionalTerraCounterParameter = null;

@@ -106,7 +106,7 @@ namespace TerraScape.Objectives
                 return LastValue;
             }
 
-            if (mapRanking == MapRanking.BronzeMedal)
+            if (mapRanking == MapRanking.Bronze)
             {
                 return Game.currentGame.localPlayer.GetGameStats().highestMedalValue;
             }

@@ -37,7 +37,7 @@ namespace TerraScape.Objectives
 		{
 			var locaTags = base.GetLocaTags();
 
-			if(tierType != TierType.Undefined)
+			if(tierType != TierType.None)
 			{
 				string tierLoca = Configurations._configs.tiers.GetTierByType(tierType).TierLoca;
 				locaTags.Add(LocaTags.CreateLocaTagStyle(tierLoca, LocaTagType.Tier));

@@ -86,9 +86,9 @@ namespace TerraScape.Objectives
             int count = 0;
             for (int i = 0; i < playerAction.prevCellDatas.Count; i++)
             {
-                if (prevType == HexCellFeature.Empty)
+                if (prevType == HexCellFeature.None)
                 {
-                    if(playerAction.prevCellDatas[i].currentFeatureType != HexCellFeature.Empty)
+                    if(playerAction.prevCellDatas[i].currentFeatureType != HexCellFeature.None)
                     {
                         count++;
                     }
@@ -128,7 +128,7 @@ namespace TerraScape.Objectives
         {
             var locaTags = base.GetLocaTags();
 
-            if(featureCounterParameter.GetHexCellFeature != HexCellFeature.Empty)
+            if(featureCounterParameter.GetHexCellFeature != HexCellFeature.None)
             {
                 locaTags.Add(LocaTags.CreateLocaTagStyle(featureCounterParameter.GetHexCellFeature.ToLocaId(), LocaTagType.BuildingSprite));
             }

@@ -14,6 +14,7 @@ using Terrascape.Steamworks;
 
 namespace TerraScape.UI
 {
+	using Map = TerraScape.Configs.Map;
 	/// <summary>
     /// Controlls UI display behaviours on main menu for multiplayer
     /// </summary>

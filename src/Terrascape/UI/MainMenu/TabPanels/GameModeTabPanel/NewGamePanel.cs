@@ -15,6 +15,7 @@ using UnityEngine.UI;
 
 namespace TerraScape.UI
 {
+    using Map = TerraScape.Configs.Map;
     public class NewGamePanel : TabPanel
     {
         [SerializeField] private MapPresetPanel presetPanel;

@@ -1,8 +1,6 @@
-using MPUIKIT;
 using TerraScape.GameEvents;
 using TerraScape.Loca;
 using TerraScape.Networking.Internal;
-using Towel;
 using UnityEngine;
 
 namespace TerraScape.Objectives

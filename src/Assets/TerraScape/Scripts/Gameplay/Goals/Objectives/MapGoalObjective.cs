@@ -1,5 +1,4 @@
 using System;
-using MPUIKIT;
 using TerraScape.Audio;
 using TerraScape.GameEvents;
 using TerraScape.Gameplay;

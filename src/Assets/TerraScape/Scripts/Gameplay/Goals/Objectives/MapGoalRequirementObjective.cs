@@ -1,4 +1,3 @@
-using MPUIKIT;
 using TerraScape.Audio;
 using TerraScape.Configs;
 using TerraScape.GameEvents;

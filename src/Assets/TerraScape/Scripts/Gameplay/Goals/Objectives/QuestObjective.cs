@@ -1,7 +1,6 @@
 using System.Collections.Generic;
-using MPUIKIT;
 using TerraScape.Configs;
-using TerraScape.Configs.Objectives;
+using static TerraScape.Configs.Objectives;
 using TerraScape.GameEvents;
 using TerraScape.Networking.Internal;
 using TerraScape.UI;

@@ -1,7 +1,6 @@
 using TerraScape.Audio;
 using TerraScape.GameEvents;
-using TerraScape.Configs.Objectives;
-using MPUIKIT;
+using static TerraScape.Configs.Objectives;
 using TerraScape.Networking.Internal;
 
 namespace TerraScape.Objectives

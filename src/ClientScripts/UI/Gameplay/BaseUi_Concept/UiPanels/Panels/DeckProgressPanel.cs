@@ -25,7 +25,7 @@ namespace TerraScape.UI
         {
             if (GameData.loadedData.GetCurrentGameMode() == GameMode.Tutorial || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
             {
-                if (deckType != DeckType.NoDeck)
+                if (deckType != DeckType.None)
                 {
                     Deck deck = Configurations._configs.decks.GetDeckByType(deckType);
                     int firstUnlock = deck.GetFirstDeckUnlockLevel(GameData.loadedData.gameSpeedPointsMultiplier);
@@ -43,7 +43,7 @@ namespace TerraScape.UI
         {
             if (GameData.loadedData.GetCurrentGameMode() == GameMode.Tutorial || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
             {
-                if (deckLevel.deckType != DeckType.NoDeck)
+                if (deckLevel.deckType != DeckType.None)
                 {
                     Deck deck = Configurations._configs.decks.GetDeckByType(deckLevel.deckType);
                     int level = deckLevel.level;

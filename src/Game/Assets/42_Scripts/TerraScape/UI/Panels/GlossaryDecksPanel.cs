@@ -212,7 +212,7 @@ namespace TerraScape.UI
             if (deck == null)
                 return;
 
-            lastDeckType = deck.deckType;
+            lastDeckType = deck.DeckType;
 
             SetHeaderIcon(deck.Image, alwaysShowDecks || deck.IsUnlocked());
             SetText(deck, alwaysShowDecks || deck.IsUnlocked());

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using TerraScape.Configs.PlayerConfig;
+using static TerraScape.Configs.PlayerConfig;
 using TerraScape.Gameplay;
 using TerraScape.Loca;
 

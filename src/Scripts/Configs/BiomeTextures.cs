@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+
+namespace TerraScape.Configs
+{
+    [Serializable]
+    public class BiomeTextures
+    {
+        public Texture baseMap;
+    }
+}

@@ -1,0 +1,10 @@
+namespace TerraScape.Configs
+{
+    public enum BuildingValue
+    {
+        Bronze,
+        Silver,
+        Gold,
+        Diamond
+    }
+}

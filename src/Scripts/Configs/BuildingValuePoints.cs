@@ -1,0 +1,11 @@
+using System;
+
+namespace TerraScape.Configs
+{
+    [Serializable]
+    public struct BuildingValuePoints
+    {
+        public BuildingValue buildingValue;
+        public int points;
+    }
+}

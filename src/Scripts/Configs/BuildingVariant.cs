@@ -1,0 +1,9 @@
+namespace TerraScape.Configs
+{
+    public enum BuildingVariant
+    {
+        Base,
+        KeepLevel2,
+        KeepLevel3
+    }
+}

@@ -1,0 +1,11 @@
+namespace TerraScape.Configs
+{
+    public enum DeckType
+    {
+        None,
+        Keep,
+        Forest,
+        SmallDecks,
+        Medieval
+    }
+}

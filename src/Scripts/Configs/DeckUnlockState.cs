@@ -1,0 +1,12 @@
+namespace TerraScape.Configs
+{
+    public enum DeckUnlockState
+    {
+        NotAvailable,
+        Locked,
+        TemporarilyLocked,
+        Unlockable,
+        Unlocked,
+        SelectedAndConfirmed
+    }
+}

@@ -1,0 +1,10 @@
+namespace TerraScape.Configs
+{
+    public enum ExtraCardCategory
+    {
+        None,
+        Special,
+        Building,
+        Legendary
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace TerraScape.Configs
+{
+    [Serializable]
+    public struct FeatureSpawnChance
+    {
+        public HexCellFeature featureType;
+        public float chance;
+    }
+}

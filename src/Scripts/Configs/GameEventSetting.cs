@@ -1,0 +1,32 @@
+using System;
+using UnityEngine;
+
+namespace TerraScape.Configs
+{
+    [Serializable]
+    public class GameEventSetting
+    {
+        public string ID;
+        public string Name;
+        public GameObject Prefab;
+
+        public GameObject GetPrefab => Prefab;
+        public string GetName => string.IsNullOrEmpty(Name) ? ID : Name;
+
+        public bool CanCreate()
+        {
+            if (Prefab == null)
+            {
+                return false;
+            }
+            foreach (ICanCreateGameEvent condition in Prefab.GetComponents<ICanCreateGameEvent>())
+            {
+                if (!condition.CanCreate())
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+    }
+}

@@ -1,0 +1,29 @@
+namespace TerraScape.Configs
+{
+    public enum GameStatType
+    {
+        PlayTime,
+        KeepLevl,
+        BuildingsBuiltTotal,
+        MostPointsBuilding,
+        DeckDrawnTotal,
+        MostDrawnDeck,
+        MostPointsDeck,
+        MergedBuildingsTotal,
+        BuildingRating,
+        BuildingQualityBronzeCount,
+        BuildingQualitySilverCount,
+        BuildingQualityGoldCount,
+        BuildingQualityDiamondCount,
+        Coverage,
+        BuildingAverageRating,
+        MostPointsBuildingType,
+        DecksInDeckManager,
+        MostBuiltBuilding,
+        mostPointsBuildingMoodType,
+        pointsNeutral,
+        TOTAL_ANECDOTES,
+        TOTAL_DESTRUCTIONS,
+        TOTAL_EXPLOSIONS
+    }
+}

@@ -1,0 +1,12 @@
+namespace TerraScape.Configs
+{
+    public enum GlobalStatType
+    {
+        ChallengeCount,
+        TerraCount,
+        UpgradedKeep,
+        PlayedSpecialCard,
+        TotalGoldScapeModeRanking,
+        TotalGoldChallengeMapRanking
+    }
+}

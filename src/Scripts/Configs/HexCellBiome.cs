@@ -1,0 +1,40 @@
+namespace TerraScape.Configs
+{
+    public enum HexCellBiome
+    {
+        None,
+        GRASSLAND,
+        Forest,
+        Desert,
+        SemiDesert,
+        Beach,
+        Ocean,
+        DeepWater,
+        ShallowWater,
+        LAKE,
+        SEA,
+        River,
+        Water,
+        Land,
+        Snow,
+        Tundra,
+        Plain,
+        Dirt,
+        Jungle,
+        Marsh,
+        Plantation,
+        Hills,
+        ROCKY,
+        THICKET,
+        SWAMP,
+        HIGHLANDS,
+        BEACHFRONT,
+        GrasslandsA,
+        SandA,
+        Mixed,
+        CUSTOM,
+        GHOST,
+        Silent,
+        OutOfBounds
+    }
+}

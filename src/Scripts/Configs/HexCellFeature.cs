@@ -1,0 +1,30 @@
+namespace TerraScape.Configs
+{
+    public enum HexCellFeature
+    {
+        None,
+        Forest,
+        Oasis,
+        Crop,
+        Marsh,
+        Snow,
+        Ice,
+        TreasureChest,
+        StaticItems1,
+        StaticItems2,
+        StaticItems3,
+        Ruin,
+        Barrier,
+        Other,
+        River,
+        Rocks,
+        placedRock,
+        HighRocks,
+        Mountain,
+        MountainRange_Middle,
+        Icicle,
+        Castle,
+        CastleDestroyed,
+        Unbuildable
+    }
+}

@@ -1,0 +1,12 @@
+namespace TerraScape.Configs
+{
+    public enum HexDirection
+    {
+        NE,
+        E,
+        SE,
+        SW,
+        W,
+        NW
+    }
+}

@@ -1,0 +1,10 @@
+namespace TerraScape.Configs
+{
+    public enum LandscapeType
+    {
+        FLAT,
+        Temperate,
+        Forest,
+        Countryside
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace TerraScape.Configs
+{
+    [Serializable]
+    public struct MapChunkSize
+    {
+        public MapSize mapSize;
+        public int chunkCount;
+    }
+}

@@ -1,0 +1,12 @@
+namespace TerraScape.Configs
+{
+    public enum MapMarkerColorType
+    {
+        Board,
+        Yellow,
+        Red,
+        Blue,
+        Purple,
+        Green
+    }
+}

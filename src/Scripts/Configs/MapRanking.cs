@@ -1,0 +1,11 @@
+namespace TerraScape.Configs
+{
+    public enum MapRanking
+    {
+        None,
+        Bronze,
+        Silver,
+        Gold,
+        Diamond
+    }
+}

@@ -1,0 +1,11 @@
+namespace TerraScape.Configs
+{
+    public enum MapShape
+    {
+        Squircle,
+        Square,
+        Rectangle,
+        FullLand,
+        ACTION
+    }
+}

@@ -1,0 +1,9 @@
+namespace TerraScape.Configs
+{
+    public enum MapSize
+    {
+        Small,
+        MEDIUM,
+        BIG
+    }
+}

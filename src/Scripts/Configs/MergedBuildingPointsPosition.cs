@@ -1,0 +1,9 @@
+namespace TerraScape.Configs
+{
+    public enum MergedBuildingPointsPosition
+    {
+        Center,
+        CenteredOuterCells,
+        AveragedRangeCells
+    }
+}

@@ -1,0 +1,10 @@
+namespace TerraScape.Configs
+{
+    public enum MergedBuildingType
+    {
+        None,
+        Village,
+        Sawmill,
+        Fortress
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace TerraScape.Configs
+{
+    [Serializable]
+    public class ObjectiveUnlockID
+    {
+        public string ID;
+    }
+}

@@ -1,0 +1,11 @@
+namespace TerraScape.Configs
+{
+    public enum PointsQuality
+    {
+        Neutral,
+        Bronze,
+        Silver,
+        Gold,
+        Diamond
+    }
+}

@@ -1,0 +1,31 @@
+namespace TerraScape.Configs
+{
+    public enum RangeRewardType
+    {
+        None,
+        Full,
+        Forest,
+        Empty,
+        EmptyNotSameFeature,
+        FullNotSameFeature,
+        EmptyWithBlocker,
+        FullWithBlocker,
+        ChangeFeature,
+        ChangeBiome,
+        GenerateFeature,
+        GenerateBiome,
+        ClusterFeatures,
+        LegendaryFeature,
+        CrumblingBoulder,
+        BIOME,
+        FEATURE_AND_BIOME,
+        BIOME_CROSSING,
+        BIOME_CROSSING_AND_RANDOM,
+        RANDOM_BIOME_WITH_RANDOM_FEATURE,
+        OnMapFeatureWholeMap,
+        OnCornerNode,
+        WholeMap_Additional,
+        MapNode_Additional,
+        WholeMap_OnIntervalXi
+    }
+}

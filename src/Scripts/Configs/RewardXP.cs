@@ -1,0 +1,11 @@
+using System;
+
+namespace TerraScape.Configs
+{
+    [Serializable]
+    public class RewardXP
+    {
+        public GameStatType gameStatType;
+        public int xp;
+    }
+}

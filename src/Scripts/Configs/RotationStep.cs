@@ -1,0 +1,9 @@
+namespace TerraScape.Configs
+{
+    public enum RotationStep
+    {
+        HALF,
+        THIRD,
+        QUARTER
+    }
+}

@@ -1,0 +1,8 @@
+namespace TerraScape.Configs
+{
+    public enum SeasonalEventType
+    {
+        None,
+        Christmas
+    }
+}

@@ -1,0 +1,11 @@
+namespace TerraScape.Configs
+{
+    public enum TierType
+    {
+        None,
+        One,
+        Gold,
+        GoldFlask,
+        OuterLimit
+    }
+}

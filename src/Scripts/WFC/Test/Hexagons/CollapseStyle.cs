@@ -1,0 +1,7 @@
+namespace TerraScape.WFC.Test.Hexagons
+{
+    public enum CollapseStyle
+    {
+        ByNeighborCount
+    }
+}

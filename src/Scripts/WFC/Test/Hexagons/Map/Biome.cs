@@ -1,0 +1,13 @@
+namespace TerraScape.WFC.Test.Hexagons.Map
+{
+    public enum Biome
+    {
+        Water,
+        Sand,
+        Grasslands,
+        Forest,
+        SnowForest,
+        Hills,
+        Dried
+    }
+}

@@ -1,0 +1,50 @@
+// Stand-in for Steamworks.NET's SteamUser, SteamApps and SteamUtils (Steamworks.NET): the local user, the game's language and the device.
+using System;
+using System.Globalization;
+
+namespace Steamworks
+{
+    public static class SteamUser
+    {
+        public static CSteamID GetSteamID()
+        {
+            return SteamStore.LocalUser;
+        }
+    }
+
+    public static class SteamApps
+    {
+        public static string GetCurrentGameLanguage()
+        {
+            CultureInfo culture = CultureInfo.CurrentUICulture;
+            switch (culture.TwoLetterISOLanguageName)
+            {
+                case "de": return "german";
+                case "fr": return "french";
+                case "it": return "italian";
+                case "es": return "spanish";
+                case "pt": return culture.Name == "pt-BR" ? "brazilian" : "portuguese";
+                case "nl": return "dutch";
+                case "pl": return "polish";
+                case "ru": return "russian";
+                case "ja": return "japanese";
+                case "ko": return "koreana";
+                case "zh": return culture.Name.Contains("Hant") || culture.Name == "zh-TW" ? "tchinese" : "schinese";
+                default: return "english";
+            }
+        }
+    }
+
+    public static class SteamUtils
+    {
+        public static bool IsSteamRunningOnSteamDeck()
+        {
+            return Environment.GetEnvironmentVariable("SteamDeck") == "1";
+        }
+
+        public static bool ShowFloatingGamepadTextInput(EFloatingGamepadTextInputMode eKeyboardMode, int nTextFieldXPosition, int nTextFieldYPosition, int nTextFieldWidth, int nTextFieldHeight)
+        {
+            return false;
+        }
+    }
+}

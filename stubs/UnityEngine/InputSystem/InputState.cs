@@ -1,0 +1,11 @@
+// Stand-in for the Input System's InputState (Unity Input System): writes a control's state as a device event would.
+namespace UnityEngine.InputSystem.LowLevel
+{
+    public static class InputState
+    {
+        public static void Change<TValue>(InputControl<TValue> control, TValue value) where TValue : struct
+        {
+            InputSystem.ChangeControl(control, value);
+        }
+    }
+}
