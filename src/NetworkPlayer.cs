@@ -561,7 +561,7 @@ namespace TerraScape.Networking
         protected void UserCode_RpcLoadScene__Scene(SceneLoader.Scene scene)
         {
             Scene activeScene = SceneManager.GetActiveScene();
-            if (scene == SceneLoader.Scene.GameScene && !activeScene.name.Equals(SceneLoader.GetSceneName(SceneLoader.Scene.GameScene)))
+            if (scene == SceneLoader.Scene.Game && !activeScene.name.Equals(SceneLoader.GetSceneName(SceneLoader.Scene.Game)))
             {
                 Action action = delegate
                 {

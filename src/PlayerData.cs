@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using Mirror;
 using Steamworks;
 using TerraScape.Configs;
-using TerraScape.Gameplay.Visitors;
-using TerraScape.Input;
 using TerraScape.Networking;
 using TerraScape.Objectives;
-using TerraScape.Playfield;
 using TerraScape.TickSystem;
 using UnityEngine;
 using static TerraScape.Networking.NetworkPlayer;
@@ -135,7 +132,7 @@ namespace TerraScape.Gameplay
             isCheating = player.isCheating;
         }
 
-        public PlayerData(string playerId, ulong steamId, string steamName, int currentPoints, int previousDeckThreshhold, int currentDeckThreshhold, int currentLevel, int currentKeepLevel, int previousKeepLevel, List<BuildingStack> currentSelectableBuildings, List<CardStack> currentSelectableExtraCards, List<DeckType> currentSelectableDecks, List<CardStack> currentSelectableExtraCardStacks, GameOverState gameOverState, bool hasDeckChoice, List<DeckType> unlockedDecks, List<DeckLevel> deckLevels, List<BuildingType> newlyUnlockedBuildings, List<DeckType> newlyUnlockedDecks, List<BuildingType> allUnlockedBuildings, List<BuildingType> allPlacedBuildings, List<MergedBuildingType> additionalUnlockedMergedBuildings, GameStats gameStats, List<NotificationEntryData> notificationEntryDatas, List<Deterministics> deckDeterministics, List<Deterministics> buildingDeterministics, List<Deterministics> deckBudgetDeterministics, List<Deterministics> extraCategoryDeterministics, List<Deterministics> extraDeterministics, List<ObjectiveData> objectives, TurnData turnData, PlayerGameData playerGameData, string pteranodon, bool isCheating)
+        public PlayerData(string playerId, ulong steamId, string steamName, int currentPoints, int previousDeckThreshhold, int currentDeckThreshhold, int currentLevel, int currentKeepLevel, int previousKeepLevel, List<BuildingStack> currentSelectableBuildings, List<CardStack> currentSelectableExtraCards, List<DeckType> currentSelectableDecks, List<CardStack> currentSelectableExtraCardStacks, GameOverState gameOverState, bool hasDeckChoice, List<DeckType> unlockedDecks, List<DeckLevel> deckLevels, List<BuildingType> newlyUnlockedBuildings, List<DeckType> newlyUnlockedDecks, List<BuildingType> allUnlockedBuildings, List<BuildingType> allPlacedBuildings, List<MergedBuildingType> additionalUnlockedMergedBuildings, GameStats gameStats, List<NotificationEntryData> notificationEntryDatas, List<Deterministics> deckDeterministics, List<Deterministics> deckBudgetDeterministics, List<Deterministics> buildingDeterministics, List<Deterministics> extraCategoryDeterministics, List<Deterministics> extraDeterministics, List<ObjectiveData> objectives, TurnData turnData, PlayerGameData playerGameData, string pteranodon, bool isCheating)
         {
             this.playerId = playerId;
             this.steamId = steamId;

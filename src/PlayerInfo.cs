@@ -1,5 +1,4 @@
 using System;
-using TerraScape.MainMenu;
 using TerraScape.PlayerProfile;
 using Terrascape.Steamworks;
 using Steamworks;

@@ -354,7 +354,7 @@ namespace TerraScape.Gameplay
 
                     UnityEngine.Debug.Log("START NEW GAME");
                     GameData.loadedData = new GameData(mapSize, mapShape, landscapeType, offset, normOffset, gameModeToUse);
-                    LoadSceneStatic(SceneLoader.Scene.InGame);
+                    LoadSceneStatic(SceneLoader.Scene.Game);
                 });
             };
             if (overlayPanel != null)
@@ -397,10 +397,10 @@ namespace TerraScape.Gameplay
                             mapData.modifiedCellDatas.Clear();
                             UnityEngine.Debug.Log("RETRY GAME: " + mapData.seed);
                             GameData.loadedData = new GameData(mapData,
-                                GameData.loadedData.GetCurrentGameMode(),isValid: true);
+                                GameData.loadedData.GetCurrentGameMode());
                         }                       
                     }
-                    LoadSceneStatic(SceneLoader.Scene.InGame);
+                    LoadSceneStatic(SceneLoader.Scene.Game);
                 });
             };
             if(overlayPanel != null)
@@ -431,7 +431,7 @@ namespace TerraScape.Gameplay
                             {
                                 UnityEngine.Debug.Log("NEXT CHALLENGE: " + nextChallenge.ChallengeData.challengeId);
                                 GameData.loadedData = new GameData(nextChallenge);
-                                LoadSceneStatic(SceneLoader.Scene.InGame);
+                                LoadSceneStatic(SceneLoader.Scene.Game);
                                 return;
                             }
                             else

@@ -13,7 +13,7 @@ namespace TerraScape.UI
         public void SetText()
         {
             //only display text when game mode is scenario
-            if (GameData.loadedData.gameMode != GameMode.scenario)
+            if (GameData.loadedData.gameMode != GameMode.Free)
                 return;
 
             if (Game.currentGame == null || Game.currentGame.currentMapInfo == null)

@@ -1,6 +1,5 @@
 using TerraScape.Configs;
 using TerraScape.Loca;
-using TerraScape.Modifiers.Modifications;
 using UnityEngine;
 using UnityEngine.UI;
 

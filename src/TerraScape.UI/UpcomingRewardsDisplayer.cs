@@ -1,7 +1,7 @@
 using TerraScape.Audio;
 using TerraScape.Configs;
 using TerraScape.Gameplay;
-using TerraScape.Gameplay.MetaProgression;
+using static TerraScape.Gameplay.MetaProgression;
 using TerraScape.Objectives;
 using UnityEngine;
 using TerraScape.PlayerProfile;

@@ -118,7 +118,7 @@ namespace TerraScape.UI
                         AppendToConsoleOutput(commandPreview);
                     }
 
-                    if (yesNoOutput.input != YesNo.input)
+                    if (yesNoOutput.input != YesNoInput.invalid)
                     {
                         processYNInput = false;
                         currentCallbackYes = null;

@@ -8,7 +8,6 @@ using TMPro;
 using TerraScape.Animations;
 using TerraScape.Audio;
 using TerraScape.Configs;
-using TerraScape.Input;
 using TerraScape.Map;
 using TerraScape.Settings;
 using TerraScape.Utilities;

@@ -63,11 +63,6 @@ namespace Mirror
             syncVarDirtyBits |= dirtyBit;
         }
 
-        public void ClearAllDirtyBits()
-        {
-            syncVarDirtyBits = 0;
-        }
-
         public void GeneratedSyncVarSetter<T>(T value, ref T field, ulong dirtyBit, Action<T, T> OnChanged)
         {
             if (EqualityComparer<T>.Default.Equals(value, field))

@@ -38,11 +38,6 @@ namespace Mirror
             get { return connection is LocalConnectionToServer; }
         }
 
-        public static bool isConnecting
-        {
-            get { return connectState == ConnectState.Connecting; }
-        }
-
         public static bool isConnected
         {
             get { return connectState == ConnectState.Connected; }
@@ -126,11 +121,6 @@ namespace Mirror
         public static void ReplaceHandler<T>(Action<T> handler, bool requireAuthentication = true) where T : struct, NetworkMessage
         {
             handlers[NetworkMessageId<T>.Id] = NetworkMessages.WrapHandler<T, NetworkConnection>((conn, msg, channelId) => handler(msg), requireAuthentication);
-        }
-
-        public static bool UnregisterHandler<T>() where T : struct, NetworkMessage
-        {
-            return handlers.Remove(NetworkMessageId<T>.Id);
         }
 
         public static void Send<T>(T message, int channelId = 0) where T : struct, NetworkMessage

@@ -8,7 +8,6 @@ namespace Mirror
     {
         public readonly int connectionId;
         public bool isAuthenticated;
-        public object authenticationData;
         public bool isReady;
         public readonly HashSet<NetworkIdentity> owned = new HashSet<NetworkIdentity>();
 

@@ -36,12 +36,6 @@ namespace Mirror
             get { return buffer.Count; }
         }
 
-        public void SetBuffer(ArraySegment<byte> segment)
-        {
-            buffer = segment;
-            Position = 0;
-        }
-
         public ArraySegment<byte> ReadBytesSegment(int count)
         {
             if (count < 0 || Remaining < count)

@@ -77,11 +77,6 @@ namespace Mirror
             handlers[NetworkMessageId<T>.Id] = NetworkMessages.WrapHandler(handler, true);
         }
 
-        public static bool UnregisterHandler<T>() where T : struct, NetworkMessage
-        {
-            return handlers.Remove(NetworkMessageId<T>.Id);
-        }
-
         internal static void SetLocalConnection(LocalConnectionToClient conn)
         {
             if (localConnection != null)

@@ -96,11 +96,6 @@ namespace Mirror
     {
         private static readonly Stack<NetworkWriterPooled> pool = new Stack<NetworkWriterPooled>();
 
-        public static int Count
-        {
-            get { return pool.Count; }
-        }
-
         public static NetworkWriterPooled Get()
         {
             NetworkWriterPooled writer = pool.Count > 0 ? pool.Pop() : new NetworkWriterPooled();

@@ -16,7 +16,7 @@ namespace Mirror
 
     public static class RemoteProcedureCalls
     {
-        public const string InvokeRpcPrefix = "InvokeUserCode_";
+        private const string InvokeRpcPrefix = "InvokeUserCode_";
 
         private class Invoker
         {

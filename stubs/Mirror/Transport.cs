@@ -15,18 +15,6 @@ namespace Mirror
         public Action<int, ArraySegment<byte>, int> OnServerDataReceived;
         public Action<int> OnServerDisconnected;
 
-        private bool serverActive;
-
-        public virtual bool Available()
-        {
-            return true;
-        }
-
-        public virtual bool ClientConnected()
-        {
-            return false;
-        }
-
         public virtual void ClientConnect(string address)
         {
         }
@@ -44,14 +32,8 @@ namespace Mirror
         {
         }
 
-        public virtual bool ServerActive()
-        {
-            return serverActive;
-        }
-
         public virtual void ServerStart()
         {
-            serverActive = true;
         }
 
         public virtual void ServerSend(int connectionId, ArraySegment<byte> segment, int channelId = 0)
@@ -69,12 +51,6 @@ namespace Mirror
 
         public virtual void ServerStop()
         {
-            serverActive = false;
-        }
-
-        public virtual void Shutdown()
-        {
-            ServerStop();
         }
     }
 }

@@ -14,8 +14,6 @@ using TerraScape.Audio;
 using TerraScape.TickSystem;
 using TerraScape.WFC;
 using TerraScape.Settings;
-using TerraScape.Statistics;
-using TerraScape.WorldObjects;
 
 namespace TerraScape.Gameplay
 {
@@ -23,7 +21,7 @@ namespace TerraScape.Gameplay
     {
         void AllowNewDeckSelection(bool allow, int points)
         {
-            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Kingdom || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
+            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
             {
                 if (allow)
                 {
@@ -254,7 +252,7 @@ namespace TerraScape.Gameplay
                 Debug.LogWarning("[Client] function 'System.Void TerraScape.Gameplay.Game::CheckNewDeckChoice(System.Int32,System.Boolean)' called when client was not active");
                 return;
             }
-            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Kingdom || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
+            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
             {
                 List<BuiltBuilding> buildings = new List<BuiltBuilding>();
                 if (GameData.loadedData.GetCurrentGameMode() ==  GameMode.MultiplayerCoop) {
@@ -317,7 +315,7 @@ namespace TerraScape.Gameplay
         {
             if (localPlayer.CanChooseNewDeck())
             {
-                if (GameData.loadedData.IsCurrentGameModeMultiplayer() || (GameData.loadedData.GetCurrentGameMode() == GameMode.Kingdom && currentMapInfo.IsKingdomTerra))
+                if (GameData.loadedData.IsCurrentGameModeMultiplayer() || (GameData.loadedData.GetCurrentGameMode() == GameMode.Free && currentMapInfo.IsKingdomTerra))
                 {
                     OpenDeckTreePanel();
                 }
@@ -459,9 +457,9 @@ namespace TerraScape.Gameplay
 
         private void TriggerDeckUnlockNotification(DeckType newlyUnlockedDeck)
         {
-            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Kingdom || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
+            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
             {
-                if (localPlayer.GetGameOverState() == GameOverState.None || localPlayer.GetGameOverState() == GameOverState.SPWon || localPlayer.GetGameOverState() == GameOverState.MPWon)
+                if (localPlayer.GetGameOverState() == GameOverState.running || localPlayer.GetGameOverState() == GameOverState.SPWon || localPlayer.GetGameOverState() == GameOverState.MPWon)
                 {
                     if (newlyUnlockedDeck != DeckType.None)
                     {
@@ -544,9 +542,9 @@ namespace TerraScape.Gameplay
 
         private bool CanTriggerUnlockNotification()
         {
-            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Kingdom || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
+            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
             {
-                if (localPlayer.GetGameOverState() == GameOverState.None || localPlayer.GetGameOverState() == GameOverState.SPWon || localPlayer.GetGameOverState() == GameOverState.MPWon || localPlayer.GetGameOverState() == GameOverState.ScenarioJustWon)
+                if (localPlayer.GetGameOverState() == GameOverState.running || localPlayer.GetGameOverState() == GameOverState.SPWon || localPlayer.GetGameOverState() == GameOverState.MPWon || localPlayer.GetGameOverState() == GameOverState.ScenarioJustWon)
                 {
                     return true;
                 }

@@ -118,7 +118,7 @@ namespace TerraScape.UI
         private void SelectionManager_OnSelectionChanged(GameObject selection)
         {
             //check wether the last active panel is still a glossary panel (which should be this one) if not deselect
-            if (SelectionManager.Mode == SelectionMode.Mouse || UiManager.IsLastActivePanelOfType<GlossaryPanel>() == false)
+            if (SelectionManager.Mode == SelectionMode.None || UiManager.IsLastActivePanelOfType<GlossaryPanel>() == false)
             {
                 Deselect();
                 return;
@@ -302,7 +302,7 @@ namespace TerraScape.UI
                     return currentSubPanel.GetFirstSelection();
 
                 //otherwise use next selection
-                Selectable gameObject = lastSubPanelSelection.GetComponent<Selectable>();
+                UnityEngine.UI.Selectable gameObject = lastSubPanelSelection.GetComponent<UnityEngine.UI.Selectable>();
                 if (up)
                 {
                     if (gameObject.navigation.selectOnUp != null)
@@ -331,7 +331,7 @@ namespace TerraScape.UI
                     return mergedBuildingButton.gameObject;
                 }
 
-                Selectable selectable = SelectionManager.Selection.GetComponent<Selectable>();
+                UnityEngine.UI.Selectable selectable = SelectionManager.Selection.GetComponent<UnityEngine.UI.Selectable>();
 
                 if (selectable == null)
                 {
@@ -365,7 +365,7 @@ namespace TerraScape.UI
                     return currentSubPanel.GetFirstSelection();
 
                 //otherwise use next selection
-                Selectable gameObject = lastSubPanelSelection.GetComponent<Selectable>();
+                UnityEngine.UI.Selectable gameObject = lastSubPanelSelection.GetComponent<UnityEngine.UI.Selectable>();
                 if (up)
                 {
                     if (gameObject.navigation.selectOnUp != null)

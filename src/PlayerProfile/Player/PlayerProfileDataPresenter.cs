@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using TerraScape.Audio;
 using TerraScape.Configs;
 using TerraScape.Gameplay;
-using TerraScape.Gui;
 using TerraScape.Networking;
 using TerraScape.Objectives;
 using TMPro;

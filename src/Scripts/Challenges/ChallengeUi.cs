@@ -9,8 +9,6 @@ using TerraScape.Map;
 using TerraScape.Gameplay;
 using TerraScape.UI;
 using TerraScape.Saving;
-using TerraScape.Map.Content;
-using TerraScape.EventSystem;
 using TerraScape.Settings;
 
 namespace TerraScape.Challenges

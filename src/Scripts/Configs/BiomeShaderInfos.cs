@@ -6,7 +6,7 @@ namespace TerraScape.Configs
     [Serializable]
     public class BiomeShaderInfos
     {
-        public Texture baseMap;
+        public Texture2D baseMap;
         public float transitionAlpha;
         public float vertextColorAlpha;
     }

@@ -6,6 +6,6 @@ namespace TerraScape.Configs
     [Serializable]
     public class BiomeTextures
     {
-        public Texture baseMap;
+        public Texture2D baseMap;
     }
 }

@@ -67,14 +67,14 @@ namespace TerraScape.Configs
         public Sprite NoticeImage;
         public AudioClip AmbientClip;
         public float AmbientVolume = 1f;
-        public Texture DecalHighlightTexture;
+        public Texture2D DecalHighlightTexture;
         public Color DecalHighlightColor = Color.white;
         public List<WeightedPrefab> WeightedPrefabs = new List<WeightedPrefab>();
         public List<LegendaryBuilding> LegendaryBuildings = new List<LegendaryBuilding>();
-        public List<InfluenceEntry> buildingInfluences = new List<InfluenceEntry>();
-        public List<InfluenceEntry> mergedBuildingInfluences = new List<InfluenceEntry>();
-        public List<InfluenceEntry> featureInfluences = new List<InfluenceEntry>();
-        public List<InfluenceEntry> biomeInfluences = new List<InfluenceEntry>();
+        public List<BuildingInfluence> buildingInfluences = new List<BuildingInfluence>();
+        public List<MergedBuildingInfluence> mergedBuildingInfluences = new List<MergedBuildingInfluence>();
+        public List<FeatureInfluence> featureInfluences = new List<FeatureInfluence>();
+        public List<BiomeInfluence> biomeInfluences = new List<BiomeInfluence>();
 
         [NonSerialized] private InfluenceTables baseTables;
 
@@ -241,7 +241,7 @@ namespace TerraScape.Configs
         {
             if (baseTables == null)
             {
-                baseTables = new InfluenceTables(buildingInfluences, mergedBuildingInfluences, featureInfluences, biomeInfluences);
+                baseTables = new InfluenceTables(null, buildingInfluences, mergedBuildingInfluences, featureInfluences, biomeInfluences);
             }
             LegendaryBuilding legendaryBuilding = GetLegendaryBuildingByType(legendaryBuildingType);
             if (legendaryBuilding == null)

@@ -26,14 +26,9 @@ namespace TerraScape.Configs
 
         public List<CursorIcon> cursorIcons = new List<CursorIcon>();
 
-        [NonSerialized] private CursorType currentHardwareCursor;
-
-        public CursorType CurrentHardwareCursor => currentHardwareCursor;
-
         public void SetHardwareCursor(CursorType cursorType)
         {
             CursorIcon cursorIcon = cursorIcons.Find(x => x.type == cursorType);
-            currentHardwareCursor = cursorType;
             if (cursorIcon != null)
             {
                 Cursor.SetCursor(cursorIcon.texture, cursorIcon.hotspot, CursorMode.Auto);

@@ -1,4 +1,5 @@
 using System;
+using TerraScape.GameEvents;
 using UnityEngine;
 
 namespace TerraScape.Configs

@@ -13,41 +13,54 @@ namespace TerraScape.Configs
         public readonly Dictionary<int, bool> featureHighlight = new Dictionary<int, bool>();
         public readonly Dictionary<int, bool> biomeHighlight = new Dictionary<int, bool>();
 
-        public InfluenceTables(List<InfluenceEntry> buildings, List<InfluenceEntry> mergedBuildings, List<InfluenceEntry> features, List<InfluenceEntry> biomes)
+        public InfluenceTables(InfluenceTables baseTables, List<BuildingInfluence> buildings, List<MergedBuildingInfluence> mergedBuildings,
+            List<FeatureInfluence> features, List<BiomeInfluence> biomes)
         {
-            Add(buildings, building, buildingHighlight);
-            Add(mergedBuildings, mergedBuilding, mergedBuildingHighlight);
-            Add(features, feature, featureHighlight);
-            Add(biomes, biome, biomeHighlight);
+            if (baseTables != null)
+            {
+                Copy(baseTables.building, building);
+                Copy(baseTables.mergedBuilding, mergedBuilding);
+                Copy(baseTables.feature, feature);
+                Copy(baseTables.biome, biome);
+                Copy(baseTables.buildingHighlight, buildingHighlight);
+                Copy(baseTables.mergedBuildingHighlight, mergedBuildingHighlight);
+                Copy(baseTables.featureHighlight, featureHighlight);
+                Copy(baseTables.biomeHighlight, biomeHighlight);
+            }
+            if (buildings != null)
+            {
+                foreach (BuildingInfluence influence in buildings)
+                {
+                    Set(building, buildingHighlight, (int)influence.type, influence.points, influence.highlight);
+                }
+            }
+            if (mergedBuildings != null)
+            {
+                foreach (MergedBuildingInfluence influence in mergedBuildings)
+                {
+                    Set(mergedBuilding, mergedBuildingHighlight, (int)influence.type, influence.points, influence.highlight);
+                }
+            }
+            if (features != null)
+            {
+                foreach (FeatureInfluence influence in features)
+                {
+                    Set(feature, featureHighlight, (int)influence.type, influence.points, influence.highlight);
+                }
+            }
+            if (biomes != null)
+            {
+                foreach (BiomeInfluence influence in biomes)
+                {
+                    Set(biome, biomeHighlight, (int)influence.type, influence.points, influence.highlight);
+                }
+            }
         }
 
-        public InfluenceTables(InfluenceTables baseTables, List<InfluenceEntry> buildings, List<InfluenceEntry> mergedBuildings, List<InfluenceEntry> features, List<InfluenceEntry> biomes)
+        private static void Set(Dictionary<int, int> points, Dictionary<int, bool> highlights, int key, int value, bool highlight)
         {
-            Copy(baseTables.building, building);
-            Copy(baseTables.mergedBuilding, mergedBuilding);
-            Copy(baseTables.feature, feature);
-            Copy(baseTables.biome, biome);
-            Copy(baseTables.buildingHighlight, buildingHighlight);
-            Copy(baseTables.mergedBuildingHighlight, mergedBuildingHighlight);
-            Copy(baseTables.featureHighlight, featureHighlight);
-            Copy(baseTables.biomeHighlight, biomeHighlight);
-            Add(buildings, building, buildingHighlight);
-            Add(mergedBuildings, mergedBuilding, mergedBuildingHighlight);
-            Add(features, feature, featureHighlight);
-            Add(biomes, biome, biomeHighlight);
-        }
-
-        private static void Add(List<InfluenceEntry> entries, Dictionary<int, int> points, Dictionary<int, bool> highlights)
-        {
-            if (entries == null)
-            {
-                return;
-            }
-            for (int i = 0; i < entries.Count; i++)
-            {
-                points[entries[i].type] = entries[i].points;
-                highlights[entries[i].type] = entries[i].highlight;
-            }
+            points[key] = value;
+            highlights[key] = highlight;
         }
 
         private static void Copy<T>(Dictionary<int, T> source, Dictionary<int, T> target)

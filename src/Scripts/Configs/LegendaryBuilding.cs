@@ -13,10 +13,10 @@ namespace TerraScape.Configs
         public int RecyclePoints = -1;
         public RangeReward RangeReward;
         public Sprite CustomFrame;
-        public List<InfluenceEntry> buildingInfluenceTable = new List<InfluenceEntry>();
-        public List<InfluenceEntry> mergedBuildingInfluenceTable = new List<InfluenceEntry>();
-        public List<InfluenceEntry> featureInfluenceTable = new List<InfluenceEntry>();
-        public List<InfluenceEntry> biomeInfluenceTable = new List<InfluenceEntry>();
+        public List<BuildingInfluence> buildingInfluenceTable = new List<BuildingInfluence>();
+        public List<MergedBuildingInfluence> mergedBuildingInfluenceTable = new List<MergedBuildingInfluence>();
+        public List<FeatureInfluence> featureInfluenceTable = new List<FeatureInfluence>();
+        public List<BiomeInfluence> biomeInfluenceTable = new List<BiomeInfluence>();
 
         [NonSerialized] private InfluenceTables tables;
 

@@ -39,7 +39,11 @@ namespace TerraScape.Configs
             LoadingScreenConfig config = loadingScreenConfigs.Find(x => x.scene.Equals(scene) && x.gameModeName == gameModeName);
             if (config == null)
             {
-                config = loadingScreenConfigs.Find(x => x.scene.Equals(scene) && string.IsNullOrEmpty(x.gameModeName));
+                config = loadingScreenConfigs.Find(x => x.gameModeName == gameModeName);
+            }
+            if (config == null && loadingScreenConfigs.Count > 0)
+            {
+                config = loadingScreenConfigs[0];
             }
             return config ?? new LoadingScreenConfig();
         }

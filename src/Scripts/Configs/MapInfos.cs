@@ -7,7 +7,6 @@ namespace TerraScape.Configs
     public class MapInfos
     {
         public List<Map> maps = new List<Map>();
-        public List<Map> presets = new List<Map>();
         public List<MapChunkSize> chunkSizes = new List<MapChunkSize>();
 
         public Map GetMapBySizeAndShape(MapSize mapSize, MapShape mapShape)
@@ -17,7 +16,7 @@ namespace TerraScape.Configs
 
         public Map GetMapPreset(MapSize mapSize, MapShape mapShape, LandscapeType landscapeType)
         {
-            Map preset = presets.Find(x => x.MapSize == mapSize && x.MapShape == mapShape && x.LandscapeType == landscapeType);
+            Map preset = maps.Find(x => x.MapSize == mapSize && x.MapShape == mapShape && x.LandscapeType == landscapeType);
             return preset ?? GetMapBySizeAndShape(mapSize, mapShape);
         }
 
@@ -45,7 +44,7 @@ namespace TerraScape.Configs
 
         private Map[] GetOrderedPresets(Predicate<Map> match)
         {
-            List<Map> result = presets.FindAll(match);
+            List<Map> result = maps.FindAll(match);
             result.Sort((a, b) => a.Order.CompareTo(b.Order));
             return result.ToArray();
         }

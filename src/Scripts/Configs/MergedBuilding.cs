@@ -16,7 +16,7 @@ namespace TerraScape.Configs
         public AudioClip MergeClip;
         public AudioClip AmbientClip;
         public float AmbientVolume = 1f;
-        public Texture DecalHighlightTexture;
+        public Texture2D DecalHighlightTexture;
         public Color DecalHighlightColor = Color.white;
         public MergedBuildingFormation Formation = new MergedBuildingFormation();
         public int PointsReward;

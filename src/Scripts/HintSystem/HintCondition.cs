@@ -13,7 +13,7 @@ namespace TerraScape.HintSystem
 
         protected GameEvent gameEvent;
 
-        private TickType tickType = TickType.frame;
+        private TickType tickType = TickType.Update;
 
         public HintTrigger GetHintTrigger { get { return hintTrigger; } }
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using TerraScape.Configs;
+using TerraScape.Gameplay;
 
 namespace TerraScape.Meta
 {

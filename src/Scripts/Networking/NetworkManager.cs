@@ -452,7 +452,7 @@ namespace TerraScape.Networking
                             newPlayer.Initialize(players[i]);
 
                             Debug.LogFormat("NETWORK MANAGER: SetLoadedGameData: {0}", JsonUtility.ToJson(GameData.loadedData));
-                            newPlayer.RpcSetLoadedGameData(GameData.loadedData, isReconnect: true);
+                            newPlayer.RpcSetLoadedGameData(GameData.loadedData, isLoadedData: true);
 
                             OnPlayerStartedReconnect(players[i].playerId, players[i].steamId, players[i].steamName);
 

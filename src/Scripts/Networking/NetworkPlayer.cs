@@ -15,8 +15,7 @@ namespace TerraScape.Networking
 
         #region Place|Remove|Upgrade Building
 
-        [Command]
-        private void CmdOnPlayerBuiltBuilding(string playerId, BuiltBuilding builtBuilding)
+        private void UserCode_CmdOnPlayerBuiltBuilding__String__BuiltBuilding(string playerId, BuiltBuilding builtBuilding)
         {
             Debug.LogFormat("NETWORK PLAYER: CmdOnPlayerBuiltBuilding {0} at {1} [playerId = {2}]", builtBuilding.buildingType, builtBuilding.coordinates, playerId);
             foreach (NetworkPlayer networkPlayer in NetworkManager._networkManager.connectedPlayers)
@@ -29,8 +28,7 @@ namespace TerraScape.Networking
             GameNetworking.networking.AddLogForAllPlayers(playerId, builtBuilding);
         }
 
-        [Command]
-        private void CmdOnPlayerRemovedBuilding(string playerId, BuiltBuilding builtBuilding, bool byDemolition)
+        private void UserCode_CmdOnPlayerRemovedBuilding__String__BuiltBuilding__Boolean(string playerId, BuiltBuilding builtBuilding, bool byDemolition)
         {
             Debug.LogFormat(
                 "NETWORK PLAYER: CmdOnPlayerRemovedBuilding {0} at {1} by demolition: {2} [playerId = {3}]", builtBuilding.buildingType, builtBuilding.coordinates, byDemolition, playerId);
@@ -44,8 +42,7 @@ namespace TerraScape.Networking
             GameNetworking.networking.AddLogForAllPlayers(playerId, builtBuilding, byDemolition);
         }
 
-        [Command]
-        private void CmdOnPlayerUpgradedBuilding(string playerId, BuiltBuilding oldBuilding, BuiltBuilding newBuilding)
+        private void UserCode_CmdOnPlayerUpgradedBuilding__String__BuiltBuilding__BuiltBuilding(string playerId, BuiltBuilding oldBuilding, BuiltBuilding newBuilding)
         {
             Debug.LogFormat("NETWORK PLAYER: CmdOnPlayerReplacedBuilding {0} {1} -> {2} {3} at {4} " +
                             "[playerId = {5}]", oldBuilding.buildingType, oldBuilding.prefabIndex, newBuilding.buildingType, newBuilding.prefabIndex, newBuilding.coordinates, playerId);
@@ -59,8 +56,7 @@ namespace TerraScape.Networking
             GameNetworking.networking.AddLogForAllPlayers(playerId, oldBuilding, newBuilding);
         }
 
-        [ClientRpc]
-        private void RpcOnPlayerBuiltBuilding(string builtPlayerId, BuiltBuilding builtBuilding)
+        private void UserCode_RpcOnPlayerBuiltBuilding__String__BuiltBuilding(string builtPlayerId, BuiltBuilding builtBuilding)
         {
             if (isLocalPlayer && !playerData.playerId.Equals(builtPlayerId))
             {
@@ -71,8 +67,7 @@ namespace TerraScape.Networking
             }
         }
 
-        [ClientRpc]
-        private void RpcOnPlayerRemovedBuilding(string builtPlayerId, BuiltBuilding builtBuilding, bool byDemolition)
+        private void UserCode_RpcOnPlayerRemovedBuilding__String__BuiltBuilding__Boolean(string builtPlayerId, BuiltBuilding builtBuilding, bool byDemolition)
         {
             if (isLocalPlayer && !playerData.playerId.Equals(builtPlayerId))
             {
@@ -83,8 +78,7 @@ namespace TerraScape.Networking
             }
         }
 
-        [ClientRpc]
-        private void RpcOnPlayerUpgradedBuilding(string builtPlayerId, BuiltBuilding oldBuilding, BuiltBuilding newBuilding)
+        private void UserCode_RpcOnPlayerUpgradedBuilding__String__BuiltBuilding__BuiltBuilding(string builtPlayerId, BuiltBuilding oldBuilding, BuiltBuilding newBuilding)
         {
             if (isLocalPlayer && !playerData.playerId.Equals(builtPlayerId))
             {
@@ -100,8 +94,7 @@ namespace TerraScape.Networking
 
         #region Place|Remove Merged Building
 
-        [Command]
-        private void CmdOnPlayerBuiltMergedBuilding(string playerId, BuiltMergedBuilding builtMergedBuilding)
+        private void UserCode_CmdOnPlayerBuiltMergedBuilding__String__BuiltMergedBuilding(string playerId, BuiltMergedBuilding builtMergedBuilding)
         {
             Debug.LogFormat("NETWORK PLAYER: CmdOnPlayerBuiltMergedBuilding {0} at {1} " +
                             "[playerId = {2}]", builtMergedBuilding.buildingType, builtMergedBuilding.centerCoordinates, playerId);
@@ -115,8 +108,7 @@ namespace TerraScape.Networking
             GameNetworking.networking.AddLogForAllPlayers(playerId, builtMergedBuilding);
         }
 
-        [Command]
-        private void CmdOnPlayerRemovedMergedBuilding(string playerId, BuiltMergedBuilding builtMergedBuilding, bool byDemolition)
+        private void UserCode_CmdOnPlayerRemovedMergedBuilding__String__BuiltMergedBuilding__Boolean(string playerId, BuiltMergedBuilding builtMergedBuilding, bool byDemolition)
         {
             Debug.LogFormat(
                 "NETWORK PLAYER: CmdOnPlayerRemovedBuilding {0} at {1} by demolition {2} " +
@@ -131,8 +123,7 @@ namespace TerraScape.Networking
             GameNetworking.networking.AddLogForAllPlayers(playerId, builtMergedBuilding, byDemolition);
         }
 
-        [ClientRpc]
-        private void RpcOnPlayerBuiltMergedBuilding(string builtPlayerId, BuiltMergedBuilding builtMergedBuilding)
+        private void UserCode_RpcOnPlayerBuiltMergedBuilding__String__BuiltMergedBuilding(string builtPlayerId, BuiltMergedBuilding builtMergedBuilding)
         {
             if (isLocalPlayer && !playerData.playerId.Equals(builtPlayerId))
             {
@@ -145,8 +136,7 @@ namespace TerraScape.Networking
             }
         }
 
-        [ClientRpc]
-        private void RpcOnPlayerRemovedMergedBuilding(string builtPlayerId, BuiltMergedBuilding builtMergedBuilding, bool byDemolition)
+        private void UserCode_RpcOnPlayerRemovedMergedBuilding__String__BuiltMergedBuilding__Boolean(string builtPlayerId, BuiltMergedBuilding builtMergedBuilding, bool byDemolition)
         {
             if (isLocalPlayer && !playerData.playerId.Equals(builtPlayerId))
             {
@@ -163,8 +153,7 @@ namespace TerraScape.Networking
 
         #region Extras
 
-        [Command]
-        private void CmdOnPlayerBuiltExtra(string playerId, BuiltExtra builtExtra, BuildingType buildingType, MergedBuildingType mergedBuildingType, HexCellFeature featureType)
+        private void UserCode_CmdOnPlayerBuiltExtra__String__BuiltExtra__BuildingType__MergedBuildingType__HexCellFeature(string playerId, BuiltExtra builtExtra, BuildingType buildingType, MergedBuildingType mergedBuildingType, HexCellFeature featureType)
         {
             Debug.LogFormat("NETWORK PLAYER: CmdOnPlayerBuiltExtra {0} at {1} [playerId = {2}]", builtExtra.extraType, builtExtra.coordinates, playerId);
             foreach (NetworkPlayer networkPlayer in NetworkManager._networkManager.connectedPlayers)
@@ -177,8 +166,7 @@ namespace TerraScape.Networking
             GameNetworking.networking.AddLogForAllPlayers(playerId, builtExtra, buildingType, mergedBuildingType, featureType);
         }
 
-        [Command]
-        private void CmdOnPlayerRemovedExtra(string playerId, BuiltExtra builtExtra)
+        private void UserCode_CmdOnPlayerRemovedExtra__String__BuiltExtra(string playerId, BuiltExtra builtExtra)
         {
             Debug.LogFormat("NETWORK PLAYER: CmdOnPlayerRemovedExtra {0} at {1} [playerId = {2}]", builtExtra.extraType, builtExtra.coordinates, playerId);
             foreach (NetworkPlayer networkPlayer in NetworkManager._networkManager.connectedPlayers)
@@ -191,8 +179,7 @@ namespace TerraScape.Networking
             GameNetworking.networking.AddLogForAllPlayers(playerId, builtExtra, true);
         }
 
-        [ClientRpc]
-        private void RpcOnPlayerBuiltExtra(string builtPlayerId, BuiltExtra builtExtra)
+        private void UserCode_RpcOnPlayerBuiltExtra__String__BuiltExtra(string builtPlayerId, BuiltExtra builtExtra)
         {
             if (isLocalPlayer && !playerData.playerId.Equals(builtPlayerId))
             {
@@ -202,8 +189,7 @@ namespace TerraScape.Networking
             }
         }
         
-        [ClientRpc]
-        private void RpcOnPlayerRemovedExtra(string builtPlayerId, BuiltExtra builtExtra)
+        private void UserCode_RpcOnPlayerRemovedExtra__String__BuiltExtra(string builtPlayerId, BuiltExtra builtExtra)
         {
             Debug.LogFormat("NETWORK PLAYER: RpcOnPlayerRemovedExtra {0} at {1} [playerId = {2}]", builtExtra.extraType, builtExtra.coordinates, builtPlayerId);
             if (isLocalPlayer && !playerData.playerId.Equals(builtPlayerId))
@@ -217,8 +203,7 @@ namespace TerraScape.Networking
 
         #region Markers
 
-        [Command]
-        private void CmdOnPlayerPlacedMarker(string playerId, PlacedMapMarker placedMarker)
+        private void UserCode_CmdOnPlayerPlacedMarker__String__PlacedMapMarker(string playerId, PlacedMapMarker placedMarker)
         {
             Debug.LogFormat("NETWORK PLAYER: CmdOnPlayerPlacedMarker {0} at {1} [playerId = {2}]", placedMarker.markerType, placedMarker.coordinates, playerId);
             if (GameData.loadedData.IsCurrentGameModeMultiplayer())
@@ -254,8 +239,7 @@ namespace TerraScape.Networking
             }
         }
 
-        [Command]
-        private void CmdOnPlayerRemovedPlacedMarker(string playerId, PlacedMapMarker placedMarker)
+        private void UserCode_CmdOnPlayerRemovedPlacedMarker__String__PlacedMapMarker(string playerId, PlacedMapMarker placedMarker)
         {
             Debug.LogFormat("NETWORK PLAYER: CmdOnPlayerRemovedPlacedMarker {0} at {1} [playerId = {2}]", placedMarker.markerType, placedMarker.coordinates, playerId);
             foreach (NetworkPlayer networkPlayer in NetworkManager._networkManager.connectedPlayers)
@@ -267,8 +251,7 @@ namespace TerraScape.Networking
             }
         }
 
-        [ClientRpc]
-        private void RpcOnPlayerPlacedMarker(string builtPlayerId, PlacedMapMarker placedMarker)
+        private void UserCode_RpcOnPlayerPlacedMarker__String__PlacedMapMarker(string builtPlayerId, PlacedMapMarker placedMarker)
         {
             if (isLocalPlayer && !playerData.playerId.Equals(builtPlayerId) && placedMarker.markerType != MapMarkerType.None)
             {
@@ -292,8 +275,7 @@ namespace TerraScape.Networking
             }
         }
 
-        [ClientRpc]
-        private void RpcOnPlayerRemovedPlacedMarker(string builtPlayerId, PlacedMapMarker placedMarker)
+        private void UserCode_RpcOnPlayerRemovedPlacedMarker__String__PlacedMapMarker(string builtPlayerId, PlacedMapMarker placedMarker)
         {
             if (isLocalPlayer && !playerData.playerId.Equals(builtPlayerId) && placedMarker.markerType != MapMarkerType.None)
             {
@@ -310,8 +292,7 @@ namespace TerraScape.Networking
         
         #region Pings
         
-        [Command]
-        private void CmdOnPlayerPinged(string playerId, HexCoordinates coordinates)
+        private void UserCode_CmdOnPlayerPinged__String__HexCoordinates(string playerId, HexCoordinates coordinates)
         {
             Debug.LogFormat("NETWORK PLAYER: CmdOnPlayerPinged at {0} [displayName = {1}, playerId = {2}]", coordinates, playerData.displayName, playerData.playerId);
             foreach (NetworkPlayer networkPlayer in NetworkManager._networkManager.connectedPlayers)
@@ -323,8 +304,7 @@ namespace TerraScape.Networking
             }
         }
         
-        [ClientRpc]
-        private void RpcOnPlayerPinged(string playerId, HexCoordinates coordinates)
+        private void UserCode_RpcOnPlayerPinged__String__HexCoordinates(string playerId, HexCoordinates coordinates)
         {
             Debug.LogFormat("NETWORK PLAYER: RpcOnPlayerPinged at {0} [displayName = {1}, playerId = {2}]", coordinates, playerData.displayName, playerData.playerId);
             if (isLocalPlayer && !playerData.playerId.Equals(playerId))

@@ -3,6 +3,7 @@ using TerraScape.Loca;
 using TerraScape.Map;
 using UnityEngine;
 using UnityEngine.InputSystem;
+using PlayerInput = TerraScape.Gameplay.PlayerInput;
 
 namespace TerraScape.UI
 {

@@ -27,7 +27,7 @@ namespace TerraScape.UI
 
             public bool IsGameMode(GameMode gameMode)
             {
-                if (gameMode == GameMode.Kingdom)
+                if (gameMode == GameMode.Free)
                 {
                     if (Game.currentGame == null)
                     {

@@ -109,7 +109,7 @@ namespace TerraScape.UI
 
             HideAfterAbsolutePanelMaxLifetimeTask(absolutePanelMaxLifetimeSec);
 
-            SetPanelInteractable(false, silent: true);
+            SetPanelInteractable(false, true);
             RebuildLayout();
         }
 
@@ -197,7 +197,7 @@ namespace TerraScape.UI
                 }
                 previews.Clear();
 
-                ActivateContent(false, silent: true);
+                ActivateContent(false);
                 Action callback = hiddenCallback;
                 hiddenCallback = null;
                 callback?.Invoke();

@@ -27,7 +27,7 @@ namespace TerraScape.UI
             rewardsTextfield.text = GetRewards(data.questObjective);
 
             var objectivesConfigs = Configurations._configs.objectives;
-            AudioSystem.Spawn2DSourceOneShot(objectivesConfigs.GetQuestCompletedAudioClip(), objectivesConfigs.GetCompletedVolume(), AudioChannel.SoundEffectsUI, true);
+            AudioSystem.Spawn2DSourceOneShot(objectivesConfigs.GetQuestCompletedAudioClip(), objectivesConfigs.GetCompletedVolume(), AudioChannel.UI, true);
 
             ShowNotification(onHideCallback);
         }

@@ -9,6 +9,7 @@ using Unity.Collections;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
+using PlayerInput = TerraScape.Gameplay.PlayerInput;
 using MyBox;
 
 namespace TerraScape.UI
@@ -210,7 +211,7 @@ namespace TerraScape.UI
             if ((Game.currentGame != null && Game.currentGame.HasBuildingPreview) || RadialPanel.Instance.isActive) return;
 
 
-            Vector2 mousePosition = Input.mousePosition;
+            Vector2 mousePosition = UnityEngine.Input.mousePosition;
 
             if (PlayerInput.CurrentMouse != null)
             {
@@ -404,7 +405,7 @@ namespace TerraScape.UI
                     return PlayerInput.CurrentMouse.position.ReadValue();
                 }
 
-                return Input.mousePosition;
+                return UnityEngine.Input.mousePosition;
             }
 
             return Vector2.zero;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Mirror;
 using TerraScape.Gameplay;
-using TerraScape.Input;
 using TerraScape.Loca;
 using TerraScape.Networking;
 using TerraScape.Saving;
@@ -410,7 +409,7 @@ namespace TerraScape.Save
         {
             DialogPanel.Instance.ShowDialog(DialogType.YesNo, deleteDialogHeadingLoca, deleteDialogTextLoca, (DialogOption dialogOption, string inputValue) =>
             {
-                if (dialogOption == DialogOption.Yes)
+                if (dialogOption == DialogOption.Positive)
                 {
                     FileAccess.Instance.Delete(path, callback);
                 }

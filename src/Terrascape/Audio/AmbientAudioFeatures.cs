@@ -695,7 +695,7 @@ namespace TerraScape.Audio
 
             public void CreateSource()
             {
-                source = AudioSystem.Spawn3DSource(Vector3.zero, audioClip, volume, AudioChannel.Environment_Sounds, false);
+                source = AudioSystem.Spawn3DSource(Vector3.zero, audioClip, volume, AudioChannel.Ambient, false);
                 source.time = UnityEngine.Random.value * audioClip.length;
                 source.loop = true;
                 source.rolloffMode = AudioRolloffMode.Linear;

@@ -38,7 +38,7 @@ namespace TerraScape.UI
         [SerializeField] private List<RectTransform> hostContent;
         [SerializeField] private List<RectTransform> lobbyContent;
         [SerializeField] private List<RectTransform> loadedGameContent;
-        [SerializeField] [FormerlySerializedAs("loadDisableDelectables")] private List<Selectable> loadDisableSelectables;
+        [SerializeField] [FormerlySerializedAs("loadDisableDelectables")] private List<UnityEngine.UI.Selectable> loadDisableSelectables;
         [SerializeField] private Panel hostPanel;
         [SerializeField] private Panel lobbyPanel;
         [SerializeField] private LobbyManager lobbyManager;
@@ -172,7 +172,7 @@ namespace TerraScape.UI
                 dialogPositiveLoca,
                 (option, name) => 
                 {
-                    if (option == DialogOption.Option1)
+                    if (option == DialogOption.Positive)
                     {
                         NetworkPlayer.SetPlayerNameFromPlayerPrefs(name);
                         StartHostLAN();

@@ -79,14 +79,14 @@ namespace TerraScape.UI
                 dialogNegativeLoca, dialogPositiveLoca,
                 (option, name) =>
                 {
-                    if (option == DialogOption.Option1)
+                    if (option == DialogOption.Positive)
                     {
                         NetworkPlayer.SetPlayerNameFromPlayerPrefs(name);
                         DialogPanel.Instance.ShowInputDialog(joinLanNameHeadingLoca, joinLanIpTextLoca,
                             dialogNegativeLoca, dialogPositiveLoca,
                             (ipOption, uri) =>
                             {
-                                if (ipOption == DialogOption.Option1)
+                                if (ipOption == DialogOption.Positive)
                                 {
                                     var formatUri = FormatUri(uri);
                                     if (formatUri != null)

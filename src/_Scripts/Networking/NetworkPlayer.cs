@@ -8,12 +8,8 @@ using Steamworks;
 using Mirror;
 using TerraScape.Audio;
 using TerraScape.Configs;
-using TerraScape.Customization;
 using TerraScape.Gameplay;
-using TerraScape.Input;
 using TerraScape.Objectives;
-using TerraScape.Objectives.ObjectiveTypes;
-using TerraScape.RateLus;
 using TerraScape.Settings;
 using TerraScape.TickSystem;
 using TerraScape.UI;
@@ -332,66 +328,6 @@ namespace TerraScape.Networking
 
         #endregion
 
-        #region MpCoopBehaviour
-
-        [ClientRpc] // called by host
-        public void RpcUpdateGameData(
-            MapSize mapSize,
-            MapShape mapShape,
-            LandscapeType landshape,
-            string seed,
-            int customMultiplayerMapGoal,
-            GameMode mpGameMode,
-            MultiplayerTargetScoreType targetScoreType,
-            MultiplayerGameSpeedType gameSpeedType,
-            bool legendariesEnabled,
-            List<BasicPlayerData> basicPlayerDatas)
-        {
-            Debug.Log("NETWORK PLAYER: RPC: gameDataPlayers = {\"mapSize\":" + mapSize + ", \"mapShape\":" + mapShape + ", \"landshape\":" + landshape + ", \"seed\":" + seed + ", \"customMultiplayerMapGoal\":" + customMultiplayerMapGoal + ", \"multiplayerGameMode\":" + mpGameMode + ", \"multiplayerTargetScore\":" + targetScoreType + ",\"gameSpeedType\":" + gameSpeedType + ", \"legendariesEnabled\":" + legendariesEnabled + ", \"basicPlayersData\":" + "}");
-        }
-
-        [ClientRpc] // called by host
-        public void RpcSetLoadedGameData(GameData gameData, bool isLoadedData)
-        {
-            GameData.loadedData = gameData;
-            Debug.LogFormat("ClientId: {0} player[playerId = {1}] SET loadedGameData and is re-registered[{2}], turn = {3}", GetClientId(), GameData.loadedData.persistentPlayerId, isLoadedData, GameData.loadedData.currentTurn);
-            CmdOnClientLoadedGameDataSet(this);
-        }
-
-        [Command]
-        public void CmdOnClientLoadedGameDataSet(NetworkPlayer player)
-        {
-            Debug.LogFormat("[SERVER] functions 'void NetworkPlayer::CmdOnClientLoadedGameDataSet(NetworkPlayer)' called with player[networkId = {0}, playerId = {1}, playerName = {2}]", player.netId, player.persistentPlayerId, GetDisplayName());
-        }
-
-        #endregion
-
-        #region SceneManagement
-
-        [ClientRpc]
-        public void RpcLoadScene(SceneLoader.Scene scene)
-        {
-            Debug.LogFormat("[CLIENT RPC] function called to NetworkPlayer::RpcLoadScene({0})", scene);
-
-            if (scene == SceneLoader.Scene.GameScene)
-            {
-                if (GameData.loadedData.isLoadedGameData) // is host loaded data
-                {
-                    SceneLoader.LoadGameSceneFromData();
-                }
-                else if (GameData.loadedData.isCoopGameData)
-                {
-                    SceneLoader.LoadGameLoadingSceneWithGameLoader();
-                }
-            }
-            else
-            {
-                SceneLoader.Load(scene);
-            }
-        }
-
-        #endregion
-
         #region Player Handling
 
         private void PlayerGameDataChangedHook(PlayerGameData oldGameData, PlayerGameData newGameData)
@@ -463,29 +399,6 @@ namespace TerraScape.Networking
             CmdOnPlayerGameDataChanged(playerGameData);
         }
 
-        [Command]
-        public void CmdOnPlayerGameDataChanged(PlayerGameData playerGameData)
-        {
-            bool enemiesInputEnabled = GetEnemiesInputEnabled();
-            ChatType chatType = GetChatType();
-            int currentLevel = GetCurrentLevel();
-            int overallHighestPlayerLevel = GetOverallHighestPlayerLevel();
-            int currentKeepLevel = GetCurrentKeepLevel();
-            int overallHighestKeepLevel = GetOverallHighestKeepLevel();
-            bool choseDeckOrExtraForTurn = GetChoseDeckOrExtraThisTurn();
-            int matchesWon = GetMatchesWon();
-            int matchesLost = GetMatchesLost();
-            int highestScore = GetHighestScore();
-            int medalValue = GetMedalValue();
-            DeckType lastPlayedDeckType = GetLastPlayedDeckType();
-            int points = GetPoints();
-            int coins = GetCoins();
-            Debug.LogFormat("NETWORK PLAYER: CmdOnPlayerGameDataChanged-COOP-BEFORE: displayName = {0}, persistentPlayerId = {1}\n\rPlayerGameData[hostPlayerDisplayName = {2}, enemiesInputEnabled = {3}, chatType = {4}, currentLevel = {5}%, overallHighestPlayerLevel = {6}%, currentKeepLevel = {7}, overallHighestKeepLevel = {8}, choseDeckOrExtraForTurn = {9}, matchesWon = {10}, matchesLost = {11}, highestScore = {12}, medalValue = {13}, lastPlayedDeckType = {14}, points = {15}, coins = {16}, unlockedDecks = {17}, currentBuildings = {18}, currentExtras = {19}]", playerData.displayName, playerData.playerId, playerGameData.hostPlayerDisplayName, enemiesInputEnabled, chatType, currentLevel, overallHighestPlayerLevel, currentKeepLevel, overallHighestKeepLevel, choseDeckOrExtraForTurn, matchesWon, matchesLost, highestScore, medalValue, lastPlayedDeckType, points, coins,
-                string.Join(", ", GetUnlockedDecks()),
-                string.Join(", ", GetCurrentSelectableBuildings()),
-                string.Join(", ", GetCurrentSelectableExtraCards()));
-        }
-
         private void PlayerTitleIDChanged(string oldPlayerTitleID, string newPlayerTitleID)
         {
         }
@@ -501,11 +414,6 @@ namespace TerraScape.Networking
             {
                 CmdUpdateHostMetaUnlockIDs(metaUnlockedObjectives);
             }
-        }
-
-        [Command]
-        public void CmdUpdateHostMetaUnlockIDs(List<ObjectiveData> metaUnlockedObjectives)
-        {
         }
 
         public List<ObjectiveData> GetHostMetaUnlockIDs()
@@ -544,16 +452,6 @@ namespace TerraScape.Networking
             CmdOnPlayerBuiltBuilding(playerData.playerId, builtBuilding);
         }
 
-        [Command]
-        public void CmdOnPlayerBuiltBuilding(string playerId, BuiltBuilding builtBuilding)
-        {
-        }
-
-        [ClientRpc]
-        public void RpcOnPlayerBuiltBuilding(string builtPlayerId, BuiltBuilding builtBuilding)
-        {
-        }
-
         [Client]
         public void RemoveBuiltBuilding(BuiltBuilding builtBuilding, bool byDemolition)
         {
@@ -571,10 +469,6 @@ namespace TerraScape.Networking
             CmdOnPlayerRemovedBuilding(playerData.playerId, builtBuilding, byDemolition);
         }
 
-        [Command]
-        public void CmdOnPlayerRemovedBuilding(string playerId, BuiltBuilding builtBuilding, bool byDemolition)
-        {
-        }
         #endregion
     }
 }

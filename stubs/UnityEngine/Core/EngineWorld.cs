@@ -176,6 +176,7 @@ namespace UnityEngine
             }
             Component component = CreateComponent(go, type);
             SerializedFields.InitializeDefaults(component);
+            SceneFiller.OnCreated(component);
             SerializedFields.NotifyAfterDeserialize(component);
             go.m_Components.Add(component);
             MonoBehaviour behaviour = component as MonoBehaviour;

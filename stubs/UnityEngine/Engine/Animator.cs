@@ -12,10 +12,6 @@ namespace UnityEngine
         internal float m_NormalizedTime;
         internal float m_Length;
 
-        public int fullPathHash { get { return m_FullPath; } }
-        public int shortNameHash { get { return m_Name; } }
-        public float normalizedTime { get { return m_NormalizedTime; } }
-        public float length { get { return m_Length; } }
 
         public bool IsName(string name)
         {
@@ -34,7 +30,6 @@ namespace UnityEngine
 
         public float speed { get; set; } = 1f;
         public bool keepAnimatorStateOnDisable { get; set; }
-        public bool applyRootMotion { get; set; }
 
         public bool hasBoundPlayables
         {
@@ -56,7 +51,6 @@ namespace UnityEngine
         }
 
         public void SetFloat(string name, float value) { m_Floats[StringToHash(name)] = value; }
-        public void SetFloat(int id, float value) { m_Floats[id] = value; }
         public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
 
         public float GetFloat(int id)
@@ -66,29 +60,11 @@ namespace UnityEngine
         }
 
         public void SetInteger(string name, int value) { m_Ints[StringToHash(name)] = value; }
-        public void SetInteger(int id, int value) { m_Ints[id] = value; }
-        public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
-
-        public int GetInteger(int id)
-        {
-            int value;
-            return m_Ints.TryGetValue(id, out value) ? value : 0;
-        }
 
         public void SetBool(string name, bool value) { m_Bools[StringToHash(name)] = value; }
-        public void SetBool(int id, bool value) { m_Bools[id] = value; }
-        public bool GetBool(string name) { return GetBool(StringToHash(name)); }
-
-        public bool GetBool(int id)
-        {
-            bool value;
-            return m_Bools.TryGetValue(id, out value) && value;
-        }
 
         public void SetTrigger(string name) { m_Bools[StringToHash(name)] = true; }
-        public void SetTrigger(int id) { m_Bools[id] = true; }
         public void ResetTrigger(string name) { m_Bools[StringToHash(name)] = false; }
-        public void ResetTrigger(int id) { m_Bools[id] = false; }
 
         public void Play(string stateName)
         {
@@ -104,14 +80,6 @@ namespace UnityEngine
         {
             m_State = stateName ?? string.Empty;
             m_StateStart = Time.time;
-        }
-
-        public void Rebind()
-        {
-            m_Floats.Clear();
-            m_Ints.Clear();
-            m_Bools.Clear();
-            m_State = string.Empty;
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
@@ -143,8 +111,6 @@ namespace UnityEngine
     public sealed class AnimationClip : Object
     {
         public float length { get; set; }
-        public float frameRate { get; set; } = 60f;
-        public bool legacy { get; set; }
         public WrapMode wrapMode { get; set; }
     }
 
@@ -175,11 +141,6 @@ namespace UnityEngine
             }
         }
 
-        public int GetClipCount()
-        {
-            return m_Clips.Count;
-        }
-
         public AnimationClip GetClip(string name)
         {
             AnimationClip found;
@@ -189,11 +150,6 @@ namespace UnityEngine
         public void AddClip(AnimationClip clip, string newName)
         {
             m_Clips[newName] = clip;
-        }
-
-        public void RemoveClip(string clipName)
-        {
-            m_Clips.Remove(clipName);
         }
 
         public bool Play()
@@ -224,9 +180,5 @@ namespace UnityEngine
             m_Playing = null;
         }
 
-        public bool IsPlaying(string name)
-        {
-            return isPlaying && m_Playing == GetClip(name);
-        }
     }
 }

@@ -91,11 +91,6 @@ namespace UnityEngine
         public readonly bool showAlpha;
         public readonly bool hdr;
 
-        public ColorUsageAttribute(bool showAlpha)
-        {
-            this.showAlpha = showAlpha;
-        }
-
         public ColorUsageAttribute(bool showAlpha, bool hdr)
         {
             this.showAlpha = showAlpha;

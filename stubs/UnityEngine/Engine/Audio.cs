@@ -14,13 +14,6 @@ namespace UnityEngine
     public sealed class AudioClip : Object
     {
         public float length { get; internal set; }
-        public int frequency { get; internal set; } = 44100;
-        public int channels { get; internal set; } = 2;
-
-        public int samples
-        {
-            get { return (int)(length * frequency); }
-        }
     }
 
     public sealed class AudioListener : Behaviour
@@ -40,13 +33,10 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
         public float spatialBlend { get; set; }
-        public float minDistance { get; set; } = 1f;
         public float maxDistance { get; set; } = 500f;
         public AudioRolloffMode rolloffMode { get; set; } = AudioRolloffMode.Logarithmic;
-        public int priority { get; set; } = 128;
         public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
 
         private float ClipLength
@@ -163,15 +153,9 @@ namespace UnityEngine.Audio
         {
             return m_Values.TryGetValue(name, out value);
         }
-
-        public bool ClearFloat(string name)
-        {
-            return m_Values.Remove(name);
-        }
     }
 
     public class AudioMixerGroup : Object
     {
-        public AudioMixer audioMixer { get; internal set; }
     }
 }

@@ -4,15 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags
-    {
-        Skybox = 1,
-        Color = 2,
-        SolidColor = 2,
-        Depth = 3,
-        Nothing = 4
-    }
-
     public class Camera : Behaviour
     {
         private static readonly List<Camera> s_Cameras = new List<Camera>();
@@ -32,10 +23,6 @@ namespace UnityEngine
         public float orthographicSize { get; set; } = 5f;
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
-        public float depth { get; set; }
-        public int cullingMask { get; set; } = -1;
-        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 
         public int pixelWidth { get { return Math.Max(1, (int)(Screen.width * rect.width)); } }
@@ -61,16 +48,6 @@ namespace UnityEngine
                 }
                 return any;
             }
-        }
-
-        public static Camera[] allCameras
-        {
-            get { return Registered().ToArray(); }
-        }
-
-        public static int allCamerasCount
-        {
-            get { return Registered().Count; }
         }
 
         private static List<Camera> Registered()
@@ -109,11 +86,6 @@ namespace UnityEngine
             get { return Matrix4x4.Scale(new Vector3(1f, 1f, -1f)) * Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one).inverse; }
         }
 
-        public Matrix4x4 cameraToWorldMatrix
-        {
-            get { return worldToCameraMatrix.inverse; }
-        }
-
         public Matrix4x4 projectionMatrix
         {
             get
@@ -131,11 +103,6 @@ namespace UnityEngine
                 return Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane);
             }
             set { m_CustomProjection = value; }
-        }
-
-        public void ResetProjectionMatrix()
-        {
-            m_CustomProjection = null;
         }
 
         public Vector3 WorldToViewportPoint(Vector3 position)

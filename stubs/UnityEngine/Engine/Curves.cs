@@ -65,46 +65,6 @@ namespace UnityEngine
             get { return m_Curve ?? (m_Curve = new Keyframe[0]); }
         }
 
-        public int length { get { return Curve.Length; } }
-
-        public Keyframe this[int index] { get { return Curve[index]; } }
-
-        public int AddKey(float time, float value)
-        {
-            return AddKey(new Keyframe(time, value));
-        }
-
-        public int AddKey(Keyframe key)
-        {
-            List<Keyframe> list = new List<Keyframe>(Curve);
-            for (int i = 0; i < list.Count; i++)
-            {
-                if (list[i].time == key.time)
-                {
-                    return -1;
-                }
-            }
-            list.Add(key);
-            keys = list.ToArray();
-            return Array.FindIndex(m_Curve, k => k.time == key.time);
-        }
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            float slope = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0f;
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
-        }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-        }
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, value, 0f, 0f), new Keyframe(timeEnd, value, 0f, 0f));
-        }
-
         public float Evaluate(float time)
         {
             Keyframe[] k = Curve;

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine's legacy Input (Unity engine): mouse state that the host sets, read by the game.
-using System;
 
 namespace UnityEngine
 {
@@ -7,7 +6,6 @@ namespace UnityEngine
     {
         private static readonly bool[] s_Held = new bool[7];
         private static readonly int[] s_DownFrame = { -1, -1, -1, -1, -1, -1, -1 };
-        private static readonly int[] s_UpFrame = { -1, -1, -1, -1, -1, -1, -1 };
 
         public static Vector3 mousePosition { get; set; }
 
@@ -18,14 +16,9 @@ namespace UnityEngine
                 return;
             }
             s_Held[button] = pressed;
-            int frame = EngineLoop.InFrame ? Time.frameCount : Time.frameCount + 1;
             if (pressed)
             {
-                s_DownFrame[button] = frame;
-            }
-            else
-            {
-                s_UpFrame[button] = frame;
+                s_DownFrame[button] = EngineLoop.InFrame ? Time.frameCount : Time.frameCount + 1;
             }
         }
 
@@ -37,11 +30,6 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button)
         {
             return button >= 0 && button < s_Held.Length && s_DownFrame[button] == Time.frameCount;
-        }
-
-        public static bool GetMouseButtonUp(int button)
-        {
-            return button >= 0 && button < s_Held.Length && s_UpFrame[button] == Time.frameCount;
         }
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for Unity's job system (Unity.Jobs, UnityEngine.Jobs), Unity.Collections' NativeArray and Unity.Burst's attribute: jobs run at once on the calling thread.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -15,33 +14,17 @@ namespace Unity.Collections
         Persistent = 4
     }
 
-    public enum NativeArrayOptions
-    {
-        UninitializedMemory = 0,
-        ClearMemory = 1
-    }
-
-    public struct NativeArray<T> : IDisposable, IEnumerable<T> where T : struct
+    public struct NativeArray<T> : IDisposable where T : struct
     {
         private T[] m_Buffer;
 
         public NativeArray(int length, Allocator allocator)
-            : this(length, allocator, NativeArrayOptions.ClearMemory)
-        {
-        }
-
-        public NativeArray(int length, Allocator allocator, NativeArrayOptions options)
         {
             if (length < 0)
             {
                 throw new ArgumentOutOfRangeException(nameof(length));
             }
             m_Buffer = new T[length];
-        }
-
-        public NativeArray(T[] array, Allocator allocator)
-        {
-            m_Buffer = (T[])array.Clone();
         }
 
         public bool IsCreated { get { return m_Buffer != null; } }
@@ -65,10 +48,6 @@ namespace Unity.Collections
             set { Buffer[index] = value; }
         }
 
-        public void CopyFrom(T[] array) { Array.Copy(array, Buffer, Length); }
-        public void CopyTo(T[] array) { Array.Copy(Buffer, array, Length); }
-        public T[] ToArray() { return (T[])Buffer.Clone(); }
-
         public void Dispose()
         {
             if (m_Buffer == null)
@@ -77,9 +56,6 @@ namespace Unity.Collections
             }
             m_Buffer = null;
         }
-
-        public IEnumerator<T> GetEnumerator() { return ((IEnumerable<T>)Buffer).GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
 }
 
@@ -119,11 +95,6 @@ namespace Unity.Jobs
             jobData.Execute();
             return new JobHandle();
         }
-
-        public static void Run<T>(this T jobData) where T : struct, IJob
-        {
-            jobData.Execute();
-        }
     }
 
     public static class IJobParallelForExtensions
@@ -135,14 +106,6 @@ namespace Unity.Jobs
                 jobData.Execute(i);
             }
             return new JobHandle();
-        }
-
-        public static void Run<T>(this T jobData, int arrayLength) where T : struct, IJobParallelFor
-        {
-            for (int i = 0; i < arrayLength; i++)
-            {
-                jobData.Execute(i);
-            }
         }
     }
 }
@@ -161,9 +124,6 @@ namespace UnityEngine.Jobs
         public bool isValid { get { return m_Transform != null; } }
         public Vector3 position { get { return m_Transform.position; } set { m_Transform.position = value; } }
         public Quaternion rotation { get { return m_Transform.rotation; } set { m_Transform.rotation = value; } }
-        public Vector3 localPosition { get { return m_Transform.localPosition; } set { m_Transform.localPosition = value; } }
-        public Quaternion localRotation { get { return m_Transform.localRotation; } set { m_Transform.localRotation = value; } }
-        public Vector3 localScale { get { return m_Transform.localScale; } set { m_Transform.localScale = value; } }
     }
 
     public struct TransformAccessArray : IDisposable
@@ -173,11 +133,6 @@ namespace UnityEngine.Jobs
         public TransformAccessArray(int capacity, int desiredJobCount = -1)
         {
             m_Transforms = new List<Transform>(Math.Max(0, capacity));
-        }
-
-        public TransformAccessArray(Transform[] transforms, int desiredJobCount = -1)
-        {
-            m_Transforms = new List<Transform>(transforms);
         }
 
         public bool isCreated { get { return m_Transforms != null; } }
@@ -192,13 +147,6 @@ namespace UnityEngine.Jobs
         public void Add(Transform transform)
         {
             m_Transforms.Add(transform);
-        }
-
-        public void RemoveAtSwapBack(int index)
-        {
-            int last = m_Transforms.Count - 1;
-            m_Transforms[index] = m_Transforms[last];
-            m_Transforms.RemoveAt(last);
         }
 
         public void Dispose()

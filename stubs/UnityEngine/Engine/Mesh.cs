@@ -40,8 +40,6 @@ namespace UnityEngine
             set { m_Colors = value != null ? (Color[])value.Clone() : new Color[0]; }
         }
 
-        public int vertexCount { get { return m_Vertices != null ? m_Vertices.Length : 0; } }
-
         public int[] triangles
         {
             get
@@ -82,20 +80,6 @@ namespace UnityEngine
 
         public Bounds bounds { get; set; }
 
-        public int[] GetTriangles(int submesh)
-        {
-            return (int[])SubMeshes[submesh].Clone();
-        }
-
-        public void SetTriangles(int[] triangles, int submesh)
-        {
-            if (submesh >= subMeshCount)
-            {
-                subMeshCount = submesh + 1;
-            }
-            SubMeshes[submesh] = (int[])triangles.Clone();
-        }
-
         public void Clear()
         {
             m_Vertices = new Vector3[0];
@@ -120,25 +104,6 @@ namespace UnityEngine
                 b.Encapsulate(verts[i]);
             }
             bounds = b;
-        }
-
-        public void RecalculateNormals()
-        {
-            Vector3[] verts = vertices;
-            Vector3[] normalsOut = new Vector3[verts.Length];
-            int[] tris = triangles;
-            for (int i = 0; i + 2 < tris.Length; i += 3)
-            {
-                Vector3 n = Vector3.Cross(verts[tris[i + 1]] - verts[tris[i]], verts[tris[i + 2]] - verts[tris[i]]);
-                normalsOut[tris[i]] += n;
-                normalsOut[tris[i + 1]] += n;
-                normalsOut[tris[i + 2]] += n;
-            }
-            for (int i = 0; i < normalsOut.Length; i++)
-            {
-                normalsOut[i] = normalsOut[i].normalized;
-            }
-            m_Normals = normalsOut;
         }
 
         internal Mesh Copy()

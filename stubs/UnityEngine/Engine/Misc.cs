@@ -9,7 +9,6 @@ namespace UnityEngine
     public static class Gizmos
     {
         public static Color color { get; set; } = Color.white;
-        public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
 
         public static void DrawLine(Vector3 from, Vector3 to)
         {
@@ -22,18 +21,10 @@ namespace UnityEngine
         public static void DrawWireSphere(Vector3 center, float radius)
         {
         }
-
-        public static void DrawCube(Vector3 center, Vector3 size)
-        {
-        }
-
-        public static void DrawWireCube(Vector3 center, Vector3 size)
-        {
-        }
     }
 
     [Serializable]
-    public struct Hash128 : IEquatable<Hash128>, IComparable<Hash128>
+    public struct Hash128 : IEquatable<Hash128>
     {
         [SerializeField] private ulong u64_0;
         [SerializeField] private ulong u64_1;
@@ -44,12 +35,7 @@ namespace UnityEngine
             this.u64_1 = u64_1;
         }
 
-        public bool isValid { get { return u64_0 != 0 || u64_1 != 0; } }
-
-        public static Hash128 Compute(string data) { return FromBytes(Encoding.UTF8.GetBytes(data ?? string.Empty)); }
-        public static Hash128 Compute(int val) { return FromBytes(BitConverter.GetBytes(val)); }
         public static Hash128 Compute(float val) { return FromBytes(BitConverter.GetBytes(val)); }
-        public static Hash128 Compute(byte[] data) { return FromBytes(data ?? new byte[0]); }
 
         private static Hash128 FromBytes(byte[] data)
         {
@@ -60,30 +46,14 @@ namespace UnityEngine
             }
         }
 
-        public static Hash128 Parse(string hashString)
-        {
-            string s = (hashString ?? string.Empty).PadRight(32, '0');
-            ulong a = ulong.Parse(s.Substring(0, 16), NumberStyles.HexNumber, CultureInfo.InvariantCulture);
-            ulong b = ulong.Parse(s.Substring(16, 16), NumberStyles.HexNumber, CultureInfo.InvariantCulture);
-            return new Hash128(a, b);
-        }
-
         public override string ToString()
         {
             return u64_0.ToString("x16", CultureInfo.InvariantCulture) + u64_1.ToString("x16", CultureInfo.InvariantCulture);
         }
 
-        public int CompareTo(Hash128 other)
-        {
-            int c = u64_0.CompareTo(other.u64_0);
-            return c != 0 ? c : u64_1.CompareTo(other.u64_1);
-        }
-
         public bool Equals(Hash128 other) { return u64_0 == other.u64_0 && u64_1 == other.u64_1; }
         public override bool Equals(object obj) { return obj is Hash128 h && Equals(h); }
         public override int GetHashCode() { return u64_0.GetHashCode() ^ u64_1.GetHashCode(); }
-        public static bool operator ==(Hash128 a, Hash128 b) { return a.Equals(b); }
-        public static bool operator !=(Hash128 a, Hash128 b) { return !a.Equals(b); }
     }
 
     public static class ColorUtility
@@ -172,13 +142,7 @@ namespace UnityEngine.Profiling
 {
     public static class Profiler
     {
-        public static bool enabled { get; set; }
-
         public static void BeginSample(string name)
-        {
-        }
-
-        public static void BeginSample(string name, Object targetObject)
         {
         }
 
@@ -192,27 +156,7 @@ namespace UnityEngine.CrashReportHandler
 {
     public static class CrashReportHandler
     {
-        private static readonly System.Collections.Generic.Dictionary<string, string> s_Metadata = new System.Collections.Generic.Dictionary<string, string>();
-
         public static bool enableCaptureExceptions { get; set; } = true;
-
-        public static void SetUserMetadata(string key, string value)
-        {
-            if (value == null)
-            {
-                s_Metadata.Remove(key);
-            }
-            else
-            {
-                s_Metadata[key] = value;
-            }
-        }
-
-        public static string GetUserMetadata(string key)
-        {
-            string value;
-            return s_Metadata.TryGetValue(key, out value) ? value : null;
-        }
     }
 }
 

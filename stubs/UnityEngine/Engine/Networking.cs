@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
-    public class DownloadHandler : IDisposable
+    public class DownloadHandler
     {
         internal byte[] m_Data;
 
@@ -17,10 +17,6 @@ namespace UnityEngine.Networking
         internal virtual void Received(byte[] bytes)
         {
             m_Data = bytes;
-        }
-
-        public void Dispose()
-        {
         }
     }
 
@@ -136,10 +132,6 @@ namespace UnityEngine.Networking
             }
             isDone = true;
             operation.Finish();
-        }
-
-        public void Abort()
-        {
         }
 
         public void Dispose()

@@ -14,17 +14,13 @@ namespace UnityEngine
     public sealed class ParticleSystem : Component
     {
         [NonSerialized] private bool m_Playing;
-        [NonSerialized] private bool m_Paused;
         [NonSerialized] private float m_PlayStart;
 
         internal float m_Duration = 5f;
         internal bool m_Loop = true;
         internal float m_StartLifetime = 5f;
         internal float m_StartSize = 1f;
-        internal float m_StartSpeed = 5f;
         internal Color m_StartColor = Color.white;
-        internal float m_SimulationSpeed = 1f;
-        internal bool m_PlayOnAwake = true;
         internal ParticleSystemStopAction m_StopAction;
 
         public struct MainModule
@@ -36,14 +32,10 @@ namespace UnityEngine
                 m_System = system;
             }
 
-            public float duration { get { return m_System.m_Duration; } set { m_System.m_Duration = value; } }
             public bool loop { get { return m_System.m_Loop; } set { m_System.m_Loop = value; } }
             public float startLifetime { get { return m_System.m_StartLifetime; } set { m_System.m_StartLifetime = value; } }
             public float startSize { get { return m_System.m_StartSize; } set { m_System.m_StartSize = value; } }
-            public float startSpeed { get { return m_System.m_StartSpeed; } set { m_System.m_StartSpeed = value; } }
             public Color startColor { get { return m_System.m_StartColor; } set { m_System.m_StartColor = value; } }
-            public float simulationSpeed { get { return m_System.m_SimulationSpeed; } set { m_System.m_SimulationSpeed = value; } }
-            public bool playOnAwake { get { return m_System.m_PlayOnAwake; } set { m_System.m_PlayOnAwake = value; } }
             public ParticleSystemStopAction stopAction { get { return m_System.m_StopAction; } set { m_System.m_StopAction = value; } }
         }
 
@@ -56,20 +48,17 @@ namespace UnityEngine
         {
             get
             {
-                if (!m_Playing || m_Paused)
+                if (!m_Playing)
                 {
                     return false;
                 }
-                if (!m_Loop && (Time.time - m_PlayStart) * m_SimulationSpeed >= m_Duration + m_StartLifetime)
+                if (!m_Loop && Time.time - m_PlayStart >= m_Duration + m_StartLifetime)
                 {
                     m_Playing = false;
                 }
                 return m_Playing;
             }
         }
-
-        public bool isPaused { get { return m_Paused; } }
-        public bool isStopped { get { return !isPlaying && !m_Paused; } }
 
         public void Play()
         {
@@ -78,12 +67,8 @@ namespace UnityEngine
 
         public void Play(bool withChildren)
         {
-            if (!m_Paused)
-            {
-                m_PlayStart = Time.time;
-            }
+            m_PlayStart = Time.time;
             m_Playing = true;
-            m_Paused = false;
             ForChildren(withChildren, p => p.Play(false));
         }
 
@@ -95,30 +80,7 @@ namespace UnityEngine
         public void Stop(bool withChildren)
         {
             m_Playing = false;
-            m_Paused = false;
             ForChildren(withChildren, p => p.Stop(false));
-        }
-
-        public void Pause()
-        {
-            Pause(true);
-        }
-
-        public void Pause(bool withChildren)
-        {
-            if (m_Playing)
-            {
-                m_Paused = true;
-            }
-            ForChildren(withChildren, p => p.Pause(false));
-        }
-
-        public void Clear()
-        {
-        }
-
-        public void Clear(bool withChildren)
-        {
         }
 
         private void ForChildren(bool withChildren, Action<ParticleSystem> action)

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine's RectTransformUtility (Unity engine): screen points projected onto a RectTransform's plane.
-using System;
 
 namespace UnityEngine
 {
@@ -12,13 +11,8 @@ namespace UnityEngine
                 ? cam.ScreenPointToRay(screenPoint)
                 : new Ray(new Vector3(screenPoint.x, screenPoint.y, -1000f), Vector3.forward);
             Plane plane = new Plane(rect.rotation * Vector3.back, rect.position);
-            float along = Vector3.Dot(ray.direction, plane.normal);
-            if (Math.Abs(along) < 1e-6f)
-            {
-                return false;
-            }
-            float enter = -(Vector3.Dot(ray.origin, plane.normal) + plane.distance) / along;
-            if (enter < 0f)
+            float enter;
+            if (!plane.Raycast(ray, out enter))
             {
                 return false;
             }

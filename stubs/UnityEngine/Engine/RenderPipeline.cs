@@ -23,9 +23,6 @@ namespace UnityEngine.Rendering
 
     public class Volume : MonoBehaviour
     {
-        public bool isGlobal = true;
-        public float weight = 1f;
-        public float priority;
         public VolumeProfile sharedProfile;
 
         public VolumeProfile profile
@@ -54,9 +51,6 @@ namespace UnityEngine.Rendering.HighDefinition
     public class DecalProjector : MonoBehaviour
     {
         public Material material { get; set; }
-        public Vector3 size { get; set; } = Vector3.one;
-        public Vector3 pivot { get; set; }
-        public float fadeFactor { get; set; } = 1f;
     }
 }
 
@@ -79,7 +73,6 @@ namespace UnityEngine.VFX
         }
 
         public void SetFloat(string name, float f) { m_Floats[Shader.PropertyToID(name)] = f; }
-        public void SetFloat(int nameID, float f) { m_Floats[nameID] = f; }
         public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
 
         public float GetFloat(int nameID)

@@ -23,15 +23,7 @@ namespace UnityEngine
         }
 
         public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
-        public bool receiveShadows { get; set; } = true;
         public uint renderingLayerMask { get; set; } = 1u;
-        public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-
-        public Bounds bounds
-        {
-            get { return new Bounds(transform != null ? transform.position : Vector3.zero, Vector3.zero); }
-        }
 
         private Material[] Slots
         {
@@ -119,11 +111,6 @@ namespace UnityEngine
             return m_Materials[index];
         }
 
-        public bool HasPropertyBlock()
-        {
-            return m_Block != null && !m_Block.isEmpty;
-        }
-
         public void GetPropertyBlock(MaterialPropertyBlock properties)
         {
             if (m_Block != null)
@@ -146,6 +133,24 @@ namespace UnityEngine
             m_Block = new MaterialPropertyBlock();
             m_Block.properties.CopyFrom(properties.properties);
         }
+
+        public void SetPropertyBlock(MaterialPropertyBlock properties, int materialIndex)
+        {
+            if (m_MaterialBlocks == null)
+            {
+                m_MaterialBlocks = new System.Collections.Generic.Dictionary<int, MaterialPropertyBlock>();
+            }
+            if (properties == null)
+            {
+                m_MaterialBlocks.Remove(materialIndex);
+                return;
+            }
+            MaterialPropertyBlock block = new MaterialPropertyBlock();
+            block.properties.CopyFrom(properties.properties);
+            m_MaterialBlocks[materialIndex] = block;
+        }
+
+        [NonSerialized] private System.Collections.Generic.Dictionary<int, MaterialPropertyBlock> m_MaterialBlocks;
     }
 
     public class MeshRenderer : Renderer
@@ -154,7 +159,6 @@ namespace UnityEngine
 
     public class SkinnedMeshRenderer : Renderer
     {
-        public Mesh sharedMesh { get; set; }
     }
 
     public class LineRenderer : Renderer
@@ -167,12 +171,6 @@ namespace UnityEngine
             set { Array.Resize(ref m_Positions, Math.Max(0, value)); }
         }
 
-        public bool useWorldSpace { get; set; } = true;
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
-        public Color startColor { get; set; } = Color.white;
-        public Color endColor { get; set; } = Color.white;
-
         public void SetPosition(int index, Vector3 position)
         {
             m_Positions[index] = position;
@@ -182,11 +180,6 @@ namespace UnityEngine
         {
             return m_Positions[index];
         }
-
-        public void SetPositions(Vector3[] positions)
-        {
-            m_Positions = (Vector3[])positions.Clone();
-        }
     }
 
     public class TrailRenderer : Renderer
@@ -194,7 +187,6 @@ namespace UnityEngine
         private Gradient m_Gradient = new Gradient();
 
         public float time { get; set; } = 5f;
-        public bool emitting { get; set; } = true;
 
         public Gradient colorGradient
         {
@@ -240,12 +232,6 @@ namespace UnityEngine
         private LOD[] m_Lods = new LOD[0];
 
         public bool enabled { get; set; } = true;
-        public int lodCount { get { return m_Lods.Length; } }
-
-        public LOD[] GetLODs()
-        {
-            return (LOD[])m_Lods.Clone();
-        }
 
         public void SetLODs(LOD[] lods)
         {

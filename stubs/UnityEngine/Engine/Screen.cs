@@ -28,7 +28,6 @@ namespace UnityEngine
 
         public static int width { get { return s_Width; } }
         public static int height { get { return s_Height; } }
-        public static float dpi { get { return 96f; } }
 
         public static Resolution currentResolution
         {
@@ -55,29 +54,33 @@ namespace UnityEngine
             set { s_Mode = value; }
         }
 
-        public static bool fullScreen
-        {
-            get { return s_Mode != FullScreenMode.Windowed; }
-            set { s_Mode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed; }
-        }
-
         public static void SetResolution(int width, int height, FullScreenMode fullscreenMode)
         {
             s_Width = Math.Max(1, width);
             s_Height = Math.Max(1, height);
             s_Mode = fullscreenMode;
         }
+    }
 
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            SetResolution(width, height, fullscreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed);
-        }
+    public enum CursorMode
+    {
+        Auto = 0,
+        ForceSoftware = 1
     }
 
     public static class Cursor
     {
         public static bool visible { get; set; } = true;
         public static CursorLockMode lockState { get; set; } = CursorLockMode.None;
+
+        internal static Texture2D texture { get; private set; }
+        internal static Vector2 hotspot { get; private set; }
+
+        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode)
+        {
+            Cursor.texture = texture;
+            Cursor.hotspot = hotspot;
+        }
     }
 
     public static class QualitySettings
@@ -94,11 +97,6 @@ namespace UnityEngine
         public static int GetQualityLevel()
         {
             return s_Level;
-        }
-
-        public static void SetQualityLevel(int index)
-        {
-            SetQualityLevel(index, true);
         }
 
         public static void SetQualityLevel(int index, bool applyExpensiveChanges)

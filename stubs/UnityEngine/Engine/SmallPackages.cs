@@ -11,8 +11,6 @@ namespace Unity.Mathematics
         public static float max(float x, float y) { return Math.Max(x, y); }
         public static float clamp(float x, float a, float b) { return Math.Max(a, Math.Min(b, x)); }
         public static float lerp(float x, float y, float s) { return x + s * (y - x); }
-        public static float radians(float x) { return x * (PI / 180f); }
-        public static float degrees(float x) { return x * (180f / PI); }
     }
 }
 

@@ -8,8 +8,8 @@ namespace UnityEngine
         internal int m_Width;
         internal int m_Height;
 
-        public virtual int width { get { return m_Width; } set { m_Width = value; } }
-        public virtual int height { get { return m_Height; } set { m_Height = value; } }
+        public int width { get { return m_Width; } }
+        public int height { get { return m_Height; } }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public TextureWrapMode wrapMode { get; set; } = TextureWrapMode.Repeat;
     }
@@ -38,9 +38,6 @@ namespace UnityEngine
                 return m_Pixels;
             }
         }
-
-        public override int width { get { return m_Width; } set { } }
-        public override int height { get { return m_Height; } set { } }
 
         internal void Resize(int width, int height)
         {
@@ -99,10 +96,6 @@ namespace UnityEngine
         {
         }
 
-        public void Apply(bool updateMipmaps)
-        {
-        }
-
         internal static Texture2D FromImageBytes(byte[] data)
         {
             Texture2D texture = new Texture2D();
@@ -126,16 +119,6 @@ namespace UnityEngine
         public Rect rect { get; private set; }
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
-
-        public Bounds bounds
-        {
-            get
-            {
-                Vector2 size = rect.size / pixelsPerUnit;
-                Vector2 center = (rect.size * 0.5f - pivot) / pixelsPerUnit;
-                return new Bounds(new Vector3(center.x, center.y, 0f), new Vector3(size.x, size.y, 0f));
-            }
-        }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {

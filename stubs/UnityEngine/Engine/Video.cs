@@ -5,7 +5,6 @@ namespace UnityEngine.Video
 {
     public sealed class VideoClip : Object
     {
-        public double length { get; internal set; }
     }
 
     public sealed class VideoPlayer : Behaviour
@@ -15,19 +14,12 @@ namespace UnityEngine.Video
         public event EventHandler loopPointReached;
 
         public VideoClip clip { get; set; }
-        public bool isLooping { get; set; }
-        public bool playOnAwake { get; set; } = true;
         [field: NonSerialized] public bool isPlaying { get; private set; }
         public double time { get; set; }
 
         public void Play()
         {
             isPlaying = true;
-        }
-
-        public void Pause()
-        {
-            isPlaying = false;
         }
 
         public void Stop()

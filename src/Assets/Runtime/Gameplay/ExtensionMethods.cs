@@ -7,7 +7,6 @@ using Random = UnityEngine.Random;
 using TerraScape.Map;
 using TerraScape.Configs;
 using TerraScape.GameEvents;
-using TerraScape.Input;
 using TerraScape.Objectives;
 using TerraScape.UI;
 using TerraScape.Utilities;
@@ -136,7 +135,7 @@ namespace TerraScape.Gameplay
                 {
                     return true;
                 }
-                if (GameData.loadedData.GetCurrentGameMode() == GameMode.SinglePlayer || 
+                if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free || 
                     GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS ||
                     GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
                 {
@@ -205,7 +204,7 @@ namespace TerraScape.Gameplay
         {
             if (building != null)
             {
-                if (GameData.loadedData.GetCurrentGameMode() == GameMode.SinglePlayer || 
+                if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free || 
                     GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS ||
                     GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
                 {
@@ -1174,12 +1173,12 @@ namespace TerraScape.Gameplay
                 {
                     if (hostData[i].uniqueID == variant.UnlockID)
                     {
-                        return hostData[i].state == GameEventState.COMPLETED;
+                        return hostData[i].state == GameEventState.Completed;
                     }
                 }
                 return false;
             }
-            return !variant.IsUnlockable || MetaProgression.GetObjectiveData(variant.UnlockID).state == GameEventState.COMPLETED;
+            return !variant.IsUnlockable || MetaProgression.GetObjectiveData(variant.UnlockID).state == GameEventState.Completed;
         }
 
         public static List<MapFeatureVariant> GetAllNotMetaUnlockableOrMetaUnlocked(this List<MapFeatureVariant> variants)
@@ -1205,7 +1204,7 @@ namespace TerraScape.Gameplay
             {
                 return false;   
             }
-            return MetaProgression.GetObjectiveData(prefab.UnlockID).state == GameEventState.COMPLETED;
+            return MetaProgression.GetObjectiveData(prefab.UnlockID).state == GameEventState.Completed;
         }
 
         public static bool IsNotMetaUnlockableOrMetaUnlocked(this WeightedMBPrefab prefab)
@@ -1218,7 +1217,7 @@ namespace TerraScape.Gameplay
             {
                 return false;   
             }
-            return MetaProgression.GetObjectiveData(prefab.UnlockID).state == GameEventState.COMPLETED;
+            return MetaProgression.GetObjectiveData(prefab.UnlockID).state == GameEventState.Completed;
         }
 
         public static List<WeightedMBPrefab> GetAllNotMetaUnlockableOrMetaUnlocked(this List<WeightedMBPrefab> prefabs)
@@ -1293,7 +1292,7 @@ namespace TerraScape.Gameplay
             {
                 return false;   
             }
-            return !extra.IsUnlockable || MetaProgression.GetObjectiveData(extra.UnlockID).state == GameEventState.COMPLETED;
+            return !extra.IsUnlockable || MetaProgression.GetObjectiveData(extra.UnlockID).state == GameEventState.Completed;
         }
     }
 }

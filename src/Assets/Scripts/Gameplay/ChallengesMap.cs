@@ -2,8 +2,6 @@ using MyBox;
 using System;
 using System.Collections.Generic;
 using TerraScape.Audio;
-using TerraScape.Input;
-using TerraScape.UI.Selection;
 using TerraScape.Utilities;
 using UnityEngine;
 using UnityEngine.InputSystem;
@@ -160,7 +158,7 @@ namespace TerraScape.Gameplay
                     positions.Add(challenge3d.transform.position);
                     challengeToggles.Add(challenge3d.Toggle);
 
-                    bool isCompleted = highscoreData != null && highscoreData.ranking != ChallengeRanking.None;
+                    bool isCompleted = highscoreData != null && highscoreData.ranking != Configs.MapRanking.None;
                     bool enableToggleVisuals = false;
                     if (showOnlyWhenAllPreviousUnlocked)
                     {
@@ -180,7 +178,7 @@ namespace TerraScape.Gameplay
                         firstUncompletedChallenge = challengeToggles.Count - 1;
                     }
 
-                    isPreviousUnlocked = isPreviousUnlocked && highscoreData != null && highscoreData.ranking != ChallengeRanking.None;
+                    isPreviousUnlocked = isPreviousUnlocked && highscoreData != null && highscoreData.ranking != Configs.MapRanking.None;
                     isPreviousPlayed = isCompleted;
                 }
             }
@@ -388,7 +386,7 @@ namespace TerraScape.Gameplay
                 lastPlayedClipIndex = Helper.RandomRange(0, mapTouchClips.Count, lastPlayedClipIndex);
                 AudioClip clip = mapTouchClips[lastPlayedClipIndex];
                 float pitch = Helper.RandomRange(0.9f, 1.05f);
-                AudioSystem.Spawn2DSourceOneShot(clip, mapTouchVolume, AudioChannel.Gameplay, pitch);
+                AudioSystem.Spawn2DSourceOneShot(clip, mapTouchVolume, AudioChannel.SFX, pitch);
             }
             else if (hasTouchedMap && !PlayerInput.IsMouseDown && !isScrolling)
             {

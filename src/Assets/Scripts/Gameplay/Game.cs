@@ -204,15 +204,15 @@ namespace TerraScape.Gameplay {
                     case ExtraCardType.Mine:
                         if (building != null) {
                             localPlayer.AddGameStats(building.Value.buildingType);
-                            RemoveBuiltBuilding(building.Value);
-                            localPlayer.RemoveBuiltBuilding(building.Value);
+                            RemoveBuiltBuilding(building.Value, true);
+                            localPlayer.RemoveBuiltBuilding(building.Value, true);
                         }
 
                         break;
                     case ExtraCardType.MergedMine:
                         if (builtMergedBuilding != null) {
-                            RemoveBuiltMergedBuilding(builtMergedBuilding.Value);
-                            localPlayer.RemoveBuiltMergedBuilding(builtMergedBuilding.Value);
+                            RemoveBuiltMergedBuilding(builtMergedBuilding.Value, true);
+                            localPlayer.RemoveBuiltMergedBuilding(builtMergedBuilding.Value, true);
                         }
                 
                         break;
@@ -475,7 +475,7 @@ namespace TerraScape.Gameplay {
         #region State
         private void HandleBuildEnd(Action keepSelectedCallback) {
             var gameOverState = localPlayer.GetGameOverState();
-            if (gameOverState == GameOverState.None || gameOverState == GameOverState.SPWon || gameOverState == GameOverState.ChallengeWon || gameOverState == GameOverState.MPWon) {
+            if (gameOverState == GameOverState.running || gameOverState == GameOverState.SPWon || gameOverState == GameOverState.ChallengeWon || gameOverState == GameOverState.MPWon) {
                 if (Settings.GameSettings.gameSettings.keepBuildingsSelected && localPlayer.HasTurn && keepSelectedCallback != null) {
                     keepSelectedCallback.Invoke();
                 }
@@ -486,7 +486,7 @@ namespace TerraScape.Gameplay {
 
         public void UpgradeKeep() {
             var allKeeps = new List<BuiltBuilding>();
-            if (GameData.loadedData.GetCurrentGameMode() == GameMode.None || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.Sandbox) {
+            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.Sandbox) {
                 allKeeps = localPlayer.GetOwnBuiltBuildings().GetAllOwnByType(localPlayer.GetPlayerId(), BuildingType.Keep);
             } else if (GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop) {
                 allKeeps = localPlayer.GetBuiltBuildings().GetAllByType(BuildingType.Keep);

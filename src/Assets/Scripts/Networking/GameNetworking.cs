@@ -331,7 +331,7 @@ namespace TerraScape.Networking
 
         private void CheckWaitingForReconnectCountdown()
         {
-            if (gameStarted && gamePaused && reconnectingCountdown && NetworkClient.activeHost && Game.currentGame != null && GameData.loadedData != null && GameData.loadedData.gameOverState == GameOverState.None)
+            if (gameStarted && gamePaused && reconnectingCountdown && NetworkClient.activeHost && Game.currentGame != null && GameData.loadedData != null && GameData.loadedData.gameOverState == GameOverState.running)
             {
                 waitingForReconnectCountdown -= Time.deltaTime;
                 IngameMultiplayerPanel.Instance.SetWaitingForReconnectCountdown(waitingForReconnectCountdown);

@@ -2,13 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TerraScape.Gameplay;
-using TerraScape.GameUI;
-using TerraScape.Grid;
-using TerraScape.GridSystem;
 using TerraScape.Objectives;
-using TerraScape.Player;
 using TerraScape.PlayerProfile;
-using TerraScape.Services;
 using TerraScape.UI;
 using UnityEngine;
 using Mirror;
@@ -54,19 +49,17 @@ namespace TerraScape.Networking
 	               }
 		       }
 	       }
-	       [Command]
-	       public void CmdSetGameOverState(string playerId, GameOverState gameOver)
+	       public void UserCode_CmdSetGameOverState__String__GameOverState(string playerId, GameOverState gameOver)
 	       {
 		       playerGameOvers[playerId] = gameOver;
+		       gameOverState = gameOver;
 	       }
 
-	       [ClientRpc]
-	       public void RpcSetGameOverState(GameOverState gameOver)
+	       public void UserCode_RpcSetGameOverState__GameOverState(GameOverState gameOver)
 	       {
 	       }
 	       
-	       [ClientRpc]
-	       public void RpcSetGameOver(List<NetworkPlayer> players)
+	       public void UserCode_RpcSetGameOver__List(List<NetworkPlayer> players)
 	       {
 		       Debug.LogFormat("NETWORK PLAYER: RpcSetGameOver {0} [displayName = {1}, playerId = {2}]", isHost ? " [HOST]" : "", playerData.displayName, playerData.playerId);
 		       if (players == null || players.Count == 0)
@@ -74,54 +67,9 @@ namespace TerraScape.Networking
 			       return;
 		       }
 
-		       if (GameData.loadedData.gameMode == GameMode.MultiplayerCoopHard)
+		       if (isLocalPlayer)
 		       {
-			       NetworkPlayer lowestScorePlayer = players.ToList().OrderBy((player) => -player.GetPlayerPoints()).FirstOrDefault();
-			       if (lowestScorePlayer.gameOverState.hasWon)
-			       {
-      
-				       if (GameData.loadedData.IsCurrentGameModeMultiplayer())
-				       {
-					       NetworkManager._networkManager.TargetRpcSetGameOver(playerData.playerId, true);
-				       }
-				       else
-				       {
-					       MultiplayerRow mapCompleted = GameData.loadedData.GetMultiplayerMapCompleted();
-						   if (mapCompleted == null || mapCompleted.IsComplete())
-						   {
-							   while (GameData.loadedData.currentCampaign.worldPoints.Count > GameData.loadedData.multiplayerMapCompleted.v2Ceil + 1)
-							   {
-							   		GameData.loadedData.currentCampaign.worldPoints.RemoveAt(GameData.loadedData.multiplayerMapCompleted.v2Ceil + 1);
-							   }
-							   GameData.loadedData.currentCampaign.unlockedWorldPoints.RemoveAll((world) => world == V2Int.down);
-							   GameData.loadedData.currentCampaign.unlockedWorldPoints.Add(GameData.loadedData.multiplayerMapCompleted.v2Ceil);
-							   
-							   GameData.loadedData.currentCampaign.RefreshDataUnlocks();
-							   GameData.loadedData.currentCampaign.RefreshStatus();
-							   ProfileManager.currentProfile.SaveCurrentCampaign();
-						   }
-				       }
-			       }
-		       }
-		       else if (GameData.loadedData.gameMode == GameMode.MultiplayerVS)
-		       {
-			       if (players[0].playerData.points == players[1].playerData.points)
-			       {
-				       return;
-			       }
-
-			       NetworkPlayer winner = players.OrderByDescending(player => player.playerData.points).ToList()[0];
-
-			       if (GameData.loadedData.IsCurrentGameModeMultiplayer())
-			       {
-				       NetworkManager._networkManager.TargetRpcSetGameOver(winner.playerData.playerId, true); 
-			       }
-			       else
-			       {
-				       winner.playerData.CurrentMultiplayerPointsWon()?.IncreaseProgress(1);
-			       }
-			       
-			       
+			       Game.currentGame.EndMultiplayerGame(players);
 		       }
 	       }
 	       
@@ -238,8 +186,7 @@ namespace TerraScape.Networking
 			   CmdUpdatePoints(this, currentPoints, previousDeckThreshhold, currentDeckThreshhold);
 		}
 		
-		[Command]
-		public void CmdUpdatePoints(NetworkPlayer player, int currentPoints, int previousDeckThreshhold, int currentDeckThreshhold)
+		public void UserCode_CmdUpdatePoints__NetworkPlayer__Int32__Int32__Int32(NetworkPlayer player, int currentPoints, int previousDeckThreshhold, int currentDeckThreshhold)
 		{
 		}
 	       
@@ -260,19 +207,16 @@ namespace TerraScape.Networking
 		       CmdUpdateIsCheating(this, isCheating);
 	       }
 		
-		[Command]
-		public void CmdUpdateIsCheating(NetworkPlayer player, bool isCheating)
+		public void UserCode_CmdUpdateIsCheating__NetworkPlayer__Boolean(NetworkPlayer player, bool isCheating)
 		{
 		       RpcUpdateIsCheating(player, isCheating);
 		}
 		
-		[ClientRpc]
-		public void RpcUpdateIsCheating(NetworkPlayer player, bool isCheating)
+		public void UserCode_RpcUpdateIsCheating__NetworkPlayer__Boolean(NetworkPlayer player, bool isCheating)
 		{
 		}
 		
-	       [ClientRpc]
-	       public void RpcSetPlayerIsCheating(NetworkPlayer player, bool isCheating)
+	       public void UserCode_RpcSetPlayerIsCheating__NetworkPlayer__Boolean(NetworkPlayer player, bool isCheating)
 	       {
 			   player.SetPlayerIsCheating(isCheating);
 	       }
@@ -289,9 +233,9 @@ namespace TerraScape.Networking
 		       return deckDeterministics;
 	       }
 	       
-	        [Command]
-	        void CmdSetDeckDeterministics(List<Deterministics> deckDeterministics)
+	        void UserCode_CmdSetDeckDeterministics__List(List<Deterministics> deckDeterministics)
 	        {
+	            this.deckDeterministics = deckDeterministics;
 	        }
 	       
 	       [Client]
@@ -306,9 +250,9 @@ namespace TerraScape.Networking
 		       return deckBudgetDeterministics;
 	       }
 	       
-	        [Command]
-	        void CmdSetDeckBudgetDeterministics(List<Deterministics> deckBudgetDeterministics)
+	        void UserCode_CmdSetDeckBudgetDeterministics__List(List<Deterministics> deckBudgetDeterministics)
 	        {
+	            this.deckBudgetDeterministics = deckBudgetDeterministics;
 	        }
 	       
 	       [Client]
@@ -323,9 +267,9 @@ namespace TerraScape.Networking
 		       return buildingDeterministics;
 	       }
 	       
-	        [Command]
-	        void CmdSetBuildingDeterministics(List<Deterministics> buildingDeterministics)
+	        void UserCode_CmdSetBuildingDeterministics__List(List<Deterministics> buildingDeterministics)
 	        {
+	            this.buildingDeterministics = buildingDeterministics;
 	        }
 	       
 	       [Client]
@@ -340,9 +284,9 @@ namespace TerraScape.Networking
 		       return extraCategoryDeterministics;
 	       }
 
-	       [Command]
-	       void CmdSetExtraCategoryDeterministics(List<Deterministics> extraCategoryDeterministics)
+	       void UserCode_CmdSetExtraCategoryDeterministics__List(List<Deterministics> extraCategoryDeterministics)
 	       {
+	           this.extraCategoryDeterministics = extraCategoryDeterministics;
 	       }
 	       
 	       [Client]
@@ -357,18 +301,16 @@ namespace TerraScape.Networking
 		       return extraDeterministics;
 	       }
 	       
-	       [Command]
-	        void CmdSetExtraDeterministics(List<Deterministics> extraDeterministics)
+	        void UserCode_CmdSetExtraDeterministics__List(List<Deterministics> extraDeterministics)
 	        {
+	            this.extraDeterministics = extraDeterministics;
 	        }
 	       
-	       [ClientRpc]
-	       public void RpcAddNotificationEntryData(NotificationEntryData notificationEntryData)
+	       public void UserCode_RpcAddNotificationEntryData__NotificationEntryData(NotificationEntryData notificationEntryData)
 	       {
 	       }
 	       
-	       [Command]
-		public void AddNotificationEntryData(NotificationEntryData notificationEntryData)
+		public void UserCode_AddNotificationEntryData__NotificationEntryData(NotificationEntryData notificationEntryData)
 		{
 		}
 	       
@@ -384,8 +326,7 @@ namespace TerraScape.Networking
 		       return notificationEntryDatas;
 	       }
 	       
-	        [ClientRpc]
-	        public void RpcAddLog(LogData logData)
+	        public void UserCode_RpcAddLog__LogData(LogData logData)
 	        {
 	        }
 
@@ -401,8 +342,7 @@ namespace TerraScape.Networking
 		       return objectives;
 	       }
 	       
-	       [Command]
-	        public void SetObjective(ObjectiveData objective)
+	        public void UserCode_SetObjective__ObjectiveData(ObjectiveData objective)
 	        {
 	        }
 
@@ -421,8 +361,7 @@ namespace TerraScape.Networking
 			objectives.Add(objective);
 		}
 							
-	        [ClientRpc]
-	        public void RpcUpdateObjective(ObjectiveData objective)
+	        public void UserCode_RpcUpdateObjective__ObjectiveData(ObjectiveData objective)
 	        {
 	        }
 
@@ -475,9 +414,9 @@ namespace TerraScape.Networking
 		       }
 	       }
 	       
-	       [Command]
-	       public void CmdOnPlayerDataChanged(NetworkPlayerData playerData)
+	       public void UserCode_CmdOnPlayerDataChanged__NetworkPlayerData(NetworkPlayerData playerData)
 	       {
+	       	NetworkplayerData = playerData;
 	       }
 
 	       public void SetPlayerId(string playerId)
@@ -656,18 +595,15 @@ namespace TerraScape.Networking
 		       CmdUpdatePlayersList();
 	       }
 
-	       [Command]
-	       public void CmdUpdatePlayersList()
+	       public void UserCode_CmdUpdatePlayersList()
 	       {
 	       }
 
-	       [ClientRpc]
-	       public void RpcUpdatePlayersList(List<NetworkPlayer> players)
+	       public void UserCode_RpcUpdatePlayersList__List(List<NetworkPlayer> players)
 	       {
 	       }
 	       
-	       [ClientRpc]
-	       public void RpcClientUpdateWaitingForReconnectionCountdown(float waitingForReconnectCountdown)
+	       public void UserCode_RpcClientUpdateWaitingForReconnectionCountdown__Single(float waitingForReconnectCountdown)
 	       {
 	       }
 	}

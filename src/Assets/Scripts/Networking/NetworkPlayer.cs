@@ -8,12 +8,6 @@ namespace TerraScape.Networking
 {
     public partial class NetworkPlayer : NetworkBehaviour
     {
-        [Command]
-        private void CmdSetGuaranteedDecks(List<DeckType> guaranteedDecks)
-        {
-            this.guaranteedDecks = guaranteedDecks;
-        }
-
         [Client]
         public List<DeckType> AddGuaranteedDeck(DeckType guaranteedDeck)
         {
@@ -86,18 +80,6 @@ namespace TerraScape.Networking
             return guaranteedDecks;
         }
 
-        [Command]
-        private void CmdSetNewlyUnlockedBuildings(List<BuildingType> newlyUnlockedBuildings)
-        {
-            this.newlyUnlockedBuildings = newlyUnlockedBuildings;
-        }
-
-        [Command]
-        private void CmdAddUnlockedBuilding(string playerId, BuildingType unlockedBuilding)
-        {
-            Game.currentGame.AddUnlockedBuilding(playerId, unlockedBuilding);
-        }
-
         [Client]
         public void AddNewlyUnlockedBuildings(List<BuildingType> newlyUnlockedBuildings)
         {
@@ -160,12 +142,6 @@ namespace TerraScape.Networking
                 }
             }
             return returnValue;
-        }
-
-        [Command]
-        private void CmdSetNewlyUnlockedDecks(List<DeckType> newlyUnlockedDecks)
-        {
-            this.newlyUnlockedDecks = newlyUnlockedDecks;
         }
 
         [Client]
@@ -244,12 +220,6 @@ namespace TerraScape.Networking
             CmdSetHasDeckChoice(this.hasDeckChoice);
         }
 
-        [Command]
-        private void CmdSetHasDeckChoice(bool hasDeckChoice)
-        {
-            this.hasDeckChoice = hasDeckChoice;
-        }
-
         [Client]
         public bool HasDeckChoice()
         {
@@ -266,7 +236,7 @@ namespace TerraScape.Networking
             {
                 if (next.Value.playerLevel > current.playerLevel)
                 {
-                    if(currentPoints >= next.Value.playerLevel.GetDeckThreshholdForLevel(GameData.defaultGameSpeedPointsMultiplier))
+                    if(currentPoints >= GameHelper.GetDeckThreshholdForLevel(next.Value.playerLevel, GameData.defaultGameSpeedPointsMultiplier))
                     {
                         return true;
                     }
@@ -298,7 +268,7 @@ namespace TerraScape.Networking
                 {
                     if (currentKeepUpgradeStep.playerLevel < nextKeepUpgradeStep.Value.playerLevel)
                     {
-                        if(GetCurrentKeepLevel() == 0 && currentKeepUpgradeStep.playerLevel == 0 || nextKeepUpgradeStep.Value.playerLevel.GetDeckThreshholdForLevel(GameData.loadedData.gameSpeedPointsMultiplier) <= currentPoints)
+                        if(GetCurrentKeepLevel() == 0 && currentKeepUpgradeStep.playerLevel == 0 || GameHelper.GetDeckThreshholdForLevel(nextKeepUpgradeStep.Value.playerLevel, GameData.loadedData.gameSpeedPointsMultiplier) <= currentPoints)
                         {
                             return true;
                         }
@@ -312,7 +282,7 @@ namespace TerraScape.Networking
         [Client]
         public KeepUpgradeStep GetCurrentKeepUpgradeStep()
         {
-            if (GameData.loadedData.GetCurrentGameMode() == GameMode.CampaignPreview || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop || GameData.loadedData.GetCurrentGameMode() == GameMode.Sandbox)
+            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop || GameData.loadedData.GetCurrentGameMode() == GameMode.Sandbox)
             {
                 return Game.currentGame.currentMapInfo.GetKeepUpgradeStepByKeepLevel(GetCurrentKeepLevel());
             }
@@ -325,7 +295,7 @@ namespace TerraScape.Networking
         [Client]
         public KeepUpgradeStep GetNextKeepUpgradeStep()
         {
-            if (GameData.loadedData.GetCurrentGameMode() == GameMode.CampaignPreview || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop || GameData.loadedData.GetCurrentGameMode() == GameMode.Sandbox)
+            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop || GameData.loadedData.GetCurrentGameMode() == GameMode.Sandbox)
             {
                 return Game.currentGame.currentMapInfo.GetKeepUpgradeStepByKeepLevel(GetCurrentKeepLevel() + 1);
             }
@@ -350,12 +320,6 @@ namespace TerraScape.Networking
             {
                 CmdSetCurrentSelectableBuildings(this.currentSelectableBuildings);
             }
-        }
-
-        [Command]
-        private void CmdSetCurrentSelectableBuildings(List<BuildingStack> currentSelectableBuildings)
-        {
-            this.currentSelectableBuildings = currentSelectableBuildings;
         }
 
         [Client]
@@ -406,12 +370,6 @@ namespace TerraScape.Networking
             {
                 CmdSetCurrentSelectableExtraCards(this.currentSelectableExtraCards);
             }
-        }
-
-        [Command]
-        private void CmdSetCurrentSelectableExtraCards(List<CardStack> currentSelectableExtraCards)
-        {
-            this.currentSelectableExtraCards = currentSelectableExtraCards;
         }
 
         [Client]

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using Mirror;
-using TerraScape.Actions;
 using TerraScape.Configs;
 using TerraScape.GameEvents;
 using TerraScape.Gameplay;

@@ -1,6 +1,5 @@
 using System;
 using MyBox;
-using TerraScape.Actions;
 using TerraScape.Gameplay;
 using UnityEngine;
 
@@ -80,7 +79,7 @@ namespace TerraScape.Objectives
             if (Game.currentGame == null) return 0;
             if (WithinDateRange() == false) return 0;
             
-            if (objectCounterParameter.GetOption == Option.All)
+            if (objectCounterParameter.GetOption == Option.Any)
             {
                 return GetAllClickedObjects();
             }

@@ -1,5 +1,4 @@
 using System;
-using TerraScape.Actions;
 using TerraScape.Configs;
 using TerraScape.Gameplay;
 using UnityEngine;

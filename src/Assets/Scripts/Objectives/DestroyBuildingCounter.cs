@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using TerraScape.Actions;
 using TerraScape.Configs;
 using TerraScape.Gameplay;
 using TerraScape.Loca;
@@ -25,7 +24,7 @@ namespace TerraScape.Objectives
         {
             if (Game.currentGame == null) return 0;
             
-            if (buildingCounterParameter.GetOption == Option.All)
+            if (buildingCounterParameter.GetOption == Option.Any)
             {
                 return GetAllDemolishedBuildings();
             }

@@ -3,8 +3,6 @@ using TerraScape.Audio;
 using TerraScape.Configs;
 using TerraScape.Gameplay;
 using TerraScape.Loca;
-using TerraScape.Messaging;
-using TerraScape.Messaging.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;

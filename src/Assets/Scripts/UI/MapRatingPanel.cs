@@ -145,7 +145,7 @@ namespace TerraScape.UI
 
         private void InitDisableGameOverElements()
         {
-            if (GameData.loadedData.GetCurrentGameMode() == GameMode.NonBuilding)
+            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free)
             {
                 SetContentOnConditionChange(GameOverState.running);
             }
@@ -233,7 +233,7 @@ namespace TerraScape.UI
 
         private void InitTier()
         {
-            if (GameData.loadedData.GetCurrentGameMode() == GameMode.NonBuilding || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
+            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
             {
                 currentReachedTier = Game.currentGame.currentMapInfo.GetCurrentReachedTierFromPoints(Game.currentGame.localPlayer.GetCurrentPoints(), GameData.defaultGameSpeedPointsMultiplier).tierType;
                 SetTierData(currentReachedTier);
@@ -257,7 +257,7 @@ namespace TerraScape.UI
                 }
                 tierContainer.SetActive(true);
 
-                if (GameData.loadedData.GetCurrentGameMode() == GameMode.NonBuilding)
+                if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free)
                 {
                     bannerLoca.SetLoca(tier.TierLoca);
                 }
@@ -268,7 +268,7 @@ namespace TerraScape.UI
             }
             else
             {
-                if (GameData.loadedData.GetCurrentGameMode() == GameMode.NonBuilding)
+                if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free)
                 {
                     bannerLoca.SetLoca(Configurations._configs.tiers.NoTierLoca);
                 }
@@ -281,7 +281,7 @@ namespace TerraScape.UI
 
         private void InitMarker()
         {
-            if (GameData.loadedData.GetCurrentGameMode() == GameMode.NonBuilding)
+            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free)
             {
                 mapRatings.ForEach(x => x.SetMarker(false, 0));
                 MapTier currentTargetTier = GameHelper.GetCurrentTargetTierFromPoints(Game.currentGame.localPlayer.GetCurrentPoints(), GameData.defaultGameSpeedPointsMultiplier);
@@ -473,7 +473,7 @@ namespace TerraScape.UI
 
         private void SetFinishGameButton(GameOverState gameOverState)
         {
-            if (GameData.loadedData.GetCurrentGameMode() == GameMode.NonBuilding)
+            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free)
             {
                 if (gameOverState == GameOverState.running || gameOverState == GameOverState.SPWon || gameOverState == GameOverState.SPMapFullWon || gameOverState == GameOverState.ScenarioJustWon)
                 {
@@ -653,7 +653,7 @@ namespace TerraScape.UI
         {
             bannerTextfield.color = currentMapRating.bannerColor;
 
-            if (GameData.loadedData.GetCurrentGameMode() == GameMode.NonBuilding)
+            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free)
             {
                 if(currentReachedTier != TierType.None)
                 {
@@ -753,7 +753,7 @@ namespace TerraScape.UI
 
         private void InitializeTargetPoints()
         {
-            if (GameData.loadedData.GetCurrentGameMode() == GameMode.NonBuilding)
+            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free)
             {
                 targetPointsTextfield.text = PointsManager.TargetMapPoints.ToString();
             }
@@ -800,7 +800,7 @@ namespace TerraScape.UI
         {
             currentPointsTextfield.text = Game.currentGame.localPlayer.GetCurrentPoints().ToString();
 
-            if (GameData.loadedData.GetCurrentGameMode() == GameMode.NonBuilding)
+            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free)
             {
                 targetPointsTextfield.text = PointsManager.TargetMapPoints.ToString();
             }
@@ -829,7 +829,7 @@ namespace TerraScape.UI
         {
             int currentPoints = Game.currentGame.localPlayer.GetCurrentPoints();
 
-            if (GameData.loadedData.GetCurrentGameMode() == GameMode.NonBuilding)
+            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free)
             {
                 return null;
             }
@@ -1015,7 +1015,7 @@ namespace TerraScape.UI
             }
 
 
-            if (GameData.loadedData.GetCurrentGameMode() == GameMode.NonBuilding && Game.currentGame.currentMapInfo.IsScenarioTerra)
+            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free && Game.currentGame.currentMapInfo.IsScenarioTerra)
             {
                 ClosePanel();
                 GameManager.Continue();
@@ -1028,7 +1028,7 @@ namespace TerraScape.UI
 
         public void ViewMap()
         {
-            if (GameData.loadedData.GetCurrentGameMode() == GameMode.NonBuilding)
+            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free)
             {
                 _ = DisableAfterWait(); // just call
             }
@@ -1093,7 +1093,7 @@ namespace TerraScape.UI
         {
             DisableAllGameOverElements();
 
-            if (GameData.loadedData.GetCurrentGameMode() == GameMode.NonBuilding)
+            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free)
             {
                 GameOverCondition gameOverCondition = GetGameOverConditionByState(gameOverState);
                 gameOverCondition.SetContent(descriptionLoca);
@@ -1155,7 +1155,7 @@ namespace TerraScape.UI
             if ((Game.currentGame.currentMapInfo != null && Game.currentGame.currentMapInfo.IsScenarioTerra) || (highestMapRating.IsRatingShownInMode()))
             {
                 onOpenGameOver?.Invoke();
-                SetPanelInteractable();
+                SetPanelInteractable(true);
                 OpenPanel();
                 highestMapRating.PlayAudio();
                 isActive = false;
@@ -1168,7 +1168,7 @@ namespace TerraScape.UI
 
             if (Game.currentGame.currentMapInfo != null && Game.currentGame.currentMapInfo.IsScenarioTerra)
             {
-                SetPanelInteractable();
+                SetPanelInteractable(true);
                 OpenPanel();
                 highestMapRating.PlayAudio();
                 isActive = false;
@@ -1201,7 +1201,7 @@ namespace TerraScape.UI
             public bool IsRatingShownInMode()
             {
                 GameOverState gameOverState = Game.currentGame.localPlayer.GetGameOverState();
-                if (GameData.loadedData.GetCurrentGameMode() == GameMode.NonBuilding)
+                if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free)
                 {
                     if (ratingShownInMode == ActiveInGameMode.All || ratingShownInMode == ActiveInGameMode.Scape || gameOverState != GameOverState.SPWon)
                     {
@@ -1272,7 +1272,7 @@ namespace TerraScape.UI
 
             public void CreateNotificationEntry()
             {
-                Game.currentGame.gameMenu.AddNotificationEntry(NotificationType.General, bannerLocaId);
+                Game.currentGame.gameMenu.AddNotificationEntry(NotificationType.General, bannerLocaId, null);
             }
         }
 

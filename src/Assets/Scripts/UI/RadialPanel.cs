@@ -320,7 +320,7 @@ namespace TerraScape.UI
 				return;
 
 			Vector2 rem_pivotPoint2 = rem_pivotPoint.position;
-			Selectable rem_bestSelectable = null;
+			UnityEngine.UI.Selectable rem_bestSelectable = null;
 
 			//setup radial distance
 			float rem_shortestDistanceToButton = Mathf.Infinity;

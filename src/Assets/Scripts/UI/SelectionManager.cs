@@ -505,14 +505,14 @@ namespace TerraScape.UI
                 return;
             }
 
-            Selectable selectable = CurrentInternalSelection.GetComponentInChildren<Selectable>();
+            UnityEngine.UI.Selectable selectable = CurrentInternalSelection.GetComponentInChildren<UnityEngine.UI.Selectable>();
             
             if(selectable == null)
             {
                 return;
             }
 
-            selectable.transition = Selectable.Transition.ColorTint;
+            selectable.transition = UnityEngine.UI.Selectable.Transition.ColorTint;
             ColorBlock colorBlock = selectable.colors;
             colorBlock.selectedColor = debugSelectableColor;
             selectable.colors = colorBlock;

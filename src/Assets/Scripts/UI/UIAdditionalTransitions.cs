@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using TerraScape.UI;
 using UnityEngine;
 using UnityEngine.UI;
+using Selectable = UnityEngine.UI.Selectable;
 
 /// <summary>
 /// is attached to a Selectable and allows a few more additional Transitions than the Unity default

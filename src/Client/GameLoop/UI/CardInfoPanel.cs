@@ -439,7 +439,7 @@ namespace TerraScape.UI {
 
             for(int i = 0; i < influences.Count; i++) {
                 InfluenceIcon influenceIcon = Instantiate(influenceIconPrefab, deckInfluenceContainer);
-                influenceIcon.ShowInfluence(influences[i], true, false, false, true);
+                influenceIcon.ShowInfluence(influences[i], true, false, false, true, false, false, true);
                 icons.Add(influenceIcon);
             }
 

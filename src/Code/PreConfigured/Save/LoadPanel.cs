@@ -3,6 +3,7 @@ using TerraScape.Settings;
 using TerraScape.UI;
 using UnityEngine;
 using UnityEngine.UI;
+using Selectable = UnityEngine.UI.Selectable;
 
 namespace TerraScape.Save
 {
@@ -169,7 +170,7 @@ namespace TerraScape.Save
             {
                 DialogPanel.Instance.ShowDialog(DialogType.YesNo, loadTextLoca, loadDescriptionLoca, (option, ginput) =>
                 {
-                    if (option == DialogOption.Yes)
+                    if (option == DialogOption.Positive)
                     {
                         // Save current game as autosave
                         SaveLoadManager.Instance.AutoSaveGame((success) =>

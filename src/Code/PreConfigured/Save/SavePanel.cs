@@ -146,7 +146,7 @@ namespace TerraScape.Save
                                                          saveNewOkLoca,
                                                          (option, input) =>
                                                          {
-                                                             if (option == DialogOption.Yes)
+                                                             if (option == DialogOption.Positive)
                                                              {
                                                                  SaveOrPopup(input);
                                                              }
@@ -157,7 +157,7 @@ namespace TerraScape.Save
         {
             DialogPanel.Instance.ShowDialog(DialogType.YesNo, saveHeadingLoca, saveOverrideDialogTextLoca, (option, inputValue) =>
             {
-                if (option == DialogOption.Yes)
+                if (option == DialogOption.Positive)
                 {
                     SaveAs(path);
                 }
@@ -193,7 +193,7 @@ namespace TerraScape.Save
                 {
                     DialogPanel.Instance.ShowDialog(DialogType.YesNo, saveHeadingLoca, saveOverrideDialogTextLoca, (option, inputValue) =>
                     {
-                        if (option == DialogOption.Yes)
+                        if (option == DialogOption.Positive)
                         {
                             SaveAs(filePath, callback);
                         }
@@ -214,7 +214,7 @@ namespace TerraScape.Save
                     if (option == DialogOption.Ok)
                     {
                         SaveLoadManager.Instance.HideAllContent();
-                    }else if(option == DialogOption.Yes)
+                    }else if(option == DialogOption.Positive)
                     {
                         SaveLoadManager.Instance.HideAllContent();
 
@@ -268,10 +268,10 @@ namespace TerraScape.Save
             int slotCount = saveSlots.Count;
 
             SelectableGroup[] selectableGroups = new SelectableGroup[slotCount + 2];
-            selectableGroups[0] = new SelectableGroup(new Selectable[2] { newSaveNameInput, newSaveSlot.SelectButton });
+            selectableGroups[0] = new SelectableGroup(new UnityEngine.UI.Selectable[2] { newSaveNameInput, newSaveSlot.SelectButton });
             for (int i = 1; i < slotCount + 1; i++)
             {
-                selectableGroups[i] = new SelectableGroup(new List<Selectable>() { saveSlots[i - 1].DeleteButton, saveSlots[i - 1].SelectButton });
+                selectableGroups[i] = new SelectableGroup(new List<UnityEngine.UI.Selectable>() { saveSlots[i - 1].DeleteButton, saveSlots[i - 1].SelectButton });
             }
 
             selectableGroups[selectableGroups.Length - 1] = new SelectableGroup(closeButton);

@@ -120,7 +120,7 @@ namespace TerraScape.Save
                         nameText.text = basicInfos.Value.name;
                     }
 
-                    string currentLanguage = Settings.CurrentSettings.currentLanguage;
+                    var currentLanguage = Settings.CurrentSettings.currentLanguage;
                     string localizedTimestamp = LocaDB.Get(Timestamp.datetimeMediumLocaId, currentLanguage);
 
                     if (this.useLongTimeFormat)

@@ -33,7 +33,7 @@ namespace TerraScape.Map.Editor
 
         public void ActivateContent(bool activate)
         {
-            ActivateContent(activate, ignoreAnimationParameter: true);
+            ActivateContent(activate, tryUseHook: false);
 
             if (activate)
             {

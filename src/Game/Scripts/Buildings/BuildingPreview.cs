@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TerraScape.Configs;
 using TerraScape.Gameplay;
-using TerraScape.Input;
 using TerraScape.Map;
 using TerraScape.UI;
 using TerraScape.Utilities;

@@ -3,19 +3,19 @@ using UnityEngine.UI;
 
 namespace TerraScape.UI
 {
-    [RequireComponent(typeof(Selectable))]
+    [RequireComponent(typeof(UnityEngine.UI.Selectable))]
     public class Selectable : MonoBehaviour
     {
         [SerializeField] private bool autoSelectOnAwake;
         [SerializeField] private bool autoSelectOnStart;
-        private                  Selectable selectable;
+        private                  UnityEngine.UI.Selectable selectable;
         private                  Button     button;
 
         private void Awake()
         {
             if (this.selectable == null)
             {
-                this.selectable = GetComponent<Selectable>();
+                this.selectable = GetComponent<UnityEngine.UI.Selectable>();
                 this.button     = GetComponent<Button>();
             }
 

@@ -5,7 +5,7 @@ using TerraScape.Configs;
 using TerraScape.GameEvents;
 using TerraScape.Objectives;
 using TerraScape.PlayerProfile;
-using TerraScape.UserInterface;
+using TerraScape.Meta;
 using UnityEngine;
 
 namespace TerraScape.Gameplay

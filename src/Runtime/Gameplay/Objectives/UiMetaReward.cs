@@ -116,7 +116,7 @@ namespace TerraScape.Objectives
 
             public void EnableNavigation(bool state)
             {
-                var selectable = rewardContainer.GetComponent<Selectable>();
+                var selectable = rewardContainer.GetComponent<UnityEngine.UI.Selectable>();
 
                 if (selectable != null)
                 {

@@ -111,7 +111,7 @@ namespace TerraScape.Objectives
         {
             SetProgress(progress, requiredAmount);
 
-            if (Objective.GameEventState == GameEventState.Success || Objective.GameEventState == GameEventState.Failed)
+            if (Objective.GameEventState == GameEventState.Completed || Objective.GameEventState == GameEventState.Failed)
             {
                 SetState(Objective.GameEventState, Objective.GetIconType);
             }
@@ -295,11 +295,11 @@ namespace TerraScape.Objectives
 
         public void SetState(GameEventState gameEventState, ObjectiveIconType objectiveIconType)
         {
-            if (gameEventState == GameEventState.Inactive || gameEventState == GameEventState.Active)
+            if (gameEventState == GameEventState.Idle || gameEventState == GameEventState.Started)
             {
                 SetNormalColor();
             }
-            else if (gameEventState == GameEventState.Success)
+            else if (gameEventState == GameEventState.Completed)
             {
                 if(objectiveIconType == ObjectiveIconType.Success)
                 {

@@ -3,7 +3,6 @@ using TerraScape.Gameplay;
 using TerraScape.Loca;
 using TerraScape.Map;
 using TMPro;
-using TerraScape.GameStates;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -168,7 +167,7 @@ namespace TerraScape.UI {
             {
                 selectableGroups = new SelectableGroup[2];
                 selectableGroups[0] = new SelectableGroup(inputField);
-                selectableGroups[1] = new SelectableGroup(new Selectable[] { negativeButton, okButton, positiveButton });
+                selectableGroups[1] = new SelectableGroup(new UnityEngine.UI.Selectable[] { negativeButton, okButton, positiveButton });
             }
 
 

@@ -39,7 +39,7 @@ namespace TerraScape.UI {
             if (PlayerInput.CurrentMouse != null)
                 pointerDragStartPosition = PlayerInput.MousePosition;
             else
-                pointerDragStartPosition = Input.mousePosition;
+                pointerDragStartPosition = UnityEngine.Input.mousePosition;
 
             minPixelOffsetReached = false;
             OnBeginMove();
@@ -52,7 +52,7 @@ namespace TerraScape.UI {
             if (PlayerInput.CurrentMouse != null)
                 currentPointerDragPosition = PlayerInput.MousePosition;
             else
-                currentPointerDragPosition = Input.mousePosition;
+                currentPointerDragPosition = UnityEngine.Input.mousePosition;
             var distance = currentPointerDragPosition - pointerDragStartPosition;
 
             if (minPixelOffsetReached == false)
@@ -78,7 +78,7 @@ namespace TerraScape.UI {
             if (PlayerInput.CurrentMouse != null)
                 currentPointerDragPosition = PlayerInput.MousePosition;
             else
-                currentPointerDragPosition = Input.mousePosition;
+                currentPointerDragPosition = UnityEngine.Input.mousePosition;
             var distance = currentPointerDragPosition - pointerDragStartPosition;
 
             if (minPixelOffsetReached == false)

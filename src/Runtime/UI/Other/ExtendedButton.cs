@@ -48,13 +48,13 @@ namespace TerraScape.UI
         [Tooltip("Shows custom navigation gizmos")]
         private bool showVisuals = false;
         [SerializeField]
-        private Selectable[] selectablesOnUp;
+        private UnityEngine.UI.Selectable[] selectablesOnUp;
         [SerializeField]
-        private Selectable[] selectablesOnDown;
+        private UnityEngine.UI.Selectable[] selectablesOnDown;
         [SerializeField]
-        private Selectable[] selectablesOnLeft;
+        private UnityEngine.UI.Selectable[] selectablesOnLeft;
         [SerializeField]
-        private Selectable[] selectablesOnRight;
+        private UnityEngine.UI.Selectable[] selectablesOnRight;
 
         private void OnDrawGizmosSelected()
         {
@@ -115,13 +115,13 @@ namespace TerraScape.UI
 
                         switch (additional.transition)
                         {
-                            case Selectable.Transition.ColorTint:
+                            case UnityEngine.UI.Selectable.Transition.ColorTint:
                                 StartColorTween(additional.graphic, targetColor * additional.colors.colorMultiplier, instant);
                                 break;
-                            case Selectable.Transition.SpriteSwap:
+                            case UnityEngine.UI.Selectable.Transition.SpriteSwap:
                                 DoSpriteSwap(additional.graphic, targetSprite);
                                 break;
-                            case Selectable.Transition.Animation: // None not expected and the rest anyway
+                            case UnityEngine.UI.Selectable.Transition.Animation: // None not expected and the rest anyway
                                 TriggerAnimation(additional.graphic, triggerName);
                                 break;
                         }
@@ -228,22 +228,22 @@ namespace TerraScape.UI
         }
 
         #region Interface Implements
-        public Selectable[] GetSelectablesOnRight()
+        public UnityEngine.UI.Selectable[] GetSelectablesOnRight()
         {
             return selectablesOnRight;
         }
 
-        public Selectable[] GetSelectablesOnLeft()
+        public UnityEngine.UI.Selectable[] GetSelectablesOnLeft()
         {
             return selectablesOnLeft;
         }
 
-        public Selectable[] GetSelectablesOnUp()
+        public UnityEngine.UI.Selectable[] GetSelectablesOnUp()
         {
             return selectablesOnUp;
         }
 
-        public Selectable[] GetSelectablesOnDown()
+        public UnityEngine.UI.Selectable[] GetSelectablesOnDown()
         {
             return selectablesOnDown;
         }

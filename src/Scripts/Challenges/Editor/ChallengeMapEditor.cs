@@ -4,7 +4,6 @@ using UnityEngine;
 using System;
 using TerraScape.Map.Editor;
 using TerraScape.Gameplay;
-using TerraScape.Map.Content;
 using TerraScape.Saving;
 
 namespace TerraScape.Challenges.Editor

@@ -113,7 +113,7 @@ namespace TerraScape.Challenges.Editor
 			{
                 dialogPanel.ShowDialog(DialogType.YesNo, newDialogHeadingLoca, newDialogTextLoca, (option, inputValue) => 
                 { 
-                    if(option == DialogOption.Yes)
+                    if(option == DialogOption.Positive)
 					{
                         saveChallengePanel.ActivateContent(true);
                     } 

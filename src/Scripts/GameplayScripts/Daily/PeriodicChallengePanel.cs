@@ -8,7 +8,6 @@ using MyBox;
 using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
-using Utilities;
 
 namespace TerraScape.Gameplay
 {

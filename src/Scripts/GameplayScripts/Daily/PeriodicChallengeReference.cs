@@ -2,7 +2,6 @@ using System;
 using TerraScape.Connection;
 using TerraScape.Leaderboards;
 using TerraScape.Loca;
-using TerraScape.Maps;
 using TerraScape.PlayerProfile;
 using MyBox;
 using UnityEngine;

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using TerraScape.Connection;
 using TerraScape.Leaderboards;
 using TerraScape.Loca;
-using TerraScape.Maps;
 using TerraScape.PlayerProfile;
 using UnityEngine;
 using Object = UnityEngine.Object;

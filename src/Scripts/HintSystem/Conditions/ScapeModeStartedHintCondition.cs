@@ -35,7 +35,7 @@ namespace TerraScape.HintSystem
 
         public bool CanCreate()
         {
-            if (!Game.currentGame || GameData.loadedData.GetCurrentGameMode() != GameMode.ScapeMode)
+            if (!Game.currentGame || GameData.loadedData.GetCurrentGameMode() != GameMode.Free)
             {
                 return false;
             }

@@ -106,7 +106,7 @@ namespace TerraScape.Map.Editor
             
             switch (newAction.mode)
             {
-                case MapEditorMode.Select:
+                case MapEditorMode.NONE:
                     break;
                 case MapEditorMode.Elevation:
                     SetElevation(newAction.cell, newAction.elevation, newAction.boolParam, TryExecuteNextAction);
@@ -168,7 +168,7 @@ namespace TerraScape.Map.Editor
                 HexMapEditorAction? action = null;
                 switch (mode)
                 {
-                    case MapEditorMode.Select:
+                    case MapEditorMode.NONE:
                         break;
                     case MapEditorMode.Elevation:
                         action = new HexMapEditorAction
@@ -322,7 +322,7 @@ namespace TerraScape.Map.Editor
                     hasChanges = false;
                     onLoaded?.Invoke(true);
                     
-                }, onLoadCanceled:() =>
+                }, () =>
                 {
                     onLoaded?.Invoke(false);
                 });

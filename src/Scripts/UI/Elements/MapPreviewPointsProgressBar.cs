@@ -8,7 +8,7 @@ namespace TerraScape.UI
     {
         public override float GetTargetProgressFromPoints(int points)
         {
-            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Normal || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
+            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
             {
                 return 0; // Do Nothing for Normal and Multiplayer Modes;
             }

@@ -1,5 +1,6 @@
 using TerraScape.Configs;
 using TerraScape.Loca;
+using TerraScape.Utilities;
 using UnityEngine;
 
 namespace TerraScape.UI

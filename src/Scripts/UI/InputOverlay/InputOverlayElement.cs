@@ -4,7 +4,6 @@ using System.Linq;
 using MyBox;
 using TerraScape.Configs;
 using TerraScape.Gameplay;
-using TerraScape.Invocation;
 using TerraScape.Utilities;
 using TMPro;
 using UnityEngine;
@@ -164,7 +163,7 @@ namespace TerraScape.UI
 
             if (showOnSelect || selfUpdate)
             {
-                PlayerInput.onControlsChanged += OnControlsChanged;
+                Gameplay.PlayerInput.onControlsChanged += OnControlsChanged;
             }
 
             if (isHoldAction)
@@ -192,7 +191,7 @@ namespace TerraScape.UI
             if (showOnSelect || selfUpdate)
             {
 
-                PlayerInput.onControlsChanged -= OnControlsChanged;
+                Gameplay.PlayerInput.onControlsChanged -= OnControlsChanged;
             }
 
             if (isHoldAction)

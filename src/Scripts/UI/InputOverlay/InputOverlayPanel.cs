@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using MyBox;
 using TerraScape.Audio;
 using TerraScape.Gameplay;
-using TerraScape.Invocation;
 using TerraScape.Loca;
 using UnityEngine;
 using UnityEngine.EventSystems;

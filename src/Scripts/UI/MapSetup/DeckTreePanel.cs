@@ -29,7 +29,7 @@ namespace TerraScape.UI
         [SerializeField, ConditionalField(nameof(useCustomAutoNavigation), true)] private bool useCustomExplicitNavigation = false;
         [SerializeField] private float selectionCooldown = 0.25f;
         [SerializeField] private InputActionReference uiNavigationReference = null;
-        [SerializeField] private Selectable[] additionalSelectables = null;
+        [SerializeField] private UnityEngine.UI.Selectable[] additionalSelectables = null;
         CustomNavigation restrictedNavigation = null;
 
         DeckTreeButton currentDeckSelection = null;
@@ -241,12 +241,12 @@ namespace TerraScape.UI
         {
             if (!useCustomAutoNavigation && !useCustomExplicitNavigation || restrictedNavigation != null) return;
 
-            List<Selectable> elements = new List<Selectable>();
+            List<UnityEngine.UI.Selectable> elements = new List<UnityEngine.UI.Selectable>();
             for (int i = 0; i < deckTreeButtons.Count; i++)
             {
                 if (deckTreeButtons[i] == null) continue;
 
-                Selectable selectable = deckTreeButtons[i].GetComponent<Selectable>();
+                UnityEngine.UI.Selectable selectable = deckTreeButtons[i].GetComponent<UnityEngine.UI.Selectable>();
                 if (selectable == null) continue;
 
                 elements.Add(selectable);
@@ -282,7 +282,7 @@ namespace TerraScape.UI
         {
             for (int i = 0; i < deckTreeButtons.Count; i++)
             {
-                Selectable button = deckTreeButtons[i].GetComponent<Selectable>();
+                UnityEngine.UI.Selectable button = deckTreeButtons[i].GetComponent<UnityEngine.UI.Selectable>();
                 if (button != null && button.IsInteractable())
                 {
                     return button.gameObject;

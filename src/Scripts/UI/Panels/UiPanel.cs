@@ -65,7 +65,7 @@ namespace TerraScape.UI
         protected TabBar tabbar;
         [SerializeField]
         [Tooltip("Used when Selection Type is set to Select First Active And Interactable")]
-        protected Selectable[] firstSelectables;
+        protected UnityEngine.UI.Selectable[] firstSelectables;
 
         [Header("Events")]
         [SerializeField]
@@ -372,7 +372,7 @@ namespace TerraScape.UI
 
             if (selectionType == PanelSelectionType.SearchAndSelectFirst)
             {
-                Selectable s = content.GetComponentInChildren<Selectable>();
+                UnityEngine.UI.Selectable s = content.GetComponentInChildren<UnityEngine.UI.Selectable>();
                 if (s)
                 {
                     return s.gameObject;

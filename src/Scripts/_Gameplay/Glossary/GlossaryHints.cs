@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using TerraScape.Configs;
 using TerraScape.Gameplay;
-using TerraScape.Input;
 using TerraScape.Loca;
 using TerraScape.Objectives;
-using TerraScape.Tutorial;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Serialization;
@@ -38,7 +36,7 @@ namespace TerraScape.UI
 
             if (hints.Count > 0)
             {
-                Selectable[] locaTextButtonControl = new Selectable[hints.Count];
+                UnityEngine.UI.Selectable[] locaTextButtonControl = new UnityEngine.UI.Selectable[hints.Count];
                 TabBar tabBar = hintListContainer.GetComponent<TabBar>();
 
                 for (int i = 0; i < hints.Count; i++)
@@ -47,7 +45,7 @@ namespace TerraScape.UI
 
                     GlossaryScrollEntry newButton = Instantiate(hintButtonPrefab, hintListContainer);
                     glossaryScrollEntries.Add(newButton);
-                    locaTextButtonControl[i] = newButton.GetComponent<Selectable>();
+                    locaTextButtonControl[i] = newButton.GetComponent<UnityEngine.UI.Selectable>();
                     newButton.name = "HintButton_" + hint.hintTitleLoca;
 
                     newButton.SetLoca(hint.hintTitleLoca);
@@ -92,7 +90,7 @@ namespace TerraScape.UI
             RebuildLayout();
         }
 
-        private void GenerateExplicitEntryNavigation(Selectable[] selectables)
+        private void GenerateExplicitEntryNavigation(UnityEngine.UI.Selectable[] selectables)
         {
             NavigationCreator.GenerateVerticalNavigationValidated(ref selectables);
         }

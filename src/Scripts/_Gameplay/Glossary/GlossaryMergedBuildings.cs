@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using MyBox;
 using TerraScape.Configs;
 using TerraScape.Gameplay;
-using TerraScape.Input;
 using TerraScape.Loca;
 using TerraScape.Objectives;
-using TerraScape.Tutorial;
 using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
@@ -131,7 +129,7 @@ namespace TerraScape.UI
 
             if (mergedBuildings.Count > 0)
             {
-                Selectable[] locaTextButtonControl = new Selectable[mergedBuildings.Count];
+                UnityEngine.UI.Selectable[] locaTextButtonControl = new UnityEngine.UI.Selectable[mergedBuildings.Count];
                 TabBar tabBar = mergedBuildingListContainer.GetComponent<TabBar>();
                 
                 for (int i = 0; i < mergedBuildings.Count; i++)
@@ -140,7 +138,7 @@ namespace TerraScape.UI
 
                     GlossaryScrollEntry newButton = Instantiate(mergedBuildingButtonPrefab, mergedBuildingListContainer);
                     locaTextButtons.Add(newButton);
-                    locaTextButtonControl[i] = newButton.GetComponent<Selectable>();
+                    locaTextButtonControl[i] = newButton.GetComponent<UnityEngine.UI.Selectable>();
                     newButton.name = "MergedBuildingButton_" + mergedBuildings[i].MergedBuildingType.ToString();
                     SetEntryState(mergedBuildings[i], MergedBuildingIsDiscovered(mergedBuildings[i]), AllBuildingsAreUnlocked(mergedBuildings[i]));
                     newButton.onClick += () => ShowMergedBuilding(usedMergedBuildingType);
@@ -567,7 +565,7 @@ namespace TerraScape.UI
             return areAllUnlocked && hasUnlock;
         }
 
-        private void GenerateExplicitEntryNavigation(Selectable[] selectables)
+        private void GenerateExplicitEntryNavigation(UnityEngine.UI.Selectable[] selectables)
         {
             NavigationCreator.GenerateVerticalNavigationValidated(ref selectables);
         }

@@ -5,11 +5,9 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using TerraScape.Map;
 using TerraScape.Map.Editor;
-using TerraScape.Input;
 using TerraScape.TickSystem;
 using TerraScape.Utilities;
 using TerraScape.Configs;
-using TerraScape.Map.Data;
 using TerraScape.UI;
 using TerraScape.Networking;
 using System.Linq;
@@ -19,10 +17,7 @@ using UnityEngine.Video;
 using UnityEngine.Profiling;
 using TerraScape.Settings;
 using TerraScape.Audio;
-using TerraScape.UI.Elements.DeckChoice;
 using DG.Tweening.Core.Easing;
-using TerraScape.Utilities.Drawing;
-using TerraScape.Utilities.Saving;
 using System;
 using UnityEngine.CrashReportHandler;
 using UnityEngine.Rendering.HighDefinition;
@@ -50,7 +45,7 @@ namespace TerraScape.Gameplay
 
     public static class GameHelper
     {
-        public static int GetDeckThreshholdForLevel(int level, float gameSpeedPointsMultiplier)
+        public static int GetDeckThreshholdForLevel(this int level, float gameSpeedPointsMultiplier)
         {
             return Game.currentGame.currentMapInfo.GetDeckThreshholdForLevel(level, gameSpeedPointsMultiplier);
         }

@@ -6,7 +6,6 @@ using TerraScape.UI;
 using TerraScape.Optimizations;
 using TerraScape.Configs;
 using TerraScape.TickSystem;
-using TerraScape.Extensions;
 using TerraScape.Buildings;
 using static TerraScape.Configs.Configurations;
 using MyBox;
@@ -51,7 +50,7 @@ namespace TerraScape.Gameplay
         private void CheckCurrentState()
         {
             CheckAndHandleGameOverState();
-            if (localPlayer.GetGameOverState() == GameOverState.None || localPlayer.GetGameOverState() == GameOverState.MPWon)
+            if (localPlayer.GetGameOverState() == GameOverState.running || localPlayer.GetGameOverState() == GameOverState.MPWon)
             {
                 TryAutoEndCurrentTurn();
             }
@@ -678,7 +677,7 @@ namespace TerraScape.Gameplay
 
         private void CheckAllowNewDeckSelection(int points)
         {
-            if (GameData.loadedData.GetCurrentGameMode() == GameMode.SinglePlayer || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
+            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
             {
                 bool deckThresholdReached = points >= localPlayer.GetCurrentDeckThreshhold();
                 AllowNewDeckSelection(deckThresholdReached, points);

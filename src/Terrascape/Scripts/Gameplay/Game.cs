@@ -9,11 +9,9 @@ using TerraScape.HintSystem;
 using TerraScape.Map;
 using TerraScape.Networking;
 using TerraScape.Objectives;
-using TerraScape.Presentation;
 using TerraScape.PlayerProfile;
 using TerraScape.SeasonalEvents;
 using TerraScape.Settings;
-using TerraScape.SpecialAbilities;
 using TerraScape.UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -260,7 +258,7 @@ namespace TerraScape.Gameplay {
         void InitializeUiElements() {
             Debug.LogFormat("GAME: InitializeUiElements");
 
-            if (GameData.loadedData.GetCurrentGameMode() == GameMode.FreePlay || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS
+            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS
                 || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop) {
 
                 gameMenu.Initialize();
@@ -287,7 +285,7 @@ namespace TerraScape.Gameplay {
 
                 gameMenu.ShowMultiplayerPanel(GameData.loadedData.IsCurrentGameModeMultiplayer());
 
-                if (GameData.loadedData.GetCurrentGameMode() == GameMode.FreePlay) {
+                if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free) {
                     // Initialize map tier progress
                     MapTier currentMapTier = GameHelper.GetCurrentTargetTierFromPoints(localPlayer.GetCurrentPoints(), GameData.defaultGameSpeedPointsMultiplier);
                     gameMenu.InitializeTargetMapTier(localPlayer.GetCurrentPoints(), currentMapTier);
@@ -322,7 +320,7 @@ namespace TerraScape.Gameplay {
             else if (GameData.loadedData.GetCurrentGameMode() == GameMode.Challenge) {
                 ChallengeData challengeData = GameData.loadedData.challengeData;
 
-                ChallengeSO challengeSO = GameManager.GetChallengeById(challengeData.challengeId);
+                var challengeSO = GameManager.GetChallengeById(challengeData.challengeId);
 
                 // setup unlocked decks header
                 List<DeckType> unlockedDecks = new();
@@ -416,8 +414,8 @@ namespace TerraScape.Gameplay {
                 MapMarkerPanelVertical.Instance.Initialize();
             }
 
-            if (GameData.loadedData.GetCurrentGameMode() == GameMode.FreePlay) {
-                if (currentMapInfo.IsScenarioTerra && localPlayer.GetGameOverState() == GameOverState.Undefined) {
+            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free) {
+                if (currentMapInfo.IsScenarioTerra && localPlayer.GetGameOverState() == GameOverState.running) {
                     gameMenu.SetFinishGameInteractable(false);
                 }
                 else {
@@ -434,7 +432,7 @@ namespace TerraScape.Gameplay {
         }
 
         void InitializeUIDependentData() {
-            if (GameData.loadedData.GetCurrentGameMode() == GameMode.FreePlay || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS
+            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS
                 || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop) {
 
                 // check and allow deck selection at game start
@@ -480,7 +478,7 @@ namespace TerraScape.Gameplay {
             }
 
             foreach (BuiltMergedBuilding builtMergedBuilding in GameData.loadedData.GetBuiltMergedBuildings()) {
-                PlaceMergedBuilding(builtMergedBuilding, out List<BuiltBuilding> _, out List<HexCellData> _);
+                PlaceMergedBuilding(builtMergedBuilding, out List<BuiltBuilding> _, out List<HexCellData> _, false);
             }
 
             foreach (BuiltExtra builtExtra in new List<BuiltExtra>(GameData.loadedData.GetBuiltExtras())) {
@@ -603,7 +601,7 @@ namespace TerraScape.Gameplay {
 
                 Debug.LogFormat("GAME: StartLocalPlayerNextTurn: {0} - displayName = {1}, playerId = {2}", localPlayer.GetCurrentLevel(), localPlayer.playerData.displayName, localPlayer.playerData.playerId);
 
-                if (localPlayer.GetGameOverState() == GameOverState.Undefined || localPlayer.GetGameOverState() == GameOverState.SPWon
+                if (localPlayer.GetGameOverState() == GameOverState.running || localPlayer.GetGameOverState() == GameOverState.SPWon
                     || localPlayer.GetGameOverState() == GameOverState.MPWon) {
 
                     if (GameData.loadedData.IsCurrentGameModeMultiplayer()) {
@@ -645,7 +643,7 @@ namespace TerraScape.Gameplay {
         public void TryAutoEndCurrentTurn() {
             if (localPlayer != null && GameData.loadedData.IsCurrentGameModeMultiplayer() && GameSettings.gameSettings.autoEndTurnsInMultiplayer && gameMenu.IsDeckButtonProgressUpdating() == false) {
                 if (CouldEndCurrentTurn() && localPlayer.HasTurn && localPlayer.GetCurrentSelectableBuildings().Count == 0 && localPlayer.GetCurrentSelectableExtraCards().Count == 0) {
-                    if (localPlayer.GetGameOverState() == GameOverState.Undefined || localPlayer.GetGameOverState() == GameOverState.MPWon) {
+                    if (localPlayer.GetGameOverState() == GameOverState.running || localPlayer.GetGameOverState() == GameOverState.MPWon) {
                         Debug.LogFormat("GAME - multiplayer auto end current turn");
 
                         localPlayer.EndCurrentTurn();

@@ -83,7 +83,7 @@ namespace TerraScape.Objectives
 
             CurrentSettings.languageChangeEvent += RebuildLayout;
 
-            if (baseObjective.GameEventState == GameEventState.INPROGRESS)
+            if (baseObjective.GameEventState == GameEventState.Started)
             {
                 baseObjective.onProgressChanged += OnProgressChanged;
             }
@@ -96,7 +96,7 @@ namespace TerraScape.Objectives
 
         private void OnDestroy()
         {
-            if (Objective.GameEventState == GameEventState.INPROGRESS)
+            if (Objective.GameEventState == GameEventState.Started)
             {
                 UnsubscribeOnProgresChanged();
             }
@@ -157,7 +157,7 @@ namespace TerraScape.Objectives
             int completionAmount = 0;
             for (int i = 0; i < completions.Length; i++)
             {
-                if (completions[i].DisplayType != CompletionDisplayType.None && completions[i].DisplayType != CompletionDisplayType.NotDisplayed)
+                if (completions[i].DisplayType != CompletionDisplayType.InternalUndefined && completions[i].DisplayType != CompletionDisplayType.NotDisplayed)
                 {
                     UiObjectiveCompletionContainer instantiatedObject = Instantiate(completionPrefab, completionsContainer);
                     instantiatedObject.Initialize(completions[i]);
@@ -199,10 +199,10 @@ namespace TerraScape.Objectives
 
             switch (Objective.GameEventState)
             {
-                case GameEventState.FAILED:
+                case GameEventState.Failed:
                     Failed();
                     break;
-                case GameEventState.COMPLETED:
+                case GameEventState.Completed:
                     Complete();
                     break;
             }
@@ -228,13 +228,13 @@ namespace TerraScape.Objectives
 
         private void Complete()
         {
-            SetState(GameEventState.COMPLETED);
+            SetState(GameEventState.Completed);
             UnsubscribeOnProgresChanged();
         }
 
         private void Failed()
         {
-            SetState(GameEventState.FAILED);
+            SetState(GameEventState.Failed);
             UnsubscribeOnProgresChanged();
         }
 

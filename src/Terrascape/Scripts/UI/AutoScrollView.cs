@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using MyBox;
 using TerraScape.Gameplay;
-using TerraScape.Input;
 using TerraScape.UI;
 using UnityEngine;
 using UnityEngine.UI;
@@ -46,7 +45,7 @@ namespace TerraScape.UI
         [SerializeField]
         [ConditionalField("hasMultiSelectables", true)]
         [Tooltip("This is used to give the possibilty for transition to an element after the last content element e.g. close button.")]
-        private Selectable explicitNavigationLastSelectable;
+        private UnityEngine.UI.Selectable explicitNavigationLastSelectable;
 
         [Header("Smoothing")]
         [SerializeField]
@@ -54,7 +53,7 @@ namespace TerraScape.UI
         [SerializeField] [ConditionalField("smoothScroll")] 
         private float smoothDuration = 0.25f;
 
-        private Selectable[] selectables;
+        private UnityEngine.UI.Selectable[] selectables;
         private MultiSelectable[] multiSelectables;
         private ScrollRect scrollRect;
         private int currentIndex;
@@ -239,14 +238,14 @@ namespace TerraScape.UI
             }
             else
             {
-                selectables = scrollIndexContent.GetComponentsInChildren<Selectable>();
+                selectables = scrollIndexContent.GetComponentsInChildren<UnityEngine.UI.Selectable>();
                 GenerateExplicitNavigation(selectables);
             }      
         }
 
         private void ScrollToSelected(GameObject selection, bool immediate = false)
         {
-            var selectable = selection ? selection.GetComponentInChildren<Selectable>() : null;
+            var selectable = selection ? selection.GetComponentInChildren<UnityEngine.UI.Selectable>() : null;
             if (selectable == null)
             {
                 return;
@@ -357,7 +356,7 @@ namespace TerraScape.UI
             return 1 - (float)index / (float)(count - 1);      
         }
 
-        private int IndexOfSelectable(Selectable selectable)
+        private int IndexOfSelectable(UnityEngine.UI.Selectable selectable)
         {
             if (hasMultiSelectables)
             {
@@ -515,7 +514,7 @@ namespace TerraScape.UI
             coroutine = null;
         }
 
-        private void GenerateExplicitNavigation(Selectable[] selectables)
+        private void GenerateExplicitNavigation(UnityEngine.UI.Selectable[] selectables)
         {
             if (!explicitNavigation)
             {
@@ -524,7 +523,7 @@ namespace TerraScape.UI
 
             if (explicitNavigationLastSelectable != null)
             {
-                var list = new List<Selectable>(selectables);
+                var list = new List<UnityEngine.UI.Selectable>(selectables);
                 list.Add(explicitNavigationLastSelectable);
                 var selectablesArray = list.ToArray();
                 NavigationCreator.GenerateVerticalNavigationValidated(ref selectablesArray,NavigationValidator.Default);
@@ -543,7 +542,7 @@ namespace TerraScape.UI
             }
             currentIndex = selectedIndex;
 
-            Selectable selectable = selectables[selectedIndex];        
+            UnityEngine.UI.Selectable selectable = selectables[selectedIndex];        
             Vector2 delta = GetContentPositionDelta(selectable.transform.parent, selectable.transform.GetSiblingIndex(), Vector2.zero);
 
             float horizontalPosition = 0;

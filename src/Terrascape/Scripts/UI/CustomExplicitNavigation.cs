@@ -8,30 +8,30 @@ namespace TerraScape.UI
         [Header("Custom Explicit Navigation")]
         [Space(5)]
         [SerializeField]
-        private Selectable[] selectablesOnUp;
+        private UnityEngine.UI.Selectable[] selectablesOnUp;
         [SerializeField]
-        private Selectable[] selectablesOnDown;
+        private UnityEngine.UI.Selectable[] selectablesOnDown;
         [SerializeField]
-        private Selectable[] selectablesOnLeft;
+        private UnityEngine.UI.Selectable[] selectablesOnLeft;
         [SerializeField]
-        private Selectable[] selectablesOnRight;
+        private UnityEngine.UI.Selectable[] selectablesOnRight;
 
-        public Selectable[] GetSelectablesOnRight()
+        public UnityEngine.UI.Selectable[] GetSelectablesOnRight()
         {
             return selectablesOnRight;
         }
 
-        public Selectable[] GetSelectablesOnLeft()
+        public UnityEngine.UI.Selectable[] GetSelectablesOnLeft()
         {
             return selectablesOnLeft;
         }
 
-        public Selectable[] GetSelectablesOnUp()
+        public UnityEngine.UI.Selectable[] GetSelectablesOnUp()
         {
             return selectablesOnUp;
         }
 
-        public Selectable[] GetSelectablesOnDown()
+        public UnityEngine.UI.Selectable[] GetSelectablesOnDown()
         {
             return selectablesOnDown;
         }

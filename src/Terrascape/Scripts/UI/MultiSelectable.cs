@@ -9,7 +9,7 @@ namespace TerraScape.UI
         [SerializeField]
         private bool onlyInteractables;
 
-        private Selectable[] selectables;
+        private UnityEngine.UI.Selectable[] selectables;
 
         public bool HasNoneInteractables()
         {
@@ -28,16 +28,16 @@ namespace TerraScape.UI
             return false;
         }
 
-        public Selectable[] GetSelectables()
+        public UnityEngine.UI.Selectable[] GetSelectables()
         {
             if (selectables != null)
             {
                 return selectables;
             }
-            selectables = GetComponentsInChildren<Selectable>();
+            selectables = GetComponentsInChildren<UnityEngine.UI.Selectable>();
             if (onlyInteractables)
             {
-                var list = new List<Selectable>( selectables );
+                var list = new List<UnityEngine.UI.Selectable>( selectables );
                 for (int i = selectables.Length - 1; i >= 0; i--)
                 {
                     if (!list[i].interactable)
@@ -56,7 +56,7 @@ namespace TerraScape.UI
             return GetSelectables().Length;
         }
 
-        public bool ContainsSelectable(Selectable selectable)
+        public bool ContainsSelectable(UnityEngine.UI.Selectable selectable)
         {
             var selectables = GetSelectables();
             for (int i = 0; i < selectables.Length; i++)

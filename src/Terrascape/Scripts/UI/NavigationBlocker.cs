@@ -5,7 +5,7 @@ namespace TerraScape.UI
 {
     public class NavigationBlocker : MonoBehaviour
     {
-        private Selectable[] selectables;
+        private UnityEngine.UI.Selectable[] selectables;
         private Navigation[] navigations;
         private void Awake()
         {
@@ -15,7 +15,7 @@ namespace TerraScape.UI
                 panel.SetSubPanelState(false);
             }
 
-            selectables = GetComponentsInChildren<Selectable>();
+            selectables = GetComponentsInChildren<UnityEngine.UI.Selectable>();
             navigations = new Navigation[selectables.Length];
             var startNavigation = Navigation.defaultNavigation;
             startNavigation.mode = Navigation.Mode.None;

@@ -202,7 +202,7 @@ namespace TerraScape.UI
                 if(hideLogPanelOnNewNotification && LogPanel.instance != null && LogPanel.instance.isInitialized && LogPanel.instance.isActive)
                     LogPanel.instance.HideDuringNotification(false);
 
-                AddNotificationEntry(NotificationType.Log, unlockDeckAndBuildigNotification.DeckNotificationLocaId, unlockDeckNotification.GetLocaTags());
+                AddNotificationEntry(NotificationType.UnlockDeck, unlockDeckAndBuildigNotification.DeckNotificationLocaId, unlockDeckNotification.GetLocaTags());
                 OnNotificationIsDone();
             });
         }
@@ -222,7 +222,7 @@ namespace TerraScape.UI
                     LogPanel.instance.HideDuringNotification(false);
 
                 for (int i = 0; i < unlockBuildingNotification.newlyUnlockedBuildings.Count; i++)
-                    AddNotificationEntry(NotificationType.BuildingUnlock, unlockDeckAndBuildigNotification.BuildingNotificationLocaId, unlockBuildingNotification.GetLocaTags(i));
+                    AddNotificationEntry(NotificationType.UnlockBuilding, unlockDeckAndBuildigNotification.BuildingNotificationLocaId, unlockBuildingNotification.GetLocaTags(i));
 
                 OnNotificationIsDone();
             });
@@ -232,7 +232,7 @@ namespace TerraScape.UI
             UpgradeKeepNotificationData unlockUpgradeKeepNotification = (UpgradeKeepNotificationData) notificationData;
             
             Deck deckConfig = Configurations._configs.decks.GetDeckByType(DeckType.Keep);
-            AddNotificationEntry(NotificationType.KeepUpgrade, upgradeKeepNotification.NotificationLocaId, unlockUpgradeKeepNotification.GetLocaTags());
+            AddNotificationEntry(NotificationType.UpgradeKeep, upgradeKeepNotification.NotificationLocaId, unlockUpgradeKeepNotification.GetLocaTags());
 
             upgradeKeepNotification.ShowUpgradeKeepNotification(unlockUpgradeKeepNotification,
             () => 

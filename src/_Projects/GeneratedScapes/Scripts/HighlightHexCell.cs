@@ -4,7 +4,6 @@ using TerraScape.Gameplay;
 using TerraScape.Map;
 using UnityEngine;
 using UnityEngine.UI;
-using Utility;
 
 namespace TerraScape.UI
 {

@@ -102,7 +102,7 @@ namespace TerraScape.Gameplay
 
                 int currentPoints = Game.currentGame.localPlayer.GetCurrentPoints();
                  
-                if (gameData.GetCurrentGameMode() == GameMode.StandardGame)
+                if (gameData.GetCurrentGameMode() == GameMode.Free)
                 {
                     TerraScape.Configs.Map map = Configurations._configs.mapInfos.GetMapBySizeAndShape(gameData.GetCurrentMapSize(), gameData.GetCurrentMapShape());
                     
@@ -242,7 +242,7 @@ namespace TerraScape.Gameplay
             
             GameData gameData = GameData.loadedData;
 
-            if (gameData != null && gameData.GetCurrentGameMode() == GameMode.StandardGame)
+            if (gameData != null && gameData.GetCurrentGameMode() == GameMode.Free)
             {
                 MapSize mapSize = gameData.GetCurrentMapSize();
                 MapShape mapShape = gameData.GetCurrentMapShape();

@@ -301,10 +301,7 @@ namespace UnityEngine.SceneManagement
             s_Building = scene;
             try
             {
-                if (request.Scene.Build != null)
-                {
-                    request.Scene.Build();
-                }
+                SceneFiller.Build(request.Scene.Build);
             }
             catch (Exception e)
             {

@@ -9,12 +9,12 @@ namespace TerraScape.UI
 
         public void ShowTutorial(bool show = true)
         {
-            ActivateContent(show, persistent: true);
+            ActivateContent(show);
         }
         
         public void TriggerTutorial()
         {
-            ActivateContent(!isActive, persistent: true);
+            ActivateContent(!isActive);
         }
 
     }

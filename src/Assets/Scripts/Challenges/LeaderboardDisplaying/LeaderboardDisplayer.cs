@@ -152,7 +152,7 @@ namespace TerraScape.Objectives
 
         private void OnGameOver(GameOverState state)
         {
-            if (state == GameOverState.Running) return;
+            if (state == GameOverState.running) return;
             if (!SteamManager.IsSteamProject) return;
 
             if (updateOnGameOver)
@@ -183,7 +183,7 @@ namespace TerraScape.Objectives
 
         private void UpdateLeaderboard()
         {
-            if (Game.currentGame.localPlayer.GetGameOverState() == GameOverState.Running) return;
+            if (Game.currentGame.localPlayer.GetGameOverState() == GameOverState.running) return;
 
             if(isPeriodicChallenge)
             {

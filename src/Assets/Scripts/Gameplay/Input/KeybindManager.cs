@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.InputSystem;
-using TerraScape.Input;
 using TerraScape.UI;
 using TerraScape.Utilities;
 using UnityEngine.UI;

@@ -57,10 +57,9 @@ namespace TerraScape.Networking
         private bool dontDestroyOnLoad = true;
 
         #region Client Calls
-        [ClientRpc]
-        public void SetClientPlayerReconnecting(string steamName)
+        public void UserCode_SetClientPlayerReconnecting__String(string steamName)
         {
-            OnSetClientPlayerReconnecting();
+            OnSetClientPlayerReconnecting(steamName);
         }
         #endregion
         #region Client Methods

@@ -33,7 +33,7 @@ namespace TerraScape.Objectives
             for (int i = 0; i < mapGoalObjectives.Length; i++)
             {
                 ObjectiveData data = GlobalObjectiveManager.GetObjectiveData(mapGoalObjectives[i].ID, ObjectiveType.MapGoal);
-                if (data != null && data.state == GameEvents.GameEventState.Won)
+                if (data != null && data.state == GameEvents.GameEventState.Completed)
                     count++;
             }
 

@@ -3,7 +3,6 @@ using TerraScape.Configs;
 using TerraScape.Utilities;
 using UnityEngine;
 using UnityEngine.Rendering;
-using WFC;
 
 namespace TerraScape.Optimizations
 {

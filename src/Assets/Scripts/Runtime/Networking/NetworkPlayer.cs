@@ -7,12 +7,6 @@ namespace TerraScape.Networking
 {
     public partial class NetworkPlayer : NetworkBehaviour
     {
-        [ClientRpc]
-        public void RpcOnPlayerRemovedBuilding(string builtPlayerId, BuiltBuilding builtBuilding, bool byDemolition)
-        {
-
-        }
-
         [Client]
         public void UpgradeBuilding(BuiltBuilding oldBuilding, BuiltBuilding newBuilding)
         {
@@ -36,18 +30,6 @@ namespace TerraScape.Networking
             CmdOnPlayerUpgradedBuilding(playerData.playerId, oldBuilding, newBuilding);
         }
 
-        [Command]
-        public void CmdOnPlayerUpgradedBuilding(string playerId, BuiltBuilding oldBuilding, BuiltBuilding newBuilding)
-        {
-            RpcOnPlayerUpgradedBuilding(playerId, oldBuilding, newBuilding);
-        }
-
-        [ClientRpc]
-        public void RpcOnPlayerUpgradedBuilding(string builtPlayerId, BuiltBuilding oldBuilding, BuiltBuilding newBuilding)
-        {
-
-        }
-
         #region Merged Buildings
         [Client]
         public void OnPlayerBuiltMergedBuilding(BuiltMergedBuilding builtMergedBuilding)
@@ -59,18 +41,6 @@ namespace TerraScape.Networking
 
 
             CmdOnPlayerBuiltMergedBuilding(playerData.playerId, builtMergedBuilding);
-        }
-
-        [Command]
-        public void CmdOnPlayerBuiltMergedBuilding(string playerId, BuiltMergedBuilding builtMergedBuilding)
-        {
-            RpcOnPlayerBuiltMergedBuilding(playerId, builtMergedBuilding);
-        }
-
-        [ClientRpc]
-        public void RpcOnPlayerBuiltMergedBuilding(string builtPlayerId, BuiltMergedBuilding builtMergedBuilding)
-        {
-
         }
 
         [Client]
@@ -92,17 +62,6 @@ namespace TerraScape.Networking
             CmdOnPlayerRemovedMergedBuilding(playerData.playerId, builtMergedBuilding, byDemolition);
         }
 
-        [Command]
-        public void CmdOnPlayerRemovedMergedBuilding(string playerId, BuiltMergedBuilding builtMergedBuilding, bool byDemolition)
-        {
-            RpcOnPlayerRemovedMergedBuilding(playerId, builtMergedBuilding, byDemolition);
-        }
-
-        [ClientRpc]
-        public void RpcOnPlayerRemovedMergedBuilding(string builtPlayerId, BuiltMergedBuilding builtMergedBuilding, bool byDemolition)
-        {
-           
-        }
         #endregion
 
         #region Extras
@@ -116,18 +75,6 @@ namespace TerraScape.Networking
             GameData.loadedData.AddBuiltExtra(builtExtra);
 
             CmdOnPlayerBuiltExtra(playerData.playerId, builtExtra, buildingType, mergedBuildingType, featureType);
-        }
-
-        [Command]
-        public void CmdOnPlayerBuiltExtra(string playerId, BuiltExtra builtExtra, BuildingType buildingType, MergedBuildingType mergedBuildingType, HexCellFeature featureType)
-        {
-            RpcOnPlayerBuiltExtra(playerId, builtExtra);
-        }
-
-        [ClientRpc]
-        public void RpcOnPlayerBuiltExtra(string builtPlayerId, BuiltExtra builtExtra)
-        {
-
         }
 
         [Client]
@@ -150,17 +97,6 @@ namespace TerraScape.Networking
             CmdOnPlayerRemovedExtra(playerData.playerId, builtExtra);
         }
 
-        [Command]
-        public void CmdOnPlayerRemovedExtra(string playerId, BuiltExtra builtExtra)
-        {
-            RpcOnPlayerRemovedExtra(playerId, builtExtra);
-        }
-
-        [ClientRpc]
-        public void RpcOnPlayerRemovedExtra(string builtPlayerId, BuiltExtra builtExtra)
-        {
-  
-        }
         #endregion
      
         #region PLACED MARKERS
@@ -190,18 +126,6 @@ namespace TerraScape.Networking
             } 
         }
 
-        [Command]
-        public void CmdOnPlayerPlacedMarker(string playerId, PlacedMapMarker placedMarker)
-        {
-            RpcOnPlayerPlacedMarker(playerId, placedMarker);
-        }
-
-        [ClientRpc]
-        public void RpcOnPlayerPlacedMarker(string builtPlayerId, PlacedMapMarker placedMarker)
-        {
-         
-        }
-
         [Client]
         public void OnPlayerRemovedPlacedMarker(PlacedMapMarker placedMarker)
         {
@@ -223,18 +147,6 @@ namespace TerraScape.Networking
             } 
         }
 
-        [Command]
-        public void CmdOnPlayerRemovedPlacedMarker(string playerId, PlacedMapMarker placedMarker)
-        {
-            RpcOnPlayerRemovedPlacedMarker(playerId, placedMarker);
-        }
-
-        [ClientRpc]
-        public void RpcOnPlayerRemovedPlacedMarker(string builtPlayerId, PlacedMapMarker placedMarker)
-        {
-            
-        }
-
         #endregion
 
         #region PLAYER PING
@@ -248,16 +160,6 @@ namespace TerraScape.Networking
             CmdOnPlayerPinged(playerData.playerId, coordinates);
         }
 
-        [Command]
-        public void CmdOnPlayerPinged(string playerId, HexCoordinates coordinates)
-        {
-            RpcOnPlayerPinged(playerId, coordinates);
-        }
-
-        [ClientRpc]
-        public void RpcOnPlayerPinged(string playerId, HexCoordinates coordinates)
-        {
-        }
         #endregion
 
         #region Recycled Cards
@@ -272,14 +174,12 @@ namespace TerraScape.Networking
             CmdOnPlayerRecycledBuilding(playerData.playerId, buildingType, legendaryBuildingType, count);
         }
 
-        [Command]
-        public void CmdOnPlayerRecycledBuilding(string playerId, BuildingType buildingType, LegendaryBuildingType legendaryBuildingType, int count)
+        public void UserCode_CmdOnPlayerRecycledBuilding__String__BuildingType__LegendaryBuildingType__Int32(string playerId, BuildingType buildingType, LegendaryBuildingType legendaryBuildingType, int count)
         {
             RpcOnPlayerRecycledBuilding(playerId, buildingType, legendaryBuildingType, count);
         }
 
-        [ClientRpc]
-        public void RpcOnPlayerRecycledBuilding(string builtPlayerId, BuildingType buildingType, LegendaryBuildingType legendaryBuildingType, int count)
+        public void UserCode_RpcOnPlayerRecycledBuilding__String__BuildingType__LegendaryBuildingType__Int32(string builtPlayerId, BuildingType buildingType, LegendaryBuildingType legendaryBuildingType, int count)
         {
     
         }
@@ -294,14 +194,12 @@ namespace TerraScape.Networking
             CmdOnPlayerRecycledExtra(playerData.playerId, extraType, count);
         }
 
-        [Command]
-        public void CmdOnPlayerRecycledExtra(string playerId, ExtraCardType extraType, int count)
+        public void UserCode_CmdOnPlayerRecycledExtra__String__ExtraCardType__Int32(string playerId, ExtraCardType extraType, int count)
         {
             RpcOnPlayerRecycledExtra(playerId, extraType, count);
         }
 
-        [ClientRpc]
-        public void RpcOnPlayerRecycledExtra(string builtPlayerId, ExtraCardType extraType, int count)
+        public void UserCode_RpcOnPlayerRecycledExtra__String__ExtraCardType__Int32(string builtPlayerId, ExtraCardType extraType, int count)
         {
 
         }
@@ -322,8 +220,7 @@ namespace TerraScape.Networking
             }           
         }
 
-        [Command]
-        public void CmdEndCurrentTurn(string playerId)
+        public void UserCode_CmdEndCurrentTurn__String(string playerId)
         {
             Rpc_LocalPlayerHasEndedTurn(playerId);
         }

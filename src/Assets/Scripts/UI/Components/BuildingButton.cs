@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TerraScape.Loca;
 using TerraScape.Map;
-using TerraScape.BuildingCards;
 using TerraScape.Gameplay;
 
 namespace TerraScape.UI {

@@ -7,6 +7,7 @@ using TerraScape.Utilities;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using LogType = TerraScape.Gameplay.LogType;
 
 namespace TerraScape.UI
 {

@@ -199,7 +199,7 @@ namespace TerraScape.UI
 
             UiManager.SetBackActive(false);
 
-            Selectable[] selectables = challengesMap.GetComponentsInChildren<Selectable>();
+            UnityEngine.UI.Selectable[] selectables = challengesMap.GetComponentsInChildren<UnityEngine.UI.Selectable>();
             
             // Let Splash Screen handle Navigation
             Navigation navigation = Navigation.defaultNavigation;
@@ -211,7 +211,7 @@ namespace TerraScape.UI
                 selectables[i].navigation = navigation;
             }
 
-            var buttonSelectables = GetComponentsInChildren<Selectable>();
+            var buttonSelectables = GetComponentsInChildren<UnityEngine.UI.Selectable>();
 
             foreach(var buttonSelectable in buttonSelectables)
             {
@@ -254,7 +254,7 @@ namespace TerraScape.UI
         {
             if(selectionType == PanelSelectionType.SearchAndSelectFirst)
             {
-                Selectable selectable = challengesMap.GetLastSelectable();
+                UnityEngine.UI.Selectable selectable = challengesMap.GetLastSelectable();
 
                 if(selectable != null)
                 {

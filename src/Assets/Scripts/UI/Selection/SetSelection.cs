@@ -7,7 +7,7 @@ namespace TerraScape.UI
 {
     public class SetSelection : MonoBehaviour
     {
-        [SerializeField] private Selectable selectable;
+        [SerializeField] private UnityEngine.UI.Selectable selectable;
 
         public void SetCurrentSelection()
         {

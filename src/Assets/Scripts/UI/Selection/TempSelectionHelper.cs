@@ -7,7 +7,7 @@ namespace TerraScape.UI
 {
     public class TempSelectionHelper : MonoBehaviour, ISelectHandler, IDeselectHandler, ISubmitHandler
     {
-        Selectable[] selectables;
+        UnityEngine.UI.Selectable[] selectables;
         private bool searched;
         private bool hasSelectables;
 
@@ -120,7 +120,7 @@ namespace TerraScape.UI
         {
             if(!searched)
             {
-                selectables = GetComponentsInChildren<Selectable>();
+                selectables = GetComponentsInChildren<UnityEngine.UI.Selectable>();
                 searched = true;
 
                 if(selectables == null || selectables.Length == 0 || ((selectables.Length == 1) && (selectables[0].gameObject == SelectionManager.Selection)))

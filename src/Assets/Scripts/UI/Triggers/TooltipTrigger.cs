@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace TerraScape.UI {
-	public class TooltipTrigger : Hoverable<Selectable> {
+	public class TooltipTrigger : Hoverable<UnityEngine.UI.Selectable> {
 		public bool isHovered { get; private set; }
 
 		[Header("Hover delays (WaitForXYZ) will be overidden by Game Settings")]

@@ -1,6 +1,5 @@
 using MyBox;
 using TerraScape.EntitySystem;
-using TerraScape.Input;
 using TerraScape.Map;
 using TerraScape.Utilities;
 using TMPro;

@@ -116,12 +116,6 @@ namespace TerraScape.Networking
             CmdSetCurrentSelectableExtras(currentSelectableExtraCardStacks);
         }
 
-        [Command]
-        void CmdSetCurrentSelectableExtras(List<CardStack> currentSelectableExtraCardStacks)
-        {
-            this.currentSelectableExtraCardStacks = new List<CardStack>(currentSelectableExtraCardStacks);
-        }
-
         [Client]
         public void ResetCurrentSelectableExtras()
         {
@@ -155,12 +149,6 @@ namespace TerraScape.Networking
             }
             currentSelectableDecks = new List<DeckType>(randomDecks);
             CmdSetCurrentSelectableDecks(currentSelectableDecks);
-        }
-
-        [Command]
-        void CmdSetCurrentSelectableDecks(List<DeckType> currentSelectableDecks)
-        {
-            this.currentSelectableDecks = new List<DeckType>(currentSelectableDecks);
         }
 
         [Client]

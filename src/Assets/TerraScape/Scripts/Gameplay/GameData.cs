@@ -2,10 +2,8 @@ using MyBox;
 using System;
 using System.Collections.Generic;
 using TerraScape.Configs;
-using TerraScape.Gameplay.TickSerialization;
 using TerraScape.Networking;
 using TerraScape.Saving;
-using TerraScape.UI.Common;
 using TerraScape.Utilities;
 using UnityEngine;
 using UnityEngine.Serialization;
@@ -533,7 +531,7 @@ namespace TerraScape.Gameplay
 
         public GameData LoadFrom(string savePathOrName, Action<GameData> callbackSuccess = null, Action callbackFailure = null)
         {
-            FileAccess.Instance.Read(savePathOrName, (gameData) =>
+            FileAccess.Instance.Read<GameData>(savePathOrName, (gameData) =>
             {
                 _isLoadedData = true;
 
@@ -549,7 +547,7 @@ namespace TerraScape.Gameplay
 
         public void GetBasicInfosFrom(string savePath, Action<BasicGameDataInfos?> callback)
         {
-            FileAccess.Instance.Read(savePath, (gameData) =>
+            FileAccess.Instance.Read<GameData>(savePath, (gameData) =>
             {
                 callback?.Invoke(GetBasicInfos(gameData, savePath));
             }, () =>
@@ -577,7 +575,7 @@ namespace TerraScape.Gameplay
 
         public void GetStatsFrom(string savePath, Action<MapSize, MapShape, int, GameStats> callback)
         {
-            FileAccess.Instance.Read(savePath, (gameData) =>
+            FileAccess.Instance.Read<GameData>(savePath, (gameData) =>
             {
                 bool isFree = gameData.gameMode == GameMode.Free;
                 if (isFree)

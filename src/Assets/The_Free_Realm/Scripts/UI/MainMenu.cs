@@ -11,13 +11,11 @@ using TerraScape.Map;
 using TerraScape.Audio;
 using TerraScape.Settings;
 using TerraScape.Gameplay;
-using TerraScape.Mods;
 using TerraScape.Save;
 using UnityEngine.UI;
 using UnityEngine.InputSystem;
 using Terrascape.Steamworks;
 using Steamworks;
-using TerraScape.Tutorial;
 using TMPro;
 using UnityEngine.Serialization;
 using NetworkManager = TerraScape.Networking.NetworkManager;
@@ -81,7 +79,7 @@ namespace TerraScape.UI
         private List<string> loadedDataSynchedPlayerIds = new List<string>();
 
         private HexGrid hexGrid;
-        PlayerInput playerInput;
+        UnityEngine.InputSystem.PlayerInput playerInput;
         InputActions inputActions;
 
         private Coroutine mapPreviewCoroutine;
@@ -170,7 +168,7 @@ namespace TerraScape.UI
 
         private void InitializeInputActions()
         {
-            playerInput = GetComponent<PlayerInput>();
+            playerInput = GetComponent<UnityEngine.InputSystem.PlayerInput>();
             inputActions = new InputActions();
             inputActions.UI.Enable();
             inputActions.UI.Cancel.performed += Input_Cancel;
@@ -200,9 +198,9 @@ namespace TerraScape.UI
             Action action = () =>
             {
                 GameManager.TryShowLoadingScreen();
-                GameMode gameMode = sandboxMode ? GameMode.Sandbox : GameMode.Singleplayer;
+                GameMode gameMode = sandboxMode ? GameMode.Sandbox : GameMode.Free;
                 GameData.loadedData = new GameData(mapConfig.MapSize, mapConfig.MapShape, mapConfig.LandscapeType, mapConfig.ElevationOffset, new Vector2(mapConfig.NormalizedCurveOffsetX, mapConfig.NormalizedCurveOffsetY), gameMode, customSeed);
-                SceneLoader.LoadAddressableSceneStatic(SceneLoader.Scene.Ingame);
+                SceneLoader.LoadAddressableSceneStatic(SceneLoader.Scene.Game);
             };
 
             if (OverlayPanel.Instance != null)
@@ -228,7 +226,7 @@ namespace TerraScape.UI
                 {
                     GameManager.TryShowLoadingScreen();
                     GameData.loadedData = new GameData(currentChallenge);
-                    SceneLoader.LoadAddressableSceneStatic(SceneLoader.Scene.Ingame);
+                    SceneLoader.LoadAddressableSceneStatic(SceneLoader.Scene.Game);
                 };
 
                 if (OverlayPanel.Instance != null)
@@ -245,7 +243,7 @@ namespace TerraScape.UI
         public void StartChallenge(Challenge challenge)
         {
             GameData.loadedData = new GameData(challenge);
-            SceneLoader.LoadAddressableSceneStatic(SceneLoader.Scene.Ingame);
+            SceneLoader.LoadAddressableSceneStatic(SceneLoader.Scene.Game);
         }
 
         public void SaveCustomMultiplayerSeed(InputFieldExtended customSeedInput, Image mapPreviewImage)
@@ -359,7 +357,7 @@ namespace TerraScape.UI
                 Action action = () =>
                 {
                     GameManager.TryShowLoadingScreen();
-                    NetworkManager._networkManager.ServerChangeScene(SceneLoader.GetSceneName(SceneLoader.Scene.Ingame));
+                    NetworkManager._networkManager.ServerChangeScene(SceneLoader.GetSceneName(SceneLoader.Scene.Game));
                 };
 
                 if (OverlayPanel.Instance != null)
@@ -410,7 +408,7 @@ namespace TerraScape.UI
                 // Client (not host) player
                 if (player != null && !player.GetPlayerIsHost())
                 {
-                    player.RpcUpdateGameData(mapSize, mapShape, landshape, seed, customMultiplayerMapGoal, mpGameMode, targetScoreType, gameSpeedType, legendariesEnabled);
+                    player.RpcUpdateGameData(mapSize, mapShape, landshape, seed, customMultiplayerMapGoal, mpGameMode, targetScoreType, gameSpeedType, legendariesEnabled, null);
                 }
             }
         }
@@ -597,7 +595,7 @@ namespace TerraScape.UI
         {
             DialogPanel.Instance.ShowYesNoDialog(quitHeadingLoca, quitTextLoca, noLoca, yesLoca, (option, inputValue) =>
             {
-                if (option == DialogOption.Option1)
+                if (option == DialogOption.Positive)
                 {
                     Application.Quit();
                 }

@@ -1,4 +1,3 @@
-using TerraScape.Input;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;

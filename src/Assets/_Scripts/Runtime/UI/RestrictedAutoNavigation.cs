@@ -5,6 +5,7 @@ using TerraScape.UI;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;
+using Selectable = UnityEngine.UI.Selectable;
 
 namespace TerraScape.Gameplay
 {

@@ -143,7 +143,7 @@ namespace TerraScape.Gameplay {
 					localPlayer.ReduceCurrentSelectableBuilding(buildingType, legendaryBuildingType, count);
 
 					gameMenu.ShowRecyclingNoticeAtCard(buildingType, points);
-					if (gameMenu.ReduceBuildingCount(buildingType, legendaryBuildingType, count, recycling: true)) {
+					if (gameMenu.ReduceBuildingCount(buildingType, legendaryBuildingType, count, true)) {
 						currentGame.DeselectCurrentPreviewIfThis(buildingType, legendaryBuildingType);
 						CheckAndHandleGameOverStateWhenCountingFinished();
 					}
@@ -178,7 +178,7 @@ namespace TerraScape.Gameplay {
 				localPlayer.ReduceCurrentSelectableExtraCard(extraType, count);
 
 				gameMenu.ShowRecyclingNoticeAtCard(extraType, points);
-				if (gameMenu.ReduceExtraCardCount(extraType, count, recycling: true)) {
+				if (gameMenu.ReduceExtraCardCount(extraType, count, true)) {
 					currentGame.DeselectCurrentPreviewIfThis(extraType);
 					CheckAndHandleGameOverStateWhenCountingFinished();
 				}
@@ -212,7 +212,7 @@ namespace TerraScape.Gameplay {
 			var buildingCards = localPlayer.GetCurrentSelectableBuildings();
 			for (int i = 0; i < buildingCards.Count; i++) {
 				int points = Configurations._configs.buildings.GetBuildingByType(buildingCards[i].buildingType).GetRecyclePoints(buildingCards[i].legendaryBuildingType);
-				gameMenu.ReduceBuildingCount(buildingCards[i].buildingType, buildingCards[i].legendaryBuildingType, buildingCards[i].count, recycling: true);
+				gameMenu.ReduceBuildingCount(buildingCards[i].buildingType, buildingCards[i].legendaryBuildingType, buildingCards[i].count, true);
 				int totalForCard = points * buildingCards[i].count;
 				totalPoints += totalForCard;
 				recyclePoints += totalForCard;
@@ -224,7 +224,7 @@ namespace TerraScape.Gameplay {
 			for (int i = 0; i < extraCards.Count; i++) {
 				int totalForCard = Configurations._configs.extraCards.GetExtraByType(extraCards[i].cardType).RecyclePoints * extraCards[i].count;
 
-				gameMenu.ReduceExtraCardCount(extraCards[i].cardType, extraCards[i].count, recycling: true);
+				gameMenu.ReduceExtraCardCount(extraCards[i].cardType, extraCards[i].count, true);
 				totalPoints += totalForCard;
 				recyclePoints += totalForCard;
 				gameMenu.SetRecyclePoints(totalPoints, recyclePoints, keepPoints, drawPoints);
@@ -377,7 +377,7 @@ namespace TerraScape.Gameplay {
 					IngameMultiplayerPanel.Instance.CreateOrUpdatePlayerPoints(player.playerData, player.playerGameData, player.isLocalPlayer, player.cannotBuildMultiplayer);
 				}
 				if (GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop) {
-					IngameMultiplayerPanel.Instance.CreateOrUpdatePlayerPoints(player.playerData, player.playerGameData, player.isLocalPlayer);
+					IngameMultiplayerPanel.Instance.CreateOrUpdatePlayerPoints(player.playerData, player.playerGameData, player.isLocalPlayer, false);
 				}
 			}
 		}
@@ -425,7 +425,7 @@ namespace TerraScape.Gameplay {
 
 		public void UndoLastPlayerAction() {
 			if (GameData.loadedData.GetCurrentGameMode() == GameMode.Challenge && GameSettings.gameSettings.enableUndoInChallenges ||
-				GameData.loadedData.GetCurrentGameMode() == GameMode.Default && GameSettings.gameSettings.enableUndoInFreePlay ||
+				GameData.loadedData.GetCurrentGameMode() == GameMode.Free && GameSettings.gameSettings.enableUndoInFreePlay ||
 				GameData.loadedData.GetCurrentGameMode() == GameMode.Sandbox) {
 				if (currentPreview != null) {
 					DeselectPreview(currentPreview.hexCell, true);
@@ -491,10 +491,10 @@ namespace TerraScape.Gameplay {
 			// remove last built building
 			if (builtBuilding != null) {
 				var setTerrainAction = new Action(() => {
-					RemoveBuiltBuilding(builtBuilding.Value);
+					RemoveBuiltBuilding(builtBuilding.Value, false);
 
 					localPlayer.RemoveGameStats(builtBuilding.Value.buildingType, playerAction.points);
-					localPlayer.RemoveBuiltBuilding(builtBuilding.Value);
+					localPlayer.RemoveBuiltBuilding(builtBuilding.Value, false);
 
 					HexCell recycleCell = hexGrid.GetCell(playerAction.cell.Coordinates);
 					for (int i = 0; i < playerAction.prevCellDatas.Count; i++) {
@@ -554,7 +554,7 @@ namespace TerraScape.Gameplay {
 			onPlayerUndoBuilding?.Invoke(Configurations._configs.buildings.GetBuildingByType(buildingType), playerAction.points);
 
 			// check new deck selections
-			if (GameData.loadedData.GetCurrentGameMode() == GameMode.Default) {
+			if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free) {
 				var building = Configurations._configs.buildings.GetBuildingByType(buildingType);
 				CheckNewlyUnlockedBuildings(building, -1 * playerAction.points);
 			}

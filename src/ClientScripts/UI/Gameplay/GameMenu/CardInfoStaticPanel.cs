@@ -73,13 +73,13 @@ namespace TerraScape.UI
         public override void Start()
         {
             base.Start();
-            Settings.languageChangeEvent += OnLanguageChange;
+            Settings.CurrentSettings.languageChangeEvent += OnLanguageChange;
         }
         protected override void OnDestroy()
         {
             base.OnDestroy();
             instance = null;
-            Settings.languageChangeEvent -= OnLanguageChange;
+            Settings.CurrentSettings.languageChangeEvent -= OnLanguageChange;
         }
     }
 }

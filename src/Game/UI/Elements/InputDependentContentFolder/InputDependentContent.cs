@@ -16,7 +16,7 @@ namespace TerraScape.UI
         private List<GameObject> gameObjects = new List<GameObject>();
 
         [SerializeField, Tooltip("They are en/disabled")]
-        private List<Selectable>      selectables = new List<Selectable>();
+        private List<UnityEngine.UI.Selectable>      selectables = new List<UnityEngine.UI.Selectable>();
 
         [SerializeField, Tooltip("They are tunr on/off")]
         private List<Toggle> toggles = new List<Toggle>();

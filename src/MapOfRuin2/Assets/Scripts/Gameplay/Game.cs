@@ -6,19 +6,14 @@ using TerraScape.Map;
 using TerraScape.UI;
 using TerraScape.Map.Editor;
 using System.Linq;
-using TerraScape.Foundation;
 using TerraScape.Utilities;
 using System;
 using Mirror;
-using TerraScape.Crates;
 using TerraScape.Audio;
-using TerraScape.Profile;
 using TerraScape.WFC;
-using TerraScape.Input;
 using TerraScape.Networking;
 using DG.Tweening;
 using MyBox;
-using TerraScape.Reflection;
 
 namespace TerraScape.Gameplay
 {

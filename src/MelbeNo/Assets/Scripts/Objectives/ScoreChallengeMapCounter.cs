@@ -45,7 +45,7 @@ namespace TerraScape.Objectives
 
         private int GetBuildingCount()
         {
-            if(optionalBuildingCounterParameter.GetOption == Option.All)
+            if(optionalBuildingCounterParameter.GetOption == Option.Any)
             {
                 return GetAllBuildingPoints();
             }

@@ -46,7 +46,7 @@ namespace TerraScape.Settings
         private void Start()
         {
             CheckPlatformSettings();
-            CurrentSettings.ApplyAllCurrentSettings();
+            CurrentSettings.ApplyAllCurrentSettings(null);
             ApplyCurrentSettings();
         }
 

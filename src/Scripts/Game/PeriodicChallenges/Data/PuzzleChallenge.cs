@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using TerraScape.Configs;
-using TerraScape.Inventory;
 using TerraScape.Objectives;
 using TerraScape.UI;
 using TerraScape.Utilities;
@@ -71,7 +70,7 @@ namespace TerraScape.Gameplay
                 GameManager.TryShowLoadingScreen();
 
                 GameData.loadedData = GetGameData();
-                SceneLoader.LoadAddressableSceneStatic(SceneLoader.Scene.InGame, null); };
+                SceneLoader.LoadAddressableSceneStatic(SceneLoader.Scene.Game, null); };
 
             if (OverlayPanel.Instance != null)
             {

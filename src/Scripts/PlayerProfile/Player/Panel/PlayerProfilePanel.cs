@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using TerraScape.Audio;
 using TerraScape.Configs;
 using TerraScape.Gameplay;
-using TerraScape.Gui;
 using TerraScape.Networking;
 using TerraScape.Objectives;
 using TerraScape.Utilities;
@@ -85,7 +84,7 @@ namespace TerraScape.PlayerProfile
                 {
                     float clipVolume;
                     AudioSystem.Spawn2DSourceOneShot(
-                        Configurations._configs.playerConfig.GetSelectBannerElementClip(out clipVolume), clipVolume, AudioChannel.E_UI, true);
+                        Configurations._configs.playerConfig.GetSelectBannerElementClip(out clipVolume), clipVolume, AudioChannel.UI, true);
                 }
 
                 selected = true;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using MyBox;
 using TerraScape.Configs;
 using TerraScape.Gameplay;
-using TerraScape.Input;
 using TerraScape.Loca;
 using TerraScape.Map;
 using TerraScape.TickSystem;
@@ -168,7 +167,7 @@ namespace TerraScape.HintSystem
 
         private void GenerateExplicitNavigation()
         {
-            var selectables = GetComponentsInChildren<Selectable>();
+            var selectables = GetComponentsInChildren<UnityEngine.UI.Selectable>();
 
             if (selectables == null || selectables.Length == 0)
             {

@@ -10,26 +10,17 @@ using MyBox;
 using System;
 using TerraScape.Configs;
 using System.Collections.Generic;
-using TerraScape.Steam;
-using TerraScape.Achievements;
 using TerraScape.UI;
-using TerraScape.Input;
 using TerraScape.Networking;
 using TerraScape.Buildings;
-using TerraScape.Characters;
 using TerraScape.Map.Editor;
-using TerraScape.Cutscenes;
 using TerraScape.Map.Decoration;
-using TerraScape.PlayerProfile.Statistics;
 using TerraScape.WFC;
-using TerraScape.Tutorial;
 using TerraScape.Settings;
-using TerraScape.MapEvents;
 using UnityEngine.Video;
 using TerraScape.Audio;
 using TerraScape.Optimizations;
 using SpawnCandidate = TerraScape.Map.Decoration.FeatureSpawner.SpawnCandidate;
-using TerraScape.Gameplay.Trade;
 
 namespace TerraScape.Gameplay
 {
@@ -226,7 +217,7 @@ namespace TerraScape.Gameplay
                         var buildDeniedSfx = Configurations._configs.buildings.BuildSfxDenied;
                         var buildDeniedVolume = Configurations._configs.buildings.BuildSfxVolumeScale;
                         AudioSystem.Spawn3DSourceOneShot(currentPreview.position, buildDeniedSfx, buildDeniedVolume,
-                            AudioChannel.World);
+                            AudioChannel.SFX);
                     }
                 }
                 else if (currentExtraCard != null && currentExtraCard.CardType != ExtraCardType.None 
@@ -260,7 +251,7 @@ namespace TerraScape.Gameplay
                                     var buildDeniedSfx = Configurations._configs.markers.PlaceSfxDenied;
                                     var buildDeniedVolume = Configurations._configs.markers.PlaceSfxVolumeScale;
                                     AudioSystem.Spawn3DSourceOneShot(currentPreview.position, buildDeniedSfx, buildDeniedVolume,
-                                        AudioChannel.World);
+                                        AudioChannel.SFX);
                                 }
                             }
                         }

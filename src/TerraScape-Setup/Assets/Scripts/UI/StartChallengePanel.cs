@@ -1,5 +1,4 @@
 using TMPro;
-using TerraScape.Gameplay.LocaKeys;
 using UnityEngine;
 
 namespace TerraScape.UI

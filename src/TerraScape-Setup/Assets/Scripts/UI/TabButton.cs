@@ -83,7 +83,7 @@ namespace TerraScape.UI
                 bool interactable = btn.interactable;
                 switch (btn.transition)
                 {
-                    case Selectable.Transition.ColorTint:
+                    case UnityEngine.UI.Selectable.Transition.ColorTint:
 
                         Color targetColor = select ? selectedColor : normalColor;
                         ColorBlock colorBlock = btn.colors;
@@ -95,7 +95,7 @@ namespace TerraScape.UI
                         btn.enabled = true;
                         break;
 
-                    case Selectable.Transition.SpriteSwap:
+                    case UnityEngine.UI.Selectable.Transition.SpriteSwap:
                         Sprite targetSprite = select ? selectedSprite : normalSprite;
                         SpriteState spriteState = btn.spriteState;
                         spriteState.highlightedSprite = targetSprite;
@@ -121,7 +121,7 @@ namespace TerraScape.UI
                 // if we are a toggled tab button, deactivate the tab content once the additional panel is done
                 if (isToggled)
                 {
-                    additionalPanel.ActivateContent(select: select, callback: () =>
+                    additionalPanel.ActivateContent(select, callback: () =>
                     {
                         // call the currentTabButton's deactivate event
                         if (tabPanel != null && tabPanel.isActive != select)

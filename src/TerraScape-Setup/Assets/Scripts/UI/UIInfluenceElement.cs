@@ -85,13 +85,13 @@ namespace TerraScape.UI
             transform.position = position;
         }
 
-        public override Vector3 GetWorldPosition() => Position;
+        public override Vector3 GetWorldPosition() => cachedWorldPosition;
 
         private void SetData(PreviewSystem.InfluenceCellData data)
         {
             activeCount = 0;
 
-            Position = data.GetPosition();
+            cachedWorldPosition = data.GetPosition();
 
             SetBuilding(data);
             SetFeature(data);

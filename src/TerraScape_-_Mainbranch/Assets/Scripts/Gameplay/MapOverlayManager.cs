@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using TerraScape.Input;
 using TerraScape.Settings;
 using TerraScape.Map;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using System;
 using DG.Tweening;
 using MyBox;
-using TerraScape.Cat;
 using TerraScape.UI;
 using TMPro;
 using UnityEngine;
@@ -238,7 +237,7 @@ namespace TerraScape.Settings
 		{
 			if(Steamworks.Functions.SteamLanguage.steamLanguage != null)
 			{
-				currentLanguage = (LocaLanguage)GetIntValue(playerPrefString_locaLanguage, (int) (Steamworks.Functions.SteamLanguage.steamLanguage ?? LocaLanguage.English));
+				currentLanguage = (LocaLanguage)GetIntValue(playerPrefString_locaLanguage, (int) (Steamworks.Functions.SteamLanguage.steamLanguage ?? LocaLanguage.english));
 			}
 			else
 			{

@@ -50,7 +50,7 @@ namespace TerraScape.EntitySystem
             rotationSpeed = entity.EntityConfigData.RotationSpeed;
             LastIndex = -1;
             Distance = -1;
-            entity.TryTriggerAnimation(NodeBehaviorType.Walk, moveSpeed);
+            entity.TryTriggerAnimation(NodeBehaviorType.Move, moveSpeed);
 
             return entity;
         }

@@ -8,15 +8,11 @@ using MyBox;
 using TerraScape.Audio;
 using TerraScape.Buildings;
 using TerraScape.Configs;
-using TerraScape.DataPersistence;
-using TerraScape.Managers;
 using TerraScape.Map;
 using TerraScape.Map.Editor;
-using TerraScape.Memory;
 
 using TerraScape.Networking;
 using TerraScape.Optimizations;
-using TerraScape.Player;
 using TerraScape.UI;
 using TerraScape.Utilities;
 using TMPro;

@@ -24,7 +24,7 @@ namespace TerraScape.Objectives
 
             if (gameMode == GameModeType.AnySingleplayerMode)
             {
-                if (GameData.loadedData.GetCurrentGameMode() == GameMode.Scape || GameData.loadedData.GetCurrentGameMode() == GameMode.Challenge)
+                if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free || GameData.loadedData.GetCurrentGameMode() == GameMode.Challenge)
                 {
                     return true;
                 }
@@ -32,7 +32,7 @@ namespace TerraScape.Objectives
 
             if (gameMode == GameModeType.ScapeMode)
             {
-                if (GameData.loadedData.GetCurrentGameMode() == GameMode.Scape)
+                if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free)
                 {
                     return true;
                 }

@@ -29,7 +29,7 @@ namespace TerraScape.Objectives
                 return true;
             }
             // Otherwise it must be a solo scape
-            if (gameMode == GameMode.Scape)
+            if (gameMode == GameMode.Free)
             {
                 // Any
                 if (mapCounterType == Option.Any)

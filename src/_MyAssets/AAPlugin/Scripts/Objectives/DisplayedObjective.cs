@@ -4,7 +4,6 @@ using TerraScape.Loca;
 using MyBox;
 using TerraScape.Configs;
 using static TerraScape.Configs.Objectives;
-using TerraScape.Settings2;
 using TerraScape.UI;
 using UnityEngine;
 using UnityEngine.Serialization;

@@ -7,7 +7,6 @@ using TerraScape.GameEvents;
 using TerraScape.Gameplay;
 using TerraScape.UI;
 using MyBox;
-using TerraScape.Settings2;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Random = UnityEngine.Random;

@@ -1,6 +1,5 @@
 using TerraScape.Audio;
 using TerraScape.Gameplay;
-using TerraScape.Settings2;
 using MyBox;
 using UnityEngine;
 using UnityEngine.Serialization;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TerraScape.Animation;
 using TerraScape.Configs;
 using TerraScape.Gameplay;
 using TerraScape.HintSystem;
@@ -11,7 +10,6 @@ using TerraScape.WFC;
 using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
-using Utility;
 
 namespace TerraScape.UI
 {
@@ -900,7 +898,7 @@ namespace TerraScape.UI
             DialogPanel.Instance.ShowDialog(DialogType.YesNo, finishGameDialogHeadingLocaId, finishGameDialogDescriptionLocaId,
                 (option, inputValue) =>
                 {
-                    if (option == DialogOption.YES)
+                    if (option == DialogOption.Positive)
                     {
                         SetFinishGameInteractable(false);
                         Game.currentGame.RecycleAll();

@@ -6,7 +6,6 @@ using System.Linq;
 using DG.Tweening;
 using TerraScape.Configs;
 using TerraScape.Gameplay;
-using TerraScape.Input;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.Serialization;

@@ -112,7 +112,7 @@ namespace TerraScape.Objectives
 
             var gameMode = GameData.loadedData.GetCurrentGameMode();
 
-            if (gameMode == GameMode.SingleBuildFromStart || gameMode == GameMode.MultiplayerCoop)
+            if (gameMode == GameMode.Free || gameMode == GameMode.MultiplayerCoop)
             {
                 if (optionalMapRatingPanel != null)
                 {
@@ -176,7 +176,7 @@ namespace TerraScape.Objectives
         private void UpdateGeneralElements()
         {
             var gameMode = GameData.loadedData.GetCurrentGameMode();
-            if (gameMode == GameMode.SingleBuildFromStart || gameMode == GameMode.MultiplayerCoop)
+            if (gameMode == GameMode.Free || gameMode == GameMode.MultiplayerCoop)
             {
                 SetPoints(Game.currentGame.localPlayer.GetCurrentPoints());
             }
@@ -188,7 +188,7 @@ namespace TerraScape.Objectives
 
             var gameMode = GameData.loadedData.GetCurrentGameMode();
 
-            if (gameMode == GameMode.SingleBuildFromStart || gameMode == GameMode.MultiplayerCoop)
+            if (gameMode == GameMode.Free || gameMode == GameMode.MultiplayerCoop)
             {
                 int targetXp = GameOver.startXp;
                 SetPoints(0);
@@ -299,7 +299,7 @@ namespace TerraScape.Objectives
                 var tierData = Configurations._configs.tiers.GetTierByType(currentTier);
                 SetTierImageAndBackgroundColor(true, tierData.Icon, tierData.BackgroundColor);
 
-                if (GameData.loadedData.GetCurrentGameMode() == GameMode.SingleBuildFromStart)
+                if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free)
                 {
                     SetBannerLoca(tierData.TierLoca);
                 }
@@ -310,7 +310,7 @@ namespace TerraScape.Objectives
             }
             else
             {
-                if (GameData.loadedData.GetCurrentGameMode() == GameMode.SingleBuildFromStart)
+                if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free)
                 {
                     SetBannerLoca(Configurations._configs.tiers.NoTierLoca);
                 }

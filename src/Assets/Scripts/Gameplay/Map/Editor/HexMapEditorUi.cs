@@ -109,14 +109,14 @@ namespace TerraScape.Map.Editor
             this.hexGrid = hexGrid;
             this.hexMapEditor = this.hexGrid.hexMapEditor;
 
-            Settings.CurrentSettings.ApplyAllCurrentSettings();
+            Settings.CurrentSettings.ApplyAllCurrentSettings(null);
                 
             if (Configurations._configs != null)
             {
                 CreateFeatureUi();
                 CreateBiomesUi();
 
-                hexMapEditor.Initialize(this.hexGrid);
+                hexMapEditor.Initialize(this.hexGrid, GameData.loadedData?.mapData);
 
                 layerMask = LayerMask.GetMask(new[] { LayerSettings.terrainLayerName, LayerSettings.waterLayerName });
 
@@ -170,7 +170,7 @@ namespace TerraScape.Map.Editor
             {
                 dialogPanel.ShowDialog(DialogType.YesNo, newDialogHeadingLoca, newDialogTextLoca, (option, inputValue) =>
                 {
-                    if(option == DialogOption.Yes)
+                    if(option == DialogOption.Positive)
                     {
                         saveMapPanel.ActivateContent(true, null, true);
                     }

@@ -98,7 +98,7 @@ namespace TerraScape.Map.Editor
         {
             dialogPanel.ShowDialog(DialogType.YesNo, deleteDialogHeadingLoca, deleteDialogTextLoca, (dialogOption, inputValue) =>
             {
-                if (dialogOption == DialogOption.Yes)
+                if (dialogOption == DialogOption.Positive)
                 {
                     FileAccess.Instance.Delete(path);
                     ListSaves();

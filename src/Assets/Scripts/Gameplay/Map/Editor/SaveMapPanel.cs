@@ -72,7 +72,7 @@ namespace TerraScape.Map.Editor
                     {
                         dialogPanel.ShowDialog(DialogType.YesNo, saveDialogHeadingLoca, saveOverrideDialogTextLoca, (option, inputValue) =>
                         {
-                            if (option == DialogOption.Yes)
+                            if (option == DialogOption.Positive)
                             {
                                 onSave?.Invoke(fileName, (success) =>
                                 {

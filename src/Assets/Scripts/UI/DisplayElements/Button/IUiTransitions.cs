@@ -5,7 +5,7 @@ namespace TerraScape.UI
     public interface IUiTransitions
     {
         void DoAdditionalTransition(
-            Selectable selectable,
+            UnityEngine.UI.Selectable selectable,
             SelectionStateExtension state,
             bool instant
         );

@@ -15,7 +15,7 @@ namespace TerraScape.Leaderboards {
         private List<LeaderboardUserData> leaderboardUserDatas = new List<LeaderboardUserData>();
 
         public void AddTestLeaderboard(string leaderboardName) {
-            SteamLeaderboard.FindOrCreateLeaderboard(leaderboardName);
+            SteamLeaderboard.FindOrCreateLeaderboard(leaderboardName, null);
         }
 
         public void SetLeaderboardScore(string leaderboardName, int score, int scoreLimit) {
@@ -36,7 +36,7 @@ namespace TerraScape.Leaderboards {
         }
 
         public void GetLeaderboardScore(string leaderboardName) {
-            SteamLeaderboard.GetPlayerScore(leaderboardName, OnLeaderboardGetPlayerScore);
+            SteamLeaderboard.GetPlayerScore(leaderboardName, OnLeaderboardGetPlayerScore, null);
         }
 
         public void GetLeaderboardPlayerEntry(string leaderboardName) {

@@ -2,7 +2,6 @@ using UnityEngine;
 using DG.Tweening;
 using TerraScape.Objectives;
 using TerraScape.UI;
-using TerraScape.NetworkingV2;
 
 namespace TerraScape.Gameplay
 {

@@ -87,7 +87,7 @@ namespace TerraScape.Objectives
 
         private int GetGameStatsCount()
         {
-            if (mergedBuildingParameter.GetOption == Option.All)
+            if (mergedBuildingParameter.GetOption == Option.Any)
             {
                 return GetAllMergedBuildingsCount();
             }
@@ -155,7 +155,7 @@ namespace TerraScape.Objectives
                 return;
             }
 
-			if (mergedBuildingParameter.GetOption == Option.All || playerAction.cell.MergedBuildingType == mergedBuildingParameter.GetMergedBuildingType)
+			if (mergedBuildingParameter.GetOption == Option.Any || playerAction.cell.MergedBuildingType == mergedBuildingParameter.GetMergedBuildingType)
             {
                 valid = true;
             }

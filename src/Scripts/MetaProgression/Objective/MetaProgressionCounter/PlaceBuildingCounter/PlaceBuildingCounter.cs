@@ -38,7 +38,7 @@ namespace TerraScape.Objectives
                 return 0;
             }
 
-			if(buildingCounterParameter.GetOption == Option.All)
+			if(buildingCounterParameter.GetOption == Option.Any)
 			{
 				return GetAllBuildingPoints();
 			}

@@ -87,7 +87,7 @@ namespace TerraScape.UI
             SetDeckScore(0, 0, 0);
             deckButtonPanel.InitializeValues(0, 0, 0, 0, 0);
             deckButtonPanel.SetProgressBar(startPoints);
-            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Default || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
+            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
             {
                 InitilaizeDeckPoints(startPoints);
             }
@@ -96,7 +96,7 @@ namespace TerraScape.UI
             SetKeepScore(0, 0, 0);
             keepButtonPanel.InitializeValues(0, 0, 0, 0, 0);
             keepButtonPanel.SetProgresBar(startPoints);
-            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Default || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
+            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
             {
                 InitilaizeKeepPoints(startPoints);
             }
@@ -121,7 +121,7 @@ namespace TerraScape.UI
             int _previousKeepThreshhold = 0;
             int _finalCountingKeepPoints = 0;
 
-            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Default || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
+            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
             {
                 int playerLevel = GameHelper.GetLevelFromPoints_WrongCalc(points, GameData.loadedData.gameSpeedPointsMultiplier);
 
@@ -136,7 +136,7 @@ namespace TerraScape.UI
             }
             if (animate)
             {
-                if (GameData.loadedData.GetCurrentGameMode() == GameMode.Default || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
+                if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
                 {
                     try
                     {
@@ -299,7 +299,7 @@ namespace TerraScape.UI
         }
         private void SetDeckScore(int points, int currentDeckPoints, int targetDeckPoints)
         {
-            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Default || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
+            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
             {
                 if (points != Game.currentGame.localPlayer.GetPlayerPoints())
                 {
@@ -321,7 +321,7 @@ namespace TerraScape.UI
         }
         public void SetDeckPreviewPoints(int currentPoints, int previewPoints)
         {
-            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Default || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
+            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
             {
                 currentPreviewPoints = previewPoints;
                 if (previewPoints > 0)
@@ -393,7 +393,7 @@ namespace TerraScape.UI
         }
         private void SetKeepScore(int points, int currentKeepPoints, int targetKeepPoints)
         {
-            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Default || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
+            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
             {
                 countingKeepPoints = points;
                 keepButtonPanel.SetCurrentAndTargetPointsText(currentKeepPoints, targetKeepPoints);
@@ -445,7 +445,7 @@ namespace TerraScape.UI
         }
         public void SetKeepPreviewPoints(int currentPoints, int previewPoints)
         {
-            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Default || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
+            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
             {
                 currentPreviewPoints = previewPoints;
                 if (previewPoints > 0)

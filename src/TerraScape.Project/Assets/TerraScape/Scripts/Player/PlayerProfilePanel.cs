@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using DG.Tweening;
 using TerraScape.Audio;
 using TerraScape.Configs;
-using TerraScape.Data;
 using TerraScape.Gameplay;
 using TerraScape.Loca;
 using TerraScape.Objectives;
@@ -13,6 +12,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using Selectable = UnityEngine.UI.Selectable;
 
 namespace TerraScape.PlayerProfile
 {

@@ -77,7 +77,7 @@ namespace TerraScape.Gameplay
                         return false;
                 }
 
-                if (notificationHistoryPanel.GetState == NotificationHistoryPanel.State.Idle
+                if (notificationHistoryPanel.GetState == NotificationHistoryPanel.State.NONE
                     || notificationHistoryPanel.GetState == NotificationHistoryPanel.State.Disabled)
                     return false;
 

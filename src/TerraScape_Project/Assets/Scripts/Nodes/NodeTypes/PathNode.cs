@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using TerraScape.Configs;
 using UnityEngine;
-using TerraScape.EntitySystem.EntityStates;
 
 namespace TerraScape.EntitySystem
 {

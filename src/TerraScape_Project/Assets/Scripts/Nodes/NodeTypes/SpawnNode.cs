@@ -1,6 +1,5 @@
 using TerraScape.Configs;
 using UnityEngine;
-using TerraScape.EntitySystem.EntityStates;
 
 namespace TerraScape.EntitySystem {
     public struct SpawnNode : IMetaNode, ISpawnerNode

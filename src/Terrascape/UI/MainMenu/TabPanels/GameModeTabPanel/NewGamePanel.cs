@@ -392,7 +392,7 @@ namespace TerraScape.UI
             }
             else if (selectionType == PanelSelectionType.SearchAndSelectFirst)
             {   // UiMapPreset entries are hard to navigate -> select first instead
-                Selectable firstSelection = presetPanel.GetComponentInChildren<Selectable>();
+                UnityEngine.UI.Selectable firstSelection = presetPanel.GetComponentInChildren<UnityEngine.UI.Selectable>();
 
                 if (firstSelection != null)
                 {

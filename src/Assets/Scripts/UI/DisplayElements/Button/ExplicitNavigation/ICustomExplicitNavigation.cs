@@ -5,9 +5,9 @@ namespace TerraScape.UI
 {
     public interface ICustomExplicitNavigation
     {
-        Selectable[] GetSelectablesOnRight();
-        Selectable[] GetSelectablesOnLeft();
-        Selectable[] GetSelectablesOnUp();
-        Selectable[] GetSelectablesOnDown();
+        UnityEngine.UI.Selectable[] GetSelectablesOnRight();
+        UnityEngine.UI.Selectable[] GetSelectablesOnLeft();
+        UnityEngine.UI.Selectable[] GetSelectablesOnUp();
+        UnityEngine.UI.Selectable[] GetSelectablesOnDown();
     }
 } // namespace TerraScape.UI

@@ -1,11 +1,8 @@
 using DG.Tweening;
 using MyBox;
-using TerraScape.Combat;
 using TerraScape.Configs;
 using TerraScape.Gameplay;
-using TerraScape.Input;
 using TerraScape.Map;
-using TerraScape.Map.Features;
 using TerraScape.Networking;
 using TerraScape.PlayerProfile;
 using UnityEngine;
@@ -18,6 +15,7 @@ namespace TerraScape.UI
         NONE,
         Marker,
         Overlays,
-        MarkerColors
+        MarkerColors,
+        All
     }
 } // namespace TerraScape.UI

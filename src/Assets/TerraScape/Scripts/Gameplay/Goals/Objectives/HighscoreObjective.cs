@@ -1,6 +1,5 @@
 using TerraScape.GameEvents;
 using TerraScape.Loca;
-using TerraScape.Networking.Internal;
 using UnityEngine;
 
 namespace TerraScape.Objectives
@@ -181,7 +180,7 @@ namespace TerraScape.Objectives
             {
                 return GetChallengeInfo();
             }
-            else if(Gameplay.GameData.loadedData.GetCurrentGameMode() == Gameplay.GameMode.SinglePlayer)
+            else if(Gameplay.GameData.loadedData.GetCurrentGameMode() == Gameplay.GameMode.Free)
             {
                 return GetTerraInfo();
             }

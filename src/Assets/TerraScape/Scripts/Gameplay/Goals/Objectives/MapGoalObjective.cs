@@ -2,7 +2,6 @@ using System;
 using TerraScape.Audio;
 using TerraScape.GameEvents;
 using TerraScape.Gameplay;
-using TerraScape.Networking.Internal;
 using TerraScape.TickSystem;
 using UnityEngine;
 
@@ -11,7 +10,7 @@ namespace TerraScape.Objectives
     [Serializable]
     public class MapGoalObjective : DisplayedObjective
     {
-        private TickType tickType = TickType.Regular;
+        private TickType tickType = TickType.Seconds;
         public override void Initialize()
         {
             if(Game.currentGame.hexGrid.mapCreationCompleted)
@@ -38,7 +37,7 @@ namespace TerraScape.Objectives
 
             base.Initialize();
 
-            if (GameEventState == GameEventState.Idle || GameEventState == GameEventState.InProgress)
+            if (GameEventState == GameEventState.Idle || GameEventState == GameEventState.Started)
             {
                 TimeTickSystem.Instance.Add(tickType, UpdateComponents);
             }
@@ -78,7 +77,7 @@ namespace TerraScape.Objectives
             }
 
             objectiveData = new ObjectiveData(
-                ID: ID,
+                ID,
                 state: this.GameEventState,
                 progress: 0
             );
@@ -106,7 +105,7 @@ namespace TerraScape.Objectives
             var clip = Configs.Configurations._configs.objectives.GeMapGoatCompletedAudioClip();
             if (clip != null)
             {
-                AudioSystem.Spawn2DSourceOneShot(clip, Configs.Configurations._configs.objectives.GetCompletedVolume(), AudioChannel.PLAY_OBJECTIVE_COMPLETE);
+                AudioSystem.Spawn2DSourceOneShot(clip, Configs.Configurations._configs.objectives.GetCompletedVolume(), AudioChannel.MissionReward);
             }
         }
         private void OnDestroy()

@@ -20,13 +20,13 @@ namespace TerraScape.Objectives
         public override void OnComplete()
         {
             base.OnComplete();
-            if (this.MapGoalRequirementType != MapGoalRequirementType.OpenMapRating)
+            if (this.MapGoalRequirementType != MapGoalRequirementType.Win)
             {
                 GameEventState = GameEventState.CompletedHidden;
                 return;
             }
 
-            if (this.MapGoalRequirementType == MapGoalRequirementType.OpenMapRating && !GlobalObjectiveManager.HasActiveWinningRequirement())
+            if (this.MapGoalRequirementType == MapGoalRequirementType.Win && !GlobalObjectiveManager.HasActiveWinningRequirement())
             {
                 GlobalObjectiveManager.TryOpenMapRating();
             }

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using TerraScape.Configs;
 using static TerraScape.Configs.Objectives;
 using TerraScape.GameEvents;
-using TerraScape.Networking.Internal;
 using TerraScape.UI;
 using UnityEngine;
 

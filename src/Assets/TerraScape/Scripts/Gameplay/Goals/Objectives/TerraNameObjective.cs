@@ -1,6 +1,5 @@
 using TerraScape.GameEvents;
 using TerraScape.Loca;
-using TerraScape.Networking.Internal;
 using UnityEngine;
 
 namespace TerraScape.Objectives

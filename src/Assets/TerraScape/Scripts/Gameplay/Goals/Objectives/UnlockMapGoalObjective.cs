@@ -2,7 +2,6 @@ using System;
 using TerraScape.Audio;
 using TerraScape.GameEvents;
 using TerraScape.Gameplay;
-using TerraScape.Networking.Internal;
 using UnityEngine;
 
 namespace TerraScape.Objectives
@@ -49,7 +48,7 @@ namespace TerraScape.Objectives
             var clip = Configs.Configurations._configs.objectives.GetUnlockMapGoalCompletedAudioClip();
             if (clip != null)
             {
-                AudioSystem.Spawn2DSourceOneShot(clip, Configs.Configurations._configs.objectives.GetCompletedVolume(), AudioChannel.PLAY_OBJECTIVE_COMPLETE);
+                AudioSystem.Spawn2DSourceOneShot(clip, Configs.Configurations._configs.objectives.GetCompletedVolume(), AudioChannel.MissionReward);
             }
         }
     }

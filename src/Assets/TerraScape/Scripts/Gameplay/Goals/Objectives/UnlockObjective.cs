@@ -1,7 +1,6 @@
 using TerraScape.Audio;
 using TerraScape.GameEvents;
 using static TerraScape.Configs.Objectives;
-using TerraScape.Networking.Internal;
 
 namespace TerraScape.Objectives
 {

@@ -23,7 +23,7 @@ namespace TerraScape.UI
         
         private DeckProgress AddDeckProgress(DeckType deckType, bool withAnimation = true)
         {
-            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Tutorial || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
+            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
             {
                 if (deckType != DeckType.None)
                 {
@@ -41,7 +41,7 @@ namespace TerraScape.UI
 
         public DeckProgress AddDeckProgress(DeckLevel deckLevel)
         {
-            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Tutorial || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
+            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
             {
                 if (deckLevel.deckType != DeckType.None)
                 {
@@ -63,7 +63,7 @@ namespace TerraScape.UI
 
         public void UpdateDeckProgress(DeckLevel deckLevel, bool withAnimation)
         {
-            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Tutorial || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
+            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerVS || GameData.loadedData.GetCurrentGameMode() == GameMode.MultiplayerCoop)
             {
                 DeckType deckType = deckLevel.deckType;
                 TerraScape.Utilities.Helper.ForceRebuildLayout(deckProgresContainer);

@@ -161,7 +161,7 @@ namespace TerraScape.UI
 
         public void UpdateSeedText()
         {
-            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Normal
+            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free
                    || GameData.loadedData.GetCurrentGameMode() == GameMode.Sandbox
                    || GameData.loadedData.IsCurrentGameModeMultiplayer())
             {
@@ -175,7 +175,7 @@ namespace TerraScape.UI
 
         public void UpdateSaveButton()
         {
-            bool saveButtonState = GameData.loadedData.GetCurrentGameMode() == GameMode.Normal
+            bool saveButtonState = GameData.loadedData.GetCurrentGameMode() == GameMode.Free
                 || GameData.loadedData.GetCurrentGameMode() == GameMode.Sandbox;
 
             //Save button is interactable when host
@@ -202,7 +202,7 @@ namespace TerraScape.UI
 
         public void SelectSave()
         {
-            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Normal)
+            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free)
             {
                 SaveLoadManager.Instance.SaveCurrentGameWithDialog();
             }
@@ -222,7 +222,7 @@ namespace TerraScape.UI
 
         public void SelectSaveAs()
         {
-            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Normal
+            if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free
                 || GameData.loadedData.GetCurrentGameMode() == GameMode.Sandbox)
             {
                 SaveLoadManager.Instance.ShowSaveContent(SaveGameType.Sigleplayer);
@@ -366,7 +366,7 @@ namespace TerraScape.UI
         {
             if (!generateExplicitNavigation) return;
             
-            Selectable[] selectables = content.GetComponentsInChildren<Selectable>();
+            UnityEngine.UI.Selectable[] selectables = content.GetComponentsInChildren<UnityEngine.UI.Selectable>();
             
             NavigationCreator.GenerateVerticalNavigationValidated(ref selectables, NavigationValidator.Default, NavigationValidator.IgnoreNoneNavigation);
 

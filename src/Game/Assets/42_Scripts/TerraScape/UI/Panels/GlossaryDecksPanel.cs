@@ -110,13 +110,13 @@ namespace TerraScape.UI
 
             if(decks.Count > 0 && decklessBuildings.Count > 0)
             {
-                Selectable[] listSelectables;
+                UnityEngine.UI.Selectable[] listSelectables;
                 if(decklessBuildings.Count > 0)
                 {
-                    listSelectables = new Selectable[decks.Count + 1];
+                    listSelectables = new UnityEngine.UI.Selectable[decks.Count + 1];
                 } else
                 {
-                    listSelectables = new Selectable[decks.Count];
+                    listSelectables = new UnityEngine.UI.Selectable[decks.Count];
                 }
 
                 TabBar tabBar = decksListContainer.GetComponent<TabBar>();
@@ -127,7 +127,7 @@ namespace TerraScape.UI
 
                     GlossaryScrollEntry entry = Instantiate(deckButtonPrefab, decksListContainer);
                     locaTextButtons.Add(entry);
-                    listSelectables[i] = entry.GetComponent<Selectable>();
+                    listSelectables[i] = entry.GetComponent<UnityEngine.UI.Selectable>();
                     entry.name = "DeckButton_" + deckType.ToString();
 
                     SetEntryState(decks[i], alwaysShowDecks || decks[i].IsUnlocked());
@@ -167,7 +167,7 @@ namespace TerraScape.UI
 
                     GlossaryScrollEntry entry = Instantiate(deckButtonPrefab, decksListContainer);
                     locaTextButtons.Add(entry);
-                    listSelectables[listSelectables.Length - 1] = entry.GetComponent<Selectable>();
+                    listSelectables[listSelectables.Length - 1] = entry.GetComponent<UnityEngine.UI.Selectable>();
                     entry.name = "DeckButton_" + DeckType.None.ToString();
 
                     SetEntryState(null, alwaysShowDecks ? true : true);
@@ -344,7 +344,7 @@ namespace TerraScape.UI
 
                 if (button != null)
                 {
-                        button.SetIconAndIndicator(Configurations._configs.decks.DefaultImage, "tag_specialcards", true);
+                        button.SetIconAndIndicator(Configurations._configs.decks.DefaultImage, "tag_specialcards", true, false);
                 }
             }
         }
@@ -447,7 +447,7 @@ namespace TerraScape.UI
             return isUnlocked;
         }
 
-        private void GenerateExplicitEntryNavigation(Selectable[] selectables)
+        private void GenerateExplicitEntryNavigation(UnityEngine.UI.Selectable[] selectables)
         {
             NavigationCreator.GenerateVerticalNavigationValidated(ref selectables);
         }

@@ -1,6 +1,5 @@
 using MyBox;
 using System.Collections.Generic;
-using TerraScape.Data;
 using TerraScape.Map;
 using UnityEngine;
 

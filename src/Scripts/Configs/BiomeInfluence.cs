@@ -3,9 +3,9 @@ using System;
 namespace TerraScape.Configs
 {
     [Serializable]
-    public struct InfluenceEntry
+    public struct BiomeInfluence
     {
-        public int type;
+        public HexCellBiome type;
         public int points;
         public bool highlight;
     }

@@ -1,0 +1,10 @@
+namespace TerraScape.Audio
+{
+    public enum AudioChannel
+    {
+        SFX,
+        UI,
+        Ambient,
+        MissionReward,
+    }
+}

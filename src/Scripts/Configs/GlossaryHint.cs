@@ -1,0 +1,11 @@
+using System;
+
+namespace TerraScape.Configs
+{
+    [Serializable]
+    public struct GlossaryHint
+    {
+        public string hintTitleLoca;
+        public string hintTextLoca;
+    }
+}

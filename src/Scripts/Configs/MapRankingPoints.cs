@@ -1,0 +1,11 @@
+using System;
+
+namespace TerraScape.Configs
+{
+    [Serializable]
+    public struct MapRankingPoints
+    {
+        public MapRanking mapRanking;
+        public int points;
+    }
+}

@@ -1,0 +1,14 @@
+namespace TerraScape.GameEvents
+{
+    public enum GameEventState
+    {
+        NotInitialized,
+        Idle,
+        Started,
+        Completed,
+        CompletedHidden,
+        Failed,
+        FailAndLose,
+        Exclude,
+    }
+}
