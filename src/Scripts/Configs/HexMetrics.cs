@@ -108,14 +108,17 @@ namespace TerraScape.Configs
             return result;
         }
 
+        /// <summary>
+        /// Falls smoothly from 1 at edge0 to 0 at edge1, so that a radial gradient becomes an island: full in the middle, empty at the rim.
+        /// </summary>
         public static float Smoothstep(float edge0, float edge1, float x)
         {
             if (edge0 == edge1)
             {
-                return x < edge0 ? 0f : 1f;
+                return x < edge0 ? 1f : 0f;
             }
             float t = Mathf.Clamp01((x - edge0) / (edge1 - edge0));
-            return t * t * (3f - 2f * t);
+            return 1f - t * t * (3f - 2f * t);
         }
 
         public static float RescaleValue(float value, float oldMin, float oldMax, float newMin, float newMax)

@@ -25,6 +25,7 @@ namespace TerraScape.Map
 
         [Header("Map Objects")]
         [SerializeField] FeatureSpawner featureSpawner;
+        [SerializeField] GameObject riverPrefab;
         [SerializeField] GameObject transitionPrefab;
         [SerializeField] GameObject borderCliffPrefab;
 
@@ -683,23 +684,25 @@ namespace TerraScape.Map
 
         void RepaintRiver(HexCell cell)
         {
-            if (cell.riverDecal == null)
-                return;
-
             bool showRiver = cell.HasRiver && (!cell.IsGhostCell || cell.IsHalfOrThirdCell);
-            cell.riverDecal.SetActive(showRiver);
 
             if (showRiver)
             {
+                if (cell.riverDecal == null || !riverCells.Contains(cell.riverDecal))
+                {
+                    cell.riverDecal = Instantiate(riverPrefab, cell.transform);
+                    cell.riverDecal.name = "River";
+                    cell.riverDecal.transform.localPosition = new Vector3(0f, cell.RiverSurfaceY - cell.Position.y, 0f);
+                    riverCells.Add(cell.riverDecal);
+                }
+
                 HexDirection direction = cell.HasOutgoingRiver ? cell.OutgoingRiver : cell.IncomingRiver;
                 cell.riverDecal.transform.localRotation = Quaternion.Euler(0f, 30f + 60f * (int)direction, 0f);
-
-                if (!riverCells.Contains(cell.riverDecal))
-                    riverCells.Add(cell.riverDecal);
             }
-            else
+            else if (cell.riverDecal != null && riverCells.Remove(cell.riverDecal))
             {
-                riverCells.Remove(cell.riverDecal);
+                Destroy(cell.riverDecal);
+                cell.riverDecal = null;
             }
         }
 

@@ -170,6 +170,25 @@ namespace UnityEngine
             }
         }
 
+        private static readonly bool s_FullStacks = Environment.GetEnvironmentVariable("TERRASCAPE_LOG_STACKS") == "1";
+
+        /// <summary>The console shows where an exception came from; the whole trace with TERRASCAPE_LOG_STACKS=1.</summary>
+        private static string Shown(string stackTrace)
+        {
+            if (s_FullStacks)
+            {
+                return stackTrace;
+            }
+            foreach (string line in stackTrace.Split('\n'))
+            {
+                if (line.TrimStart().StartsWith("at "))
+                {
+                    return line.TrimEnd();
+                }
+            }
+            return string.Empty;
+        }
+
         private static void Write(LogType type, string message, string stackTrace)
         {
             string prefix;
@@ -191,7 +210,7 @@ namespace UnityEngine
                     prefix = "[Log] ";
                     break;
             }
-            Console.Out.WriteLine(prefix + message + (stackTrace != null ? Environment.NewLine + stackTrace : string.Empty));
+            Console.Out.WriteLine(prefix + message + (stackTrace != null ? Environment.NewLine + Shown(stackTrace) : string.Empty));
             if (s_InHandler)
             {
                 return;

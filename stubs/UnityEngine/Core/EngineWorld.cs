@@ -207,7 +207,7 @@ namespace UnityEngine
             return component;
         }
 
-        private static IEnumerable<Type> RequiredComponents(Type type)
+        internal static IEnumerable<Type> RequiredComponents(Type type)
         {
             List<Type> result = new List<Type>();
             foreach (object attribute in type.GetCustomAttributes(true))
@@ -325,6 +325,7 @@ namespace UnityEngine
             if (!behaviour.m_Awoken && go.activeInHierarchy)
             {
                 behaviour.m_Awoken = true;
+                SceneFiller.BeforeAwake(behaviour);
                 QueueStart(behaviour);
                 Messages.For(behaviour.GetType()).Call(behaviour, Messages.Kind.Awake);
                 if (behaviour.m_Destroyed || behaviour.m_BeingDestroyed)

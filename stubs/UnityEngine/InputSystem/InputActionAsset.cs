@@ -184,7 +184,7 @@ namespace UnityEngine.InputSystem
                 foreach (JToken bindingToken in (JArray)mapToken["bindings"] ?? new JArray())
                 {
                     InputBinding binding = new InputBinding((string)bindingToken["path"], (string)bindingToken["action"], Empty(bindingToken["groups"]),
-                        Empty(bindingToken["processors"]), Empty(bindingToken["interactions"]), Empty(bindingToken["name"]));
+                        Empty(bindingToken["processors"]), (string)bindingToken["interactions"] ?? string.Empty, Empty(bindingToken["name"]));
                     binding.id = ParseId(bindingToken["id"]);
                     binding.isComposite = (bool?)bindingToken["isComposite"] ?? false;
                     binding.isPartOfComposite = (bool?)bindingToken["isPartOfComposite"] ?? false;

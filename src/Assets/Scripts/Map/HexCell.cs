@@ -39,7 +39,7 @@ namespace TerraScape.Map
         public HexCellHighlight highlight;
         public PointsLabel pointsLabel;
         [SerializeField]
-        public HexCell[] neighbors;
+        public HexCell[] neighbors = new HexCell[6];
 
         public GameObject[] transitions = new GameObject[6];
         [SerializeField]

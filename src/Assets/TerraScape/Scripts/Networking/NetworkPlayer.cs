@@ -85,7 +85,7 @@ namespace TerraScape.Networking
         [SyncVar(hook = nameof(PlayerGameDataChangedHook))]
         public PlayerGameData playerGameData;
 
-        private static string playerPrefString_playerName;
+        private static string playerPrefString_playerName = "playerName";
 
         [Header("Game")]
         [SerializeField]

@@ -1,0 +1,75 @@
+using System;
+using System.Linq;
+using TerraScape.Configs;
+using Mirror;
+using TerraScape.Gameplay;
+using TerraScape.Map;
+using TerraScape.UI;
+using TerraScape.Utilities;
+using UnityEngine;
+using UnityEngine.UI;
+using static TerraScape.Host.Scenes;
+using NetworkManager = TerraScape.Networking.NetworkManager;
+
+namespace TerraScape.Host
+{
+    /// <summary>The main menu scene: the menu, its new-game panels, the map preview's grid.</summary>
+    public static class MainMenuScene
+    {
+        /// <summary>A new-game panel with one deck icon for each deck that a map can unlock, and its three ranking medals.</summary>
+        private static NewGamePanel NewGamePanel(GameObject canvas, string name)
+        {
+            GameObject panelObject = new GameObject(name, typeof(RectTransform));
+            panelObject.transform.SetParent(canvas.transform);
+            panelObject.SetActive(false);
+            NewGamePanel panel = panelObject.AddComponent<NewGamePanel>();
+            RectTransform content = Child<UnityEngine.UI.Image>(panelObject, "content").rectTransform;
+            Set(panel, "content", content);
+            Set(panel, "presetPanel", Child<MapPresetPanel>(content.gameObject, "MapPresetPanel"));
+            int unlockableDecks = Configurations().decks.GetAllDecks().Count(d => d.DeckType != DeckType.Forest && d.DeckType != DeckType.SmallDecks);
+            Set(panel, "unlockableDeckIcons", Enumerable.Range(0, unlockableDecks).Select(i => Child<UnlockableDeckIcon>(panelObject, "DeckIcon" + i)).ToArray());
+            Set(panel, "mapRankingTransforms", Enumerable.Range(1, 3).Select(i => Child<UnityEngine.UI.Image>(panelObject, "Ranking" + i).transform).ToArray());
+            panelObject.SetActive(true);
+            return panel;
+        }
+
+        public static void Build()
+        {
+            BuildCommon();
+            new GameObject("Hex Grid").AddComponent<HexGrid>();
+            GameObject canvas = CreateCanvas();
+            NewGamePanel freeGamePanel = NewGamePanel(canvas, "FreeGamePanel");
+            NewGamePanel scenariosPanel = NewGamePanel(canvas, "ScenariosPanel");
+            GameObject menu = new GameObject("MainMenu", typeof(RectTransform));
+            menu.transform.SetParent(canvas.transform);
+            menu.SetActive(false);
+            MainMenu mainMenu = menu.AddComponent<MainMenu>();
+            Set(mainMenu, "freeGamePanel", freeGamePanel);
+            Set(mainMenu, "scenariosPanel", scenariosPanel);
+            menu.SetActive(true);
+            Button freeGame = Child<Button>(menu, "Free Game");
+            freeGame.onClick.AddListener(() => freeGamePanel.SetContentActiveAndSelectFirstEntry(true));
+            Button quit = Child<Button>(menu, "Quit");
+            quit.onClick.AddListener(mainMenu.SelectQuit);
+            Get<Button>(freeGamePanel, "startButton").onClick.AddListener(freeGamePanel.SelectStart);
+            Get<Button>(freeGamePanel, "cancelButton")?.onClick.AddListener(freeGamePanel.SelectCancel);
+            CreateGameManager();
+            GameManager.onInitializationComplete += InitializeMainMenu;
+            // the menu's panels are closed until a button opens them; what they hold is open with them
+            foreach (Panel panel in canvas.GetComponentsInChildren<Panel>(true))
+            {
+                if (!(panel is OverlayPanel) && panel.transform.parent == canvas.transform)
+                {
+                    Set(panel, "deactivateContentAtStart", true);
+                }
+            }
+
+            void InitializeMainMenu(GameManager manager)
+            {
+                GameManager.onInitializationComplete -= InitializeMainMenu;
+                mainMenu.Initialize();
+            }
+        }
+
+    }
+}

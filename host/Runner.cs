@@ -1,0 +1,345 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using TerraScape.Configs;
+using TerraScape.Gameplay;
+using TerraScape.Map;
+using TerraScape.UI;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
+
+namespace TerraScape.Host
+{
+    /// <summary>
+    /// Runs the frame loop and delivers a person's input, line by line:
+    ///   click NAME|LABEL     a click on the UI control of that object name or label
+    ///   type TEXT            text typed into the focused input field
+    ///   key KEY              a key pressed and released (Input System key names: Escape, R, Digit1, ...)
+    ///   action NAME [X Y]    an input action pressed and released, with an optional value
+    ///   point X Z            the pointer over the map cell at offset coordinates X, Z
+    ///   cell X Z             the pointer over that cell and a left click
+    ///   wait [SECONDS]       time passes
+    ///   show                 the panels and texts on screen
+    ///   quit
+    /// After each line it prints what changed: panels opened and closed, texts, points, scenes.
+    /// </summary>
+    public class Runner
+    {
+        public const float FrameTime = 1f / 30f;
+
+        private readonly TextWriter output;
+        private Dictionary<int, string> shownTexts = new Dictionary<int, string>();
+        private HashSet<string> shownPanels = new HashSet<string>();
+        private string shownScene = string.Empty;
+        private bool quit;
+
+        private Runner(TextWriter output)
+        {
+            this.output = output;
+        }
+
+        public bool QuitRequested => quit || Application.isQuitRequested;
+
+        public static Runner Start(TextWriter output)
+        {
+            Runner runner = new Runner(output);
+            Scenes.Register();
+            RunStartupMethods(RuntimeInitializeLoadType.BeforeSceneLoad);
+            SceneManager.LoadScene(Scenes.Boot);
+            EngineLoop.Step(FrameTime);
+            RunStartupMethods(RuntimeInitializeLoadType.AfterSceneLoad);
+            return runner;
+        }
+
+        /// <summary>Calls the game's [RuntimeInitializeOnLoadMethod] methods, as Unity does at start.</summary>
+        private static void RunStartupMethods(RuntimeInitializeLoadType when)
+        {
+            foreach (Type type in typeof(GameManager).Assembly.GetTypes())
+            {
+                foreach (MethodInfo method in type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    RuntimeInitializeOnLoadMethodAttribute attribute = method.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>();
+                    if (attribute == null || method.GetParameters().Length != 0)
+                    {
+                        continue;
+                    }
+                    bool before = attribute.loadType == RuntimeInitializeLoadType.BeforeSceneLoad || attribute.loadType == RuntimeInitializeLoadType.SubsystemRegistration || attribute.loadType == RuntimeInitializeLoadType.AfterAssembliesLoaded || attribute.loadType == RuntimeInitializeLoadType.BeforeSplashScreen;
+                    if (before == (when == RuntimeInitializeLoadType.BeforeSceneLoad))
+                    {
+                        try
+                        {
+                            method.Invoke(null, null);
+                        }
+                        catch (TargetInvocationException e)
+                        {
+                            Debug.LogException(e.InnerException);
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>Runs frames until scene loads are done and the game has had time to react.</summary>
+        public void Settle(float seconds = 1f)
+        {
+            int frames = Mathf.CeilToInt(seconds / FrameTime);
+            for (int i = 0; i < frames && !QuitRequested; i++)
+            {
+                EngineLoop.Step(FrameTime);
+            }
+        }
+
+        public void Execute(string line)
+        {
+            string[] words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
+            {
+                return;
+            }
+            string rest = words.Length > 1 ? words[1].Trim() : string.Empty;
+            try
+            {
+                switch (words[0].ToLowerInvariant())
+                {
+                    case "click": Click(rest); break;
+                    case "type": Type(rest); break;
+                    case "key": Key(rest); break;
+                    case "action": Action(rest); break;
+                    case "point": Point(rest, false); break;
+                    case "cell": Point(rest, true); break;
+                    case "wait": Settle(rest.Length > 0 ? float.Parse(rest, CultureInfo.InvariantCulture) : 1f); return;
+                    case "show": Show(); return;
+                    case "quit": quit = true; Application.Quit(); EngineLoop.Step(FrameTime); return;
+                    default: output.WriteLine("? unknown command: " + words[0]); return;
+                }
+            }
+            catch (HostInputException e)
+            {
+                output.WriteLine("? " + e.Message);
+                return;
+            }
+            Settle();
+        }
+
+        public void Shutdown()
+        {
+            if (!Application.isQuitRequested)
+            {
+                Application.Quit();
+                EngineLoop.Step(FrameTime);
+            }
+        }
+
+        private void Click(string target)
+        {
+            GameObject clicked = FindControl(target);
+            PointerEventData data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
+            ExecuteEvents.Execute(clicked, data, ExecuteEvents.pointerEnterHandler);
+            ExecuteEvents.Execute(clicked, data, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.Execute(clicked, data, ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.Execute(clicked, data, ExecuteEvents.pointerClickHandler);
+            if (clicked.GetComponent<TMP_InputField>() != null || clicked.GetComponent<UnityEngine.UI.InputField>() != null)
+            {
+                EventSystem.current?.SetSelectedGameObject(clicked);
+            }
+        }
+
+        private void Type(string text)
+        {
+            GameObject selected = EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null;
+            TMP_InputField tmpField = selected != null ? selected.GetComponent<TMP_InputField>() : null;
+            UnityEngine.UI.InputField field = selected != null ? selected.GetComponent<UnityEngine.UI.InputField>() : null;
+            if (tmpField != null)
+            {
+                tmpField.TypeText(text);
+            }
+            else if (field != null)
+            {
+                field.TypeText(text);
+            }
+            else
+            {
+                throw new HostInputException("no input field has the focus: click one first");
+            }
+        }
+
+        private void Key(string name)
+        {
+            if (!Enum.TryParse(name, true, out Key key))
+            {
+                throw new HostInputException("no key named " + name);
+            }
+            InputSimulation.TapKey(key);
+        }
+
+        private void Action(string text)
+        {
+            string[] parts = text.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0)
+            {
+                throw new HostInputException("action NAME [X Y]");
+            }
+            object value = null;
+            if (parts.Length == 2)
+            {
+                value = float.Parse(parts[1], CultureInfo.InvariantCulture);
+            }
+            else if (parts.Length >= 3)
+            {
+                value = new Vector2(float.Parse(parts[1], CultureInfo.InvariantCulture), float.Parse(parts[2], CultureInfo.InvariantCulture));
+            }
+            if (InputSimulation.Trigger(parts[0], value) == 0)
+            {
+                throw new HostInputException("no enabled input action named " + parts[0]);
+            }
+        }
+
+        private void Point(string text, bool click)
+        {
+            string[] parts = text.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length != 2 || !int.TryParse(parts[0], out int x) || !int.TryParse(parts[1], out int z))
+            {
+                throw new HostInputException("point X Z");
+            }
+            Vector2 screen = CellScreenPoint(x, z);
+            InputSimulation.SetPointer(screen);
+            Input.mousePosition = screen;
+            EngineLoop.Step(FrameTime);
+            if (click)
+            {
+                InputSimulation.Click(0);
+            }
+        }
+
+        /// <summary>Where the cell at offset coordinates X, Z appears on the screen.</summary>
+        public static Vector2 CellScreenPoint(int x, int z)
+        {
+            TerraScape.Gameplay.Game game = TerraScape.Gameplay.Game.currentGame;
+            if (game == null || game.hexGrid == null || game.hexGrid.cells == null)
+            {
+                throw new HostInputException("no map is shown");
+            }
+            HexCell cell = game.hexGrid.GetCell(HexCoordinates.FromOffsetCoordinates(x, z));
+            if (cell == null)
+            {
+                throw new HostInputException("no cell at " + x + " " + z);
+            }
+            Camera camera = Camera.main;
+            if (camera == null)
+            {
+                throw new HostInputException("no camera");
+            }
+            Vector3 screen = camera.WorldToScreenPoint(cell.Position);
+            return new Vector2(screen.x, screen.y);
+        }
+
+        /// <summary>An active object by name, or the control whose label reads so.</summary>
+        private static GameObject FindControl(string target)
+        {
+            if (string.IsNullOrEmpty(target))
+            {
+                throw new HostInputException("click NAME|LABEL");
+            }
+            List<GameObject> candidates = UnityEngine.Object.FindObjectsOfType<Transform>()
+                .Select(t => t.gameObject)
+                .Where(g => g.activeInHierarchy)
+                .ToList();
+            GameObject byName = candidates.FirstOrDefault(g => string.Equals(g.name, target, StringComparison.OrdinalIgnoreCase) && g.GetComponent<IEventSystemHandler>() != null)
+                ?? candidates.FirstOrDefault(g => string.Equals(g.name, target, StringComparison.OrdinalIgnoreCase));
+            if (byName != null)
+            {
+                return byName;
+            }
+            foreach (TMP_Text label in UnityEngine.Object.FindObjectsOfType<TMP_Text>())
+            {
+                if (label.gameObject.activeInHierarchy && string.Equals(label.text?.Trim(), target, StringComparison.OrdinalIgnoreCase))
+                {
+                    IEventSystemHandler handler = label.GetComponentInParent<IEventSystemHandler>();
+                    if (handler is Component component && !(component is TMP_Text))
+                    {
+                        return component.gameObject;
+                    }
+                }
+            }
+            throw new HostInputException("nothing on screen is named or labelled \"" + target + "\"");
+        }
+
+        public void Show()
+        {
+            output.WriteLine("scene: " + SceneManager.GetActiveScene().name);
+            foreach (string panel in ActivePanels())
+            {
+                output.WriteLine("panel: " + panel);
+            }
+            foreach (KeyValuePair<int, string> text in VisibleTexts())
+            {
+                output.WriteLine("text: " + text.Value);
+            }
+        }
+
+        /// <summary>Prints the scene, the panels that opened or closed and the texts that changed since the last call.</summary>
+        public void PrintChanges()
+        {
+            string scene = SceneManager.GetActiveScene().name;
+            if (scene != shownScene)
+            {
+                output.WriteLine("scene: " + scene);
+                shownScene = scene;
+            }
+            HashSet<string> panels = new HashSet<string>(ActivePanels());
+            foreach (string closed in shownPanels.Where(p => !panels.Contains(p)))
+            {
+                output.WriteLine("closed: " + closed);
+            }
+            foreach (string opened in panels.Where(p => !shownPanels.Contains(p)))
+            {
+                output.WriteLine("opened: " + opened);
+            }
+            shownPanels = panels;
+            Dictionary<int, string> texts = VisibleTexts();
+            foreach (KeyValuePair<int, string> text in texts)
+            {
+                if (!shownTexts.TryGetValue(text.Key, out string before) || before != text.Value)
+                {
+                    output.WriteLine("text: " + text.Value);
+                }
+            }
+            shownTexts = texts;
+        }
+
+        private static IEnumerable<string> ActivePanels()
+        {
+            return UnityEngine.Object.FindObjectsOfType<Panel>()
+                .Where(p => p.gameObject.activeInHierarchy && p.isActive)
+                .Select(p => p.gameObject.name)
+                .Distinct()
+                .OrderBy(n => n);
+        }
+
+        private static Dictionary<int, string> VisibleTexts()
+        {
+            Dictionary<int, string> texts = new Dictionary<int, string>();
+            foreach (TMP_Text text in UnityEngine.Object.FindObjectsOfType<TMP_Text>())
+            {
+                if (text.gameObject.activeInHierarchy && !string.IsNullOrWhiteSpace(text.text))
+                {
+                    texts[text.GetInstanceID()] = text.gameObject.name + " = " + text.text.Trim();
+                }
+            }
+            return texts;
+        }
+    }
+
+    public class HostInputException : Exception
+    {
+        public HostInputException(string message) : base(message)
+        {
+        }
+    }
+}
