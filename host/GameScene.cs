@@ -1,12 +1,14 @@
 using System;
 using Mirror;
 using TerraScape.Animations;
+using TerraScape.Buildings;
 using TerraScape.Configs;
 using TerraScape.Gameplay;
 using TerraScape.Map;
 using TerraScape.Map.Decoration;
 using TerraScape.Map.Editor;
 using TerraScape.Networking;
+using TerraScape.Save;
 using TerraScape.UI;
 using TerraScape.Utilities;
 using UnityEngine;
@@ -29,28 +31,34 @@ namespace TerraScape.Host
         public static void Build()
         {
             BuildCommon();
+            CreateBuildingPrefabs();
             UnityEngine.Object.FindObjectOfType<EventSystem>().gameObject.AddComponent<InputSystemUIInputModule>();
 
             HexGrid hexGrid = CreateHexGrid();
             CreateCameraRig(hexGrid);
             CreateInput();
 
-            GameObject canvas = new GameObject("GameMenu", typeof(RectTransform));
-            canvas.SetActive(false);
-            canvas.AddComponent<Canvas>();
-            canvas.AddComponent<CanvasGroup>();
-            GameMenu gameMenu = canvas.AddComponent<GameMenu>();
-            canvas.SetActive(true);
-            foreach (Type type in new[] { typeof(UiManager), typeof(SelectionManager), typeof(OverlayPanel), typeof(DialogPanel), typeof(TooltipPanel),
-                typeof(CardInfoDynamicPanel), typeof(EscMenuPanel), typeof(MapMarkerPanelVertical), typeof(InWorldUiPoolingSystem) })
+            GameObject canvas = CreateCanvas();
+            GameObject menu = new GameObject("GameMenu", typeof(RectTransform));
+            menu.transform.SetParent(canvas.transform, false);
+            menu.SetActive(false);
+            menu.AddComponent<Canvas>();
+            menu.AddComponent<CanvasGroup>();
+            GameMenu gameMenu = menu.AddComponent<GameMenu>();
+            foreach (Type type in new[] { typeof(UiManager), typeof(SelectionManager), typeof(TooltipPanel), typeof(CardInfoDynamicPanel), typeof(CardInfoStaticPanel),
+                typeof(TerraScape.Optimizations.ObjectPool), typeof(SaveLoadManager), typeof(MapMarkerPanelVertical) })
             {
-                if (UnityEngine.Object.FindObjectOfType(type) == null)
-                {
-                    GameObject child = new GameObject(type.Name, typeof(RectTransform));
-                    child.transform.SetParent(canvas.transform, false);
-                    child.AddComponent(type);
-                }
+                Ui<Component>(menu.transform, type.Name, type);
             }
+            Set(gameMenu, "glossaryPanel", CreateGlossary(menu.transform));
+            Set(gameMenu, "deckTreePanel", CreateDeckTree(menu.transform));
+            Set(gameMenu, "mapRatingPanel", CreateMapRating(menu.transform));
+            Set(gameMenu, "buildingsPanel", CreateBuildingsPanel(menu.transform));
+            CreateEscMenu(menu.transform);
+            CreateMapOverlays(menu.transform);
+            CreateInWorldUi(menu);
+            new GameObject("GlobalObjectiveManager").AddComponent<TerraScape.Objectives.GlobalObjectiveManager>();
+            menu.SetActive(true);
 
             GameObject gameObject = new GameObject("Game");
             gameObject.SetActive(false);
@@ -64,11 +72,12 @@ namespace TerraScape.Host
             game.gameMenu = gameMenu;
             gameObject.SetActive(true);
 
-            foreach (Transform root in UnityEngine.Object.FindObjectsOfType<Transform>())
+            // the panels that are not on the screen at the start of a game are closed
+            foreach (Panel panel in canvas.GetComponentsInChildren<Panel>(true))
             {
-                if (root.parent == null && root.GetComponent<Panel>() != null)
+                if ((panel.transform.parent == menu.transform || panel.transform.parent == canvas.transform) && !IsShownAtStart(panel))
                 {
-                    root.SetParent(canvas.transform, false);
+                    Set(panel, "deactivateContentAtStart", true);
                 }
             }
 
@@ -80,6 +89,240 @@ namespace TerraScape.Host
                 GameManager.onInitializationComplete -= InitializeGame;
                 game.Initialize();
             }
+        }
+
+        /// <summary>The glossary, closed: its tabs wait in its hidden content; the merged buildings' tab shows a formation of a centre and six outer icons.</summary>
+        private static GlossaryPanel CreateGlossary(Transform parent)
+        {
+            GlossaryPanel glossary = HiddenPanel<GlossaryPanel>(parent);
+            Transform content = Get<RectTransform>(glossary, "content");
+            GlossaryMergedBuildingsPanel mergedBuildings = Ui<GlossaryMergedBuildingsPanel>(content);
+            Set(mergedBuildings, "centerBuildingIcon", Ui<BuildingIcon>(mergedBuildings.transform, "CenterBuildingIcon"));
+            BuildingIcon[] outer = new BuildingIcon[6];
+            for (int i = 0; i < outer.Length; i++)
+            {
+                outer[i] = Ui<BuildingIcon>(mergedBuildings.transform, "OuterBuildingIcon" + i);
+            }
+            Set(mergedBuildings, "outerBuildingIcons", outer);
+            Set(glossary, "mergedBuildingsPanel", mergedBuildings);
+            Set(glossary, "decksPanel", Ui<GlossaryDecksPanel>(content));
+            Set(glossary, "hintsPanel", Ui<GlossaryHintsPanel>(content));
+            return glossary;
+        }
+
+        /// <summary>The deck tree, closed: a level for each keep upgrade after the first, a button for each deck that can be drawn.</summary>
+        private static DeckTreePanel CreateDeckTree(Transform parent)
+        {
+            DeckTreePanel deckTree = HiddenPanel<DeckTreePanel>(parent);
+            Transform content = Get<RectTransform>(deckTree, "content");
+            int levels = 0;
+            foreach (TerraScape.Configs.Map map in Configurations().mapInfos.maps)
+            {
+                levels = Mathf.Max(levels, map.KeepUpgrades.Count - 1);
+            }
+            System.Collections.Generic.List<DeckTreeLevel> treeLevels = new System.Collections.Generic.List<DeckTreeLevel>();
+            for (int i = 0; i < levels; i++)
+            {
+                treeLevels.Add(Ui<DeckTreeLevel>(content, "DeckTreeLevel" + (i + 1)));
+            }
+            Set(deckTree, "treeLevels", treeLevels);
+            System.Collections.Generic.List<DeckTreeButton> buttons = new System.Collections.Generic.List<DeckTreeButton>();
+            foreach (Deck deck in Configurations().decks.decks)
+            {
+                if (deck.RandomSelectable)
+                {
+                    DeckTreeButton button = Ui<DeckTreeButton>(content, "DeckTreeButton_" + deck.DeckType);
+                    Set(button, "deckType", deck.DeckType);
+                    buttons.Add(button);
+                }
+            }
+            Set(deckTree, "deckTreeButtons", buttons);
+            return deckTree;
+        }
+
+        /// <summary>
+        /// The prefabs that the configuration asset points at in the project: each building variant's (one object that
+        /// shows the preview and stands placed on the map) and the particles that fly from the reach to a new building.
+        /// </summary>
+        private static void CreateBuildingPrefabs()
+        {
+            BuildingPreviewSettings previewSettings = Configurations().buildingPreviewSettings;
+            if (previewSettings.InfluenceParticle == null)
+            {
+                previewSettings.InfluenceParticle = EngineLoop.CreatePrefab("InfluenceParticle", typeof(ParticleSystem), typeof(TrailRenderer), typeof(InfluenceParticleSystem));
+            }
+            foreach (Building building in Configurations().buildings.buildings)
+            {
+                for (int i = 0; i < building.WeightedPrefabs.Count; i++)
+                {
+                    Building.WeightedPrefab weightedPrefab = building.WeightedPrefabs[i];
+                    if (weightedPrefab.prefab == null)
+                    {
+                        weightedPrefab.prefab = EngineLoop.CreatePrefab(building.BuildingName + "_" + weightedPrefab.buildingVariant, typeof(BuildingPreview), typeof(PlacedBuilding));
+                        Get<DecalProjector>(weightedPrefab.prefab.GetComponent<PlacedBuilding>(), "highlightDecalProjector").material = new Material(Shader.Find("HDRP/Decal"));
+                        building.WeightedPrefabs[i] = weightedPrefab;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// The labels over the map: the prefabs of the points labels (the animated one counts up in steps of 0.075 s
+        /// and goes back to its pool a second after it has counted) and of the keep's button.
+        /// </summary>
+        private static void CreateInWorldUi(GameObject menu)
+        {
+            InWorldUiPoolingSystem pooling = Ui<InWorldUiPoolingSystem>(menu.transform);
+            Set(pooling, "pointsLabel", UiPrefab<PointsLabel>("PointsLabel"));
+            PointsLabelAnimated animated = UiPrefab<PointsLabelAnimated>("PointsLabelAnimated");
+            Type stepType = typeof(PointsLabelAnimated).GetNestedType("AnimationStep", System.Reflection.BindingFlags.NonPublic);
+            Array steps = Array.CreateInstance(stepType, 1);
+            object step = Activator.CreateInstance(stepType);
+            Set(step, "pointLimit", int.MaxValue);
+            Set(step, "pointsAnimationStepSec", 0.075f);
+            steps.SetValue(step, 0);
+            Set(animated, "pointAnimationSettings", steps);
+            Type qualityType = typeof(PointsLabelAnimated).GetNestedType("QualityRect", System.Reflection.BindingFlags.NonPublic);
+            System.Collections.IList qualityRects = (System.Collections.IList)Activator.CreateInstance(typeof(System.Collections.Generic.List<>).MakeGenericType(qualityType));
+            foreach (PointsQuality quality in Enum.GetValues(typeof(PointsQuality)))
+            {
+                object qualityRect = Activator.CreateInstance(qualityType);
+                Set(qualityRect, "quality", quality);
+                Set(qualityRect, "qualityRect", Ui<RectTransform>(animated.transform, quality + "QualityRect"));
+                Set(qualityRect, "despawnDelay", 1f);
+                Set(qualityRect, "pitch", 1f);
+                qualityRects.Add(qualityRect);
+            }
+            Set(animated, "qualityRects", qualityRects);
+            Set(animated, "defaultQualityRect", Get<RectTransform>(qualityRects[0], "qualityRect"));
+            PersistentCall.Add(animated, nameof(PointsLabelAnimated.onPointsAnimationFinished), animated, nameof(PointsLabelAnimated.HidePooledObject));
+            Set(pooling, "pointsLabelAnimated", animated);
+            Set(pooling, "pointsRangeLabelAnimated", UiPrefab<PointsRangeLabelAnimated>("PointsRangeLabelAnimated"));
+            Set(pooling, "buildingButton", UiPrefab<BuildingButton>("BuildingButton"));
+            Set(pooling, "gameMenu", menu.GetComponent<Canvas>());
+        }
+
+        private static T UiPrefab<T>(string name) where T : Component
+        {
+            return EngineLoop.CreatePrefab(name, typeof(RectTransform), typeof(T)).GetComponent<T>();
+        }
+
+        /// <summary>The map overlays: the preview's points, a label on each cell in the building's reach and one on the cell itself.</summary>
+        private static void CreateMapOverlays(Transform parent)
+        {
+            GameObject overlays = new GameObject("MapOverlayManager", typeof(RectTransform));
+            overlays.transform.SetParent(parent, false);
+            overlays.AddComponent<MapOverlayManager>();
+            PooledPreviewOverlay preview = overlays.AddComponent<PooledPreviewOverlay>();
+            Set(preview, "overlayType", MapOverlayManager.OverlayType.Preview);
+            Set(preview, "dontCreateButton", true);
+            Set(preview, "canvasPrefab", EngineLoop.CreatePrefab("PreviewCanvas", typeof(RectTransform), typeof(Canvas), typeof(CanvasGroup)));
+            Set(preview, "elementPrefab", OverlayElementPrefab<UIBuildingInfluenceElement>("InfluenceElement"));
+            Set(preview, "centerElement", OverlayElementPrefab<UIPreviewCenterElement>("PreviewCenterElement"));
+        }
+
+        /// <summary>A label of an overlay, placed through its own RectTransform.</summary>
+        private static GameObject OverlayElementPrefab<T>(string name) where T : UIOverlayCellElement
+        {
+            GameObject element = EngineLoop.CreatePrefab(name, typeof(RectTransform), typeof(T));
+            RectTransform madeUp = Get<RectTransform>(element.GetComponent<T>(), "rectTransform");
+            if (madeUp != null && madeUp != element.transform)
+            {
+                UnityEngine.Object.DestroyImmediate(madeUp.gameObject);
+            }
+            Set(element.GetComponent<T>(), "rectTransform", element.transform);
+            Set(element.GetComponent<T>(), "images", new Image[0]);
+            return element;
+        }
+
+        /// <summary>The hand of cards, with the prefabs of its building, legendary building and special cards.</summary>
+        private static BuildingsPanel CreateBuildingsPanel(Transform parent)
+        {
+            BuildingsPanel buildingsPanel = Ui<BuildingsPanel>(parent);
+            Set(buildingsPanel, "defaultBuildingButton", CardPrefab<BuildingCardButton>("BuildingCard"));
+            Set(buildingsPanel, "legendaryBuildingButton", CardPrefab<BuildingCardButton>("LegendaryBuildingCard"));
+            Set(buildingsPanel, "defaultExtraCardButtonButton", CardPrefab<ExtraCardButton>("ExtraCard"));
+            return buildingsPanel;
+        }
+
+        /// <summary>A card: a button on the card's own object whose click selects the card.</summary>
+        private static T CardPrefab<T>(string name) where T : CardButton
+        {
+            GameObject card = EngineLoop.CreatePrefab(name, typeof(RectTransform), typeof(Button), typeof(T));
+            T cardButton = card.GetComponent<T>();
+            Button button = card.GetComponent<Button>();
+            Button madeUp = Get<Button>(cardButton, "button");
+            if (madeUp != null && madeUp != button)
+            {
+                UnityEngine.Object.DestroyImmediate(madeUp.gameObject);
+            }
+            Set(cardButton, "button", button);
+            PersistentCall.Add(button, cardButton, nameof(CardButton.SelectCard));
+            return cardButton;
+        }
+
+        /// <summary>The map rating, closed, with a text for each way a game can stand or end.</summary>
+        private static MapRatingPanel CreateMapRating(Transform parent)
+        {
+            MapRatingPanel mapRating = HiddenPanel<MapRatingPanel>(parent);
+            Array states = Enum.GetValues(typeof(GameOverState));
+            MapRatingPanel.GameOverCondition[] conditions = new MapRatingPanel.GameOverCondition[states.Length];
+            for (int i = 0; i < conditions.Length; i++)
+            {
+                GameOverState state = (GameOverState)states.GetValue(i);
+                conditions[i] = new MapRatingPanel.GameOverCondition { name = state.ToString(), gameOverState = state, locaID = "ui_game_over_" + state.ToString().ToLowerInvariant() };
+            }
+            Set(mapRating, "gameOverConditions", conditions);
+            return mapRating;
+        }
+
+        /// <summary>A panel whose content the scene holds hidden until the game opens it.</summary>
+        private static T HiddenPanel<T>(Transform parent) where T : Panel
+        {
+            T panel = Ui<T>(parent);
+            RectTransform content = Ui<RectTransform>(panel.transform, "Content");
+            content.gameObject.SetActive(false);
+            Set(panel, "content", content);
+            return panel;
+        }
+
+        /// <summary>The panels on the screen when a game starts: the overlay that fades in the scene, the hand of cards, the deck and keep buttons with their progress, the map markers.</summary>
+        private static bool IsShownAtStart(Panel panel)
+        {
+            return panel is OverlayPanel || panel is BuildingsPanel || panel is DeckButtonPanel || panel is KeepButtonPanel || panel is DeckProgressPanel || panel is MapMarkerPanelVertical;
+        }
+
+        /// <summary>The pause menu, closed, with its buttons; a button's label is its name.</summary>
+        private static void CreateEscMenu(Transform parent)
+        {
+            EscMenuPanel escMenu = HiddenPanel<EscMenuPanel>(parent);
+            RectTransform content = Get<RectTransform>(escMenu, "content");
+            Set(escMenu, "escMenuContent", content);
+            MenuButton(content, "Continue", escMenu, nameof(EscMenuPanel.SelectContinue));
+            Set(escMenu, "retryButton", MenuButton(content, "Retry", escMenu, nameof(EscMenuPanel.SelectRetry)));
+            Set(escMenu, "saveButton", MenuButton(content, "Save", escMenu, nameof(EscMenuPanel.SelectSave)));
+            Set(escMenu, "loadButton", MenuButton(content, "Load", escMenu, nameof(EscMenuPanel.SelectLoad)));
+            MenuButton(content, "Settings", escMenu, nameof(EscMenuPanel.SelectSettings));
+            Set(escMenu, "saveAndQuitButton", MenuButton(content, "Save & Quit", escMenu, nameof(EscMenuPanel.SelectSaveQuit)));
+            MenuButton(content, "Main Menu", escMenu, nameof(EscMenuPanel.SelectMainMenu));
+            MenuButton(content, "Quit", escMenu, nameof(EscMenuPanel.SelectQuit));
+        }
+
+        /// <summary>A button named as its label, whose click calls the method on the target.</summary>
+        private static Button MenuButton(Transform parent, string label, Component target, string method)
+        {
+            Button button = Ui<Button>(parent, label);
+            PersistentCall.Add(button, target, method);
+            return button;
+        }
+
+        /// <summary>A UI object under the parent.</summary>
+        private static T Ui<T>(Transform parent, string name = null, Type type = null) where T : Component
+        {
+            GameObject child = new GameObject(name ?? typeof(T).Name, typeof(RectTransform));
+            child.transform.SetParent(parent, false);
+            type = type ?? typeof(T);
+            return type == typeof(RectTransform) ? (T)(Component)child.transform : (T)child.AddComponent(type);
         }
 
         /// <summary>The grid with its map generators, feature spawner and editor, and the prefabs of its cells and chunks.</summary>
@@ -99,17 +342,7 @@ namespace TerraScape.Host
         /// <summary>A cell: its terrain collider on the Terrain layer, the blocking collider of ghost cells, and the highlight prefab; its runtime references start empty.</summary>
         private static HexCell CellPrefab()
         {
-            GameObject cellObject;
-            bool enabled = SceneFiller.Enabled;
-            SceneFiller.Enabled = false;
-            try
-            {
-                cellObject = EngineLoop.CreatePrefab("HexCell", typeof(HexCell));
-            }
-            finally
-            {
-                SceneFiller.Enabled = enabled;
-            }
+            GameObject cellObject = Unfilled(() => EngineLoop.CreatePrefab("HexCell", typeof(HexCell)));
             cellObject.layer = LayerMask.NameToLayer(LayerSettings.terrainLayerName);
             BoxCollider terrain = cellObject.AddComponent<BoxCollider>();
             terrain.size = new Vector3(HexMetrics.InnerRadius * 2f, 20f, HexMetrics.OuterRadius * 1.5f);
@@ -183,11 +416,16 @@ namespace TerraScape.Host
         /// <summary>A component whose serialized references the scene leaves empty: the builder sets those it needs.</summary>
         private static T Unfilled<T>(GameObject owner) where T : Component
         {
+            return Unfilled(() => owner.AddComponent<T>());
+        }
+
+        private static T Unfilled<T>(Func<T> make)
+        {
             bool enabled = SceneFiller.Enabled;
             SceneFiller.Enabled = false;
             try
             {
-                return owner.AddComponent<T>();
+                return make();
             }
             finally
             {

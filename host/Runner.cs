@@ -26,6 +26,7 @@ namespace TerraScape.Host
     ///   cell X Z             the pointer over that cell and a left click
     ///   wait [SECONDS]       time passes
     ///   show                 the panels and texts on screen
+    ///   map                  the map of the game: biomes, features, buildings, by offset coordinates
     ///   quit
     /// After each line it prints what changed: panels opened and closed, texts, points, scenes.
     /// </summary>
@@ -115,6 +116,7 @@ namespace TerraScape.Host
                     case "cell": Point(rest, true); break;
                     case "wait": Settle(rest.Length > 0 ? float.Parse(rest, CultureInfo.InvariantCulture) : 1f); return;
                     case "show": Show(); return;
+                    case "map": foreach (string row in Scenes.DescribeMap()) output.WriteLine(row); return;
                     case "quit": quit = true; Application.Quit(); EngineLoop.Step(FrameTime); return;
                     default: output.WriteLine("? unknown command: " + words[0]); return;
                 }

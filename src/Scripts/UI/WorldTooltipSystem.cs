@@ -102,7 +102,8 @@ namespace TerraScape.UI
 
         private void OnDestroy()
         {
-            tickSystemUpdate.onTick -= OnUpdate;
+            if (tickSystemUpdate != null)
+                tickSystemUpdate.onTick -= OnUpdate;
         }
 
         public void Initialize()

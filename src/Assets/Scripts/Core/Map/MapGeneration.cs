@@ -641,13 +641,7 @@ namespace TerraScape.Map
         {
             float[,] finalMask = new float[width, height];
 
-            if (mapShapeConfig.mapShape == MapShape.Rectangle)
-            {
-                maskMap = new Texture2D(width, height);
-                return maskMap;
-            }
-
-            if (mapShapeConfig.mapShape == MapShape.FullLand)
+            if (mapShapeConfig.mapShape == MapShape.FullLand || mapShapeConfig.mapShape == MapShape.Rectangle)
             {
                 for (int i = 0; i < width; i++)
                 {
