@@ -86,14 +86,20 @@ namespace TerraScape.Host
             }
         }
 
-        /// <summary>Runs frames until scene loads are done and the game has had time to react.</summary>
+        /// <summary>Runs frames for the given time, and on while the screen fades or a loading screen shows (a scene loads), as a person waits.</summary>
         public void Settle(float seconds = 1f)
         {
             int frames = Mathf.CeilToInt(seconds / FrameTime);
-            for (int i = 0; i < frames && !QuitRequested; i++)
+            int longest = frames + Mathf.CeilToInt(20f / FrameTime);
+            for (int i = 0; !QuitRequested && (i < frames || (i < longest && Busy())); i++)
             {
                 EngineLoop.Step(FrameTime);
             }
+        }
+
+        private static bool Busy()
+        {
+            return LoadingScreen.Exists || (OverlayPanel.Instance != null && OverlayPanel.Instance.IsFading);
         }
 
         public void Execute(string line)
