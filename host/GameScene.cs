@@ -26,7 +26,7 @@ namespace TerraScape.Host
     /// The game scene: the camera rig, the "Hex Grid" with its cell and chunk prefabs, the input objects,
     /// Game with its network and animation prefabs, and the in-game canvas with the GameMenu and its panels.
     /// </summary>
-    public static class GameScene
+    public static partial class GameScene
     {
         public static void Build()
         {

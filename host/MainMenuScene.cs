@@ -14,7 +14,7 @@ using NetworkManager = TerraScape.Networking.NetworkManager;
 namespace TerraScape.Host
 {
     /// <summary>The main menu scene: the menu, its new-game panels, the map preview's grid.</summary>
-    public static class MainMenuScene
+    public static partial class MainMenuScene
     {
         /// <summary>A new-game panel with one deck icon for each deck that a map can unlock, and its three ranking medals.</summary>
         private static NewGamePanel NewGamePanel(GameObject canvas, string name)
