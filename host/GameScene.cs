@@ -55,9 +55,12 @@ namespace TerraScape.Host
             Set(gameMenu, "mapRatingPanel", CreateMapRating(menu.transform));
             Set(gameMenu, "buildingsPanel", CreateBuildingsPanel(menu.transform));
             CreateEscMenu(menu.transform);
+            CreateSaveAndLoad(menu.transform);
             CreateMapOverlays(menu.transform);
             CreateInWorldUi(menu);
+            CreateCardPanels(menu.transform);
             new GameObject("GlobalObjectiveManager").AddComponent<TerraScape.Objectives.GlobalObjectiveManager>();
+            CreateIngameMultiplayerPanel(menu.transform, gameMenu);
             menu.SetActive(true);
 
             GameObject gameObject = new GameObject("Game");
@@ -71,6 +74,7 @@ namespace TerraScape.Host
             Set(game, "previewReachPrefab", EngineLoop.CreatePrefab("PreviewReach", typeof(PreviewReach)).GetComponent<PreviewReach>());
             game.gameMenu = gameMenu;
             gameObject.SetActive(true);
+            CreateGameOver(gameMenu);
 
             // the panels that are not on the screen at the start of a game are closed
             foreach (Panel panel in canvas.GetComponentsInChildren<Panel>(true))

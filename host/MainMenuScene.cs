@@ -46,6 +46,7 @@ namespace TerraScape.Host
             MainMenu mainMenu = menu.AddComponent<MainMenu>();
             Set(mainMenu, "freeGamePanel", freeGamePanel);
             Set(mainMenu, "scenariosPanel", scenariosPanel);
+            BuildMultiplayer(canvas, mainMenu, menu);
             menu.SetActive(true);
             Button freeGame = Child<Button>(menu, "Free Game");
             freeGame.onClick.AddListener(() => freeGamePanel.SetContentActiveAndSelectFirstEntry(true));
@@ -54,6 +55,7 @@ namespace TerraScape.Host
             Get<Button>(freeGamePanel, "startButton").onClick.AddListener(freeGamePanel.SelectStart);
             Get<Button>(freeGamePanel, "cancelButton")?.onClick.AddListener(freeGamePanel.SelectCancel);
             CreateGameManager();
+            CreateSaveAndSettings(canvas, menu, mainMenu);
             GameManager.onInitializationComplete += InitializeMainMenu;
             // the menu's panels are closed until a button opens them; what they hold is open with them
             foreach (Panel panel in canvas.GetComponentsInChildren<Panel>(true))

@@ -50,6 +50,11 @@ namespace TerraScape.Host
         public static Runner Start(TextWriter output)
         {
             Runner runner = new Runner(output);
+            // the game's internet and time checks go to this machine unless the setting names a server
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("TERRASCAPE_CONNECTIVITY_HOST")))
+            {
+                Environment.SetEnvironmentVariable("TERRASCAPE_CONNECTIVITY_HOST", "127.0.0.1:1");
+            }
             Scenes.Register();
             RunStartupMethods(RuntimeInitializeLoadType.BeforeSceneLoad);
             SceneManager.LoadScene(Scenes.Boot);
@@ -221,19 +226,21 @@ namespace TerraScape.Host
             EngineLoop.Step(FrameTime);
             if (click)
             {
-                InputSimulation.Click(0);
+                InputSimulation.PressButton(0);
+                EngineLoop.Step(FrameTime);
+                InputSimulation.ReleaseButton(0);
             }
         }
 
         /// <summary>Where the cell at offset coordinates X, Z appears on the screen.</summary>
         public static Vector2 CellScreenPoint(int x, int z)
         {
-            TerraScape.Gameplay.Game game = TerraScape.Gameplay.Game.currentGame;
-            if (game == null || game.hexGrid == null || game.hexGrid.cells == null)
+            HexGrid grid = TerraScape.Gameplay.Game.currentGame != null ? TerraScape.Gameplay.Game.currentGame.hexGrid : UnityEngine.Object.FindObjectOfType<HexGrid>();
+            if (grid == null || grid.cells == null)
             {
                 throw new HostInputException("no map is shown");
             }
-            HexCell cell = game.hexGrid.GetCell(HexCoordinates.FromOffsetCoordinates(x, z));
+            HexCell cell = grid.GetCell(HexCoordinates.FromOffsetCoordinates(x, z));
             if (cell == null)
             {
                 throw new HostInputException("no cell at " + x + " " + z);
@@ -258,8 +265,7 @@ namespace TerraScape.Host
                 .Select(t => t.gameObject)
                 .Where(g => g.activeInHierarchy)
                 .ToList();
-            GameObject byName = candidates.FirstOrDefault(g => string.Equals(g.name, target, StringComparison.OrdinalIgnoreCase) && g.GetComponent<IEventSystemHandler>() != null)
-                ?? candidates.FirstOrDefault(g => string.Equals(g.name, target, StringComparison.OrdinalIgnoreCase));
+            GameObject byName = candidates.FirstOrDefault(g => string.Equals(g.name, target, StringComparison.OrdinalIgnoreCase) && g.GetComponent<IEventSystemHandler>() != null);
             if (byName != null)
             {
                 return byName;
@@ -275,7 +281,8 @@ namespace TerraScape.Host
                     }
                 }
             }
-            throw new HostInputException("nothing on screen is named or labelled \"" + target + "\"");
+            return candidates.FirstOrDefault(g => string.Equals(g.name, target, StringComparison.OrdinalIgnoreCase))
+                ?? throw new HostInputException("nothing on screen is named or labelled \"" + target + "\"");
         }
 
         public void Show()

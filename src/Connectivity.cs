@@ -69,7 +69,12 @@ namespace TerraScape.Connection
             {
                 CultureInfo culture = CultureInfo.InstalledUICulture;
                 string cultureName = culture != null ? culture.Name : string.Empty;
-                if (cultureName.StartsWith("fa"))
+                string server = Environment.GetEnvironmentVariable("TERRASCAPE_CONNECTIVITY_HOST");
+                if (!string.IsNullOrEmpty(server))
+                {
+                    url = full ? "http://" + server : server.Split(':')[0];
+                }
+                else if (cultureName.StartsWith("fa"))
                 {
                     url = full ? "http://www.aparat.com" : "www.aparat.com";
                 }

@@ -672,6 +672,7 @@ namespace TerraScape.Leaderboards
         {
             onLeaderboardUploaded?.Invoke(!failure, callback.m_bScoreChanged != 0, callback.m_nGlobalRankNew, callback.m_nScore);
             IsRequesting = false; 
+            TriggerNextRequest();
         }
 
         private static bool ValidLeaderboardName(string leaderboardName)

@@ -1,6 +1,7 @@
-// Stand-in for Mirror's NetworkBehaviour (Mirror networking): the base of networked components; state comes from the NetworkIdentity, Commands and ClientRpcs go out as messages, SyncVar setters mark dirty and run hooks on the host.
+// Stand-in for Mirror's NetworkBehaviour (Mirror networking): the base of networked components; state comes from the NetworkIdentity, Commands and ClientRpcs go out as messages, SyncVar setters mark dirty and run hooks on the host; the [SyncVar] fields go to remote clients with the spawn and after each change.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 namespace Mirror
@@ -61,6 +62,90 @@ namespace Mirror
         public void SetSyncVarDirtyBit(ulong dirtyBit)
         {
             syncVarDirtyBits |= dirtyBit;
+        }
+
+        private static readonly Dictionary<Type, FieldInfo[]> syncVarFields = new Dictionary<Type, FieldInfo[]>();
+        private static readonly MethodInfo writeMethod = typeof(NetworkWriter).GetMethod(nameof(NetworkWriter.Write));
+        private static readonly MethodInfo readMethod = typeof(NetworkReader).GetMethod(nameof(NetworkReader.Read));
+
+        /// <summary>The [SyncVar] fields of the behaviour's class and its bases, in an order that every process of the game shares.</summary>
+        internal static FieldInfo[] SyncVarFields(Type type)
+        {
+            FieldInfo[] fields;
+            if (!syncVarFields.TryGetValue(type, out fields))
+            {
+                List<FieldInfo> list = new List<FieldInfo>();
+                List<Type> chain = new List<Type>();
+                for (Type t = type; t != null && t != typeof(NetworkBehaviour); t = t.BaseType)
+                {
+                    chain.Insert(0, t);
+                }
+                foreach (Type t in chain)
+                {
+                    List<FieldInfo> own = new List<FieldInfo>();
+                    foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        if (field.IsDefined(typeof(SyncVarAttribute), true))
+                        {
+                            own.Add(field);
+                        }
+                    }
+                    own.Sort((a, b) => string.CompareOrdinal(a.Name, b.Name));
+                    list.AddRange(own);
+                }
+                fields = list.ToArray();
+                syncVarFields[type] = fields;
+            }
+            return fields;
+        }
+
+        internal bool HasSyncVars
+        {
+            get { return SyncVarFields(GetType()).Length > 0; }
+        }
+
+        internal void ClearAllDirtyBits()
+        {
+            syncVarDirtyBits = 0;
+        }
+
+        internal void SerializeSyncVars(NetworkWriter writer)
+        {
+            foreach (FieldInfo field in SyncVarFields(GetType()))
+            {
+                writeMethod.MakeGenericMethod(field.FieldType).Invoke(writer, new[] { field.GetValue(this) });
+            }
+        }
+
+        /// <summary>Sets the fields from the server's values and runs the hook of each one that changed, as on a client.</summary>
+        internal void DeserializeSyncVars(NetworkReader reader)
+        {
+            foreach (FieldInfo field in SyncVarFields(GetType()))
+            {
+                object value = readMethod.MakeGenericMethod(field.FieldType).Invoke(reader, null);
+                object old = field.GetValue(this);
+                field.SetValue(this, value);
+                string hook = field.GetCustomAttribute<SyncVarAttribute>(true).hook;
+                if (!string.IsNullOrEmpty(hook) && !Equals(old, value))
+                {
+                    MethodInfo method = null;
+                    for (Type t = GetType(); t != null && method == null; t = t.BaseType)
+                    {
+                        method = t.GetMethod(hook, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, new[] { field.FieldType, field.FieldType }, null);
+                    }
+                    if (method != null)
+                    {
+                        try
+                        {
+                            method.Invoke(this, new[] { old, value });
+                        }
+                        catch (TargetInvocationException e)
+                        {
+                            Debug.LogException(e.InnerException ?? e);
+                        }
+                    }
+                }
+            }
         }
 
         public void GeneratedSyncVarSetter<T>(T value, ref T field, ulong dirtyBit, Action<T, T> OnChanged)

@@ -1,4 +1,4 @@
-// Stand-in for Mirror's NetworkClient (Mirror networking): the client side; in host mode it talks to NetworkServer through the local connection pair and handles its queued messages each network tick.
+// Stand-in for Mirror's NetworkClient (Mirror networking): the client side; in host mode it talks to NetworkServer through the local connection pair and handles its queued messages each network tick; a remote client connects through the transport and makes the spawned objects from their prefabs.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -103,7 +103,8 @@ namespace Mirror
             }
             else
             {
-                RegisterHandler<SpawnMessage>(msg => Debug.LogWarning($"Spawning netId={msg.netId} on a remote client is not implemented."), false);
+                RegisterHandler<SpawnMessage>(OnSpawn, false);
+                RegisterHandler<EntityStateMessage>(OnEntityState, false);
                 RegisterHandler<ObjectDestroyMessage>(OnObjectDestroy, false);
             }
         }
@@ -135,7 +136,7 @@ namespace Mirror
 
         public static bool Ready()
         {
-            if (ready)
+            if (ready && connection != null && connection.isReady)
             {
                 Debug.LogError("NetworkClient is already ready. It shouldn't be called twice.");
                 return false;
@@ -282,6 +283,89 @@ namespace Mirror
             }
         }
 
+        private static readonly Dictionary<uint, GameObject> prefabs = new Dictionary<uint, GameObject>();
+
+        /// <summary>A prefab that the server may spawn, known by its asset id (made from its name when it has none).</summary>
+        public static void RegisterPrefab(GameObject prefab)
+        {
+            NetworkIdentity identity = prefab != null ? prefab.GetComponent<NetworkIdentity>() : null;
+            if (identity == null)
+            {
+                Debug.LogError($"Could not register '{prefab}' since it contains no NetworkIdentity component");
+                return;
+            }
+            if (identity.assetId == 0)
+            {
+                identity.assetId = (uint)StableHash.Compute(prefab.name);
+            }
+            prefabs[identity.assetId] = prefab;
+        }
+
+        /// <summary>A remote client makes the object the server spawned from its prefab, with the server's [SyncVar] values.</summary>
+        private static void OnSpawn(SpawnMessage message)
+        {
+            NetworkIdentity identity;
+            if (!spawned.TryGetValue(message.netId, out identity) || identity == null)
+            {
+                GameObject prefab;
+                if (!prefabs.TryGetValue(message.assetId, out prefab))
+                {
+                    Debug.LogError($"Failed to spawn server object, did you forget to add it to the NetworkManager? assetId={message.assetId} netId={message.netId}");
+                    return;
+                }
+                GameObject obj = UnityEngine.Object.Instantiate(prefab, message.position, message.rotation);
+                obj.name = $"{prefab.name} [netId={message.netId}]";
+                obj.transform.localScale = message.scale;
+                identity = obj.GetComponent<NetworkIdentity>();
+                identity.netId = message.netId;
+                spawned[message.netId] = identity;
+            }
+            identity.isClient = true;
+            identity.isOwned = message.isOwner;
+            identity.connectionToServer = connection;
+            if (message.isLocalPlayer)
+            {
+                localPlayer = identity;
+                connection.identity = identity;
+            }
+            ApplySyncVars(identity, message.payload);
+            identity.NotifyAuthority();
+            identity.OnStartClient();
+            if (message.isLocalPlayer)
+            {
+                identity.OnStartLocalPlayer();
+            }
+        }
+
+        private static void OnEntityState(EntityStateMessage message)
+        {
+            NetworkIdentity identity;
+            if (spawned.TryGetValue(message.netId, out identity) && identity != null)
+            {
+                ApplySyncVars(identity, message.payload);
+            }
+            else
+            {
+                Debug.LogWarning($"Did not find target for sync message for {message.netId}. Were all prefabs added to the NetworkManager's spawnable list?");
+            }
+        }
+
+        private static void ApplySyncVars(NetworkIdentity identity, ArraySegment<byte> payload)
+        {
+            NetworkReader reader = new NetworkReader(payload);
+            NetworkBehaviour[] behaviours = identity.NetworkBehaviours;
+            while (reader.Remaining > 0)
+            {
+                int index = reader.ReadByte();
+                if (index >= behaviours.Length)
+                {
+                    Debug.LogWarning($"Component [{index}] not found for [netId={identity.netId}]");
+                    return;
+                }
+                behaviours[index].DeserializeSyncVars(reader);
+            }
+        }
+
         private static void OnNotReady(NotReadyMessage message)
         {
             ready = false;
@@ -335,6 +419,7 @@ namespace Mirror
 
         public static void Shutdown()
         {
+            bool remote = connection != null && !activeHost;
             foreach (NetworkIdentity identity in new List<NetworkIdentity>(spawned.Values))
             {
                 if (identity != null)
@@ -345,6 +430,11 @@ namespace Mirror
                     }
                     identity.OnStopClient();
                     identity.isClient = false;
+                    if (remote && identity.sceneId == 0)
+                    {
+                        // the objects that the server spawned go with the connection
+                        UnityEngine.Object.Destroy(identity.gameObject);
+                    }
                 }
             }
             spawned.Clear();

@@ -8,6 +8,8 @@ namespace Mirror
     {
         public ulong sceneId;
 
+        [SerializeField] private uint _assetId;
+
         private NetworkBehaviour[] networkBehaviours;
         private bool serverStarted;
         private bool clientStarted;
@@ -16,7 +18,11 @@ namespace Mirror
         internal bool destroyCalled;
 
         public uint netId { get; internal set; }
-        public uint assetId { get; internal set; }
+        public uint assetId
+        {
+            get { return _assetId; }
+            internal set { _assetId = value; }
+        }
         public bool isServer { get; internal set; }
         public bool isClient { get; internal set; }
         public bool isOwned { get; internal set; }

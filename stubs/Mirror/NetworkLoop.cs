@@ -1,4 +1,4 @@
-// Stand-in for Mirror's network update loop (Mirror networking): before each frame's Update it delivers the host client's queued messages and the server's messages held back during a scene load.
+// Stand-in for Mirror's network update loop (Mirror networking): before each frame's Update it polls the transport, delivers the host client's queued messages and the server's messages held back during a scene load.
 using UnityEngine;
 
 namespace Mirror
@@ -18,6 +18,11 @@ namespace Mirror
 
         public static void Tick()
         {
+            if (Transport.active != null)
+            {
+                Transport.active.ServerEarlyUpdate();
+                Transport.active.ClientEarlyUpdate();
+            }
             NetworkServer.NetworkUpdate();
             NetworkClient.NetworkUpdate();
         }

@@ -66,11 +66,39 @@ namespace Mirror
         {
         }
 
+        public virtual void OnApplicationQuit()
+        {
+            // the connections close once every object has handled the quit, so that what saves on quit still finds its player
+            Application.quitting -= StopOnQuit;
+            Application.quitting += StopOnQuit;
+        }
+
+        private void StopOnQuit()
+        {
+            Application.quitting -= StopOnQuit;
+            if (NetworkClient.isConnected)
+            {
+                StopClient();
+            }
+            if (NetworkServer.active)
+            {
+                StopServer();
+            }
+        }
+
         public virtual void OnDestroy()
         {
             if (ReferenceEquals(singleton, this))
             {
                 singleton = null;
+            }
+        }
+
+        private void RegisterPlayerPrefab()
+        {
+            if (playerPrefab != null)
+            {
+                NetworkClient.RegisterPrefab(playerPrefab);
             }
         }
 
@@ -98,6 +126,7 @@ namespace Mirror
                 return;
             }
             mode = NetworkManagerMode.Host;
+            RegisterPlayerPrefab();
             SetupServer();
             OnStartServer();
             OnStartHost();
@@ -117,6 +146,7 @@ namespace Mirror
                 return;
             }
             mode = NetworkManagerMode.ClientOnly;
+            RegisterPlayerPrefab();
             NetworkClient.Connect(networkAddress);
             RegisterClientMessages();
             OnStartClient();
@@ -131,6 +161,7 @@ namespace Mirror
             }
             mode = NetworkManagerMode.ClientOnly;
             networkAddress = uri.Host;
+            RegisterPlayerPrefab();
             NetworkClient.Connect(uri);
             RegisterClientMessages();
             OnStartClient();
@@ -357,7 +388,7 @@ namespace Mirror
 
         public virtual void OnClientSceneChanged()
         {
-            if (NetworkClient.connection != null && NetworkClient.connection.isAuthenticated && !NetworkClient.ready)
+            if (NetworkClient.connection != null && NetworkClient.connection.isAuthenticated && !NetworkClient.connection.isReady)
             {
                 NetworkClient.Ready();
             }

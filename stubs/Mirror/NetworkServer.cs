@@ -207,6 +207,10 @@ namespace Mirror
             {
                 FlushPending();
             }
+            if (active)
+            {
+                BroadcastChangedSyncVars();
+            }
         }
 
         private static void OnCommandMessage(NetworkConnectionToClient conn, CommandMessage msg, int channelId)
@@ -347,8 +351,60 @@ namespace Mirror
                 position = transform.localPosition,
                 rotation = transform.localRotation,
                 scale = transform.localScale,
-                payload = new ArraySegment<byte>(Array.Empty<byte>())
+                payload = conn is LocalConnectionToClient ? new ArraySegment<byte>(Array.Empty<byte>()) : SyncVarPayload(identity, false)
             });
+        }
+
+        /// <summary>The [SyncVar] values of the identity's behaviours (all of them, or of those changed since the last send): each behaviour's index, then its values.</summary>
+        private static ArraySegment<byte> SyncVarPayload(NetworkIdentity identity, bool changedOnly)
+        {
+            NetworkWriter writer = new NetworkWriter();
+            NetworkBehaviour[] behaviours = identity.NetworkBehaviours;
+            for (int i = 0; i < behaviours.Length; i++)
+            {
+                if (behaviours[i] != null && behaviours[i].HasSyncVars && (!changedOnly || behaviours[i].syncVarDirtyBits != 0))
+                {
+                    writer.WriteByte((byte)i);
+                    behaviours[i].SerializeSyncVars(writer);
+                }
+            }
+            return writer.ToArraySegment();
+        }
+
+        /// <summary>Sends the changed [SyncVar] values of each spawned object to the remote clients that are ready.</summary>
+        private static void BroadcastChangedSyncVars()
+        {
+            foreach (NetworkIdentity identity in new List<NetworkIdentity>(spawned.Values))
+            {
+                if (identity == null)
+                {
+                    continue;
+                }
+                bool changed = false;
+                foreach (NetworkBehaviour behaviour in identity.NetworkBehaviours)
+                {
+                    changed |= behaviour != null && behaviour.HasSyncVars && behaviour.syncVarDirtyBits != 0;
+                }
+                if (!changed)
+                {
+                    continue;
+                }
+                ArraySegment<byte> payload = SyncVarPayload(identity, true);
+                foreach (NetworkBehaviour behaviour in identity.NetworkBehaviours)
+                {
+                    if (behaviour != null)
+                    {
+                        behaviour.ClearAllDirtyBits();
+                    }
+                }
+                foreach (NetworkConnectionToClient conn in new List<NetworkConnectionToClient>(connections.Values))
+                {
+                    if (conn.isReady && !(conn is LocalConnectionToClient))
+                    {
+                        conn.Send(new EntityStateMessage { netId = identity.netId, payload = payload });
+                    }
+                }
+            }
         }
 
         public static bool AddPlayerForConnection(NetworkConnectionToClient conn, GameObject player)

@@ -1,4 +1,4 @@
-// Stand-in for Mirror's Transport (Mirror networking): the seam between NetworkServer/NetworkClient and the wire; this base keeps its events and moves no bytes.
+// Stand-in for Mirror's Transport (Mirror networking): the seam between NetworkServer/NetworkClient and the wire; this base keeps its events; the transports that move bytes poll their sockets in the early updates.
 using System;
 using UnityEngine;
 
@@ -50,6 +50,14 @@ namespace Mirror
         }
 
         public virtual void ServerStop()
+        {
+        }
+
+        public virtual void ClientEarlyUpdate()
+        {
+        }
+
+        public virtual void ServerEarlyUpdate()
         {
         }
     }

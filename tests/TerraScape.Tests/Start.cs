@@ -13,11 +13,24 @@ namespace TerraScape.Tests
     {
         private readonly string dataFolder = Path.Combine(Path.GetTempPath(), "terrascape-tests-" + Guid.NewGuid().ToString("N"));
         private readonly StringWriter output = new StringWriter();
+        private readonly bool keepDataFolder;
 
-        public Start()
+        /// <summary>A start on a fresh data folder, or on the given one, which then stays when the program ends (a restart finds it).</summary>
+        public Start(string keptDataFolder = null)
         {
+            dataFolder = keptDataFolder ?? dataFolder;
+            keepDataFolder = keptDataFolder != null;
             Directory.CreateDirectory(dataFolder);
             Environment.SetEnvironmentVariable("TERRASCAPE_DATA", dataFolder);
+            // a new process: the game's file access takes the data folder anew, the preview takes the new configuration, the pointer starts in the corner
+            typeof(TerraScape.Saving.PCFileAccess).GetField("persitentPath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, Application.persistentDataPath);
+            typeof(TerraScape.Gameplay.PreviewSystem).GetField("_previewSettings", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            UnityEngine.InputSystem.InputSimulation.SetPointer(Vector2.zero);
+            // and no leaderboard request of an earlier start is under way (one started as the program quit never ends)
+            typeof(TerraScape.Leaderboards.SteamLeaderboard).GetProperty(nameof(TerraScape.Leaderboards.SteamLeaderboard.IsRequesting)).SetValue(null, false);
+            ((System.Collections.IList)typeof(TerraScape.Leaderboards.SteamLeaderboard).GetField("requests", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
+            Environment.SetEnvironmentVariable("TERRASCAPE_CONNECTIVITY_HOST", "127.0.0.1:1");
+            Environment.SetEnvironmentVariable("TERRASCAPE_KCP_PORT", "0");
             EngineLoop.Reset();
             Runner = Runner.Start(output);
             Runner.Settle();
@@ -45,9 +58,13 @@ namespace TerraScape.Tests
             Runner.Shutdown();
             EngineLoop.Reset();
             Environment.SetEnvironmentVariable("TERRASCAPE_DATA", null);
+            Environment.SetEnvironmentVariable("TERRASCAPE_CONNECTIVITY_HOST", null);
             try
             {
-                Directory.Delete(dataFolder, true);
+                if (!keepDataFolder)
+                {
+                    Directory.Delete(dataFolder, true);
+                }
             }
             catch (IOException)
             {

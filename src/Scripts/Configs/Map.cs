@@ -104,7 +104,7 @@ namespace TerraScape.Configs
 
         public float CalculateHighestDeckProgress(int points, float gameSpeedPointsMultiplier)
         {
-            int level = GetLevelFromPoints_WrongCalc(points, gameSpeedPointsMultiplier);
+            int level = GetLevelFromPoints_WrongCalc(points - 1, gameSpeedPointsMultiplier);
             int current = GetDeckThreshholdForLevel(level, gameSpeedPointsMultiplier);
             int previous = GetDeckThreshholdForLevel(level - 1, gameSpeedPointsMultiplier);
             if (current <= previous)

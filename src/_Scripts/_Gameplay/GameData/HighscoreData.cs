@@ -113,6 +113,7 @@ namespace TerraScape.Gameplay
                                                                                       currentPoints,
                                                                                       map.GetCurrentReachedTierFromPoints(currentPoints, GameData.defaultGameSpeedPointsMultiplier).tierType);
                         AddTierHighscoreData(highscoreData, saveInstant);
+                        SaveFreeTerraHighscoreToSteamLeaderboards(map, currentPoints);
                     }
                 }
                 else if(gameData.GetCurrentGameMode() == GameMode.Challenge)

@@ -3,6 +3,11 @@ namespace UnityEngine.UI
 {
     public class Dropdown : DropdownBase<Text>
     {
+        private protected override Text AddItemText(GameObject label)
+        {
+            return label.AddComponent<Text>();
+        }
+
         private protected override void ShowText(Text label, string value)
         {
             label.text = value;

@@ -55,6 +55,7 @@ namespace UnityEngine.UI
         [SerializeField] private float m_AlphaFadeSpeed = 0.15f;
 
         [NonSerialized] private bool expanded;
+        [NonSerialized] private GameObject m_List;
 
         public RectTransform template { get { return m_Template; } set { m_Template = value; RefreshShownValue(); } }
         public TText captionText { get { return m_CaptionText; } set { m_CaptionText = value; RefreshShownValue(); } }
@@ -162,18 +163,47 @@ namespace UnityEngine.UI
             RefreshShownValue();
         }
 
+        /// <summary>Opens the list: an item toggle for each option, labelled with its text; choosing one sets the value and closes the list.</summary>
         public void Show()
         {
-            if (IsActive() && IsInteractable())
+            if (!IsActive() || !IsInteractable() || expanded)
             {
-                expanded = true;
+                return;
+            }
+            expanded = true;
+            m_List = new GameObject("Dropdown List", typeof(RectTransform));
+            m_List.transform.SetParent(transform, false);
+            for (int i = 0; i < m_Options.Count; i++)
+            {
+                int index = i;
+                GameObject item = new GameObject("Item " + i + ": " + m_Options[i].text, typeof(RectTransform));
+                item.transform.SetParent(m_List.transform, false);
+                Toggle toggle = item.AddComponent<Toggle>();
+                toggle.SetIsOnWithoutNotify(i == m_Value);
+                GameObject label = new GameObject("Item Label", typeof(RectTransform));
+                label.transform.SetParent(item.transform, false);
+                ShowText(AddItemText(label), m_Options[i].text ?? string.Empty);
+                toggle.onValueChanged.AddListener(on => OnSelectItem(index));
             }
         }
 
         public void Hide()
         {
             expanded = false;
+            if (m_List != null)
+            {
+                Destroy(m_List);
+                m_List = null;
+            }
         }
+
+        private void OnSelectItem(int index)
+        {
+            value = index;
+            Hide();
+        }
+
+        private protected abstract TText AddItemText(GameObject label);
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {

@@ -317,6 +317,19 @@ namespace UnityEngine.UI
                 {
                     return;
                 }
+                if (m_AnchorPosition != m_CaretPosition && ((c != '\n' && c != '\r') || m_LineType == LineType.MultiLineNewline))
+                {
+                    // what is typed replaces the selection (a field selects all of its text when it gets the focus)
+                    int from = Mathf.Min(m_AnchorPosition, m_CaretPosition);
+                    m_Text = m_Text.Remove(from, Mathf.Abs(m_CaretPosition - m_AnchorPosition));
+                    m_CaretPosition = m_AnchorPosition = from;
+                    if (c == '\b')
+                    {
+                        m_OnValueChanged.Invoke(m_Text);
+                        UpdateLabel();
+                        continue;
+                    }
+                }
                 if (c == '\b')
                 {
                     if (m_CaretPosition > 0)

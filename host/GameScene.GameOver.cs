@@ -1,0 +1,138 @@
+using TerraScape.Configs;
+using TerraScape.HintSystem;
+using TerraScape.Objectives;
+using TerraScape.UI;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using static TerraScape.Host.Scenes;
+
+namespace TerraScape.Host
+{
+    public static partial class GameScene
+    {
+        /// <summary>
+        /// The end of a game: the menu's button that finishes the game, and on the map rating the player's rank and
+        /// score on the map's leaderboard (kept on an active object, as it listens for the game's end).
+        /// </summary>
+        private static void CreateGameOver(GameMenu gameMenu)
+        {
+            Button madeUp = Get<Button>(gameMenu, "finishGameButton");
+            if (madeUp != null)
+            {
+                Object.DestroyImmediate(madeUp.gameObject);
+            }
+            GameObject finish = new GameObject("Finish Game", typeof(RectTransform));
+            finish.transform.SetParent(gameMenu.transform, false);
+            finish.SetActive(false);
+            Button finishButton = finish.AddComponent<Button>();
+            PersistentCall.Add(finishButton, gameMenu, nameof(GameMenu.SelectFinishGame));
+            Set(gameMenu, "finishGameButton", finishButton);
+            finish.SetActive(true);
+
+            MapRatingPanel mapRating = Get<MapRatingPanel>(gameMenu, "mapRatingPanel");
+            GameObject displayerObject = new GameObject("LeaderboardDisplayer", typeof(RectTransform));
+            displayerObject.transform.SetParent(mapRating.transform, false);
+            displayerObject.SetActive(false);
+            LeaderboardDisplayer displayer = displayerObject.AddComponent<LeaderboardDisplayer>();
+            RectTransform container = Ui<RectTransform>(Get<RectTransform>(mapRating, "content"), "LeaderboardRank");
+            Set(displayer, "container", container.gameObject);
+            Set(displayer, "rankTextField", Ui<TextMeshProUGUI>(container, "leaderboardRank"));
+            Set(displayer, "scoreTextField", Ui<TextMeshProUGUI>(container, "leaderboardScore"));
+            Set(displayer, "autoInitialize", true);
+            Set(displayer, "updateLeaderboardOnAwake", false);
+            displayerObject.SetActive(true);
+
+            CreateObjectivePrefabs();
+            CreateHints(gameMenu.transform.parent);
+        }
+
+        /// <summary>
+        /// The tutorial hints: their manager with the overlay of the places a hint points at, the tooltip panel that
+        /// shows a hint, and the hint prefabs of the configuration: placing buildings shows while a building card is in
+        /// the hand and ends when a building stands on the map, with the text of the glossary's hint.
+        /// </summary>
+        private static void CreateHints(Transform canvas)
+        {
+            GameObject tooltipObject = new GameObject("HintTooltipPanelHelper", typeof(RectTransform));
+            tooltipObject.transform.SetParent(canvas, false);
+            tooltipObject.SetActive(false);
+            HintTooltipPanelHelper tooltip = tooltipObject.AddComponent<HintTooltipPanelHelper>();
+            Set(tooltip, "tooltipPanel", HiddenPanel<HintTooltipPanel>(tooltipObject.transform));
+            tooltipObject.SetActive(true);
+
+            GameObject overlay = EngineLoop.CreatePrefab("HintPositionHelper", typeof(RectTransform), typeof(HintPositionHelper), typeof(UIReferenceHelper));
+            UIReferenceHelper center = overlay.GetComponent<UIReferenceHelper>();
+            Set(center, "elementType", UIReferenceHelper.UiElementType.DefaultCenter);
+            Set(center, "rectTransform", overlay.transform);
+            Set(overlay.GetComponent<HintPositionHelper>(), "uiReferenceHelpers", new System.Collections.Generic.List<UIReferenceHelper> { center });
+
+            Hints hints = Configurations().hints;
+            foreach (GameEventSetting setting in hints.GetAllSettings())
+            {
+                if (setting.Prefab == null && setting.ID == "hint_placing_buildings")
+                {
+                    GameObject prefab = EngineLoop.CreatePrefab(setting.GetName, typeof(TooltipHint), typeof(AnyBuildingOnHandHintCondition), typeof(AnyBuildingPlacedHintCondition));
+                    TooltipHint hint = prefab.GetComponent<TooltipHint>();
+                    Set(hint, "id", setting.ID);
+                    Set(hint, "titleLocaID", "glossary_hint_placing_buildings_title");
+                    Set(hint, "textLocaID", "glossary_hint_placing_buildings_text");
+                    Set(prefab.GetComponent<AnyBuildingOnHandHintCondition>(), "hintTrigger", HintTrigger.Appears);
+                    Set(prefab.GetComponent<AnyBuildingPlacedHintCondition>(), "hintTrigger", HintTrigger.Disappears);
+                    setting.Prefab = prefab;
+                }
+            }
+
+            GameObject manager = new GameObject("GlobalHintManager");
+            manager.SetActive(false);
+            Set(manager.AddComponent<GlobalHintManager>(), "hintPositionHelperPrefab", overlay.GetComponent<HintPositionHelper>());
+            manager.SetActive(true);
+        }
+
+        /// <summary>
+        /// The objective prefabs that the configuration's settings point at: a merged building's glossary entry is
+        /// unlocked by merging that building once; a global stat objective counts its stat (the keep's upgrades).
+        /// </summary>
+        private static void CreateObjectivePrefabs()
+        {
+            TerraScape.Configs.Objectives objectives = Configurations().objectives;
+            foreach (GameEventSetting setting in objectives.GetAllSettings())
+            {
+                if (setting.Prefab != null)
+                {
+                    continue;
+                }
+                MergedBuilding merged = Configurations().mergedBuildings.GetAllMergedBuildings().Find(m => m.GlossaryUnlockID == setting.ID);
+                TerraScape.Configs.Objectives.GlobalStat stat = objectives.GetAllGlobalStats().Find(s => s.StatID == setting.ID);
+                GameObject prefab;
+                if (merged != null)
+                {
+                    prefab = EngineLoop.CreatePrefab(setting.GetName, typeof(UnlockObjective), typeof(MergedBuildingCounter));
+                    MergedBuildingCounterParameter parameter = new MergedBuildingCounterParameter();
+                    Set(parameter, "option", Option.Specific);
+                    Set(parameter, "mergedBuildingType", merged.MergedBuildingType);
+                    MergedBuildingCounter counter = prefab.GetComponent<MergedBuildingCounter>();
+                    Set(counter, "mergedBuildingParameter", parameter);
+                    Set(counter, "optionalTerraCounterParameter", new TerraCounterParamter());
+                    Set(counter, "optionalChallengeMapParameter", new ChallengeMapCounterParameter());
+                    Set(counter, "countingType", MergedBuildingCounter.CountingType.NewlyPlaced);
+                    Set(prefab.GetComponent<UnlockObjective>(), "objectiveType", ObjectiveType.Unlock);
+                }
+                else if (stat != null && stat.type == GlobalStatType.UpgradedKeep)
+                {
+                    prefab = EngineLoop.CreatePrefab(setting.GetName, typeof(GlobalStatObjective), typeof(KeepLevelCounter));
+                    Set(prefab.GetComponent<KeepLevelCounter>(), "terraCounterParamter", new TerraCounterParamter());
+                    Set(prefab.GetComponent<KeepLevelCounter>(), "requiredAmount", int.MaxValue);
+                    Set(prefab.GetComponent<GlobalStatObjective>(), "globalStatType", stat.type);
+                    Set(prefab.GetComponent<GlobalStatObjective>(), "objectiveType", ObjectiveType.GlobalStat);
+                }
+                else
+                {
+                    continue;
+                }
+                Set(prefab.GetComponent<BaseObjective>(), "id", setting.ID);
+                setting.Prefab = prefab;
+            }
+        }
+    }
+}

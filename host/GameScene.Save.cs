@@ -1,0 +1,29 @@
+using TerraScape.Save;
+using TerraScape.UI;
+using UnityEngine;
+using UnityEngine.UI;
+using static TerraScape.Host.Scenes;
+
+namespace TerraScape.Host
+{
+    /// <summary>The game's saving: the save manager's save and load panels, opened from the pause menu, and the pause menu's settings panel.</summary>
+    public static partial class GameScene
+    {
+        /// <summary>
+        /// The save manager (one of the game menu's objects) with its load panel and its save panel: a name field with a
+        /// Save button next to it that saves under the name, a slot for each saved game that saves over it; the settings
+        /// panel's Apply and Cancel.
+        /// </summary>
+        private static void CreateSaveAndLoad(Transform menu)
+        {
+            SaveLoadManager manager = menu.GetComponentInChildren<SaveLoadManager>(true);
+            Set(manager, "loadPanel", MainMenuScene.CreateLoadPanel(menu));
+            Set(manager, "savePanel", MainMenuScene.CreateSavePanel(menu));
+            SettingsPanel settings = HiddenPanel<SettingsPanel>(menu);
+            RectTransform content = Get<RectTransform>(settings, "content");
+            PersistentCall.Add(Ui<Button>(content, "Apply"), settings, nameof(SettingsPanel.Apply));
+            PersistentCall.Add(Ui<Button>(content, "Cancel"), settings, nameof(SettingsPanel.CancelAndClose));
+            Set(menu.GetComponentInChildren<EscMenuPanel>(true), "settingsPanel", settings);
+        }
+    }
+}

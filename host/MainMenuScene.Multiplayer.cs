@@ -1,0 +1,130 @@
+using TerraScape.Gameplay;
+using TerraScape.Save;
+using TerraScape.UI;
+using UnityEngine;
+using UnityEngine.UI;
+using static TerraScape.Host.Scenes;
+
+namespace TerraScape.Host
+{
+    /// <summary>The main menu's multiplayer panel: its host tab (map presets, game settings, the Steam lobby) and its join tab (the lobby list).</summary>
+    public static partial class MainMenuScene
+    {
+        /// <summary>The multiplayer panel and its tabs, set on the main menu before it wakes; the "Multiplayer" button opens it.</summary>
+        private static void BuildMultiplayer(GameObject canvas, MainMenu mainMenu, GameObject menu)
+        {
+            if (Object.FindObjectOfType<ChallengesMap>(true) == null)
+            {
+                new GameObject("ChallengesMap").AddComponent<ChallengesMap>();
+            }
+            GameManager.onInitializationComplete += AddChallengeFiles;
+            // the player prefab's data as the asset holds it: Unity stores its strings empty, never null
+            TerraScape.Networking.NetworkPlayer player = TerraScape.Networking.NetworkManager._networkManager.playerPrefab.GetComponent<TerraScape.Networking.NetworkPlayer>();
+            TerraScape.Networking.NetworkPlayer.NetworkPlayerData playerData = player.playerData;
+            playerData.playerId = playerData.playerId ?? string.Empty;
+            playerData.playerName = playerData.playerName ?? string.Empty;
+            playerData.playerTitleID = playerData.playerTitleID ?? string.Empty;
+            player.playerData = playerData;
+            GameObject panelObject = new GameObject("MultiplayerPanel", typeof(RectTransform));
+            panelObject.transform.SetParent(canvas.transform);
+            panelObject.SetActive(false);
+            TabPanel multiplayerPanel = panelObject.AddComponent<TabPanel>();
+            RectTransform content = Child<Image>(panelObject, "content").rectTransform;
+            Set(multiplayerPanel, "content", content);
+            MultiplayerHostPanel hostPanel = HostPanel(content.gameObject);
+            MultiplayerJoinPanel joinPanel = JoinPanel(content.gameObject);
+            Set(mainMenu, "multiplayerPanel", multiplayerPanel);
+            Set(mainMenu, "multiplayerHostPanel", hostPanel);
+            Set(mainMenu, "multiplayerJoinPanel", joinPanel);
+            Button host = Child<Button>(content.gameObject, "Host Game");
+            host.onClick.AddListener(() =>
+            {
+                joinPanel.SetContentActive(false);
+                hostPanel.RefeshSteamComponents();
+                hostPanel.SetContentActiveAndSelectFirstEntry(true);
+            });
+            Button join = Child<Button>(content.gameObject, "Join Game");
+            join.onClick.AddListener(() =>
+            {
+                hostPanel.SetContentActive(false);
+                joinPanel.RefeshSteamComponents();
+                joinPanel.SetContentActive(true);
+            });
+            panelObject.SetActive(true);
+            Child<Button>(menu, "Multiplayer").onClick.AddListener(() => multiplayerPanel.SetContentActive(true));
+        }
+
+        /// <summary>
+        /// The challenges asset points at each challenge's data file, a reference that src/Resources can't hold: without one the
+        /// challenge path (initialized before the multiplayer panels) has nothing to show.
+        /// </summary>
+        private static void AddChallengeFiles(GameManager manager)
+        {
+            GameManager.onInitializationComplete -= AddChallengeFiles;
+            TerraScape.Gameplay.Challenges challenges = Get<TerraScape.Gameplay.Challenges>(manager, "challenges");
+            System.Collections.Generic.List<Challenge> list = challenges != null ? Get<System.Collections.Generic.List<Challenge>>(challenges, "challenges") : null;
+            if (list != null && list.Count == 0)
+            {
+                Challenge challenge = new Challenge();
+                challenge.challengeFile = new TextAsset("{\"challengeId\":\"challenge_1\"}");
+                list.Add(challenge);
+            }
+        }
+
+        private static MultiplayerHostPanel HostPanel(GameObject parent)
+        {
+            GameObject panelObject = new GameObject("MultiplayerHostPanel", typeof(RectTransform));
+            panelObject.transform.SetParent(parent.transform);
+            panelObject.SetActive(false);
+            MultiplayerHostPanel panel = panelObject.AddComponent<MultiplayerHostPanel>();
+            RectTransform content = Child<Image>(panelObject, "content").rectTransform;
+            Set(panel, "content", content);
+            MapPresetPanel presets = Child<MapPresetPanel>(content.gameObject, "MultiplayerMapPresetPanel");
+            presets.gameObject.AddComponent<CanvasGroup>();
+            Set(panel, "presetPanel", presets);
+            MultiplayerStartPane startPane = Child<MultiplayerStartPane>(content.gameObject, "MultiplayerStartPane");
+            Set(panel, "multiplayerStartPane", startPane);
+            Set(panel, "lobbyManager", Child<LobbyManager>(content.gameObject, "LobbyManager"));
+            Set(panel, "saveLoadManager", Child<SaveLoadManager>(content.gameObject, "MultiplayerSaveLoadManager"));
+            Set(panel, "hostPanel", Child<Panel>(content.gameObject, "HostSettingsPanel"));
+            Set(panel, "lobbyPanel", Child<Panel>(content.gameObject, "HostLobbyPanel"));
+            Button hostOnline = Child<Button>(startPane.gameObject, "Host Online");
+            Set(startPane, "hostOnlineButton", hostOnline);
+            PersistentCall.Add(hostOnline, panel, nameof(MultiplayerHostPanel.SelectHostServerOnline));
+            PersistentCall.Add(Child<Button>(startPane.gameObject, "Host LAN"), panel, nameof(MultiplayerHostPanel.SelectHostServerLAN));
+            PersistentCall.Add(Child<Button>(content.gameObject, "Start Game"), panel, nameof(MultiplayerHostPanel.SelectStartGame));
+            PersistentCall.Add(Child<Button>(content.gameObject, "Leave Lobby"), panel, nameof(MultiplayerHostPanel.SelectCancel));
+            Set(panel, "deactivateContentAtStart", true);
+            panelObject.SetActive(true);
+            return panel;
+        }
+
+        private static MultiplayerJoinPanel JoinPanel(GameObject parent)
+        {
+            GameObject panelObject = new GameObject("MultiplayerJoinPanel", typeof(RectTransform));
+            panelObject.transform.SetParent(parent.transform);
+            panelObject.SetActive(false);
+            MultiplayerJoinPanel panel = panelObject.AddComponent<MultiplayerJoinPanel>();
+            RectTransform content = Child<Image>(panelObject, "content").rectTransform;
+            Set(panel, "content", content);
+            Set(panel, "multiplayerStartPane", Child<MultiplayerStartPane>(content.gameObject, "JoinStartPane"));
+            Set(panel, "lobbyManager", Child<LobbyManager>(content.gameObject, "JoinLobbyManager"));
+            Set(panel, "lobbyInteractionPanel", Child<Panel>(content.gameObject, "LobbyInteractionPanel"));
+            LobbyList lobbyList = Child<LobbyList>(content.gameObject, "LobbyList");
+            Set(panel, "lobbyList", lobbyList);
+            GameObject entryPrefab = EngineLoop.CreatePrefab("LobbyEntry", typeof(RectTransform), typeof(LobbyEntry));
+            LobbyEntry entry = entryPrefab.GetComponent<LobbyEntry>();
+            Set(entry, "nameText", Child<TMPro.TextMeshProUGUI>(entryPrefab, "lobbyName"));
+            Button joinButton = Child<Button>(entryPrefab, "Join");
+            Set(entry, "joinButton", joinButton);
+            PersistentCall.Add(joinButton, entry, nameof(LobbyEntry.OnJoinLobbyClicked));
+            Set(lobbyList, "lobbyServerEntryPrefab", entry);
+            PersistentCall.Add(Child<Button>(content.gameObject, "Join LAN"), panel, nameof(MultiplayerJoinPanel.SelectConnectLAN));
+            PersistentCall.Add(Child<Button>(content.gameObject, "Refresh"), lobbyList, nameof(LobbyList.OnSelectRefresh));
+            PersistentCall.Add(Child<Button>(content.gameObject, "Leave Server"), panel, nameof(MultiplayerJoinPanel.LeaveServer));
+            Set(panel, "deactivateContentAtStart", true);
+            panelObject.SetActive(true);
+            return panel;
+        }
+    }
+}

@@ -1,0 +1,263 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Xunit;
+
+namespace TerraScape.Tests
+{
+    /// <summary>
+    /// Two players on one machine: this process hosts a Steam lobby from the main menu, a second program (the game started as
+    /// `dotnet run --project host` does, with its own data folder and Steam user, sharing the Steam folder) lists it, joins it
+    /// over the loopback address and plays.
+    /// </summary>
+    public sealed class MultiplayerTests : IDisposable
+    {
+        private readonly string steamFolder = Path.Combine(Path.GetTempPath(), "terrascape-steam-" + Guid.NewGuid().ToString("N"));
+        private readonly string port = FreePort().ToString();
+        private Player second;
+
+        public MultiplayerTests()
+        {
+            Directory.CreateDirectory(steamFolder);
+            Environment.SetEnvironmentVariable("TERRASCAPE_STEAM_DIR", steamFolder);
+            Environment.SetEnvironmentVariable("TERRASCAPE_STEAM_PORT", port);
+            Environment.SetEnvironmentVariable("TERRASCAPE_STEAM_ID", "76561198000000101");
+            Environment.SetEnvironmentVariable("TERRASCAPE_STEAM_NAME", "Hosty");
+        }
+
+        public void Dispose()
+        {
+            second?.Dispose();
+            foreach (string name in new[] { "TERRASCAPE_STEAM_DIR", "TERRASCAPE_STEAM_PORT", "TERRASCAPE_STEAM_ID", "TERRASCAPE_STEAM_NAME" })
+            {
+                Environment.SetEnvironmentVariable(name, null);
+            }
+            try
+            {
+                Directory.Delete(steamFolder, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+
+        private static int FreePort()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int free = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return free;
+        }
+
+        /// <summary>Hosts a lobby here and joins it from the second program, both sides running frames until each shows what it waits for.</summary>
+        private void HostAndJoin(Start game)
+        {
+            string hosted = game.Type("click Multiplayer", "click Host Game", "click Host Online");
+            Assert.Contains("lobbyName = Hosty's Lobby", hosted);
+            second = new Player(steamFolder, port);
+            second.Type("click Multiplayer", "click Join Game");
+            Assert.True(second.WaitFor("lobbyName = Hosty's Lobby"), second.Output);
+            second.Type("click Join");
+            Assert.True(Pump(game, () => Players() == 2 && second.Output.Contains("text: nameText = Hosty")), second.Output);
+        }
+
+        private static int Players()
+        {
+            return TerraScape.Networking.NetworkManager._networkManager.connectedPlayersCount;
+        }
+
+        /// <summary>Runs both games a second at a time until the condition holds (at most a minute).</summary>
+        private bool Pump(Start game, Func<bool> done)
+        {
+            Stopwatch clock = Stopwatch.StartNew();
+            while (!done())
+            {
+                if (clock.Elapsed > TimeSpan.FromSeconds(60))
+                {
+                    return false;
+                }
+                game.Type("wait");
+                second.Type("wait");
+                Thread.Sleep(200);
+            }
+            return true;
+        }
+
+        [Fact]
+        public void ASecondProgramListsTheHostedLobbyAndJoinsIt()
+        {
+            using (Start game = new Start())
+            {
+                HostAndJoin(game);
+                Assert.Contains("STEAM: OnLobbyEntered: Hosty's Lobby", second.Output);
+                Assert.Contains("NETWORK PLAYER: RpcUpdateGameData", second.Output);
+                Assert.Contains("PlayerDataChangedHook displayName = Hosty, steamId = 76561198000000101", second.Output);
+            }
+        }
+
+        [Fact]
+        public void TheHostStartsTheGameAndItsTurnPassesToTheSecondProgram()
+        {
+            using (Start game = new Start())
+            {
+                HostAndJoin(game);
+                game.Type("click Start Game");
+                Assert.True(Pump(game, () => second.Output.Contains("TurnDataChangedHook - hasTurn: True, turn: 1, someoneWon: False [displayName = Hosty")), second.Output);
+                Assert.Contains("RpcOnGameStarted [displayName = Hosty", second.Output);
+                Assert.Contains("scene: Game", game.Output);
+                Assert.Contains("playerNameText = Hosty", game.Output);
+                Assert.Contains("playerNameText = Joey", game.Output);
+
+                // the End Turn button's action (the button itself comes once a keep and a deck are chosen)
+                TerraScape.Gameplay.Game.currentGame.OnEndTurnButtonClicked();
+                Assert.True(Pump(game, () => second.Output.Contains("GAME: StartLocalPlayerNextTurn: ")), second.Output);
+                Assert.Contains("TurnDataChangedHook - hasTurn: True, turn: 1, someoneWon: False [displayName = Joey", second.Output);
+                Assert.False(TerraScape.Gameplay.Game.currentGame.localPlayer.HasTurn);
+            }
+        }
+
+        [Fact]
+        public void ALobbyOfAnotherGameVersionIsListedWithItsVersionAndNotJoined()
+        {
+            using (Start game = new Start())
+            {
+                game.Type("click Multiplayer", "click Host Game", "click Host Online");
+                second = new Player(steamFolder, port, "0.9.0");
+                second.Type("click Multiplayer", "click Join Game");
+                Assert.True(second.WaitFor("versionText = 1.0.0"), second.Output);
+                second.Type("click Join");
+                game.Type("wait");
+                Assert.DoesNotContain("JOIN SERVER STEAM", second.Output);
+                Assert.Equal(1, Players());
+            }
+        }
+
+        /// <summary>The second program, fed lines on its standard input; its output is gathered as it comes.</summary>
+        private sealed class Player : IDisposable
+        {
+            private readonly Process process;
+            private readonly StringBuilder output = new StringBuilder();
+            private readonly string dataFolder = Path.Combine(Path.GetTempPath(), "terrascape-tests-" + Guid.NewGuid().ToString("N"));
+
+            public Player(string steamFolder, string port, string version = null)
+            {
+                Directory.CreateDirectory(dataFolder);
+                ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "TerraScape.Host.dll") + "\"")
+                {
+                    RedirectStandardInput = true,
+                    RedirectStandardOutput = true,
+                    RedirectStandardError = true,
+                    UseShellExecute = false,
+                    WorkingDirectory = dataFolder,
+                };
+                start.Environment["TERRASCAPE_DATA"] = dataFolder;
+                start.Environment["TERRASCAPE_STEAM_DIR"] = steamFolder;
+                start.Environment["TERRASCAPE_STEAM_PORT"] = port;
+                start.Environment["TERRASCAPE_STEAM_ID"] = "76561198000000102";
+                start.Environment["TERRASCAPE_STEAM_NAME"] = "Joey";
+                if (version != null)
+                {
+                    start.Environment["TERRASCAPE_VERSION"] = version;
+                }
+                process = Process.Start(start);
+                process.OutputDataReceived += (sender, e) => Append(e.Data);
+                process.ErrorDataReceived += (sender, e) => Append(e.Data);
+                process.BeginOutputReadLine();
+                process.BeginErrorReadLine();
+                Assert.True(WaitFor("scene: MainMenu"), Output);
+            }
+
+            public string Output
+            {
+                get
+                {
+                    lock (output)
+                    {
+                        return output.ToString();
+                    }
+                }
+            }
+
+            private void Append(string line)
+            {
+                if (line != null)
+                {
+                    lock (output)
+                    {
+                        output.AppendLine(line);
+                    }
+                }
+            }
+
+            /// <summary>Types the lines, and waits until the program has taken them (it prints its changes after each).</summary>
+            public void Type(params string[] lines)
+            {
+                foreach (string line in lines)
+                {
+                    process.StandardInput.WriteLine(line);
+                    process.StandardInput.WriteLine("show");
+                    process.StandardInput.Flush();
+                }
+                int shows = lines.Length;
+                Stopwatch clock = Stopwatch.StartNew();
+                int seen = Count("scene: ");
+                while (Count("scene: ") < seen + shows && clock.Elapsed < TimeSpan.FromSeconds(60) && !process.HasExited)
+                {
+                    Thread.Sleep(50);
+                }
+            }
+
+            private int Count(string text)
+            {
+                string all = Output;
+                int count = 0;
+                for (int at = all.IndexOf(text, StringComparison.Ordinal); at >= 0; at = all.IndexOf(text, at + 1, StringComparison.Ordinal))
+                {
+                    count++;
+                }
+                return count;
+            }
+
+            public bool WaitFor(string text)
+            {
+                Stopwatch clock = Stopwatch.StartNew();
+                while (!Output.Contains(text))
+                {
+                    if (clock.Elapsed > TimeSpan.FromSeconds(60) || process.HasExited)
+                    {
+                        return Output.Contains(text);
+                    }
+                    Thread.Sleep(50);
+                }
+                return true;
+            }
+
+            public void Dispose()
+            {
+                if (!process.HasExited)
+                {
+                    process.StandardInput.WriteLine("quit");
+                    process.StandardInput.Flush();
+                    if (!process.WaitForExit(10000))
+                    {
+                        process.Kill();
+                        process.WaitForExit();
+                    }
+                }
+                process.Dispose();
+                try
+                {
+                    Directory.Delete(dataFolder, true);
+                }
+                catch (IOException)
+                {
+                }
+            }
+        }
+    }
+}

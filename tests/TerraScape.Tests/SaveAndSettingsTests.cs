@@ -1,0 +1,133 @@
+using System;
+using System.IO;
+using System.Linq;
+using TerraScape.Configs;
+using TerraScape.Gameplay;
+using TerraScape.Map;
+using TerraScape.Settings;
+using UnityEngine.UI;
+using Xunit;
+
+namespace TerraScape.Tests
+{
+    public class SaveAndSettingsTests
+    {
+        private const string NewMediumSquareGame = "click Free Game|click Medium Square|click customSeedInput|type 4242|click startButton|wait 2";
+
+        /// <summary>A new game with a tree placed on a free cell of open land; returns that cell's coordinates.</summary>
+        private static HexCoordinates StartAndPlaceTree(Start game)
+        {
+            game.Type(NewMediumSquareGame.Split('|'));
+            HexCell cell = Game.currentGame.hexGrid.cells.First(c => !c.IsGhostCell && !c.IsUnderwater && c.CurrentFeatureType == HexCellFeature.None && c.BuildingType == BuildingType.None);
+            string at = (cell.Coordinates.X + cell.Coordinates.Z / 2) + " " + cell.Coordinates.Z;
+            game.Type("click Tree", "point " + at, "cell " + at);
+            Assert.Equal(BuildingType.Tree, cell.BuildingType);
+            return cell.Coordinates;
+        }
+
+        private static T Control<T>(string name) where T : UnityEngine.Component
+        {
+            return UnityEngine.Object.FindObjectsOfType<T>(true).Single(c => c.name == name);
+        }
+
+        [Fact]
+        public void AGameSavedFromThePauseMenuLoadsFromTheMainMenuAsItWas()
+        {
+            using (Start game = new Start())
+            {
+                HexCoordinates tree = StartAndPlaceTree(game);
+                int points = Game.currentGame.localPlayer.playerData.points;
+                Assert.Contains("text = The game has been saved.", game.Type("key Escape", "click Save"));
+                Assert.Contains("descriptionTextLoca = Medium Square - " + points, game.Type("click okayButton", "click Load"));
+                game.Type("click closeButton", "click Main Menu", "click positiveButton", "wait 2", "click Continue");
+                Assert.Contains("scene: Game", game.Type("click Medium Square", "wait 2"));
+                Assert.Equal("4242", GameData.loadedData.GetCurrentSeedString());
+                Assert.Equal(BuildingType.Tree, Game.currentGame.hexGrid.GetCell(tree).BuildingType);
+                Assert.Equal(points, Game.currentGame.localPlayer.playerData.points);
+            }
+        }
+
+        [Fact]
+        public void LeavingAGameForTheMainMenuSavesIt()
+        {
+            using (Start game = new Start())
+            {
+                StartAndPlaceTree(game);
+                int points = Game.currentGame.localPlayer.playerData.points;
+                game.Type("key Escape", "click Main Menu", "click positiveButton", "wait 2");
+                string listed = game.Type("click Continue");
+                Assert.Contains("nameText = Medium Square", listed);
+                Assert.Contains("descriptionTextLoca = Medium Square - " + points, listed);
+            }
+        }
+
+        [Fact]
+        public void SavingOverAnExistingSaveAsksFirstAndNoKeepsIt()
+        {
+            using (Start game = new Start())
+            {
+                game.Type(NewMediumSquareGame.Split('|'));
+                game.Type("key Escape", "click Save", "click okayButton", "click Continue");
+                HexCell cell = Game.currentGame.hexGrid.cells.First(c => !c.IsGhostCell && !c.IsUnderwater && c.CurrentFeatureType == HexCellFeature.None);
+                game.Type("click Tree", "cell " + (cell.Coordinates.X + cell.Coordinates.Z / 2) + " " + cell.Coordinates.Z);
+                Assert.True(Game.currentGame.localPlayer.playerData.points > 0);
+                Assert.Contains("opened: DialogPanel", game.Type("key Escape", "click Save"));
+                Assert.Contains("descriptionTextLoca = Medium Square - 0", game.Type("click negativeButton", "click Load"));
+            }
+        }
+
+        [Fact]
+        public void ACreativeGameIsSavedUnderTheTypedName()
+        {
+            using (Start game = new Start())
+            {
+                game.Type("click Free Game", "click Medium Square", "click saveSandboxModeToggle", "click startButton", "wait 2");
+                Assert.Equal(GameMode.Sandbox, GameData.loadedData.GetCurrentGameMode());
+                Assert.Contains("opened: SavePanel", game.Type("key Escape", "click Save"));
+                string saved = game.Type("click newSaveNameInput", "type My Garden", "click newSaveButton");
+                Assert.Contains("text = The game has been saved.", saved);
+                Assert.Contains("nameText = My Garden", saved);
+                Assert.Contains("descriptionTextLoca = Medium Square - Creative Mode", saved);
+            }
+        }
+
+        [Fact]
+        public void AppliedSettingsAreKeptAfterARestart()
+        {
+            string dataFolder = Path.Combine(Path.GetTempPath(), "terrascape-tests-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                using (Start game = new Start(dataFolder))
+                {
+                    game.Type("click Settings", "click languagesDropdown", "click Deutsch", "click cloudsToggle", "click masterVolumeSlider", "key RightArrow", "click Apply");
+                }
+                using (Start game = new Start(dataFolder))
+                {
+                    Assert.Equal(LocaLanguage.german, CurrentSettings.currentLanguage);
+                    game.Type("click Settings");
+                    Assert.Equal(0.6f, Control<Slider>("masterVolumeSlider").value, 3);
+                    Assert.Equal(0.5f, Control<Slider>("musicVolumeSlider").value, 3);
+                    Assert.False(Control<Toggle>("cloudsToggle").isOn);
+                    Assert.False(CurrentSettings.ReadCloudsToggledAsBoolean());
+                }
+            }
+            finally
+            {
+                Directory.Delete(dataFolder, true);
+            }
+        }
+
+        [Fact]
+        public void CancelledSettingsAreDropped()
+        {
+            using (Start game = new Start())
+            {
+                game.Type("click Settings", "click sfxVolumeSlider", "key RightArrow", "key RightArrow");
+                Assert.Equal(0.7f, Control<Slider>("sfxVolumeSlider").value, 3);
+                game.Type("click Cancel");
+                Assert.Equal(0.5f, Control<Slider>("sfxVolumeSlider").value, 3);
+                Assert.Equal(0.5f, CurrentSettings.ReadCurrentVolume(CurrentSettings.playerPrefString_sfxVolume), 3);
+            }
+        }
+    }
+}
