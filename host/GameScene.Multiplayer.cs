@@ -22,8 +22,35 @@ namespace TerraScape.Host
             Button nextTurn = Ui<Button>(content, "End Turn");
             Set(panel, "nextTurnButton", nextTurn);
             PersistentCall.Add(nextTurn, panel, nameof(IngameMultiplayerPanel.OnEndTurnButtonClicked));
+            foreach (string overlay in new[] { "waitingForOtherPlayersPanel", "otherPlayersTurnOverlay", "ownTurnOverlay", "lastTurnOverlay" })
+            {
+                Set(panel, overlay, Ui<Panel>(content, char.ToUpperInvariant(overlay[0]) + overlay.Substring(1)));
+            }
+            CreateWaitingForReconnectPanel(content, panel);
             Set(gameMenu, "ingameMultiplayerPanel", panel);
             panelObject.SetActive(true);
+            // the effect shown where another player builds, a prefab the configuration data can't hold
+            Configs.Buildings buildings = Configurations().buildings;
+            buildings.OtherPlayerBuildVfx = buildings.OtherPlayerBuildVfx ?? EngineLoop.CreatePrefab("OtherPlayerBuildVfx");
+        }
+
+        /// <summary>What shows while the game waits for a player who lost the connection: the countdown, the host's button that stops waiting, and who is reconnecting.</summary>
+        private static void CreateWaitingForReconnectPanel(Transform parent, IngameMultiplayerPanel panel)
+        {
+            Panel waitingPanel = Ui<Panel>(parent, "WaitingForReconnectPanel");
+            RectTransform content = Ui<RectTransform>(waitingPanel.transform, "content");
+            Set(waitingPanel, "content", content);
+            Set(panel, "waitingForReconnectPanel", waitingPanel);
+            RectTransform waiting = Ui<RectTransform>(content, "WaitingForReconnectContent");
+            Set(panel, "waitingForReconnectContent", waiting.gameObject);
+            Set(panel, "waitingForReconnectCountdownText", Ui<TMPro.TextMeshProUGUI>(waiting, "waitingForReconnectCountdownText"));
+            RectTransform hostContent = Ui<RectTransform>(content, "WaitingForReconnectHostContent");
+            Set(panel, "waitingForReconnectHostContent", hostContent.gameObject);
+            PersistentCall.Add(Ui<Button>(hostContent, "Stop Waiting"), panel, nameof(IngameMultiplayerPanel.OnWaitingForReconnectCancelClicked));
+            RectTransform reconnecting = Ui<RectTransform>(content, "PlayerReconnectingContent");
+            Set(panel, "playerReconnectingContent", reconnecting.gameObject);
+            Set(panel, "playerReconnectingText", Ui<TerraScape.Loca.TMPLocalization>(reconnecting, "playerReconnectingText"));
+            Set(panel, "playerReconnectingHostContent", Ui<RectTransform>(content, "PlayerReconnectingHostContent").gameObject);
         }
     }
 }

@@ -59,8 +59,10 @@ namespace TerraScape.Host
             CreateMapOverlays(menu.transform);
             CreateInWorldUi(menu);
             CreateCardPanels(menu.transform);
+            CreateGlossaryTabsAndDeckTreeStates(menu.transform);
             new GameObject("GlobalObjectiveManager").AddComponent<TerraScape.Objectives.GlobalObjectiveManager>();
             CreateIngameMultiplayerPanel(menu.transform, gameMenu);
+            CreateNotices(menu.transform, gameMenu);
             menu.SetActive(true);
 
             GameObject gameObject = new GameObject("Game");
@@ -75,6 +77,8 @@ namespace TerraScape.Host
             game.gameMenu = gameMenu;
             gameObject.SetActive(true);
             CreateGameOver(gameMenu);
+            CreateChallengeRatings(gameMenu);
+            CreateWorld();
 
             // the panels that are not on the screen at the start of a game are closed
             foreach (Panel panel in canvas.GetComponentsInChildren<Panel>(true))

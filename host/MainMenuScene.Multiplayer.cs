@@ -13,11 +13,6 @@ namespace TerraScape.Host
         /// <summary>The multiplayer panel and its tabs, set on the main menu before it wakes; the "Multiplayer" button opens it.</summary>
         private static void BuildMultiplayer(GameObject canvas, MainMenu mainMenu, GameObject menu)
         {
-            if (Object.FindObjectOfType<ChallengesMap>(true) == null)
-            {
-                new GameObject("ChallengesMap").AddComponent<ChallengesMap>();
-            }
-            GameManager.onInitializationComplete += AddChallengeFiles;
             // the player prefab's data as the asset holds it: Unity stores its strings empty, never null
             TerraScape.Networking.NetworkPlayer player = TerraScape.Networking.NetworkManager._networkManager.playerPrefab.GetComponent<TerraScape.Networking.NetworkPlayer>();
             TerraScape.Networking.NetworkPlayer.NetworkPlayerData playerData = player.playerData;
@@ -52,23 +47,6 @@ namespace TerraScape.Host
             });
             panelObject.SetActive(true);
             Child<Button>(menu, "Multiplayer").onClick.AddListener(() => multiplayerPanel.SetContentActive(true));
-        }
-
-        /// <summary>
-        /// The challenges asset points at each challenge's data file, a reference that src/Resources can't hold: without one the
-        /// challenge path (initialized before the multiplayer panels) has nothing to show.
-        /// </summary>
-        private static void AddChallengeFiles(GameManager manager)
-        {
-            GameManager.onInitializationComplete -= AddChallengeFiles;
-            TerraScape.Gameplay.Challenges challenges = Get<TerraScape.Gameplay.Challenges>(manager, "challenges");
-            System.Collections.Generic.List<Challenge> list = challenges != null ? Get<System.Collections.Generic.List<Challenge>>(challenges, "challenges") : null;
-            if (list != null && list.Count == 0)
-            {
-                Challenge challenge = new Challenge();
-                challenge.challengeFile = new TextAsset("{\"challengeId\":\"challenge_1\"}");
-                list.Add(challenge);
-            }
         }
 
         private static MultiplayerHostPanel HostPanel(GameObject parent)

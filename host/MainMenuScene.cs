@@ -46,6 +46,7 @@ namespace TerraScape.Host
             MainMenu mainMenu = menu.AddComponent<MainMenu>();
             Set(mainMenu, "freeGamePanel", freeGamePanel);
             Set(mainMenu, "scenariosPanel", scenariosPanel);
+            BuildChallenges(canvas, mainMenu, menu);
             BuildMultiplayer(canvas, mainMenu, menu);
             menu.SetActive(true);
             Button freeGame = Child<Button>(menu, "Free Game");
@@ -54,6 +55,7 @@ namespace TerraScape.Host
             quit.onClick.AddListener(mainMenu.SelectQuit);
             Get<Button>(freeGamePanel, "startButton").onClick.AddListener(freeGamePanel.SelectStart);
             Get<Button>(freeGamePanel, "cancelButton")?.onClick.AddListener(freeGamePanel.SelectCancel);
+            CreateProfile(canvas, menu);
             CreateGameManager();
             CreateSaveAndSettings(canvas, menu, mainMenu);
             GameManager.onInitializationComplete += InitializeMainMenu;

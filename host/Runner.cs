@@ -22,6 +22,7 @@ namespace TerraScape.Host
     ///   type TEXT            text typed into the focused input field
     ///   key KEY              a key pressed and released (Input System key names: Escape, R, Digit1, ...)
     ///   action NAME [X Y]    an input action pressed and released, with an optional value
+    ///   hold NAME [X Y]      an input action held down for a second, with an optional value
     ///   point X Z            the pointer over the map cell at offset coordinates X, Z
     ///   cell X Z             the pointer over that cell and a left click
     ///   wait [SECONDS]       time passes
@@ -123,6 +124,7 @@ namespace TerraScape.Host
                     case "type": Type(rest); break;
                     case "key": Key(rest); break;
                     case "action": Action(rest); break;
+                    case "hold": Hold(rest); return;
                     case "point": Point(rest, false); break;
                     case "cell": Point(rest, true); break;
                     case "wait": Settle(rest.Length > 0 ? float.Parse(rest, CultureInfo.InvariantCulture) : 1f); return;
@@ -210,6 +212,25 @@ namespace TerraScape.Host
             if (InputSimulation.Trigger(parts[0], value) == 0)
             {
                 throw new HostInputException("no enabled input action named " + parts[0]);
+            }
+        }
+
+        /// <summary>An input action held down for a second, with an optional value (a key held to move, turn or zoom the camera), then released.</summary>
+        private void Hold(string text)
+        {
+            string[] parts = text.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            object value = parts.Length == 2 ? float.Parse(parts[1], CultureInfo.InvariantCulture) : parts.Length >= 3 ? (object)new Vector2(float.Parse(parts[1], CultureInfo.InvariantCulture), float.Parse(parts[2], CultureInfo.InvariantCulture)) : null;
+            if (parts.Length == 0 || InputSimulation.Press(parts[0], value) == 0)
+            {
+                throw new HostInputException("no enabled input action named " + text);
+            }
+            try
+            {
+                Settle();
+            }
+            finally
+            {
+                InputSimulation.Release(parts[0]);
             }
         }
 

@@ -1,10 +1,18 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using Mirror;
+using TerraScape.Configs;
+using TerraScape.Gameplay;
+using TerraScape.Map;
+using TerraScape.Networking;
+using TerraScape.UI;
 using Xunit;
 
 namespace TerraScape.Tests
@@ -121,6 +129,145 @@ namespace TerraScape.Tests
             }
         }
 
+        private static string Offset(HexCell c)
+        {
+            return (c.Coordinates.X + c.Coordinates.Z / 2) + " " + c.Coordinates.Z;
+        }
+
+        private static int Forests(HexCell c)
+        {
+            return Enum.GetValues(typeof(HexDirection)).Cast<HexDirection>().Count(d => c.GetNeighbor(d) != null && c.GetNeighbor(d).CurrentFeatureType == HexCellFeature.Forest);
+        }
+
+        /// <summary>
+        /// The host's first turn as a person plays it: a keep (granted as the console and the rewards grant cards) placed, trees
+        /// beside forests up to the deck threshold, a deck chosen; then the End Turn button shows. Returns the keep's cell.
+        /// </summary>
+        private static HexCell PlayFirstTurn(Start game)
+        {
+            Game current = Game.currentGame;
+            List<HexCell> free = current.hexGrid.cells.Where(c => !c.IsGhostCell && !c.IsUnderwater && c.CurrentFeatureType == HexCellFeature.None && c.BuildingType == BuildingType.None).ToList();
+            current.AddBuilding(BuildingType.Keep, LegendaryBuildingType.None, 1);
+            game.Type("click Keep");
+            // the first cell inland where the game lets the keep stand
+            HexCell keep = free.Where(c => Enum.GetValues(typeof(HexDirection)).Cast<HexDirection>().All(d => c.GetNeighbor(d) != null && !c.GetNeighbor(d).IsGhostCell)).First(c =>
+            {
+                game.Type("cell " + Offset(c));
+                return c.BuildingType == BuildingType.Keep;
+            });
+            game.Type("wait 2", "click Tree");
+            foreach (HexCell cell in free.Where(c => c != keep).OrderByDescending(Forests).ToList())
+            {
+                if (current.localPlayer.GetNumberOfLeftDeckSelections() > 0)
+                {
+                    break;
+                }
+                game.Type("cell " + Offset(cell));
+            }
+            Assert.False(IngameMultiplayerPanel.Instance.IsNextTurnButtonActive);
+            game.Type("wait 2", "click DeckButton", "click DeckSelectionButton(Clone)", "wait 2");
+            return keep;
+        }
+
+        [Fact]
+        public void TheHostEndsItsTurnByTheButtonAndTheOtherPlayerSeesItsBuildings()
+        {
+            using (Start game = new Start())
+            {
+                HostAndJoin(game);
+                game.Type("click Start Game");
+                Assert.True(Pump(game, () => second.Output.Contains("TurnDataChangedHook - hasTurn: True, turn: 1, someoneWon: False [displayName = Hosty")), second.Output);
+                game.Type("wait 2");
+                HexCell keep = PlayFirstTurn(game);
+                NetworkPlayer me = Game.currentGame.localPlayer;
+                Assert.True(IngameMultiplayerPanel.Instance.IsNextTurnButtonActive, "keep " + me.GetCurrentKeepLevel() + " chose " + me.GetChoseDeckOrExtraThisTurn() + " left " + me.GetNumberOfLeftDeckSelections() + " points " + me.GetCurrentPoints() + " turn " + me.HasTurn + " " + game.Output);
+                int points = Game.currentGame.localPlayer.GetCurrentPoints();
+                game.Type("click End Turn");
+                Assert.True(Pump(game, () => second.Output.Contains("GAME: StartLocalPlayerNextTurn: ")), second.Output);
+                Assert.False(Game.currentGame.localPlayer.HasTurn);
+                // the other program places the host's buildings and shows its points
+                string seen = second.Output.Substring(second.Output.IndexOf("RpcOnPlayerBuiltBuilding Keep at " + keep.Coordinates, StringComparison.Ordinal));
+                Assert.Contains("RpcOnPlayerBuiltBuilding Tree", seen);
+                Assert.DoesNotContain("[Exception]", seen);
+                second.Type("show");
+                Assert.Matches("playerNameText = Hosty\\r?\\ntext: playerTitleLoca = [^\\n]*\\ntext: currentPoints = " + points + "\\r?\\n", second.Output);
+            }
+        }
+
+        [Fact]
+        public void APlayerWhoLeavesIsWaitedForUntilTheHostStopsWaitingAndTheTurnComesBack()
+        {
+            using (Start game = new Start())
+            {
+                HostAndJoin(game);
+                game.Type("click Start Game");
+                Assert.True(Pump(game, () => second.Output.Contains("TurnDataChangedHook - hasTurn: True, turn: 1, someoneWon: False [displayName = Hosty")), second.Output);
+                game.Type("wait 2");
+                PlayFirstTurn(game);
+                game.Type("click End Turn");
+                Assert.True(Pump(game, () => second.Output.Contains("GAME: StartLocalPlayerNextTurn: ")), second.Output);
+                second.Dispose();
+                second = null;
+                string waiting = game.Type("wait 2");
+                Assert.Contains("text: waitingForReconnectCountdownText = 4:5", waiting);
+                Assert.Equal("76561198000000102", Steamworks.SteamMatchmaking.GetLobbyData(Terrascape.Steamworks.SteamLobby.steamLobbyId, Terrascape.Steamworks.SteamLobby.disconnectedUsersKey));
+                string stopped = game.Type("click Stop Waiting", "wait 2");
+                Assert.Contains("closed: WaitingForReconnectPanel", stopped);
+                Assert.Contains("opened: OwnTurnOverlay", stopped);
+                Assert.True(Game.currentGame.localPlayer.HasTurn);
+                Assert.Equal(string.Empty, Steamworks.SteamMatchmaking.GetLobbyData(Terrascape.Steamworks.SteamLobby.steamLobbyId, Terrascape.Steamworks.SteamLobby.disconnectedUsersKey));
+            }
+        }
+
+        [Fact]
+        public void ALanGameIsHostedAndJoinedByAddressThroughTheKcpTransport()
+        {
+            using (Start game = new Start())
+            {
+                string lanPort = FreePort().ToString();
+                Environment.SetEnvironmentVariable("TERRASCAPE_KCP_PORT", lanPort);
+                Assert.Contains("text: heading = Host LAN Game", game.Type("click Multiplayer", "click Host Game", "click Host LAN"));
+                Assert.Contains("text: lobbyName = LAN Lobby", game.Type("click inputField", "type Hosty", "click positiveButton", "wait"));
+                Assert.True(NetworkServer.active);
+                Assert.IsType<kcp2k.KcpTransport>(Mirror.Transport.active);
+                second = new Player(steamFolder, port, null, lanPort);
+                second.Type("click Multiplayer", "click Join Game", "click Join LAN", "click inputField", "type Joey", "click positiveButton", "click inputField", "type 127.0.0.1", "click positiveButton");
+                Assert.True(Pump(game, () => Players() == 2 && second.Output.Contains("text: nameText = Hosty")), second.Output);
+                Assert.Contains("JOIN SERVER LAN... tcp4://127.0.0.1/", second.Output);
+                game.Type("click Start Game");
+                Assert.True(Pump(game, () => second.Output.Contains("TurnDataChangedHook - hasTurn: True, turn: 1, someoneWon: False [displayName = Hosty")), second.Output);
+                Assert.Contains("scene: Game", second.Output);
+            }
+        }
+
+        [Fact]
+        public void InACoopGameBothPlayersShareTheMapThePointsAndTheGoal()
+        {
+            using (Start game = new Start())
+            {
+                game.Type("click Multiplayer", "click Host Game", "click mpModeCoopToggle");
+                HostAndJoin(game);
+                game.Type("click Start Game");
+                Assert.True(Pump(game, () => second.Output.Contains("TurnDataChangedHook - hasTurn: True, turn: 1, someoneWon: False [displayName = Hosty")), second.Output);
+                Assert.Equal(GameMode.MultiplayerCoop, GameData.loadedData.GetCurrentGameMode());
+                Assert.Contains("\"gameMode\":3,", second.Output);
+                string goal = "text: targetPointsTextfield = " + PointsManager.TargetMapPoints;
+                Assert.Contains(goal, game.Output);
+                Assert.Contains(goal, second.Output);
+                game.Type("wait 2", "click Tree");
+                HexCell cell = Game.currentGame.hexGrid.cells.Where(c => !c.IsGhostCell && !c.IsUnderwater && c.CurrentFeatureType == HexCellFeature.None && c.BuildingType == BuildingType.None).OrderByDescending(Forests).ToList().First(c =>
+                {
+                    game.Type("cell " + Offset(c));
+                    return c.BuildingType == BuildingType.Tree;
+                });
+                game.Type("wait 2");
+                int points = Game.currentGame.localPlayer.GetCurrentPoints();
+                Assert.True(points > 0);
+                Assert.True(Pump(game, () => second.Output.Contains("playerName Joey points: " + points)), second.Output);
+                Assert.Contains("RpcOnPlayerBuiltBuilding Tree at " + cell.Coordinates, second.Output);
+            }
+        }
+
         [Fact]
         public void ALobbyOfAnotherGameVersionIsListedWithItsVersionAndNotJoined()
         {
@@ -144,7 +291,7 @@ namespace TerraScape.Tests
             private readonly StringBuilder output = new StringBuilder();
             private readonly string dataFolder = Path.Combine(Path.GetTempPath(), "terrascape-tests-" + Guid.NewGuid().ToString("N"));
 
-            public Player(string steamFolder, string port, string version = null)
+            public Player(string steamFolder, string port, string version = null, string lanPort = "0")
             {
                 Directory.CreateDirectory(dataFolder);
                 ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "TerraScape.Host.dll") + "\"")
@@ -160,6 +307,7 @@ namespace TerraScape.Tests
                 start.Environment["TERRASCAPE_STEAM_PORT"] = port;
                 start.Environment["TERRASCAPE_STEAM_ID"] = "76561198000000102";
                 start.Environment["TERRASCAPE_STEAM_NAME"] = "Joey";
+                start.Environment["TERRASCAPE_KCP_PORT"] = lanPort;
                 if (version != null)
                 {
                     start.Environment["TERRASCAPE_VERSION"] = version;

@@ -19,6 +19,11 @@ namespace TerraScape.Networking
                 Debug.LogWarning("[Client] function 'System.Collections.Generic.List`1<TerraScape.Configs.BuildingStack> TerraScape.Networking.NetworkPlayer::DetermineRandomDeckBuildings(TerraScape.Configs.DeckType,System.Boolean&,System.Collections.Generic.List`1<TerraScape.Configs.BuildingType>&)' called when client was not active");
                 return default(List<BuildingStack>);
             }
+            // the start deck, drawn at level 0, is no choice of the turn
+            if (GetCurrentLevel() > 0)
+            {
+                SetChoseDeckOrExtraThisTurn(true);
+            }
 
             List<BuildingStack> result = new List<BuildingStack>();
             Deck deck = Configurations._configs.decks.GetDeckByType(deckType);

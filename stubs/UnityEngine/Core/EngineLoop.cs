@@ -199,6 +199,14 @@ namespace UnityEngine
             s_QuitHandled = true;
             EngineWorld.Broadcast(Messages.Kind.OnApplicationQuit, null);
             Application.RaiseQuitting();
+            // the player tears the world down as it ends: each object is disabled and destroyed
+            foreach (GameObject go in EngineWorld.LiveGameObjects())
+            {
+                if ((object)go.m_Transform.m_Parent == null)
+                {
+                    EngineWorld.DestroyNow(go);
+                }
+            }
         }
 
         private static void Raise(Action handler)

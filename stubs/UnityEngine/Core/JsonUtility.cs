@@ -235,6 +235,11 @@ namespace UnityEngine
                     return null;
                 }
                 Newtonsoft.Json.Linq.JToken token = Newtonsoft.Json.Linq.JToken.Load(reader);
+                if (token.Type == Newtonsoft.Json.Linq.JTokenType.String)
+                {
+                    // an asset in src/Resources by its path, as a data file refers to another
+                    return Resources.Load((string)token, objectType);
+                }
                 Newtonsoft.Json.Linq.JToken idToken = token is Newtonsoft.Json.Linq.JObject obj ? obj["instanceID"] : null;
                 if (idToken == null)
                 {

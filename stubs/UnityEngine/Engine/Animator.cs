@@ -63,6 +63,12 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value) { m_Bools[StringToHash(name)] = value; }
 
+        public bool GetBool(string name)
+        {
+            bool value;
+            return m_Bools.TryGetValue(StringToHash(name), out value) && value;
+        }
+
         public void SetTrigger(string name) { m_Bools[StringToHash(name)] = true; }
         public void ResetTrigger(string name) { m_Bools[StringToHash(name)] = false; }
 

@@ -61,12 +61,14 @@ namespace UnityEngine.InputSystem
         {
             InputSystem.ChangeControl(MouseButton(button), 1f);
             InputSystem.ChangeControl(SystemMouse.press, 1f);
+            UnityEngine.Input.SetMouseButton(button, true);
         }
 
         public static void ReleaseButton(int button = 0)
         {
             InputSystem.ChangeControl(MouseButton(button), 0f);
             InputSystem.ChangeControl(SystemMouse.press, 0f);
+            UnityEngine.Input.SetMouseButton(button, false);
         }
 
         public static void Click(int button = 0)

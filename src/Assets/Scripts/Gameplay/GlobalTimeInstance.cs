@@ -23,7 +23,7 @@ namespace TerraScape.Gameplay
         private async Task RequestDateTime()
         {
             currentDateTime = await Connectivity.GetNistTimeAsync();
-            currentDateTimeUTC = new DateTimeOffset(currentDateTime.Value).ToUniversalTime();
+            currentDateTimeUTC = currentDateTime.HasValue ? new DateTimeOffset(currentDateTime.Value).ToUniversalTime() : null;
             Initialized = true;
         }
 

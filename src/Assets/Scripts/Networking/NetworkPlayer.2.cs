@@ -328,6 +328,17 @@ namespace TerraScape.Networking
 	       
 	        public void UserCode_RpcAddLog__LogData(LogData logData)
 	        {
+		        if (!isLocalPlayer)
+		        {
+			        return;
+		        }
+
+		        GameData.loadedData.logs.Add(logData);
+
+		        if (UI.LogPanel.instance != null && UI.LogPanel.instance.isInitialized)
+		        {
+			        UI.LogPanel.instance.AddLog(logData);
+		        }
 	        }
 
 	       [Client]

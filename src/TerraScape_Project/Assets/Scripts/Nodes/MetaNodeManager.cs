@@ -193,6 +193,7 @@ namespace TerraScape.EntitySystem
                 case NodeBehaviorType.Despawn:
                     return new DespawnNode(data.ID, position, data.BehaviorType, nodeHashCode);
 
+                case NodeBehaviorType.Path:
                 case NodeBehaviorType.Target_Fly:
                 case NodeBehaviorType.Target_Swim:
                 case NodeBehaviorType.Target_Walk:

@@ -263,6 +263,9 @@ namespace TerraScape.UI
 
         public void ToggleNextConsoleView()
         {
+            consolePanel.ToggleNextView();
+
+            SetComponentsInteractable(!consolePanel.isActive);
         }
 
         public void ToggleConsoleView(ConsoleView view)

@@ -1,0 +1,149 @@
+using System;
+using System.IO;
+using System.Linq;
+using TerraScape.Configs;
+using TerraScape.Gameplay;
+using TerraScape.Map;
+using TerraScape.Host;
+using TerraScape.PlayerProfile;
+using TerraScape.SeasonalEvents;
+using TerraScape.Settings;
+using TerraScape.UI;
+using Xunit;
+
+namespace TerraScape.Tests
+{
+    public class ProfileAndNoticesTests
+    {
+        private const string NewMediumSquareGame = "click Free Game|click Medium Square|click customSeedInput|type 4242|click startButton|wait 2";
+
+        [Fact]
+        public void TheProfileShowsTheNameLevelAndTitlesAndKeepsThePickedTitle()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "terrascape-profile-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                using (Start game = new Start(folder))
+                {
+                    string shown = game.Type("click PlayerProfileMenuItem");
+                    Assert.Contains("opened: PlayerProfilePanel", shown);
+                    Assert.Contains("text: nameField = " + PlayerInfo.GetName(), game.Output);
+                    Assert.Contains("text: levelField = 1", game.Output);
+                    shown = game.Type("click Titles");
+                    Assert.Contains("text: locaField = Settler", shown);
+                    Assert.Contains("text: locaField = Ruler", shown);
+                    Assert.Contains("text: titleLocaField = Architect", game.Type("click Architect"));
+                    game.Type("quit");
+                }
+                using (Start game = new Start(folder))
+                {
+                    Assert.Contains("text: titleLocaField = Architect", game.Output);
+                    // back to the first title, which the other tests' players show
+                    game.Type("click PlayerProfileMenuItem", "click Titles", "click Settler");
+                }
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void ANewProfileGetsEachCategorysDefaultBannerThatTheLeaderboardDetailsCarry()
+        {
+            using (Start game = new Start())
+            {
+                MetaBannerData banner = MetaProgression.GetPlayerProfileData().BannerData;
+                PlayerConfig config = Configurations._configs.playerConfig;
+                int[] details = new[] { 100, 261210, 120000 }.Concat(banner.GetCurrentBannerDataAsIntArray()).ToArray();
+                var carried = MetaBannerData.GetBannerDataFromLeaderboardDetails(details);
+                foreach (PlayerConfig.PlayerBannerCategory category in config.bannerCategories)
+                {
+                    string id = category.PlayerBannerConfigs[category.DefaultBannerArrayElementIndex].ID;
+                    Assert.Equal(id, banner.GetCurrentBannderID(category.Type));
+                    Assert.Contains(category.Colors, c => c == banner.GetCurrentBannerColor(category.Type));
+                    Assert.Equal(id, carried.Single(e => e.Type == category.Type).ID);
+                }
+            }
+        }
+
+        [Fact]
+        public void AKeepUpgradeAndTheUnlockedDeckAreNotifiedThenListedInTheHistory()
+        {
+            using (Start game = new Start())
+            {
+                game.Type(NewMediumSquareGame.Split('|'));
+                HexCell keep = Game.currentGame.hexGrid.cells.First(c => !c.IsGhostCell && !c.IsUnderwater && c.CurrentFeatureType == HexCellFeature.None && c.BuildingType == BuildingType.None
+                    && Enum.GetValues(typeof(HexDirection)).Cast<HexDirection>().All(d => c.GetNeighbor(d) != null && !c.GetNeighbor(d).IsGhostCell));
+                Game.currentGame.AddBuilding(BuildingType.Keep, LegendaryBuildingType.None, 1);
+                string placed = game.Type("click Keep", "cell " + (keep.Coordinates.X + keep.Coordinates.Z / 2) + " " + keep.Coordinates.Z, "wait 2");
+                Assert.Contains("opened: UpgradeKeepNotification", placed);
+                game.Type("click KeepButton", "click DeckTreeButton_Medieval");
+                string confirmed = game.Type("click Confirm", "wait 2");
+                Assert.Contains("opened: UnlockDeckAndBuildingNotification", confirmed);
+                Assert.Contains("text: unlockLoca = Watchtower", confirmed);
+                Assert.Contains("closed: UnlockDeckAndBuildingNotification", game.Type("wait 5"));
+                NotificationType[] listed = Game.currentGame.gameMenu.GetNotificationHistoryPanel().GetEntryData().Select(e => e.notificationType).ToArray();
+                Assert.Contains(NotificationType.UpgradeKeep, listed);
+                Assert.Contains(NotificationType.UnlockDeck, listed);
+            }
+        }
+
+        [Fact]
+        public void TheSeasonalEventOfTheDateDecoratesTheMenuAndItsSnowGoesWhenTheSettingIsSwitchedOff()
+        {
+            using (Start game = new Start())
+            {
+                DateTime now = DateTime.UtcNow;
+                bool christmas = now.Month == 12 || (now.Month == 1 && now.Day <= 6);
+                Assert.Equal(christmas ? SeasonalEventType.Christmas : SeasonalEventType.None, SeasonalEventManager.Instance.CurrentSeasonalEventType);
+                Assert.Equal(christmas, UnityEngine.GameObject.Find("ChristmasDecoration") != null);
+                Assert.Equal(christmas ? 1f : 0f, MainMenuScene.TerrainMaterial.GetFloat("_SnowAmount"));
+                game.Type("click Settings", "click seasonalEventShadersToggle", "click Apply");
+                Assert.False(CurrentSettings.ReadSeasonalEventShadersToggledAsBoolean());
+                Assert.Equal(0f, MainMenuScene.TerrainMaterial.GetFloat("_SnowAmount"));
+            }
+        }
+
+        [Fact]
+        public void TheLoadingScreenShowsATipWhileTheGameLoadsAndThenGoes()
+        {
+            using (Start game = new Start())
+            {
+                string[] shown = null;
+                LoadingScreen.onComplete += () => shown = UnityEngine.Object.FindObjectOfType<LoadingScreen>().GetComponentsInChildren<TMPro.TMP_Text>().Select(t => t.text).ToArray();
+                game.Type(NewMediumSquareGame.Split('|'));
+                Assert.NotNull(shown);
+                Assert.Contains("Generating the map...", shown);
+                Assert.Contains(shown, t => t.StartsWith("Buildings gain points") || t.StartsWith("Merge buildings") || t.StartsWith("Upgrade your keep"));
+                Assert.False(LoadingScreen.Exists);
+            }
+        }
+
+        [Fact]
+        public void TheLogOfAHostedGameRecordsTheBuildingThePlayerPlaced()
+        {
+            using (Start game = new Start())
+            {
+                game.Type("click Multiplayer", "click Host Game", "click Host Online", "click Start Game", "wait 3");
+                HexCell cell = Game.currentGame.hexGrid.cells.First(c => !c.IsGhostCell && !c.IsUnderwater && c.CurrentFeatureType == HexCellFeature.None && c.BuildingType == BuildingType.None);
+                game.Type("click Tree", "cell " + (cell.Coordinates.X + cell.Coordinates.Z / 2) + " " + cell.Coordinates.Z, "wait 2");
+                LogData built = GameData.loadedData.logs.Single(l => l.logType == TerraScape.Gameplay.LogType.BuiltBuilding);
+                Assert.Equal(BuildingType.Tree, built.buildingType);
+                Assert.Equal(cell.Coordinates, built.coordinates);
+                Assert.Contains(UnityEngine.Object.FindObjectsOfType<LogEntry>(), e => e.GetComponentsInChildren<TMPro.TMP_Text>(true).Any(t => t.text.Contains("built Building")));
+            }
+        }
+
+        [Fact]
+        public void TheTutorialPanelOpensAndCloses()
+        {
+            using (Start game = new Start())
+            {
+                game.Type(NewMediumSquareGame.Split('|'));
+                Assert.Contains("opened: TutorialPanel", game.Type("click Tutorial"));
+                Assert.Contains("closed: TutorialPanel", game.Type("click Close Tutorial"));
+            }
+        }
+    }
+}

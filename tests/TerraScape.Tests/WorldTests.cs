@@ -1,0 +1,140 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using TerraScape.Audio;
+using TerraScape.Configs;
+using TerraScape.EntitySystem;
+using TerraScape.Gameplay;
+using TerraScape.Map;
+using UnityEngine;
+using Xunit;
+
+namespace TerraScape.Tests
+{
+    public class WorldTests
+    {
+        private const string NewMediumSquareGame = "click Free Game|click Medium Square|click customSeedInput|type 4242|click startButton|wait 2";
+
+        /// <summary>A new game with a tree placed on a free land cell; returns the cell.</summary>
+        private static HexCell PlaceTree(Start game, out int x, out int z)
+        {
+            game.Type(NewMediumSquareGame.Split('|'));
+            HexCell cell = Game.currentGame.hexGrid.cells.First(c => !c.IsGhostCell && !c.IsUnderwater && c.CurrentFeatureType == HexCellFeature.None && c.BuildingType == BuildingType.None);
+            x = cell.Coordinates.X + cell.Coordinates.Z / 2;
+            z = cell.Coordinates.Z;
+            game.Type("click Tree", "point " + x + " " + z, "cell " + x + " " + z);
+            return cell;
+        }
+
+        private static List<IEntity> PersistentEntities()
+        {
+            EntityManager manager = Object.FindObjectOfType<EntityManager>();
+            return (List<IEntity>)typeof(EntityManager).GetField("persistentNodesList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
+        }
+
+        [Fact]
+        public void APlacedBuildingGetsAVillagerThatWalksItsPath()
+        {
+            using (Start game = new Start())
+            {
+                HexCell cell = PlaceTree(game, out _, out _);
+                Assert.Equal(BuildingType.Tree, cell.BuildingType);
+                Assert.True(MetaNodeManager.TryGetCellNodeData(cell.GetHashCode(), out CellNodeData nodes));
+                Assert.NotEmpty(nodes.MetaNodes);
+                IEntity villager = Assert.Single(PersistentEntities());
+                Assert.Equal(cell.GetHashCode(), villager.InitialNode.HashCode);
+                Vector3 before = villager.Transform.position;
+                game.Type("wait");
+                Vector3 after = villager.Transform.position;
+                Assert.NotEqual(before, after);
+                Assert.Same(cell, Game.currentGame.hexGrid.GetCell(after));
+            }
+        }
+
+        [Fact]
+        public void AClickOnAVillagerPlaysAClickActionWhereItStands()
+        {
+            using (Start game = new Start())
+            {
+                PlaceTree(game, out int x, out int z);
+                game.Type("action Deselect", "wait");
+                Assert.False(Game.currentGame.HasBuildingPreview);
+                IEntity villager = Assert.Single(PersistentEntities());
+                Assert.DoesNotContain(Object.FindObjectsOfType<ParticleSystem>(), p => p.name.StartsWith("EntityClickAction"));
+                game.Type("cell " + x + " " + z);
+                ParticleSystem clickAction = Assert.Single(Object.FindObjectsOfType<ParticleSystem>(), p => p.name.StartsWith("EntityClickAction"));
+                Assert.True(Vector3.Distance(clickAction.transform.position, villager.Transform.position) < 1f);
+            }
+        }
+
+        [Fact]
+        public void TheAmbienceLoopsTheBiomeThatMostCellsAroundTheViewShow()
+        {
+            using (Start game = new Start())
+            {
+                game.Type(NewMediumSquareGame.Split('|'));
+                AmbientAudioSystem ambient = AmbientAudioSystem.Instance;
+                HexCell centre = ambient.GetCurrentCenterCell;
+                Assert.NotNull(centre);
+                Assert.Equal(AmbientLayerType.Close, ambient.CurrentAmbientLayer.GetAmbientLayerType);
+                HexCellBiome major = ambient.CurrentCells.Where(c => c != null).GroupBy(c => c.CurrentBiome)
+                    .OrderByDescending(g => g.Count() * Configurations._configs.mapBiomes.GetAllBiomes().First(b => b.BiomeType == g.Key).AmbientWeightMultiplier).First().Key;
+                AudioSource[] playing = Object.FindObjectsOfType<AudioSource>().Where(a => a.isPlaying).ToArray();
+                Assert.Contains(playing, a => a.clip.name == major + "Ambience" && a.transform.position == centre.WorldPosition);
+            }
+        }
+
+        [Fact]
+        public void TheCellPropsAreMergedAndShownApartWhileABuildingIsPreviewedOnTheCell()
+        {
+            using (Start game = new Start())
+            {
+                game.Type(NewMediumSquareGame.Split('|'));
+                HexGrid grid = Game.currentGame.hexGrid;
+                MeshRenderer[] props = grid.cells.SelectMany(c => c.props).Select(p => p.GetComponent<MeshRenderer>()).ToArray();
+                HexCell cell = grid.cells.First(c => !c.IsGhostCell && c.CurrentFeatureType == HexCellFeature.None && c.BuildingType == BuildingType.None && props.Count(p => grid.GetCell(p.transform.position) == c) >= 2);
+                MeshRenderer[] onCell = props.Where(p => grid.GetCell(p.transform.position) == cell).ToArray();
+                MeshRenderer merged = Object.FindObjectsOfType<MeshRenderer>().Single(r => r.name.StartsWith(cell.name + " Cluster#"));
+                Assert.Equal(3 * onCell.Length, merged.GetComponent<MeshFilter>().sharedMesh.vertices.Length);
+                Assert.True(merged.enabled);
+                Assert.All(onCell, p => Assert.False(p.enabled));
+                int x = cell.Coordinates.X + cell.Coordinates.Z / 2, z = cell.Coordinates.Z;
+                game.Type("click Tree", "point " + x + " " + z);
+                Assert.False(merged.enabled);
+                Assert.All(onCell, p => Assert.True(p.enabled));
+                game.Type("point " + (x + 3) + " " + z);
+                Assert.True(merged.enabled);
+                Assert.All(onCell, p => Assert.False(p.enabled));
+            }
+        }
+
+        [Fact]
+        public void APlacedBuildingStartsWorkingAndBlendsToOneOfItsWorkingAnimations()
+        {
+            using (Start game = new Start())
+            {
+                HexCell cell = PlaceTree(game, out _, out _);
+                Animator animator = TerraScape.Host.Scenes.Get<Animator>(cell.placedBuilding, "animator");
+                game.Type("wait");
+                Assert.True(animator.GetBool("isWorking"));
+                float workType = animator.GetFloat(TerraScape.Host.GameScene.WorkTypeParameter);
+                Assert.True(workType == 1f || workType == 2f);
+            }
+        }
+
+        [Fact]
+        public void ABuildingInTheSampledAreaPlaysItsLoopAndLetsItsAnimationsSound()
+        {
+            using (Start game = new Start())
+            {
+                game.Type(NewMediumSquareGame.Split('|'));
+                HexCell cell = AmbientAudioSystem.Instance.CurrentCells.First(c => c != null && !c.IsGhostCell && !c.IsUnderwater && c.CurrentFeatureType == HexCellFeature.None && c.BuildingType == BuildingType.None);
+                game.Type("click Tree", "cell " + (cell.Coordinates.X + cell.Coordinates.Z / 2) + " " + cell.Coordinates.Z, "wait");
+                Assert.Equal(BuildingType.Tree, cell.BuildingType);
+                Assert.True(cell.placedBuilding.GetComponentInChildren<TriggerAmbientAnimationAudio>().IsActive);
+                AudioSource loop = Assert.Single(Object.FindObjectsOfType<AudioSource>(), a => a.isPlaying && a.clip != null && a.clip.name == "TreeAmbience");
+                Assert.Equal(cell.WorldPosition, loop.transform.position);
+            }
+        }
+    }
+}
