@@ -147,12 +147,15 @@ namespace TerraScape.Tests
         {
             Game current = Game.currentGame;
             List<HexCell> free = current.hexGrid.cells.Where(c => !c.IsGhostCell && !c.IsUnderwater && c.CurrentFeatureType == HexCellFeature.None && c.BuildingType == BuildingType.None).ToList();
+            for (int i = 0; i < 10 && !current.localPlayer.HasTurn; i++)
+            {
+                game.Type("wait 1");
+            }
             current.AddBuilding(BuildingType.Keep, LegendaryBuildingType.None, 1);
-            game.Type("click Keep");
             // the first cell inland where the game lets the keep stand
             HexCell keep = free.Where(c => Enum.GetValues(typeof(HexDirection)).Cast<HexDirection>().All(d => c.GetNeighbor(d) != null && !c.GetNeighbor(d).IsGhostCell)).First(c =>
             {
-                game.Type("cell " + Offset(c));
+                game.Type("click Keep", "cell " + Offset(c));
                 return c.BuildingType == BuildingType.Keep;
             });
             game.Type("wait 2", "click Tree");
