@@ -74,10 +74,10 @@ namespace TerraScape.Tests
         {
             using (Start editor = OpenEditor(false))
             {
-                string shown = editor.Type("click New Map", "click mapSizeDropdown", "click Medium", "click mapShapeDropdown", "click Square", "click customSeedInput", "type 77", "click generateButton", "wait 2");
+                string shown = editor.Type("click New Map", "click mapSizeDropdown", "click Medium", "click mapShapeDropdown", "click Action", "click customSeedInput", "type 77", "click generateButton", "wait 2");
                 Assert.Contains("text: mapName = new...", shown);
                 MapData map = TerraScape.Map.Editor.HexMapEditor.GetCurrentMapData();
-                Assert.Equal(("77", MapSize.MEDIUM, MapShape.Square), (map.seed, map.mapSize, map.mapShape));
+                Assert.Equal(("77", MapSize.MEDIUM, MapShape.ACTION), (map.seed, map.mapSize, map.mapShape));
                 int chunks = Configurations._configs.mapInfos.GetMapChunkSizesBySize(MapSize.MEDIUM).Value.chunkCount;
                 Assert.Equal(chunks * chunks * HexMetrics.ChunkSizeX * HexMetrics.ChunkSizeZ, Cells.Length);
                 Assert.Contains(Cells, c => !c.IsGhostCell && !c.IsUnderwater);

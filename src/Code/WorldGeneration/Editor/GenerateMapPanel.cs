@@ -130,10 +130,6 @@ namespace TerraScape.Map.Editor
         {
             MapSize checkSize = (MapSize)mapSizeDropdown.value;
             int shapeValue = mapShapeDropdown.value;
-            if (shapeValue > 3)
-            {
-                shapeValue = shapeValue - 3 - 999;
-            }
             MapShape checkShape = (MapShape)shapeValue;
             TerraScape.Configs.Map map = Configurations._configs.mapInfos.GetMapBySizeAndShape(checkSize, checkShape);
 
@@ -147,10 +143,6 @@ namespace TerraScape.Map.Editor
 
             MapSize mapSizeTemp = (MapSize)mapSizeDropdown.value;
             int shapeValue = mapShapeDropdown.value;
-            if (shapeValue > 3)
-            {
-                shapeValue = shapeValue - 3 - 999;
-            }
             MapShape mapShapeTemp = (MapShape)shapeValue;
             LandscapeType landscapeType = (LandscapeType)landscapeDropdown.value;
             int elevationOffsetInt = 0;
