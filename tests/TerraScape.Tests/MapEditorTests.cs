@@ -58,10 +58,11 @@ namespace TerraScape.Tests
         {
             using (Start editor = OpenEditor())
             {
-                HexCell desert = Land(0), ghost = Land(1), raised = Land(2), rocks = Land(3);
+                HexCell desert = Land(0), ghost = Land(1), raised = Land(2), rocks = Land(3), lake = Land(4);
                 editor.Type("click Biome", "click Desert", "cell " + At(desert), "click Feature", "click Rocks", "cell " + At(rocks));
-                editor.Type("click Ghost", "cell " + At(ghost), "click Elevation Level", "key RightArrow", "key RightArrow", "click Elevation", "cell " + At(raised), "wait");
+                editor.Type("click Ghost", "cell " + At(ghost), "click Elevation Level", "key RightArrow", "key RightArrow", "click Elevation", "cell " + At(raised), "click Water", "click Lake", "cell " + At(lake), "wait");
                 Assert.Equal(HexCellBiome.Desert, desert.CurrentBiome);
+                Assert.Equal(HexCellBiome.LAKE, lake.CurrentBiome);
                 Assert.Equal(HexCellFeature.Rocks, rocks.BlockerType != HexCellFeature.None ? rocks.BlockerType : rocks.CurrentFeatureType);
                 Assert.True(ghost.IsGhostCell);
                 Assert.Equal(2, raised.Elevation);

@@ -1772,7 +1772,7 @@ namespace TerraScape.Map.Editor
         
         public void SetWater(HexCell cell, HexCellBiome waterBiome, Action finishedCallback = null)
         {
-            if (waterBiome == HexCellBiome.DeepWater || waterBiome == HexCellBiome.Ocean)
+            if (waterBiome == HexCellBiome.DeepWater || waterBiome == HexCellBiome.Ocean || waterBiome == HexCellBiome.LAKE)
             {
                 if (cell.CurrentBiome != waterBiome)
                 {
