@@ -25,6 +25,7 @@ namespace TerraScape.Host
     ///   hold NAME [X Y]      an input action held down for a second, with an optional value
     ///   point X Z            the pointer over the map cell at offset coordinates X, Z
     ///   cell X Z             the pointer over that cell and a left click
+    ///   drag X1 Z1 X2 Z2     the left button pressed over the first cell, held to the next and released there
     ///   wait [SECONDS]       time passes
     ///   show                 the panels and texts on screen
     ///   map                  the map of the game: biomes, features, buildings, by offset coordinates
@@ -127,6 +128,7 @@ namespace TerraScape.Host
                     case "hold": Hold(rest); return;
                     case "point": Point(rest, false); break;
                     case "cell": Point(rest, true); break;
+                    case "drag": Drag(rest); break;
                     case "wait": Settle(rest.Length > 0 ? float.Parse(rest, CultureInfo.InvariantCulture) : 1f); return;
                     case "show": Show(); return;
                     case "map": foreach (string row in Scenes.DescribeMap()) output.WriteLine(row); return;
@@ -251,6 +253,21 @@ namespace TerraScape.Host
                 EngineLoop.Step(FrameTime);
                 InputSimulation.ReleaseButton(0);
             }
+        }
+
+        /// <summary>The left button pressed over the first cell, the pointer moved to the next with the button held, and released there.</summary>
+        private void Drag(string text)
+        {
+            string[] parts = text.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length != 4)
+            {
+                throw new HostInputException("drag X1 Z1 X2 Z2");
+            }
+            Point(parts[0] + " " + parts[1], false);
+            InputSimulation.PressButton(0);
+            EngineLoop.Step(FrameTime);
+            Point(parts[2] + " " + parts[3], false);
+            InputSimulation.ReleaseButton(0);
         }
 
         /// <summary>Where the cell at offset coordinates X, Z appears on the screen.</summary>

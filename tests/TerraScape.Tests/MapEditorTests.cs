@@ -87,6 +87,20 @@ namespace TerraScape.Tests
         }
 
         [Fact]
+        public void ARiverIsDrawnByADragAndRemoved()
+        {
+            using (Start editor = OpenEditor())
+            {
+                HexCell from = Cells.First(c => !c.IsGhostCell && !c.IsUnderwater && c.GetNeighbor(HexDirection.E) is HexCell e && !e.IsGhostCell && !e.IsUnderwater && e.Elevation <= c.Elevation);
+                HexCell to = from.GetNeighbor(HexDirection.E);
+                editor.Type("click River", "drag " + At(from) + " " + At(to), "wait");
+                Assert.True(from.HasOutgoingRiver && from.OutgoingRiver == HexDirection.E && to.HasIncomingRiver);
+                editor.Type("click Remove River", "cell " + At(to), "wait");
+                Assert.False(from.HasRiver || to.HasRiver);
+            }
+        }
+
+        [Fact]
         public void AMapIsSavedLoadedAndDeleted()
         {
             using (Start editor = OpenEditor())
