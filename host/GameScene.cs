@@ -342,7 +342,10 @@ namespace TerraScape.Host
             Set(hexGrid, "cellPrefab", CellPrefab());
             Set(hexGrid, "chunkPrefab", EngineLoop.CreatePrefab("Chunk", typeof(HexGridChunk)).GetComponent<HexGridChunk>());
             Set(hexGrid, "heightmapMapGeneration", Unfilled<HeightmapMapGeneration>(gridObject));
-            Set(hexGrid, "wfcMapGeneration", Unfilled<WFCMapGeneration>(gridObject));
+            WFCMapGeneration wfcMapGeneration = Unfilled<WFCMapGeneration>(gridObject);
+            Set(wfcMapGeneration, "moduleInfos", ScriptableObject.CreateInstance<TerraScape.WFC.Test.Hexagons.ModuleInfos>());
+            Set(wfcMapGeneration, "biomeInfos", ScriptableObject.CreateInstance<TerraScape.WFC.Test.Hexagons.Map.BiomeInfos>());
+            Set(hexGrid, "wfcMapGeneration", wfcMapGeneration);
             gridObject.SetActive(true);
             return hexGrid;
         }

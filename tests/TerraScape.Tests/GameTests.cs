@@ -33,6 +33,22 @@ namespace TerraScape.Tests
         }
 
         [Fact]
+        public void WithTheDebugOptionWFCOnANewGamesMapIsAWholeWFCMap()
+        {
+            using (Start game = new Start())
+            {
+                game.Type("click Debug Options", "click WFC", "click closeButton");
+                StartGame(game);
+                HexGrid grid = Game.currentGame.hexGrid;
+                Assert.Equal(grid.chunkCountX * grid.chunkCountZ * HexMetrics.ChunkSizeX * HexMetrics.ChunkSizeZ, grid.cells.Length);
+                Assert.All(grid.cells, c => Assert.Same(grid.GetCell(c.Coordinates), c));
+                HexCell[] map = grid.cells.Where(c => !c.IsGhostCell).ToArray();
+                Assert.DoesNotContain(map, c => c.CurrentBiome == HexCellBiome.DeepWater || c.chunk == null);
+                Assert.Contains(map, c => c.CurrentBiome == HexCellBiome.SandA && !c.IsUnderwater);
+            }
+        }
+
+        [Fact]
         public void APlacedBuildingScoresThePointsItsPreviewShowed()
         {
             using (Start game = new Start())
