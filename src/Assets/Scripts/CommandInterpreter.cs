@@ -53,8 +53,6 @@ namespace TerraScape {
 
                                         return new CommandOutput("Command option not valid", showOutputOnError);
                                     }
-                                } else {
-                                   continue;
                                 }
 
                             }
