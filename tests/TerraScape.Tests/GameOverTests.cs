@@ -97,6 +97,25 @@ namespace TerraScape.Tests
         }
 
         [Fact]
+        public void AWorseGameKeepsTheBetterScoreOnTheLeaderboard()
+        {
+            using (Start game = StartGame())
+            {
+                PlaceTree(game);
+                game.Type(Finish.Split('|'));
+                int best = Points;
+                game.Type(BackToTheMenu.Split('|'));
+                game.Type(NewMediumSquareGame.Split('|'));
+                game.Type(Finish.Split('|'));
+                Assert.True(Points < best);
+                int score = 0;
+                SteamLeaderboard.AddRequest(() => SteamLeaderboard.GetPlayerRankAndScore(Game.currentGame.currentMapInfo.LeaderboardName, (r, s) => score = s));
+                game.Type("wait 1");
+                Assert.Equal(best, score);
+            }
+        }
+
+        [Fact]
         public void ARequestQueuedBehindAnUploadRunsWhenTheUploadIsDone()
         {
             using (Start game = new Start())

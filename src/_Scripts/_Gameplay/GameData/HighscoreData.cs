@@ -113,7 +113,7 @@ namespace TerraScape.Gameplay
                                                                                       currentPoints,
                                                                                       map.GetCurrentReachedTierFromPoints(currentPoints, GameData.defaultGameSpeedPointsMultiplier).tierType);
                         AddTierHighscoreData(highscoreData, saveInstant);
-                        SaveFreeTerraHighscoreToSteamLeaderboards(map, currentPoints);
+                        SaveFreeTerraHighscoreToSteamLeaderboards(map, GetTierHighscoreDataForMap(gameData.GetCurrentMapSize(), gameData.GetCurrentMapShape()).highscore);
                     }
                 }
                 else if(gameData.GetCurrentGameMode() == GameMode.Challenge)
