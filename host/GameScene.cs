@@ -281,6 +281,9 @@ namespace TerraScape.Host
                 conditions[i] = new MapRatingPanel.GameOverCondition { name = state.ToString(), gameOverState = state, locaID = "ui_game_over_" + state.ToString().ToLowerInvariant() };
             }
             Set(mapRating, "gameOverConditions", conditions);
+            Button nextChallenge = Ui<Button>(Get<RectTransform>(mapRating, "content"), "Next Challenge");
+            PersistentCall.Add(nextChallenge, mapRating, nameof(MapRatingPanel.NextChallenge));
+            Set(mapRating, "nextChallengeButton", nextChallenge);
             return mapRating;
         }
 

@@ -26,7 +26,7 @@ namespace TerraScape.Tests
         }
 
         [Fact]
-        public void ABronzeMedalWinsTheChallengeAndUnlocksTheNext()
+        public void ABronzeMedalWinsTheChallengeAndTheRatingStartsTheUnlockedNext()
         {
             using (Start game = new Start())
             {
@@ -47,6 +47,9 @@ namespace TerraScape.Tests
                 Assert.Equal(points >= 20 ? MapRanking.Silver : MapRanking.Bronze, entry.ranking);
                 Assert.Equal(points, entry.highscore);
                 Assert.True(GameManager.HasNextUnlockedChallenge("challenge_1"));
+                Assert.Contains("opened: MapRatingPanel", game.Type("action RatingPanel"));
+                Assert.Contains("closed: MapRatingPanel", game.Type("click Next Challenge", "wait 2"));
+                Assert.Equal("challenge_2", GameData.loadedData.challengeData.challengeId);
                 game.Type("key Escape", "click Main Menu", "click positiveButton", "wait 2");
                 string path = game.Type("click Challenges", "click Challenge_challenge_2");
                 Assert.Contains("text: mapLoca = challenge_2_name", path);
