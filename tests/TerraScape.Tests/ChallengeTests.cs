@@ -52,7 +52,7 @@ namespace TerraScape.Tests
                 Assert.Equal("challenge_2", GameData.loadedData.challengeData.challengeId);
                 game.Type("key Escape", "click Main Menu", "click positiveButton", "wait 2");
                 string path = game.Type("click Challenges", "click Challenge_challenge_2");
-                Assert.Contains("text: mapLoca = challenge_2_name", path);
+                Assert.Contains("text: mapLoca = A Village Grows", path);
             }
         }
 
@@ -63,7 +63,7 @@ namespace TerraScape.Tests
             {
                 game.Type("click Challenges");
                 string path = game.Type("click Challenge_challenge_2", "wait 2");
-                Assert.DoesNotContain("challenge_2_name", path);
+                Assert.DoesNotContain("A Village Grows", path);
                 Assert.DoesNotContain("scene: Game", path);
                 Assert.Null(GameManager.highscores.GetHighscoreDataChallenge("challenge_1"));
             }
@@ -100,7 +100,7 @@ namespace TerraScape.Tests
                     System.Threading.Thread.Sleep(100);
                     shown += game.Type("wait 0.1");
                 }
-                Assert.Contains("text: titleTextField = ui_weekly_title", shown);
+                Assert.Contains("text: titleTextField = Weekly Challenge #2", shown);
                 Assert.Contains("scene: Game", game.Type("click Start Weekly Challenge", "wait 2"));
                 Assert.Equal("weekly_2", GameData.loadedData.PeriodicChallenge.ID);
                 Assert.Equal("weekly_2", GameData.loadedData.challengeData.challengeId);
