@@ -128,7 +128,7 @@ namespace TerraScape.Tests
             {
                 StartGame(game);
                 HexCell keep = Game.currentGame.hexGrid.cells.First(c => !c.IsGhostCell && !c.IsUnderwater && c.CurrentFeatureType == HexCellFeature.None && c.BuildingType == BuildingType.None
-                    && System.Enum.GetValues(typeof(HexDirection)).Cast<HexDirection>().All(d => c.GetNeighbor(d) != null && !c.GetNeighbor(d).IsGhostCell));
+                    && System.Enum.GetValues(typeof(HexDirection)).Cast<HexDirection>().All(d => c.GetNeighbor(d) != null && !c.GetNeighbor(d).IsGhostCell && !c.GetNeighbor(d).IsUnderwater));
                 Assert.Contains("text: cardName = Keep", Command(game, "buildings add Keep"));
                 game.Type("click Keep", "cell " + (keep.Coordinates.X + keep.Coordinates.Z / 2) + " " + keep.Coordinates.Z, "wait 2");
                 Assert.Equal(BuildingType.Keep, keep.BuildingType);

@@ -33,14 +33,17 @@ namespace TerraScape.Tests
         }
 
         [Fact]
-        public void APlacedBuildingScoresThePointsItsPreviewShowed()
+        public void ABuildingIsRefusedOnWaterAndOnLandScoresThePointsItsPreviewShowed()
         {
             using (Start game = new Start())
             {
                 StartGame(game);
+                HexCell water = Game.currentGame.hexGrid.cells.First(c => !c.IsGhostCell && c.IsUnderwater);
                 HexCell cell = Game.currentGame.hexGrid.cells.First(c => !c.IsGhostCell && !c.IsUnderwater && c.CurrentFeatureType == HexCellFeature.None && c.BuildingType == BuildingType.None);
                 int x = cell.Coordinates.X + cell.Coordinates.Z / 2, z = cell.Coordinates.Z;
-                game.Type("click Tree");
+                game.Type("click Tree", "cell " + (water.Coordinates.X + water.Coordinates.Z / 2) + " " + water.Coordinates.Z);
+                Assert.Equal(BuildingType.None, water.BuildingType);
+                Assert.Equal(0, Game.currentGame.localPlayer.playerData.points);
                 string preview = game.Type("point " + x + " " + z);
                 string total = preview.Split('\n').Last(l => l.StartsWith("text: totalAmountField = ")).Substring("text: totalAmountField = ".Length).Trim();
                 string placed = game.Type("cell " + x + " " + z);

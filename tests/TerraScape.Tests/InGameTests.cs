@@ -201,7 +201,7 @@ namespace TerraScape.Tests
         {
             using (Start game = StartGame())
             {
-                HexCell keep = Game.currentGame.hexGrid.cells.First(c => IsFree(c) && System.Enum.GetValues(typeof(HexDirection)).Cast<HexDirection>().All(d => c.GetNeighbor(d) != null && !c.GetNeighbor(d).IsGhostCell));
+                HexCell keep = Game.currentGame.hexGrid.cells.First(c => IsFree(c) && System.Enum.GetValues(typeof(HexDirection)).Cast<HexDirection>().All(d => c.GetNeighbor(d) != null && !c.GetNeighbor(d).IsGhostCell && !c.GetNeighbor(d).IsUnderwater));
                 Game.currentGame.AddBuilding(BuildingType.Keep, LegendaryBuildingType.None, 1);
                 game.Type("click Keep", "cell " + Offset(keep), "wait 2");
                 int before = Points;

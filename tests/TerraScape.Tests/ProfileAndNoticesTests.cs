@@ -74,7 +74,7 @@ namespace TerraScape.Tests
             {
                 game.Type(NewMediumSquareGame.Split('|'));
                 HexCell keep = Game.currentGame.hexGrid.cells.First(c => !c.IsGhostCell && !c.IsUnderwater && c.CurrentFeatureType == HexCellFeature.None && c.BuildingType == BuildingType.None
-                    && Enum.GetValues(typeof(HexDirection)).Cast<HexDirection>().All(d => c.GetNeighbor(d) != null && !c.GetNeighbor(d).IsGhostCell));
+                    && Enum.GetValues(typeof(HexDirection)).Cast<HexDirection>().All(d => c.GetNeighbor(d) != null && !c.GetNeighbor(d).IsGhostCell && !c.GetNeighbor(d).IsUnderwater));
                 Game.currentGame.AddBuilding(BuildingType.Keep, LegendaryBuildingType.None, 1);
                 string placed = game.Type("click Keep", "cell " + (keep.Coordinates.X + keep.Coordinates.Z / 2) + " " + keep.Coordinates.Z, "wait 2");
                 Assert.Contains("opened: UpgradeKeepNotification", placed);
