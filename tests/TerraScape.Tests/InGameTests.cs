@@ -171,7 +171,7 @@ namespace TerraScape.Tests
         }
 
         [Fact]
-        public void ASpecialCardPlayedOnACellRaisesItAndIsUsedUp()
+        public void ASpecialCardPlayedOnACellRaisesItAndIsUsedUpUntilUndone()
         {
             using (Start game = StartGame())
             {
@@ -180,6 +180,9 @@ namespace TerraScape.Tests
                 game.Type("click Raise Elevation", "cell " + Offset(cell), "wait 2");
                 Assert.Equal(2, cell.Elevation);
                 Assert.Equal(0, ExtraCards(ExtraCardType.RaiseElevation));
+                game.Type("action Undo", "wait 2");
+                Assert.Equal(1, cell.Elevation);
+                Assert.Equal(1, ExtraCards(ExtraCardType.RaiseElevation));
             }
         }
 

@@ -35,8 +35,6 @@ namespace TerraScape.Configs
         Hills,
         ImprovementCard,
         UpgradeBuildingToMergedBuilding,
-        LowerElevationCard,
-        RaiseElevationCard,
         LivingWall,
         GreenRock,
         BorgeziaRock,

@@ -70,10 +70,10 @@ namespace TerraScape.Gameplay
                         localPlayer.AddBuiltMergedBuilding(mergedBuilding.Value, false);
                     }
                     break;
-                case ExtraCardType.LowerElevationCard:
+                case ExtraCardType.LowerElevation:
                     HexMapEditor.SetElevationStatic(playerAction.cell, playerAction.prevCellDatas[0].elevation);
                     break;
-                case ExtraCardType.RaiseElevationCard:
+                case ExtraCardType.RaiseElevation:
                     HexMapEditor.SetElevationStatic(playerAction.cell, playerAction.prevCellDatas[0].elevation);
                     break;
                 case ExtraCardType.LivingWall:
