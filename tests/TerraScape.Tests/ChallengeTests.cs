@@ -26,7 +26,7 @@ namespace TerraScape.Tests
         }
 
         [Fact]
-        public void ABronzeMedalWinsTheChallengeAndUnlocksTheNext()
+        public void ABronzeMedalWinsTheChallengeAndTheRatingStartsTheUnlockedNext()
         {
             using (Start game = new Start())
             {
@@ -47,9 +47,12 @@ namespace TerraScape.Tests
                 Assert.Equal(points >= 20 ? MapRanking.Silver : MapRanking.Bronze, entry.ranking);
                 Assert.Equal(points, entry.highscore);
                 Assert.True(GameManager.HasNextUnlockedChallenge("challenge_1"));
+                Assert.Contains("opened: MapRatingPanel", game.Type("action RatingPanel"));
+                Assert.Contains("closed: MapRatingPanel", game.Type("click Next Challenge", "wait 2"));
+                Assert.Equal("challenge_2", GameData.loadedData.challengeData.challengeId);
                 game.Type("key Escape", "click Main Menu", "click positiveButton", "wait 2");
                 string path = game.Type("click Challenges", "click Challenge_challenge_2");
-                Assert.Contains("text: mapLoca = challenge_2_name", path);
+                Assert.Contains("text: mapLoca = A Village Grows", path);
             }
         }
 
@@ -60,7 +63,7 @@ namespace TerraScape.Tests
             {
                 game.Type("click Challenges");
                 string path = game.Type("click Challenge_challenge_2", "wait 2");
-                Assert.DoesNotContain("challenge_2_name", path);
+                Assert.DoesNotContain("A Village Grows", path);
                 Assert.DoesNotContain("scene: Game", path);
                 Assert.Null(GameManager.highscores.GetHighscoreDataChallenge("challenge_1"));
             }
@@ -97,7 +100,7 @@ namespace TerraScape.Tests
                     System.Threading.Thread.Sleep(100);
                     shown += game.Type("wait 0.1");
                 }
-                Assert.Contains("text: titleTextField = ui_weekly_title", shown);
+                Assert.Contains("text: titleTextField = Weekly Challenge #2", shown);
                 Assert.Contains("scene: Game", game.Type("click Start Weekly Challenge", "wait 2"));
                 Assert.Equal("weekly_2", GameData.loadedData.PeriodicChallenge.ID);
                 Assert.Equal("weekly_2", GameData.loadedData.challengeData.challengeId);
