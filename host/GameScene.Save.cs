@@ -20,6 +20,7 @@ namespace TerraScape.Host
             Set(manager, "loadPanel", MainMenuScene.CreateLoadPanel(menu));
             Set(manager, "savePanel", MainMenuScene.CreateSavePanel(menu));
             SettingsPanel settings = HiddenPanel<SettingsPanel>(menu);
+            Set(settings, "entitiesSettings", new TerraScape.Configs.Entities { amountSettings = Configurations().entities.amountSettings });
             RectTransform content = Get<RectTransform>(settings, "content");
             PersistentCall.Add(Ui<Button>(content, "Apply"), settings, nameof(SettingsPanel.Apply));
             PersistentCall.Add(Ui<Button>(content, "Cancel"), settings, nameof(SettingsPanel.CancelAndClose));

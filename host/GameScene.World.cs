@@ -75,6 +75,7 @@ namespace TerraScape.Host
                         NodeConfigurator configurator = nodes.AddComponent<NodeConfigurator>();
                         Set(configurator, "selfInitialize", true);
                         configurator.Paths = new List<NodeGroup> { VillagerPath() };
+                        AddLivingNodes(configurator);
                         whenPlaced.Add(nodes);
                     }
                 }

@@ -30,6 +30,7 @@ namespace TerraScape.Host
 
             Object.FindObjectOfType<EventSystem>().gameObject.AddComponent<InputSystemUIInputModule>();
             SettingsPanel settings = Get<SettingsPanel>(mainMenu, "settingsPanel");
+            Set(settings, "entitiesSettings", new TerraScape.Configs.Entities { amountSettings = Configurations().entities.amountSettings });
             Child<Button>(menu, "Settings").onClick.AddListener(() => settings.DoTweenActivateContent(true));
             RectTransform content = Get<RectTransform>(settings, "content");
             Child<Button>(content.gameObject, "Apply").onClick.AddListener(mainMenu.SelectApply);

@@ -28,6 +28,7 @@ namespace TerraScape.Host
     ///   wait [SECONDS]       time passes
     ///   show                 the panels and texts on screen
     ///   map                  the map of the game: biomes, features, buildings, by offset coordinates
+    ///   find NAME            the active objects whose name starts with NAME: where they are, and the clip each plays
     ///   quit
     /// After each line it prints what changed: panels opened and closed, texts, points, scenes.
     /// </summary>
@@ -129,6 +130,7 @@ namespace TerraScape.Host
                     case "cell": Point(rest, true); break;
                     case "wait": Settle(rest.Length > 0 ? float.Parse(rest, CultureInfo.InvariantCulture) : 1f); return;
                     case "show": Show(); return;
+                    case "find": Find(rest); return;
                     case "map": foreach (string row in Scenes.DescribeMap()) output.WriteLine(row); return;
                     case "quit": quit = true; Application.Quit(); EngineLoop.Step(FrameTime); return;
                     default: output.WriteLine("? unknown command: " + words[0]); return;
@@ -316,6 +318,15 @@ namespace TerraScape.Host
             foreach (KeyValuePair<int, string> text in VisibleTexts())
             {
                 output.WriteLine("text: " + text.Value);
+            }
+        }
+
+        public void Find(string name)
+        {
+            foreach (GameObject found in UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(g => g.activeInHierarchy && g.name.StartsWith(name, StringComparison.OrdinalIgnoreCase)))
+            {
+                AudioSource source = found.GetComponent<AudioSource>();
+                output.WriteLine("found: " + found.name + " at " + found.transform.position + " facing " + found.transform.eulerAngles + (source != null && source.isPlaying && source.clip != null ? " playing " + source.clip.name : string.Empty));
             }
         }
 

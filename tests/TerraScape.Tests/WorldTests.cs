@@ -41,13 +41,37 @@ namespace TerraScape.Tests
                 Assert.Equal(BuildingType.Tree, cell.BuildingType);
                 Assert.True(MetaNodeManager.TryGetCellNodeData(cell.GetHashCode(), out CellNodeData nodes));
                 Assert.NotEmpty(nodes.MetaNodes);
-                IEntity villager = Assert.Single(PersistentEntities());
+                IEntity villager = PersistentEntities()[0];
                 Assert.Equal(cell.GetHashCode(), villager.InitialNode.HashCode);
                 Vector3 before = villager.Transform.position;
                 game.Type("wait");
                 Vector3 after = villager.Transform.position;
                 Assert.NotEqual(before, after);
                 Assert.Same(cell, Game.currentGame.hexGrid.GetCell(after));
+            }
+        }
+
+        [Fact]
+        public void CrowdsAnimalsAndThePointsCloudSpawnFromTheirNodesWalkAndDespawn()
+        {
+            using (Start game = new Start())
+            {
+                game.Type("click Settings", "click entitiesDropdown", "click High", "click Apply");
+                PlaceTree(game, out _, out _);
+                Assert.Equal(new[] { NodeBehaviorType.Path, NodeBehaviorType.Crowd, NodeBehaviorType.Building }, PersistentEntities().Select(e => e.InitialNode.BehaviorType));
+                Transform[] crowd = (Transform[])typeof(PersistentCrowdEntity).GetField("transforms", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(PersistentEntities()[1]);
+                EntityManager manager = Object.FindObjectOfType<EntityManager>();
+                List<IEntity> temps = (List<IEntity>)typeof(EntityManager).GetField("tempEntities", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
+                HashSet<IEntity> seen = new HashSet<IEntity>(ReferenceEqualityComparer.Instance), died = new HashSet<IEntity>(ReferenceEqualityComparer.Instance);
+                for (int i = 0; i < 12; i++)
+                {
+                    game.Type("wait");
+                    died.UnionWith(seen.Where(e => !temps.Contains(e)));
+                    seen.UnionWith(temps);
+                    Assert.Equal(2 + crowd.Length + temps.Count, Object.FindObjectsOfType<EntityData>().Length);
+                }
+                Assert.Contains(died, e => e is TempEntity && !e.Alive && e.InitialNode.BehaviorType == NodeBehaviorType.Bunny);
+                Assert.Contains(died, e => e is EntityFSM && !e.Alive && e.InitialNode.BehaviorType == NodeBehaviorType.Despawn && !e.Transform.gameObject.activeSelf);
             }
         }
 
@@ -59,7 +83,7 @@ namespace TerraScape.Tests
                 PlaceTree(game, out int x, out int z);
                 game.Type("action Deselect", "wait");
                 Assert.False(Game.currentGame.HasBuildingPreview);
-                IEntity villager = Assert.Single(PersistentEntities());
+                IEntity villager = PersistentEntities()[0];
                 Assert.DoesNotContain(Object.FindObjectsOfType<ParticleSystem>(), p => p.name.StartsWith("EntityClickAction"));
                 game.Type("cell " + x + " " + z);
                 ParticleSystem clickAction = Assert.Single(Object.FindObjectsOfType<ParticleSystem>(), p => p.name.StartsWith("EntityClickAction"));

@@ -8,6 +8,8 @@ namespace TerraScape.EntitySystem
     {
         public IMetaNode InitialNode { get; set; }
 
+        public IMetaNode SpawnNode { get; private set; }
+
         public List<IEntityComponent> Components { get; set; }
 
         public EntityConfigData EntityConfigData { get; private set; }
@@ -26,6 +28,7 @@ namespace TerraScape.EntitySystem
         {
             Empty = false;
             InitialNode = node;
+            SpawnNode = node;
             EntityConfigData = entityConfig;
             Transform = EntityManager.SpawnEntityModel(entityConfig, InitialNode);
             Animator = Transform.GetComponentInChildren<Animator>();
@@ -119,8 +122,9 @@ namespace TerraScape.EntitySystem
             IEntity entity = this;
             for (int i = 0; i < Components.Count; i++)
             {
-                entity = Components[i].OnUpdate(this, index);
+                entity = Components[i].OnUpdate(entity, index);
             }
+            this = (EntityFSM)entity;
 
             return entity;
         }

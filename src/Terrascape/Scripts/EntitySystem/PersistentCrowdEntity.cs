@@ -171,7 +171,7 @@ namespace TerraScape.EntitySystem
                     offset = new Vector3[currentCrowdMax];
                     for (int i = 0; i < currentCrowdMax; i++)
                     {
-                        transforms[i] = EntityManager.SpawnEntityModel(GetEntityConfigData(), InitialNode);
+                        transforms[i] = EntityManager.SpawnEntityModel(EntityConfigData, InitialNode);
 
                         EntityData currentEntityData = transforms[i].GetComponent<EntityData>();
                         animators[i] = currentEntityData.Animator;
@@ -284,7 +284,7 @@ namespace TerraScape.EntitySystem
             switch (GetCurrentChildNode().BehaviorType)
             {
                 case NodeBehaviorType.Spawn:
-                    OnStateEnter(State.Spawn);
+                    OnStateEnter(State.Move);
                     break;
                 case NodeBehaviorType.Despawn:
                     OnStateEnter(State.Despawn);

@@ -271,7 +271,7 @@ namespace TerraScape.EntitySystem
             switch (GetCurrentChildNode().BehaviorType)
             {
                 case NodeBehaviorType.Spawn:
-                    OnStateEnter(State.Spawn);
+                    OnStateEnter(State.Move);
                     break;
                 case NodeBehaviorType.Despawn:
                     OnStateEnter(State.Despawn);

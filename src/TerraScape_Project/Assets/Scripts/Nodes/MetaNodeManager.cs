@@ -194,6 +194,10 @@ namespace TerraScape.EntitySystem
                     return new DespawnNode(data.ID, position, data.BehaviorType, nodeHashCode);
 
                 case NodeBehaviorType.Path:
+                case NodeBehaviorType.Crowd:
+                case NodeBehaviorType.Building:
+                case NodeBehaviorType.Bunny:
+                case NodeBehaviorType.Sheep:
                 case NodeBehaviorType.Target_Fly:
                 case NodeBehaviorType.Target_Swim:
                 case NodeBehaviorType.Target_Walk:

@@ -207,7 +207,7 @@ namespace TerraScape.EntitySystem
                     CreatePersistentEntity(node);
                     break;
 
-                case NodeBehaviorType.Spawn:
+                case NodeBehaviorType.PointsCloud:
                     AddChildSpawnNodes(node);
                     break;
 
@@ -251,7 +251,7 @@ namespace TerraScape.EntitySystem
                     RemovePersistentNode(node);
                     break;
 
-                case NodeBehaviorType.Spawn:
+                case NodeBehaviorType.PointsCloud:
                     RemoveChildSpawnNodes(node);
                     break;
 
@@ -389,9 +389,10 @@ namespace TerraScape.EntitySystem
                 if (!entity.Alive)
                 {
                     RemoveEntityFromCell(entity.InitialNode.HashCode, entity);
-                    spawnerQueue.Add(tempEntities[i].InitialNode);
+                    spawnerQueue.Add(entity is EntityFSM fsm ? fsm.SpawnNode : tempEntities[i].InitialNode);
                     tempEntities.RemoveAt(i);
-                    tempEntityQueue.Enqueue(entity as TempEntity);
+                    if (entity is TempEntity)
+                        tempEntityQueue.Enqueue(entity as TempEntity);
                 }
                 else
                 {

@@ -22,7 +22,7 @@ namespace TerraScape.EntitySystem
         {
             if (entity.Alive)
             {
-                entity.Alive = false;
+                entity.Kill();
             }
 
             return entity;
