@@ -1,6 +1,13 @@
 using System.Collections.Generic;
+using TerraScape.Animations;
+using TerraScape.Audio;
+using TerraScape.Buildings;
 using TerraScape.Configs;
 using TerraScape.EntitySystem;
+using TerraScape.GameEvents;
+using TerraScape.Gameplay;
+using TerraScape.Map;
+using TerraScape.Map.Decoration;
 using UnityEngine;
 using static TerraScape.Host.Scenes;
 
@@ -13,6 +20,179 @@ namespace TerraScape.Host
     /// </summary>
     public static partial class GameScene
     {
+        /// <summary>The seconds between the events of a building's working clip, each of which triggers its random effect.</summary>
+        private const float WorkClipLength = 2f;
+
+        /// <summary>The layer of the world objects that the click event manager's ray finds (Unity's Default layer).</summary>
+        private const int ClickableLayer = 0;
+
+        /// <summary>The seconds that an animal's call, a building's working sound and a toggle's click last.</summary>
+        public const float SoundLength = 2f;
+
+        /// <summary>The chance that an animal near the view's centre calls at each update of the ambience.</summary>
+        private const float AnimalCallChance = 0.2f;
+
+        /// <summary>
+        /// The living map's other parts: the weather, the river, transition, waterfall, feature and animal ambiences,
+        /// the world objects' clicks, the props that a building hides, and on each building prefab the node groups,
+        /// a clickable object, the placeable with its trigger area and the working clip's effect with its sound.
+        /// </summary>
+        private static void CreateLivingMap()
+        {
+            CreateWeather();
+            CreateOtherAmbiences();
+            Set(new GameObject("ClickEventManager").AddComponent<ClickEventManager>(), "layerMask", (LayerMask)(1 << ClickableLayer));
+            CreatePlaceableProp(Get<GameObject>(Object.FindObjectOfType<FeatureSpawner>(), "propPrefab"));
+            foreach (Building building in Configurations().buildings.buildings)
+            {
+                foreach (Building.WeightedPrefab weightedPrefab in building.WeightedPrefabs)
+                {
+                    PlacedBuilding placed = weightedPrefab.prefab.GetComponent<PlacedBuilding>();
+                    NodeConfigurator configurator = placed.GetComponentInChildren<NodeConfigurator>(true);
+                    if (configurator.PointClouds.Count == 0)
+                    {
+                        AddLivingNodes(configurator);
+                        CreateClickEvent(placed, building.BuildingName);
+                        CreatePlaceable(placed);
+                        CreateTriggeredAnimation(placed, building.BuildingType + "Work");
+                    }
+                }
+            }
+        }
+
+        /// <summary>The weather system over the map, with three clouds and their shadows that the settings' toggles show.</summary>
+        private static void CreateWeather()
+        {
+            GameObject weatherObject = new GameObject("WeatherSystem");
+            weatherObject.SetActive(false);
+            WeatherSystem weather = weatherObject.AddComponent<WeatherSystem>();
+            List<GameObject> clouds = new List<GameObject>(), shadows = new List<GameObject>();
+            for (int i = 0; i < 3; i++)
+            {
+                Vector3 offset = new Vector3((i - 1) * 40f, 0f, (i % 2) * 30f);
+                clouds.Add(new GameObject("Cloud" + i));
+                clouds[i].transform.SetParent(weatherObject.transform, false);
+                clouds[i].transform.localPosition = offset + Vector3.up * 60f;
+                shadows.Add(new GameObject("CloudShadow" + i));
+                shadows[i].transform.SetParent(weatherObject.transform, false);
+                shadows[i].transform.localPosition = offset;
+            }
+            Set(weather, "cloudGameObjects", clouds);
+            Set(weather, "cloudShadowGameObjects", shadows);
+            weatherObject.SetActive(true);
+        }
+
+        /// <summary>
+        /// The close layer's river, transition, waterfall, feature and animal ambiences beside the biomes' and buildings',
+        /// with a loop for each map transition and feature; a deer and an eagle in the middle of the map, whose calls the
+        /// animal ambience plays now and then while they are near the view's centre.
+        /// </summary>
+        private static void CreateOtherAmbiences()
+        {
+            foreach (MapTransition transition in Configurations().mapTransitions.GetAllMapTransitions())
+            {
+                transition.AmbientClip ??= new AudioClip { name = transition.Transition + "Ambience" };
+            }
+            foreach (MapFeature feature in Configurations().mapFeatures.GetAllMapFeatures())
+            {
+                feature.AmbientClip ??= new AudioClip { name = feature.FeatureType + "Ambience" };
+            }
+            GameObject ambientObject = Object.FindObjectOfType<AmbientAudioSystem>().gameObject;
+            AddAmbience<AmbientFeatureRiver>(ambientObject, "River");
+            AddAmbience<AmbientFeatureTransitions>(ambientObject, "Transitions");
+            AddAmbience<AmbientFeatureWaterfall>(ambientObject, "Waterfalls");
+            AddAmbience<AmbientHexFeature>(ambientObject, "Features");
+            AddAmbience<AmbientFeatureAnimals>(ambientObject, "Animals");
+
+            foreach ((string name, AmbientFeatureAnimals.AnimalType type, Vector3 position) in new[] { ("Deer", AmbientFeatureAnimals.AnimalType.Deer, new Vector3(120f, 2f, 70f)), ("Eagle", AmbientFeatureAnimals.AnimalType.Eagle, new Vector3(100f, 2f, 60f)) })
+            {
+                AmbientAnimal animal = new GameObject(name).AddComponent<AmbientAnimal>();
+                animal.transform.position = position;
+                Set(animal, "animalType", type);
+                Set(animal, "playChance", AnimalCallChance);
+                Set(animal, "audioClips", new[] { Sound(name + "Call", SoundLength) });
+            }
+        }
+
+        /// <summary>A sound that lasts the given seconds (blank, as the stand-in's clips are).</summary>
+        public static AudioClip Sound(string name, float seconds)
+        {
+            AudioClip clip = new AudioClip { name = name };
+            Set(clip, "<length>k__BackingField", seconds);
+            return clip;
+        }
+
+        private static void AddAmbience<T>(GameObject ambientObject, string name) where T : AmbientFeature
+        {
+            GameObject feature = new GameObject(name);
+            feature.transform.SetParent(ambientObject.transform, false);
+            Set(feature.AddComponent<T>(), "ambientLayerTypes", new List<AmbientLayerType> { AmbientLayerType.Close });
+        }
+
+        /// <summary>An object on the placed building that, clicked, counts the building's name and plays its click effect.</summary>
+        private static void CreateClickEvent(PlacedBuilding placed, string objectName)
+        {
+            GameObject clickable = new GameObject("ClickEvent");
+            clickable.SetActive(false);
+            clickable.transform.SetParent(placed.transform, false);
+            clickable.transform.localPosition = Vector3.up;
+            clickable.layer = ClickableLayer;
+            clickable.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 2f);
+            ClickEventTrigger trigger = Unfilled<ClickEventTrigger>(clickable);
+            ClickAction action = new ClickAction();
+            action.randomPrefabs.Add(EngineLoop.CreatePrefab("ClickEventAction", typeof(ParticleSystem)));
+            Set(trigger, "clickActions", new[] { action });
+            Set(trigger, "objectName", objectName);
+            Get<List<GameObject>>(placed, "activateWhenPlaced").Add(clickable);
+        }
+
+        /// <summary>A prop that a building hides: tagged removable, its model the hideable part, a collidable of its placeable.</summary>
+        private static void CreatePlaceableProp(GameObject prop)
+        {
+            prop.tag = "Removable";
+            GameObject model = new GameObject("Model");
+            model.transform.SetParent(prop.transform, false);
+            Placeable placeable = Unfilled<Placeable>(prop);
+            Set(placeable, "hideableGameObject", model);
+            Set(placeable, "triggerables", new List<Triggerable>());
+            prop.AddComponent<BoxCollider>().isTrigger = true;
+            prop.AddComponent<Rigidbody>();
+            Unfilled<Collidable>(prop).placeable = placeable;
+        }
+
+        /// <summary>The building's placeable: its trigger area over the cell hides the props in it while previewed and removes them once placed.</summary>
+        private static void CreatePlaceable(PlacedBuilding placed)
+        {
+            GameObject area = new GameObject("TriggerArea");
+            area.transform.SetParent(placed.transform, false);
+            BoxCollider collider = area.AddComponent<BoxCollider>();
+            collider.isTrigger = true;
+            collider.size = new Vector3(20f, 20f, 20f);
+            Placeable placeable = Unfilled<Placeable>(placed.gameObject);
+            Set(placeable, "autoHideCollidingObjects", true);
+            Set(placeable, "triggerables", new List<Triggerable> { Unfilled<Triggerable>(area) });
+        }
+
+        /// <summary>
+        /// The working clip's effect on the building's animator: each event of the clip (every few seconds while the
+        /// building works) starts or stops its dust, and starting it plays the clip's sound through the building's
+        /// animation audio trigger.
+        /// </summary>
+        private static void CreateTriggeredAnimation(PlacedBuilding placed, string clipName)
+        {
+            Animator animator = Get<Animator>(placed, "animator");
+            TriggerAmbientAnimationAudio audioTrigger = Get<TriggerAmbientAnimationAudio>(placed, "animationAudioTrigger");
+            TriggerAmbientAnimationAudio.AnimationAudioSetting sound = new TriggerAmbientAnimationAudio.AnimationAudioSetting { nameID = "Work", audioClips = new[] { Sound(clipName, SoundLength) } };
+            Set(audioTrigger, "animationAudioSettings", new[] { sound });
+            GameObject dust = new GameObject("WorkDust", typeof(ParticleSystem));
+            dust.transform.SetParent(animator.transform, false);
+            TriggeredAnimation triggered = Unfilled<TriggeredAnimation>(animator.gameObject);
+            Set(triggered, "potentialVisualEffectElements", new List<PotentialVfxElement> { new PotentialVfxElement { id = "Work", useParticleSystemsInstead = true, objectWithParticleSystems = dust, startChance = 1f, stopChance = 1f } });
+            triggered.useAudio = true;
+            triggered.audioTrigger = audioTrigger;
+            Unfilled(() => AnimationEventCall.Add(animator, Get<string>(placed, "animationId"), nameof(TriggeredAnimation.TriggerRandomPotentialEffect), WorkClipLength));
+        }
+
         /// <summary>Half the side of the square that the crowd, the building entity and the animals walk.</summary>
         private const float LivingPathRadius = 0.4f;
 

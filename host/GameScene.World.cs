@@ -75,11 +75,11 @@ namespace TerraScape.Host
                         NodeConfigurator configurator = nodes.AddComponent<NodeConfigurator>();
                         Set(configurator, "selfInitialize", true);
                         configurator.Paths = new List<NodeGroup> { VillagerPath() };
-                        AddLivingNodes(configurator);
                         whenPlaced.Add(nodes);
                     }
                 }
             }
+            CreateLivingMap();
         }
 
         /// <summary>

@@ -24,9 +24,10 @@ namespace TerraScape.Host
             mapContent.transform.SetParent(mapObject.transform);
             ToggleGroup toggleGroup = new GameObject("Challenges").AddComponent<ToggleGroup>();
             toggleGroup.transform.SetParent(mapContent.transform);
-            GameObject challengePrefab = EngineLoop.CreatePrefab("Challenge3D", typeof(Toggle), typeof(Challenge3D));
+            GameObject challengePrefab = EngineLoop.CreatePrefab("Challenge3D", typeof(Toggle), typeof(Challenge3D), typeof(TerraScape.Audio.AudioTrigger));
             Challenge3D challenge3D = challengePrefab.GetComponent<Challenge3D>();
             Set(challenge3D, "toggle", challengePrefab.GetComponent<Toggle>());
+            Set(challengePrefab.GetComponent<TerraScape.Audio.AudioTrigger>(), "toggleOnClip", GameScene.Sound("ChallengeToggleOn", GameScene.SoundLength));
             Set(challenge3D, "rankingMedals", new[] { "MedalNone", "MedalBronze", "MedalSilver", "MedalGold" }.Select(n => MedalObject(challengePrefab, n)).ToArray());
             Set(map, "content", mapContent);
             Set(map, "challengesToggleGroup", toggleGroup);

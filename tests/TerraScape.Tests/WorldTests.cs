@@ -76,6 +76,81 @@ namespace TerraScape.Tests
         }
 
         [Fact]
+        public void TheCloudsStandOverTheMapAndTheSettingsToggleHidesAndShowsThem()
+        {
+            using (Start game = new Start())
+            {
+                game.Type(NewMediumSquareGame.Split('|'));
+                HexGrid grid = Game.currentGame.hexGrid;
+                Assert.Equal(new Vector3(grid.chunkCountX * 4 * 8.660254f, 0f, grid.chunkCountZ * 4 * 10f * 0.75f), Object.FindObjectOfType<WeatherSystem>().transform.position);
+                Assert.Contains("found: Cloud0", game.Type("find Cloud"));
+                string hidden = game.Type("key Escape", "click Settings", "click cloudsToggle", "click Apply", "find Cloud");
+                Assert.DoesNotContain("found: Cloud0", hidden);
+                Assert.Contains("found: CloudShadow0", hidden);
+                Assert.Contains("found: Cloud0", game.Type("click Settings", "click cloudsToggle", "click Apply", "find Cloud"));
+            }
+        }
+
+        [Fact]
+        public void AClickOnAPlacedBuildingsClickableCountsItAndPlaysItsClickEffect()
+        {
+            using (Start game = new Start())
+            {
+                PlaceTree(game, out int x, out int z);
+                game.Type("action Deselect", "wait");
+                Assert.Contains("found: ClickEventAction", game.Type("cell " + x + " " + z, "find ClickEventAction"));
+                Assert.Equal(1, Assert.Single(Game.currentGame.localPlayer.GetGameStats().clickedObjects, c => c.objectName == "Tree").count);
+            }
+        }
+
+        [Fact]
+        public void TheFeatureAndAnimalAmbiencesPlayNearTheViewsCentre()
+        {
+            using (Start game = new Start())
+            {
+                game.Type(NewMediumSquareGame.Split('|'));
+                HexCell[] forests = AmbientAudioSystem.Instance.CurrentCells.Where(c => c != null && c.CurrentFeatureType == HexCellFeature.Forest).ToArray();
+                Vector3 middle = forests.Aggregate(Vector3.zero, (sum, c) => sum + c.WorldPosition) / forests.Length;
+                Assert.Contains("found: AudioSource at " + middle + " facing (0.00, 0.00, 0.00) playing ForestAmbience", game.Type("find AudioSource"));
+                string calls = string.Concat(Enumerable.Range(0, 5).Select(i => game.Type("wait", "find AudioSource")));
+                Assert.Matches("playing (Deer|Eagle)Call", calls);
+            }
+        }
+
+        [Fact]
+        public void AWorkingBuildingsClipPlaysItsSoundAndAChallengeTogglePlaysItsClick()
+        {
+            using (Start game = new Start())
+            {
+                Assert.Contains("playing ChallengeToggleOn", game.Type("click Challenges", "click Challenge_challenge_1", "find AudioSource"));
+                game.Type("click Start Challenge", "wait 2");
+                HexCell cell = AmbientAudioSystem.Instance.CurrentCells.First(c => c != null && !c.IsGhostCell && !c.IsUnderwater && c.CurrentFeatureType == HexCellFeature.None && c.BuildingType == BuildingType.None);
+                game.Type("click Tree", "cell " + (cell.Coordinates.X + cell.Coordinates.Z / 2) + " " + cell.Coordinates.Z);
+                string sounds = string.Concat(Enumerable.Range(0, 4).Select(i => game.Type("wait", "find AudioSource")));
+                Assert.Contains("found: AudioSource at " + cell.WorldPosition + " facing (0.00, 0.00, 0.00) playing TreeWork", sounds);
+            }
+        }
+
+        [Fact]
+        public void ThePropsUnderAPreviewedBuildingHideAndThePlacedBuildingRemovesThem()
+        {
+            using (Start game = new Start())
+            {
+                game.Type(NewMediumSquareGame.Split('|'));
+                HexCell cell = Game.currentGame.hexGrid.cells.First(c => !c.IsGhostCell && !c.IsUnderwater && c.CurrentFeatureType == HexCellFeature.None && c.BuildingType == BuildingType.None && c.props.Count >= 2);
+                GameObject[] models = cell.props.Select(p => p.transform.Find("Model").gameObject).ToArray();
+                int x = cell.Coordinates.X + cell.Coordinates.Z / 2, z = cell.Coordinates.Z;
+                game.Type("click Tree", "point " + x + " " + z);
+                Assert.All(models, m => Assert.False(m.activeSelf));
+                game.Type("point " + (x + 3) + " " + z);
+                Assert.All(models, m => Assert.True(m.activeSelf));
+                game.Type("point " + x + " " + z, "cell " + x + " " + z);
+                Assert.Empty(cell.props);
+                Assert.All(models, m => Assert.True(m == null));
+            }
+        }
+
+        [Fact]
         public void AClickOnAVillagerPlaysAClickActionWhereItStands()
         {
             using (Start game = new Start())
