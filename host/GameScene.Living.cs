@@ -8,6 +8,7 @@ using TerraScape.GameEvents;
 using TerraScape.Gameplay;
 using TerraScape.Map;
 using TerraScape.Map.Decoration;
+using UnityEngine.UI;
 using UnityEngine;
 using static TerraScape.Host.Scenes;
 
@@ -43,6 +44,7 @@ namespace TerraScape.Host
             CreateOtherAmbiences();
             Set(new GameObject("ClickEventManager").AddComponent<ClickEventManager>(), "layerMask", (LayerMask)(1 << ClickableLayer));
             CreatePlaceableProp(Get<GameObject>(Object.FindObjectOfType<FeatureSpawner>(), "propPrefab"));
+            CreateResourcesOverlay();
             foreach (Building building in Configurations().buildings.buildings)
             {
                 foreach (Building.WeightedPrefab weightedPrefab in building.WeightedPrefabs)
@@ -127,6 +129,31 @@ namespace TerraScape.Host
             GameObject feature = new GameObject(name);
             feature.transform.SetParent(ambientObject.transform, false);
             Set(feature.AddComponent<T>(), "ambientLayerTypes", new List<AmbientLayerType> { AmbientLayerType.Close });
+        }
+
+        /// <summary>
+        /// The 3D overlay of the features' resources beside the preview's: over each cell with a feature its icon (the
+        /// feature's image), a billboard that the billboard job manager turns to the camera; shown from the start. The
+        /// canvas lies over the map, an element's prefab is hidden until the overlay shows it.
+        /// </summary>
+        private static void CreateResourcesOverlay()
+        {
+            Texture2D texture = new Texture2D(1, 1);
+            foreach (MapFeature feature in Configurations().mapFeatures.GetAllMapFeatures())
+            {
+                feature.Image ??= Sprite.Create(texture, new Rect(0f, 0f, 1f, 1f), new Vector2(0.5f, 0.5f));
+            }
+            ResourcesOverlay3D overlay = Object.FindObjectOfType<MapOverlayManager>().gameObject.AddComponent<ResourcesOverlay3D>();
+            Set(overlay, "overlayType", MapOverlayManager.OverlayType.Resources);
+            Set(overlay, "dontCreateButton", true);
+            Set(overlay, "defaultActiveState", true);
+            GameObject canvas = EngineLoop.CreatePrefab("ResourcesCanvas", typeof(RectTransform), typeof(Canvas), typeof(CanvasGroup));
+            canvas.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+            Set(overlay, "canvasPrefab", canvas);
+            GameObject element = OverlayElementPrefab<UIOverlayBillboardJobElement>("ResourceElement");
+            element.SetActive(false);
+            Set(element.GetComponent<UIOverlayBillboardJobElement>(), "images", new[] { Child<Image>(element, "icon") });
+            Set(overlay, "elementPrefab", element);
         }
 
         /// <summary>An object on the placed building that, clicked, counts the building's name and plays its click effect.</summary>

@@ -151,6 +151,22 @@ namespace TerraScape.Tests
         }
 
         [Fact]
+        public void TheFeaturesResourceIconsAreBillboardsThatFollowTheCamera()
+        {
+            using (Start game = new Start())
+            {
+                game.Type(NewMediumSquareGame.Split('|'));
+                UIOverlayBillboardJobElement[] icons = Object.FindObjectsOfType<UIOverlayBillboardJobElement>();
+                Assert.Equal(Game.currentGame.hexGrid.cells.Count(c => c.CurrentFeatureType != HexCellFeature.None), icons.Length);
+                Quaternion before = icons[0].transform.rotation;
+                game.Type("hold CameraMove 1 0");
+                Assert.NotEqual(before, icons[0].transform.rotation);
+                Vector3 toCamera = (Camera.main.transform.position - icons[0].transform.position).normalized;
+                Assert.True(Vector3.Distance(toCamera, icons[0].transform.rotation * Vector3.forward) < 0.01f);
+            }
+        }
+
+        [Fact]
         public void AClickOnAVillagerPlaysAClickActionWhereItStands()
         {
             using (Start game = new Start())
