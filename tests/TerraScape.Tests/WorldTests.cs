@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using TerraScape.Audio;
 using TerraScape.Configs;
 using TerraScape.EntitySystem;
@@ -104,14 +105,17 @@ namespace TerraScape.Tests
         }
 
         [Fact]
-        public void TheFeatureAndAnimalAmbiencesPlayNearTheViewsCentre()
+        public void TheRiverTransitionWaterfallFeatureAndAnimalAmbiencesPlayNearTheViewsCentre()
         {
             using (Start game = new Start())
             {
-                game.Type(NewMediumSquareGame.Split('|'));
+                game.Type("click Free Game", "click Medium Full Land", "click customSeedInput", "type 7", "click startButton", "wait 2");
                 HexCell[] forests = AmbientAudioSystem.Instance.CurrentCells.Where(c => c != null && c.CurrentFeatureType == HexCellFeature.Forest).ToArray();
                 Vector3 middle = forests.Aggregate(Vector3.zero, (sum, c) => sum + c.WorldPosition) / forests.Length;
-                Assert.Contains("found: AudioSource at " + middle + " facing (0.00, 0.00, 0.00) playing ForestAmbience", game.Type("find AudioSource"));
+                string sounds = game.Type("find AudioSource");
+                Assert.Contains("found: AudioSource at " + middle + " facing (0.00, 0.00, 0.00) playing ForestAmbience", sounds);
+                Assert.Equal(2, Regex.Matches(sounds, "playing RiverBankAmbience").Count);
+                Assert.Contains("playing SmallWaterfallAmbience", sounds);
                 string calls = string.Concat(Enumerable.Range(0, 5).Select(i => game.Type("wait", "find AudioSource")));
                 Assert.Matches("playing (Deer|Eagle)Call", calls);
             }
