@@ -220,27 +220,27 @@ namespace TerraScape.Host
             Unfilled(() => AnimationEventCall.Add(animator, Get<string>(placed, "animationId"), nameof(TriggeredAnimation.TriggerRandomPotentialEffect), WorkClipLength));
         }
 
-        /// <summary>Half the side of the square that the crowd, the building entity and the animals walk.</summary>
-        private const float LivingPathRadius = 0.4f;
+        /// <summary>Half the side of the square of the points cloud's nodes.</summary>
+        private const float PointsCloudRadius = 0.4f;
 
         /// <summary>The crowd's, the building entity's and the animals' paths, and the points cloud, beside the villager's path.</summary>
         private static void AddLivingNodes(NodeConfigurator configurator)
         {
-            configurator.Paths.Add(LivingPath(NodeBehaviorType.Crowd, 10, NodeBehaviorType.Move));
-            configurator.Paths.Add(LivingPath(NodeBehaviorType.Building, 20, NodeBehaviorType.Move));
-            configurator.Paths.Add(LivingPath(NodeBehaviorType.Bunny, 30, NodeBehaviorType.Despawn));
-            configurator.Paths.Add(LivingPath(NodeBehaviorType.Sheep, 40, NodeBehaviorType.Despawn));
+            configurator.Paths.Add(LivingPath(NodeBehaviorType.Crowd, 10, NodeBehaviorType.Move, 0.4f));
+            configurator.Paths.Add(LivingPath(NodeBehaviorType.Building, 20, NodeBehaviorType.Move, 0.3f));
+            configurator.Paths.Add(LivingPath(NodeBehaviorType.Bunny, 30, NodeBehaviorType.Despawn, 0.2f));
+            configurator.Paths.Add(LivingPath(NodeBehaviorType.Sheep, 40, NodeBehaviorType.Despawn, 0.35f));
             configurator.PointClouds = new List<NodeGroup> { PointsCloud(50) };
         }
 
-        /// <summary>A group of the type: a spawn node and three corners around the building, the last of the given type.</summary>
-        private static NodeGroup LivingPath(NodeBehaviorType type, int id, NodeBehaviorType last)
+        /// <summary>A group of the type: a spawn node and three corners of a square of the half side around the building, the last of the given type.</summary>
+        private static NodeGroup LivingPath(NodeBehaviorType type, int id, NodeBehaviorType last, float radius)
         {
             NodeGroup path = LivingNode<NodeGroup>(id, type, Vector3.zero);
-            path.Children.Add(LivingNode<NodeData>(id + 1, NodeBehaviorType.Spawn, new Vector3(-1f, 0f, -1f) * LivingPathRadius));
-            path.Children.Add(LivingNode<NodeData>(id + 2, NodeBehaviorType.Move, new Vector3(1f, 0f, -1f) * LivingPathRadius));
-            path.Children.Add(LivingNode<NodeData>(id + 3, NodeBehaviorType.Move, new Vector3(1f, 0f, 1f) * LivingPathRadius));
-            path.Children.Add(LivingNode<NodeData>(id + 4, last, new Vector3(-1f, 0f, 1f) * LivingPathRadius));
+            path.Children.Add(LivingNode<NodeData>(id + 1, NodeBehaviorType.Spawn, new Vector3(-1f, 0f, -1f) * radius));
+            path.Children.Add(LivingNode<NodeData>(id + 2, NodeBehaviorType.Move, new Vector3(1f, 0f, -1f) * radius));
+            path.Children.Add(LivingNode<NodeData>(id + 3, NodeBehaviorType.Move, new Vector3(1f, 0f, 1f) * radius));
+            path.Children.Add(LivingNode<NodeData>(id + 4, last, new Vector3(-1f, 0f, 1f) * radius));
             return path;
         }
 
@@ -248,10 +248,10 @@ namespace TerraScape.Host
         private static NodeGroup PointsCloud(int id)
         {
             NodeGroup cloud = LivingNode<NodeGroup>(id, NodeBehaviorType.PointsCloud, Vector3.zero);
-            cloud.Children.Add(LivingNode<NodeData>(id + 1, NodeBehaviorType.Spawn, new Vector3(0f, 0f, -1f) * LivingPathRadius));
-            cloud.Children.Add(LivingNode<NodeData>(id + 2, NodeBehaviorType.Move, new Vector3(-1f, 0f, 0f) * LivingPathRadius));
-            cloud.Children.Add(LivingNode<NodeData>(id + 3, NodeBehaviorType.Move, new Vector3(1f, 0f, 0f) * LivingPathRadius));
-            cloud.Children.Add(LivingNode<NodeData>(id + 4, NodeBehaviorType.Despawn, new Vector3(0f, 0f, 1f) * LivingPathRadius));
+            cloud.Children.Add(LivingNode<NodeData>(id + 1, NodeBehaviorType.Spawn, new Vector3(0f, 0f, -1f) * PointsCloudRadius));
+            cloud.Children.Add(LivingNode<NodeData>(id + 2, NodeBehaviorType.Move, new Vector3(-1f, 0f, 0f) * PointsCloudRadius));
+            cloud.Children.Add(LivingNode<NodeData>(id + 3, NodeBehaviorType.Move, new Vector3(1f, 0f, 0f) * PointsCloudRadius));
+            cloud.Children.Add(LivingNode<NodeData>(id + 4, NodeBehaviorType.Despawn, new Vector3(0f, 0f, 1f) * PointsCloudRadius));
             cloud.Links.Add(new NodeLinkData { ID = id + 1, LinkIds = new List<int> { id + 2, id + 3 } });
             cloud.Links.Add(new NodeLinkData { ID = id + 2, LinkIds = new List<int> { id + 3, id + 4 } });
             cloud.Links.Add(new NodeLinkData { ID = id + 3, LinkIds = new List<int> { id + 2, id + 4 } });

@@ -73,6 +73,10 @@ namespace TerraScape.Tests
                 }
                 Assert.Contains(died, e => e is TempEntity && !e.Alive && e.InitialNode.BehaviorType == NodeBehaviorType.Bunny);
                 Assert.Contains(died, e => e is EntityFSM && !e.Alive && e.InitialNode.BehaviorType == NodeBehaviorType.Despawn && !e.Transform.gameObject.activeSelf);
+                game.Type("action Undo", "wait");
+                Assert.Empty(PersistentEntities());
+                Assert.Empty(temps);
+                Assert.Empty(Object.FindObjectsOfType<EntityData>());
             }
         }
 

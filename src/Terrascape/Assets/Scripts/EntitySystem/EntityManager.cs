@@ -301,7 +301,7 @@ namespace TerraScape.EntitySystem
         {
             for (int i = tempEntities.Count - 1; i >= 0; i--)
             {
-                if (tempEntities[i].InitialNode == key)
+                if ((tempEntities[i] is EntityFSM fsm ? fsm.SpawnNode : tempEntities[i].InitialNode) == key)
                 {
                     IEntity entity = tempEntities[i];
                     RemoveEntityFromCell(entity.InitialNode.HashCode, entity);
