@@ -30,9 +30,6 @@ namespace TerraScape.Host
         /// <summary>The seconds that an animal's call, a building's working sound and a toggle's click last.</summary>
         public const float SoundLength = 2f;
 
-        /// <summary>The chance that an animal near the view's centre calls at each update of the ambience.</summary>
-        private const float AnimalCallChance = 0.2f;
-
         /// <summary>
         /// The living map's other parts: the weather, the river, transition, waterfall, feature and animal ambiences,
         /// the world objects' clicks, the props that a building hides, and on each building prefab the node groups,
@@ -111,7 +108,6 @@ namespace TerraScape.Host
                 AmbientAnimal animal = new GameObject(name).AddComponent<AmbientAnimal>();
                 animal.transform.position = position;
                 Set(animal, "animalType", type);
-                Set(animal, "playChance", AnimalCallChance);
                 Set(animal, "audioClips", new[] { Sound(name + "Call", SoundLength) });
             }
         }
