@@ -8,16 +8,17 @@ using TerraScape.GameEvents;
 using TerraScape.Gameplay;
 using TerraScape.Map;
 using TerraScape.Map.Decoration;
-using UnityEngine.UI;
 using UnityEngine;
+using UnityEngine.UI;
 using static TerraScape.Host.Scenes;
 
 namespace TerraScape.Host
 {
     /// <summary>
-    /// The living map's other node groups on a building: a crowd, a building entity and the animals (bunny and sheep)
-    /// that walk from a spawn node around the building, and a points cloud whose spawn node sends out entities that
-    /// wander its linked nodes until they reach its despawn node.
+    /// The rest of the living map: the weather, the other ambiences, the world objects' clicks, the features' resource
+    /// icons (billboards), and on each building prefab a crowd, a building entity and the animals (bunny and sheep) that
+    /// walk from a spawn node around the building, a points cloud whose spawn node sends out entities that wander its
+    /// linked nodes until they reach its despawn node, a clickable object, a placeable and a working clip with a sound.
     /// </summary>
     public static partial class GameScene
     {
