@@ -79,6 +79,7 @@ namespace TerraScape.Host
                     }
                 }
             }
+            CreateLivingMap();
         }
 
         /// <summary>
