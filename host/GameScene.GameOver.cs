@@ -49,15 +49,21 @@ namespace TerraScape.Host
         /// <summary>
         /// The tutorial hints: their manager with the overlay of the places a hint points at, the tooltip panel that
         /// shows a hint, and the hint prefabs of the configuration: placing buildings shows while a building card is in
-        /// the hand and ends when a building stands on the map, with the text of the glossary's hint.
+        /// the hand and ends when a building stands on the map, with the text of the glossary's hint. The main menu has
+        /// them too (its settings read and reset the hints), its tooltip panel with no game menu to hide.
         /// </summary>
-        private static void CreateHints(Transform canvas)
+        internal static void CreateHints(Transform canvas, bool inGame = true)
         {
             GameObject tooltipObject = new GameObject("HintTooltipPanelHelper", typeof(RectTransform));
             tooltipObject.transform.SetParent(canvas, false);
             tooltipObject.SetActive(false);
             HintTooltipPanelHelper tooltip = tooltipObject.AddComponent<HintTooltipPanelHelper>();
-            Set(tooltip, "tooltipPanel", HiddenPanel<HintTooltipPanel>(tooltipObject.transform));
+            HintTooltipPanel tooltipPanel = inGame ? HiddenPanel<HintTooltipPanel>(tooltipObject.transform) : Unfilled(() => HiddenPanel<HintTooltipPanel>(tooltipObject.transform));
+            if (!inGame)
+            {
+                Set(tooltipPanel, "dontShowToggleContainer", Ui<RectTransform>(tooltipPanel.transform, "dontShowToggleContainer").gameObject);
+            }
+            Set(tooltip, "tooltipPanel", tooltipPanel);
             tooltipObject.SetActive(true);
 
             GameObject overlay = EngineLoop.CreatePrefab("HintPositionHelper", typeof(RectTransform), typeof(HintPositionHelper), typeof(UIReferenceHelper));
