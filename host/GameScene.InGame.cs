@@ -12,7 +12,7 @@ namespace TerraScape.Host
     /// <summary>The game scene's parts for the cards in play: deck and keep progression, special cards, merged buildings, markers.</summary>
     public static partial class GameScene
     {
-        /// <summary>The in-game card panels, made under the game menu before it wakes: the deck and keep buttons, the deck tree's choices, the progress of each deck, the history of notifications, the selection, the markers; and the batcher that spreads a special card's map changes over frames.</summary>
+        /// <summary>The in-game card panels, made under the game menu before it wakes: the deck and keep buttons, the deck tree's choices, the progress of each deck, the history of notifications, the selection, the markers.</summary>
         private static void CreateCardPanels(Transform menu)
         {
             DeckButtonPanel deckButtonPanel = Ui<DeckButtonPanel>(menu);
@@ -73,7 +73,6 @@ namespace TerraScape.Host
             Set(markers, "mapMarkerColorButtons", colorButtons.ToArray());
             CreateMarkerPrefabs();
             CreateMergedBuildingAndExtraPrefabs();
-            new GameObject("Batcher").AddComponent<TerraScape.Optimizations.Batcher>();
         }
 
         /// <summary>The prefabs that the configuration points at for each merged building's variants and each special card (its preview and what it places).</summary>

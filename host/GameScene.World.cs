@@ -82,7 +82,7 @@ namespace TerraScape.Host
         }
 
         /// <summary>
-        /// The optimizer, merging the props of each cell (one material, no LODs) into one mesh; the props that the
+        /// The optimizer with the object pool beside it, merging the props of each cell (one material, no LODs) into one mesh; the props that the
         /// feature spawner places each carry a mesh of their own and the helper that hands it to the optimizer.
         /// </summary>
         private static void CreateOptimizer()
@@ -90,6 +90,7 @@ namespace TerraScape.Host
             GameObject optimizerObject = new GameObject("GameOptimizer");
             optimizerObject.SetActive(false);
             GameOptimizer optimizer = optimizerObject.AddComponent<GameOptimizer>();
+            optimizerObject.AddComponent<ObjectPool>();
             OptimizationGroupData props = new OptimizationGroupData();
             Set(props, "isActive", true);
             Set(props, "groupType", OptimizationGroupType.Props);

@@ -46,7 +46,7 @@ namespace TerraScape.Host
             menu.AddComponent<CanvasGroup>();
             GameMenu gameMenu = menu.AddComponent<GameMenu>();
             foreach (Type type in new[] { typeof(UiManager), typeof(SelectionManager), typeof(TooltipPanel), typeof(CardInfoDynamicPanel), typeof(CardInfoStaticPanel),
-                typeof(TerraScape.Optimizations.ObjectPool), typeof(SaveLoadManager), typeof(MapMarkerPanelVertical) })
+                typeof(SaveLoadManager), typeof(MapMarkerPanelVertical) })
             {
                 Ui<Component>(menu.transform, type.Name, type);
             }
