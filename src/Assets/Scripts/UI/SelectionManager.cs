@@ -189,6 +189,7 @@ namespace TerraScape.UI
         private void OnDestroy()
         {
             PlayerInput.onControlsChanged -= OnDeviceChange;
+            GameManager.onPersistentInitializationComplete -= SceneInitialization;
         }
         #endregion
         // ------------------------------------
