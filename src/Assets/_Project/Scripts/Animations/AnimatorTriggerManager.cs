@@ -93,7 +93,10 @@ namespace TerraScape.Animations
         {
             await TaskHelper.WaitOrCancel(TaskHelper.DelayTask(time));
 
-            TriggerRandomAnimation(groupName);
+            if (isActiveAndEnabled)
+            {
+                TriggerRandomAnimation(groupName);
+            }
         }
 
         public void TriggerAnimation(string id)
