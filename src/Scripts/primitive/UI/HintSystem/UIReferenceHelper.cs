@@ -28,14 +28,21 @@ namespace TerraScape.HintSystem
 
         private void Initialize()
         {
-            SceneLoader.onScenesLoaded += () =>
-            {
-                GlobalHintManager.AddUiReferenceHelper(this);
-            };
+            SceneLoader.onScenesLoaded += AddToHintManager;
             
             referencedSceneObject = this;
             
             DisableImage();
+        }
+
+        private void AddToHintManager()
+        {
+            GlobalHintManager.AddUiReferenceHelper(this);
+        }
+
+        private void OnDestroy()
+        {
+            SceneLoader.onScenesLoaded -= AddToHintManager;
         }
 
         public void CreateHighlight()
