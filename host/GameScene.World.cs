@@ -113,7 +113,7 @@ namespace TerraScape.Host
 
         /// <summary>
         /// The ambient soundscape: a close layer while the camera's stick is below the threshold and a far one above,
-        /// each with its 2D loop; on the close layer the biomes feature with a loop for each biome and the buildings
+        /// each with its 2D loop; on the close layer the biomes feature with a loop for each biome of the map (none past its edge) and the buildings
         /// feature with a loop for each building type, which also lets the buildings in view play their animations'
         /// sounds; started (no script of the game starts it) to sample, once the game is initialized, the cells around
         /// the one at the centre of the view.
@@ -122,7 +122,7 @@ namespace TerraScape.Host
         {
             foreach (MapBiome biome in Configurations().mapBiomes.GetAllBiomes())
             {
-                if (biome.AmbientClip == null)
+                if (biome.AmbientClip == null && biome.BiomeType != HexCellBiome.GHOST && biome.BiomeType != HexCellBiome.OutOfBounds)
                 {
                     biome.AmbientClip = new AudioClip { name = biome.BiomeType + "Ambience" };
                 }

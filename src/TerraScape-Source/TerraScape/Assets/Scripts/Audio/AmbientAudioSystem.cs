@@ -89,6 +89,8 @@ namespace TerraScape.Audio
             if (tickInstance != null)
             {
                 tickInstance.onTick -= OnUpdate;
+                StopLayerSound(0.0f);
+                ambientFeatures.ForEach(x => x.StopAllSounds());
             }
 
             if (TimeTickSystem.Instance != null)
