@@ -1,8 +1,16 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using TerraScape.Configs;
 using TerraScape.Gameplay;
+using TerraScape.HintSystem;
 using TerraScape.Map;
+using TerraScape.PlayerProfile;
+using TerraScape.Settings;
+using UnityEngine;
 using Xunit;
+using LogType = UnityEngine.LogType;
 
 namespace TerraScape.Tests
 {
@@ -59,6 +67,48 @@ namespace TerraScape.Tests
                 Assert.Contains("opened: EscMenuPanel", game.Type("key Escape"));
                 game.Type("click Main Menu");
                 Assert.Contains("scene: MainMenu", game.Type("click positiveButton", "wait 2"));
+            }
+        }
+
+        [Fact]
+        public void ASecondGameAndASecondStartLogNoErrorsAndKeepTheProgressPickedAndEarned()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "terrascape-tests-" + Guid.NewGuid().ToString("N"));
+            string tree = "click Tree|cell 5 6|", toTheMenu = "key Escape|click Main Menu|click positiveButton|wait 2|";
+            // the errors and exceptions that the game logs, but for a fresh data folder's missing files, which the game catches
+            List<string> errors = new List<string>();
+            Application.LogCallback log = (message, stack, type) => errors.AddRange(type == LogType.Error || type == LogType.Exception && !message.StartsWith("FileNotFoundException") ? new[] { message } : new string[0]);
+            Application.logMessageReceived += log;
+            int experience, level;
+            string banner;
+            try
+            {
+                using (Start game = new Start(folder))
+                {
+                    game.Type(("click Settings|click Cancel|" + NewMediumSquareGame + "|" + tree + "click Finish Game|click positiveButton|wait 2|" + toTheMenu).Split('|', StringSplitOptions.RemoveEmptyEntries));
+                    game.Type("click PlayerProfileMenuItem", "click Titles", "click Architect", "click Banner", "click PatternTab", "wait", "click BannerColor(Clone)", "click PlayerProfileMenuItem");
+                    game.Type("click Settings", "click cloudsToggle", "click Cancel", "click Settings", "click showTutorialsToggle", "click cloudsToggle", "click Apply");
+                    Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying && s.clip != null && s.clip.name.EndsWith("Ambience"));
+                    game.Type((NewMediumSquareGame + "|" + tree + toTheMenu + "quit").Split('|'));
+                    MetaPlayerData profile = MetaProgression.GetPlayerProfileData();
+                    (experience, level, banner) = (profile.GetThemeExperience(ThemeType.Default), profile.OverallLevel, profile.GetBannerToString());
+                }
+                using (Start game = new Start(folder))
+                {
+                    Assert.Empty(errors);
+                    MetaPlayerData profile = MetaProgression.GetPlayerProfileData();
+                    Assert.True(experience > 0);
+                    Assert.Equal((experience, level, banner), (profile.GetThemeExperience(ThemeType.Default), profile.OverallLevel, profile.GetBannerToString()));
+                    Assert.Contains("text: levelField = " + level, game.Output);
+                    Assert.Contains("text: titleLocaField = Architect", game.Output);
+                    Assert.False(CurrentSettings.ReadCloudsToggledAsBoolean());
+                    Assert.False(GlobalHintManager.GetHintTypeState(HintType.Tutorial));
+                }
+            }
+            finally
+            {
+                Application.logMessageReceived -= log;
+                Directory.Delete(folder, true);
             }
         }
     }
