@@ -43,22 +43,27 @@ namespace TerraScape.Host
             Set(displayer, "updateLeaderboardOnAwake", false);
             displayerObject.SetActive(true);
 
-            CreateObjectivePrefabs();
             CreateHints(gameMenu.transform.parent);
         }
 
         /// <summary>
         /// The tutorial hints: their manager with the overlay of the places a hint points at, the tooltip panel that
         /// shows a hint, and the hint prefabs of the configuration: placing buildings shows while a building card is in
-        /// the hand and ends when a building stands on the map, with the text of the glossary's hint.
+        /// the hand and ends when a building stands on the map, with the text of the glossary's hint. The main menu has
+        /// them too (its settings read and reset the hints), its tooltip panel with no game menu to hide.
         /// </summary>
-        private static void CreateHints(Transform canvas)
+        internal static void CreateHints(Transform canvas, bool inGame = true)
         {
             GameObject tooltipObject = new GameObject("HintTooltipPanelHelper", typeof(RectTransform));
             tooltipObject.transform.SetParent(canvas, false);
             tooltipObject.SetActive(false);
             HintTooltipPanelHelper tooltip = tooltipObject.AddComponent<HintTooltipPanelHelper>();
-            Set(tooltip, "tooltipPanel", HiddenPanel<HintTooltipPanel>(tooltipObject.transform));
+            HintTooltipPanel tooltipPanel = inGame ? HiddenPanel<HintTooltipPanel>(tooltipObject.transform) : Unfilled(() => HiddenPanel<HintTooltipPanel>(tooltipObject.transform));
+            if (!inGame)
+            {
+                Set(tooltipPanel, "dontShowToggleContainer", Ui<RectTransform>(tooltipPanel.transform, "dontShowToggleContainer").gameObject);
+            }
+            Set(tooltip, "tooltipPanel", tooltipPanel);
             tooltipObject.SetActive(true);
 
             GameObject overlay = EngineLoop.CreatePrefab("HintPositionHelper", typeof(RectTransform), typeof(HintPositionHelper), typeof(UIReferenceHelper));
@@ -87,52 +92,6 @@ namespace TerraScape.Host
             manager.SetActive(false);
             Set(manager.AddComponent<GlobalHintManager>(), "hintPositionHelperPrefab", overlay.GetComponent<HintPositionHelper>());
             manager.SetActive(true);
-        }
-
-        /// <summary>
-        /// The objective prefabs that the configuration's settings point at: a merged building's glossary entry is
-        /// unlocked by merging that building once; a global stat objective counts its stat (the keep's upgrades).
-        /// </summary>
-        private static void CreateObjectivePrefabs()
-        {
-            TerraScape.Configs.Objectives objectives = Configurations().objectives;
-            foreach (GameEventSetting setting in objectives.GetAllSettings())
-            {
-                if (setting.Prefab != null)
-                {
-                    continue;
-                }
-                MergedBuilding merged = Configurations().mergedBuildings.GetAllMergedBuildings().Find(m => m.GlossaryUnlockID == setting.ID);
-                TerraScape.Configs.Objectives.GlobalStat stat = objectives.GetAllGlobalStats().Find(s => s.StatID == setting.ID);
-                GameObject prefab;
-                if (merged != null)
-                {
-                    prefab = EngineLoop.CreatePrefab(setting.GetName, typeof(UnlockObjective), typeof(MergedBuildingCounter));
-                    MergedBuildingCounterParameter parameter = new MergedBuildingCounterParameter();
-                    Set(parameter, "option", Option.Specific);
-                    Set(parameter, "mergedBuildingType", merged.MergedBuildingType);
-                    MergedBuildingCounter counter = prefab.GetComponent<MergedBuildingCounter>();
-                    Set(counter, "mergedBuildingParameter", parameter);
-                    Set(counter, "optionalTerraCounterParameter", new TerraCounterParamter());
-                    Set(counter, "optionalChallengeMapParameter", new ChallengeMapCounterParameter());
-                    Set(counter, "countingType", MergedBuildingCounter.CountingType.NewlyPlaced);
-                    Set(prefab.GetComponent<UnlockObjective>(), "objectiveType", ObjectiveType.Unlock);
-                }
-                else if (stat != null && stat.type == GlobalStatType.UpgradedKeep)
-                {
-                    prefab = EngineLoop.CreatePrefab(setting.GetName, typeof(GlobalStatObjective), typeof(KeepLevelCounter));
-                    Set(prefab.GetComponent<KeepLevelCounter>(), "terraCounterParamter", new TerraCounterParamter());
-                    Set(prefab.GetComponent<KeepLevelCounter>(), "requiredAmount", int.MaxValue);
-                    Set(prefab.GetComponent<GlobalStatObjective>(), "globalStatType", stat.type);
-                    Set(prefab.GetComponent<GlobalStatObjective>(), "objectiveType", ObjectiveType.GlobalStat);
-                }
-                else
-                {
-                    continue;
-                }
-                Set(prefab.GetComponent<BaseObjective>(), "id", setting.ID);
-                setting.Prefab = prefab;
-            }
         }
     }
 }

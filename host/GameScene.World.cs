@@ -83,7 +83,7 @@ namespace TerraScape.Host
         }
 
         /// <summary>
-        /// The optimizer, merging the props of each cell (one material, no LODs) into one mesh; the props that the
+        /// The optimizer with the object pool beside it, merging the props of each cell (one material, no LODs) into one mesh; the props that the
         /// feature spawner places each carry a mesh of their own and the helper that hands it to the optimizer.
         /// </summary>
         private static void CreateOptimizer()
@@ -91,6 +91,7 @@ namespace TerraScape.Host
             GameObject optimizerObject = new GameObject("GameOptimizer");
             optimizerObject.SetActive(false);
             GameOptimizer optimizer = optimizerObject.AddComponent<GameOptimizer>();
+            optimizerObject.AddComponent<ObjectPool>();
             OptimizationGroupData props = new OptimizationGroupData();
             Set(props, "isActive", true);
             Set(props, "groupType", OptimizationGroupType.Props);
@@ -113,7 +114,7 @@ namespace TerraScape.Host
 
         /// <summary>
         /// The ambient soundscape: a close layer while the camera's stick is below the threshold and a far one above,
-        /// each with its 2D loop; on the close layer the biomes feature with a loop for each biome and the buildings
+        /// each with its 2D loop; on the close layer the biomes feature with a loop for each biome of the map (none past its edge) and the buildings
         /// feature with a loop for each building type, which also lets the buildings in view play their animations'
         /// sounds; started (no script of the game starts it) to sample, once the game is initialized, the cells around
         /// the one at the centre of the view.
@@ -122,7 +123,7 @@ namespace TerraScape.Host
         {
             foreach (MapBiome biome in Configurations().mapBiomes.GetAllBiomes())
             {
-                if (biome.AmbientClip == null)
+                if (biome.AmbientClip == null && biome.BiomeType != HexCellBiome.GHOST && biome.BiomeType != HexCellBiome.OutOfBounds)
                 {
                     biome.AmbientClip = new AudioClip { name = biome.BiomeType + "Ambience" };
                 }

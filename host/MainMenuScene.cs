@@ -59,6 +59,7 @@ namespace TerraScape.Host
             CreateGameManager();
             CreateSaveAndSettings(canvas, menu, mainMenu);
             CreateDebugOptions(canvas, menu);
+            GameScene.CreateHints(canvas.transform, false);
             GameManager.onInitializationComplete += InitializeMainMenu;
             // the menu's panels are closed until a button opens them; what they hold is open with them
             foreach (Panel panel in canvas.GetComponentsInChildren<Panel>(true))
