@@ -23,6 +23,7 @@ namespace TerraScape.Host
             RectTransform content = Get<RectTransform>(settings, "content");
             PersistentCall.Add(Ui<Button>(content, "Apply"), settings, nameof(SettingsPanel.Apply));
             PersistentCall.Add(Ui<Button>(content, "Cancel"), settings, nameof(SettingsPanel.CancelAndClose));
+            MainMenuScene.BuildSettingsLists(settings);
             Set(menu.GetComponentInChildren<EscMenuPanel>(true), "settingsPanel", settings);
         }
     }

@@ -34,6 +34,7 @@ namespace TerraScape.Host
             RectTransform content = Get<RectTransform>(settings, "content");
             Child<Button>(content.gameObject, "Apply").onClick.AddListener(mainMenu.SelectApply);
             Child<Button>(content.gameObject, "Cancel").onClick.AddListener(settings.CancelAndClose);
+            BuildSettingsLists(settings);
         }
 
         /// <summary>The load panel: its slots stand in a container in its content, each slot's button loads its game, the close button hides the panel.</summary>

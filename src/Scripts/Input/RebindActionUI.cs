@@ -6,7 +6,8 @@ using UnityEngine.InputSystem;
 using UnityEngine.UI;
 
 /// <summary>
-/// One row of the keybinding list: shows the current binding of an action and tells listeners when it changes.
+/// One row of the keybinding list: shows the current binding of an action and tells listeners when it changes;
+/// a click on it waits for the next key, which becomes the binding's override (Escape cancels).
 /// </summary>
 public class RebindActionUI : MonoBehaviour
 {
@@ -25,6 +26,8 @@ public class RebindActionUI : MonoBehaviour
     public TextMeshProUGUI BindingText => m_BindingText;
     public Image GetActionImage => m_ActionImage;
     public UpdateBindingUIEvent GetUpdateBindingUIEvent => m_UpdateBindingUIEvent;
+
+    private InputActionRebindingExtensions.RebindingOperation m_RebindOperation;
 
     private void OnEnable()
     {
@@ -56,5 +59,48 @@ public class RebindActionUI : MonoBehaviour
         }
 
         m_UpdateBindingUIEvent?.Invoke(this, displayString, deviceLayoutName, controlPath);
+    }
+
+    public void StartInteractiveRebind()
+    {
+        InputAction action = m_Action != null ? m_Action.action : null;
+        int bindingIndex = action == null ? -1 : action.bindings.IndexOf(b => b.id.ToString() == m_BindingId);
+        if (bindingIndex < 0)
+        {
+            return;
+        }
+
+        m_RebindOperation?.Cancel();
+        bool wasEnabled = action.enabled;
+        action.Disable();
+
+        void CleanUp()
+        {
+            m_RebindOperation?.Dispose();
+            m_RebindOperation = null;
+            TerraScape.Gameplay.PlayerInput.IsRebinding = false;
+            if (wasEnabled)
+            {
+                action.Enable();
+            }
+            UpdateBindingDisplay();
+        }
+
+        m_RebindOperation = action.PerformInteractiveRebinding(bindingIndex)
+            .WithCancelingThrough("<Keyboard>/escape")
+            .OnCancel(operation => CleanUp())
+            .OnComplete(operation => CleanUp());
+
+        TerraScape.Gameplay.PlayerInput.IsRebinding = true;
+        if (m_BindingText != null)
+        {
+            m_BindingText.text = "<Waiting...>";
+        }
+        m_RebindOperation.Start();
+    }
+
+    private void OnDisable()
+    {
+        m_RebindOperation?.Cancel();
     }
 }

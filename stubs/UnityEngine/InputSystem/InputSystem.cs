@@ -169,6 +169,7 @@ namespace UnityEngine.InputSystem
                     action.OnControlChanged(control);
                 }
             }
+            InputActionRebindingExtensions.RebindingOperation.s_Active?.OnControlChanged(control);
         }
 
         internal static void RegisterEnabled(InputAction action, bool enabled)

@@ -1,0 +1,79 @@
+using System.Collections.Generic;
+using TerraScape.Gameplay;
+using TerraScape.UI;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.UI;
+using static TerraScape.Host.Scenes;
+using PlayerInput = TerraScape.Gameplay.PlayerInput;
+
+namespace TerraScape.Host
+{
+    /// <summary>The main menu's input (Unity's PlayerInput on the game's actions with the menu's SimplePlayerInput) and the settings' keybind and quality lists.</summary>
+    public static partial class MainMenuScene
+    {
+        /// <summary>The main menu object's PlayerInput, the helper holding the action references that SimplePlayerInput reads, and SimplePlayerInput, which loads the saved keybinds.</summary>
+        private static void BuildInput(GameObject menu)
+        {
+            UnityEngine.InputSystem.PlayerInput unityInput = menu.AddComponent<UnityEngine.InputSystem.PlayerInput>();
+            unityInput.actions = InputSystem.actions;
+            unityInput.defaultControlScheme = PlayerInput.KeyboardMouseScheme;
+            InputActionReferencehelper helper = menu.AddComponent<InputActionReferencehelper>();
+            Set(helper, "mousePositionReference", InputActionReference.Create(InputSystem.actions.FindAction("Player/MousePosition", true)));
+            Set(helper, "scroll", InputActionReference.Create(InputSystem.actions.FindAction("Player/CameraZoom", true)));
+            Set(helper, "cameraMove", InputActionReference.Create(InputSystem.actions.FindAction("Player/CameraMove", true)));
+            menu.AddComponent<SimplePlayerInput>();
+        }
+
+        /// <summary>
+        /// The settings panel's lists: the entity quality levels of the configuration, and the keybind list (a keyboard container
+        /// with a row for each keyboard binding, a click on a row rebinds it; a gamepad container with a row for each gamepad binding),
+        /// which saves the keybinds when the settings close. The content is closed until the settings open.
+        /// </summary>
+        public static void BuildSettingsLists(SettingsPanel settings)
+        {
+            Set(settings, "entitiesSettings", Configurations().entities);
+            RectTransform content = Get<RectTransform>(settings, "content");
+            content.gameObject.SetActive(false);
+            KeybindManager keybinds = Child<KeybindManager>(content.gameObject, "Keybinds");
+            Set(keybinds, "actions", InputSystem.actions);
+            Set(keybinds, "keyboardContainer", KeybindRows(keybinds.gameObject, "Keyboard", "<Keyboard>/"));
+            Set(keybinds, "gamepadContainer", KeybindRows(keybinds.gameObject, "Gamepad", "<Gamepad>/"));
+        }
+
+        /// <summary>A container with a row for each binding on the device: the row "Rebind ACTION[ PART]" holds its key in the text "ACTION[ PART]".</summary>
+        private static GameObject KeybindRows(GameObject parent, string name, string device)
+        {
+            GameObject container = new GameObject(name, typeof(RectTransform));
+            container.transform.SetParent(parent.transform, false);
+            container.SetActive(false);
+            HashSet<string> names = new HashSet<string>();
+            foreach (InputActionMap map in InputSystem.actions.actionMaps)
+            {
+                foreach (InputAction action in map.actions)
+                {
+                    foreach (InputBinding binding in action.bindings)
+                    {
+                        if (binding.path == null || !binding.path.StartsWith(device))
+                        {
+                            continue;
+                        }
+                        string label = action.name + (binding.isPartOfComposite ? " " + binding.name : string.Empty);
+                        for (int i = 2; !names.Add(label); i++)
+                        {
+                            label = label.Split('#')[0] + "#" + i;
+                        }
+                        Button row = Child<Button>(container, "Rebind " + label);
+                        RebindActionUI rebind = row.gameObject.AddComponent<RebindActionUI>();
+                        Set(rebind, "m_Action", InputActionReference.Create(action));
+                        Set(rebind, "m_BindingId", binding.id.ToString());
+                        Set(rebind, "m_BindingText", Child<TMPro.TextMeshProUGUI>(row.gameObject, label));
+                        Set(rebind, "m_ActionImage", Child<Image>(row.gameObject, "icon"));
+                        PersistentCall.Add(row, rebind, nameof(RebindActionUI.StartInteractiveRebind));
+                    }
+                }
+            }
+            return container;
+        }
+    }
+}

@@ -1,0 +1,107 @@
+// Stand-in for the Input System's InputActionRebindingExtensions (Unity Input System): an interactive rebinding that waits for the next pressed control.
+using System;
+using UnityEngine.InputSystem.Controls;
+
+namespace UnityEngine.InputSystem
+{
+    public static class InputActionRebindingExtensions
+    {
+        public static RebindingOperation PerformInteractiveRebinding(this InputAction action, int bindingIndex = -1)
+        {
+            return new RebindingOperation(action, bindingIndex);
+        }
+
+        public sealed class RebindingOperation : IDisposable
+        {
+            internal static RebindingOperation s_Active;
+            private readonly InputAction m_Action;
+            private readonly int m_BindingIndex;
+            private string m_CancelPath;
+            private Action<RebindingOperation> m_OnComplete;
+            private Action<RebindingOperation> m_OnCancel;
+
+            internal RebindingOperation(InputAction action, int bindingIndex)
+            {
+                m_Action = action;
+                m_BindingIndex = bindingIndex;
+            }
+
+            public InputAction action
+            {
+                get { return m_Action; }
+            }
+
+            public InputControl selectedControl { get; private set; }
+
+            public bool completed { get; private set; }
+
+            public bool canceled { get; private set; }
+
+            public RebindingOperation WithCancelingThrough(string binding)
+            {
+                m_CancelPath = binding;
+                return this;
+            }
+
+            public RebindingOperation OnComplete(Action<RebindingOperation> callback)
+            {
+                m_OnComplete = callback;
+                return this;
+            }
+
+            public RebindingOperation OnCancel(Action<RebindingOperation> callback)
+            {
+                m_OnCancel = callback;
+                return this;
+            }
+
+            public RebindingOperation Start()
+            {
+                s_Active?.Cancel();
+                s_Active = this;
+                return this;
+            }
+
+            public void Cancel()
+            {
+                if (s_Active != this)
+                {
+                    return;
+                }
+                s_Active = null;
+                canceled = true;
+                m_OnCancel?.Invoke(this);
+            }
+
+            public void Dispose()
+            {
+                if (s_Active == this)
+                {
+                    s_Active = null;
+                }
+            }
+
+            /// <summary>A pressed button or key ends the rebinding: the cancel control cancels it, another one becomes the binding's override.</summary>
+            internal void OnControlChanged(InputControl control)
+            {
+                if (!(control is ButtonControl) || control.EvaluateMagnitude() < 0.5f)
+                {
+                    return;
+                }
+                if (m_CancelPath != null && InputControlPath.Matches(m_CancelPath, control))
+                {
+                    Cancel();
+                    return;
+                }
+                s_Active = null;
+                selectedControl = control;
+                int index = m_Action.m_ActionMap.BindingIndicesOf(m_Action)[m_BindingIndex];
+                InputBinding binding = m_Action.m_ActionMap.m_Bindings[index];
+                binding.overridePath = "<" + control.device.layout + ">/" + control.name;
+                m_Action.m_ActionMap.ApplyBindingOverride(index, binding);
+                completed = true;
+                m_OnComplete?.Invoke(this);
+            }
+        }
+    }
+}

@@ -1,0 +1,84 @@
+using System;
+using System.IO;
+using System.Linq;
+using TerraScape.Settings;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using Xunit;
+
+namespace TerraScape.Tests
+{
+    /// <summary>Key rebinding, the main menu's input, input prompts, the gamepad, the quality lists, the language and the Steam glue, from the start.</summary>
+    public class InputAndLanguageTests
+    {
+        private const string NewGame = "click Free Game|click Medium Square|click startButton|wait 2";
+
+        /// <summary>Runs the steps on two starts of the program over one data folder.</summary>
+        private static void Restarted(Action<Start> first, Action<Start> second)
+        {
+            string dataFolder = Path.Combine(Path.GetTempPath(), "terrascape-tests-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                using (Start game = new Start(dataFolder))
+                {
+                    first(game);
+                }
+                using (Start game = new Start(dataFolder))
+                {
+                    second(game);
+                }
+            }
+            finally
+            {
+                Directory.Delete(dataFolder, true);
+            }
+        }
+
+        private static T Control<T>(string name) where T : Component
+        {
+            return UnityEngine.Object.FindObjectsOfType<T>(true).Single(c => c.name == name);
+        }
+
+        [Fact]
+        public void AKeyReboundInThePauseMenuTakesEffectInTheGame()
+        {
+            using (Start game = new Start())
+            {
+                game.Type(NewGame.Split('|'));
+                Assert.Contains("Console = Backquote", game.Type("key Escape", "click Settings"));
+                Assert.Contains("Console = K", game.Type("click Rebind Console", "key K", "click Apply", "click Cancel", "key Escape"));
+                Assert.DoesNotContain("opened: ConsolePanel", game.Type("key Backquote"));
+                Assert.Contains("opened: ConsolePanel", game.Type("key K"));
+            }
+        }
+
+        [Fact]
+        public void AKeyReboundInTheMainMenuHoldsThereAndInTheGameAfterARestart()
+        {
+            Restarted(game => game.Type("click Settings", "click Rebind Console", "key K", "click Apply"), game =>
+            {
+                Assert.Equal("<Keyboard>/k", InputSystem.actions.FindAction("Player/Console").bindings[0].effectivePath);
+                Assert.Contains("Console = K", game.Type("click Settings"));
+                game.Type("click Cancel");
+                game.Type(NewGame.Split('|'));
+                Assert.Contains("opened: ConsolePanel", game.Type("key K"));
+            });
+        }
+
+        [Fact]
+        public void AChosenGraphicsAndEntityQualityIsAppliedAndKept()
+        {
+            Restarted(game =>
+            {
+                game.Type("click Settings", "click qualityDropdown", "click Ultra", "click entitiesDropdown", "click High", "click Apply");
+                Assert.Equal(3, QualitySettings.GetQualityLevel());
+            }, game =>
+            {
+                Assert.Equal(3, CurrentSettings.ReadCurrentGraphicQuality());
+                Assert.Equal(3, CurrentSettings.ReadCurrentEntityQualityLevel());
+                game.Type("click Settings");
+                Assert.Equal(3, Control<TMPro.TMP_Dropdown>("qualityDropdown").value);
+            });
+        }
+    }
+}
