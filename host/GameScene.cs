@@ -89,6 +89,7 @@ namespace TerraScape.Host
                 }
             }
 
+            SceneGlue.Localizer(canvas);
             CreateGameManager();
             GameManager.onInitializationComplete += InitializeGame;
 

@@ -59,6 +59,7 @@ namespace TerraScape.Host
             BuildInput(menu);
             CreateGameManager();
             CreateSaveAndSettings(canvas, menu, mainMenu);
+            SceneGlue.Localizer(canvas);
             GameManager.onInitializationComplete += InitializeMainMenu;
             // the menu's panels are closed until a button opens them; what they hold is open with them
             foreach (Panel panel in canvas.GetComponentsInChildren<Panel>(true))

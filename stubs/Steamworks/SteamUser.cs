@@ -1,4 +1,4 @@
-// Stand-in for Steamworks.NET's SteamUser, SteamApps and SteamUtils (Steamworks.NET): the local user, the game's language and the device.
+// Stand-in for Steamworks.NET's SteamUser, SteamApps and SteamUtils (Steamworks.NET): the local user, the game's language (the Steam client's setting, else the system's) and the device.
 using System;
 using System.Globalization;
 
@@ -16,6 +16,11 @@ namespace Steamworks
     {
         public static string GetCurrentGameLanguage()
         {
+            string setting = Environment.GetEnvironmentVariable("TERRASCAPE_STEAM_LANGUAGE");
+            if (!string.IsNullOrEmpty(setting))
+            {
+                return setting;
+            }
             CultureInfo culture = CultureInfo.CurrentUICulture;
             switch (culture.TwoLetterISOLanguageName)
             {

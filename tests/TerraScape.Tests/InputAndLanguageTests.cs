@@ -80,5 +80,36 @@ namespace TerraScape.Tests
                 Assert.Equal(3, Control<TMPro.TMP_Dropdown>("qualityDropdown").value);
             });
         }
+    
+        [Fact]
+        public void TheSteamLanguageIsTheDefaultAndAChosenLanguageSetsTheFonts()
+        {
+            Environment.SetEnvironmentVariable("TERRASCAPE_STEAM_LANGUAGE", "german");
+            try
+            {
+                using (Start game = new Start())
+                {
+                    Assert.Equal(LocaLanguage.german, CurrentSettings.currentLanguage);
+                    game.Type("click Settings", "click languagesDropdown", "click 日本語", "click Apply");
+                    Assert.Equal("NotoSansJP SDF", Host.SceneGlue.Font.fallbackFontAssetTable.Single().name);
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TERRASCAPE_STEAM_LANGUAGE", null);
+            }
+        }
+
+        [Fact]
+        public void TheUiScaleSettingScalesTheCanvas()
+        {
+            using (Start game = new Start())
+            {
+                float before = Control<UnityEngine.UI.CanvasScaler>("Canvas").scaleFactor;
+                game.Type("click Settings", "click uiScaleSlider", "key LeftArrow", "click Apply");
+                Assert.Equal(before * CurrentSettings.ReadCurrentUiScaleValue(), Control<UnityEngine.UI.CanvasScaler>("Canvas").scaleFactor, 3);
+                Assert.NotEqual(before, Control<UnityEngine.UI.CanvasScaler>("Canvas").scaleFactor);
+            }
+        }
     }
 }
