@@ -12,7 +12,10 @@ namespace TerraScape.Host
     /// <summary>The main menu's input (Unity's PlayerInput on the game's actions with the menu's SimplePlayerInput) and the settings' keybind and quality lists.</summary>
     public static partial class MainMenuScene
     {
-        /// <summary>The main menu object's PlayerInput, the helper holding the action references that SimplePlayerInput reads, and SimplePlayerInput, which loads the saved keybinds.</summary>
+        /// <summary>
+        /// The main menu object's PlayerInput, the helper holding the action references that SimplePlayerInput reads, SimplePlayerInput,
+        /// which loads the saved keybinds, and the gamepad's cursor (kept from scene to scene), which the left stick moves.
+        /// </summary>
         private static void BuildInput(GameObject menu)
         {
             UnityEngine.InputSystem.PlayerInput unityInput = menu.AddComponent<UnityEngine.InputSystem.PlayerInput>();
@@ -23,22 +26,43 @@ namespace TerraScape.Host
             Set(helper, "scroll", InputActionReference.Create(InputSystem.actions.FindAction("Player/CameraZoom", true)));
             Set(helper, "cameraMove", InputActionReference.Create(InputSystem.actions.FindAction("Player/CameraMove", true)));
             menu.AddComponent<SimplePlayerInput>();
+            if (GamepadCursor.Instance == null)
+            {
+                GameObject cursorCanvas = new GameObject("GamepadCursor", typeof(RectTransform));
+                cursorCanvas.SetActive(false);
+                GamepadCursor cursor = cursorCanvas.AddComponent<GamepadCursor>();
+                Set(cursor, "isActive", true);
+                Set(cursor, "playerInput", unityInput);
+                Set(cursor, "mouseMovement", InputActionReference.Create(InputSystem.actions.FindAction("Player/MouseMovement", true)));
+                Set(cursor, "canvas", cursorCanvas.AddComponent<Canvas>());
+                Set(cursor, "canvasRectTransform", cursorCanvas.transform);
+                Image image = Child<Image>(cursorCanvas, "Cursor");
+                Set(cursor, "cursorTransform", image.rectTransform);
+                Set(cursor, "cursorImage", image);
+                cursorCanvas.SetActive(true);
+            }
         }
 
         /// <summary>
         /// The settings panel's lists: the entity quality levels of the configuration, and the keybind list (a keyboard container
         /// with a row for each keyboard binding, a click on a row rebinds it; a gamepad container with a row for each gamepad binding),
-        /// which saves the keybinds when the settings close. The content is closed until the settings open.
+        /// which saves the keybinds when the settings close, in a scroll view that the gamepad scrolls. The content is closed until the settings open.
         /// </summary>
         public static void BuildSettingsLists(SettingsPanel settings)
         {
             Set(settings, "entitiesSettings", Configurations().entities);
             RectTransform content = Get<RectTransform>(settings, "content");
             content.gameObject.SetActive(false);
-            KeybindManager keybinds = Child<KeybindManager>(content.gameObject, "Keybinds");
+            ScrollRect scroll = Child<ScrollRect>(content.gameObject, "KeybindScroll");
+            KeybindManager keybinds = Child<KeybindManager>(scroll.gameObject, "Keybinds");
             Set(keybinds, "actions", InputSystem.actions);
             Set(keybinds, "keyboardContainer", KeybindRows(keybinds.gameObject, "Keyboard", "<Keyboard>/"));
             Set(keybinds, "gamepadContainer", KeybindRows(keybinds.gameObject, "Gamepad", "<Gamepad>/"));
+            Set(keybinds, "scrollRect", scroll);
+            scroll.content = (RectTransform)keybinds.transform;
+            scroll.content.sizeDelta = new Vector2(0f, 40f * keybinds.GetComponentsInChildren<RebindActionUI>(true).Length);
+            scroll.horizontal = false;
+            Set(scroll.gameObject.AddComponent<GamepadScrollHelper>(), "scrollRect", scroll);
         }
 
         /// <summary>A container with a row for each binding on the device: the row "Rebind ACTION[ PART]" holds its key in the text "ACTION[ PART]".</summary>

@@ -23,6 +23,7 @@ namespace TerraScape.Host
     ///   key KEY              a key pressed and released (Input System key names: Escape, R, Digit1, ...)
     ///   action NAME [X Y]    an input action pressed and released, with an optional value
     ///   hold NAME [X Y]      an input action held down for a second, with an optional value
+    ///   pad CONTROL [X Y [S]] a gamepad button pressed and released, or a stick held at X Y for a second (or S seconds)
     ///   point X Z            the pointer over the map cell at offset coordinates X, Z
     ///   cell X Z             the pointer over that cell and a left click
     ///   wait [SECONDS]       time passes
@@ -125,6 +126,7 @@ namespace TerraScape.Host
                     case "key": Key(rest); break;
                     case "action": Action(rest); break;
                     case "hold": Hold(rest); return;
+                    case "pad": Pad(rest); return;
                     case "point": Point(rest, false); break;
                     case "cell": Point(rest, true); break;
                     case "wait": Settle(rest.Length > 0 ? float.Parse(rest, CultureInfo.InvariantCulture) : 1f); return;
@@ -234,6 +236,40 @@ namespace TerraScape.Host
             }
         }
 
+        /// <summary>A gamepad's button pressed and released, or its stick or d-pad held at X Y for a second (or the given seconds); the first such line connects an Xbox gamepad.</summary>
+        private void Pad(string text)
+        {
+            string[] parts = text.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length != 1 && parts.Length != 3 && parts.Length != 4)
+            {
+                throw new HostInputException("pad BUTTON or pad STICK X Y [SECONDS]");
+            }
+            if (Gamepad.current == null)
+            {
+                InputSystem.AddDevice("XInputControllerWindows");
+            }
+            string path = "<Gamepad>/" + parts[0];
+            bool stick = parts.Length >= 3;
+            try
+            {
+                InputSimulation.SetControl(path, stick ? (object)new Vector2(float.Parse(parts[1], CultureInfo.InvariantCulture), float.Parse(parts[2], CultureInfo.InvariantCulture)) : 1f);
+            }
+            catch (ArgumentException)
+            {
+                throw new HostInputException("the gamepad has no control " + parts[0]);
+            }
+            if (stick)
+            {
+                Settle(parts.Length == 4 ? float.Parse(parts[3], CultureInfo.InvariantCulture) : 1f);
+            }
+            else
+            {
+                EngineLoop.Step(FrameTime);
+            }
+            InputSimulation.SetControl(path, stick ? (object)Vector2.zero : 0f);
+            Settle(stick ? FrameTime : 1f);
+        }
+
         private void Point(string text, bool click)
         {
             string[] parts = text.Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -316,6 +352,20 @@ namespace TerraScape.Host
             foreach (KeyValuePair<int, string> text in VisibleTexts())
             {
                 output.WriteLine("text: " + text.Value);
+            }
+            // the control that the gamepad or the arrow keys have selected, the input prompts on the screen
+            if (EventSystem.current != null && EventSystem.current.currentSelectedGameObject != null)
+            {
+                output.WriteLine("selected: " + EventSystem.current.currentSelectedGameObject.name);
+            }
+            foreach (InputOverlayElement prompt in UnityEngine.Object.FindObjectsOfType<InputOverlayElement>())
+            {
+                GameObject content = Scenes.Get<GameObject>(prompt, "content");
+                UnityEngine.UI.Image image = Scenes.Get<UnityEngine.UI.Image>(prompt, "image");
+                if (content != null && content.activeInHierarchy && image != null && image.sprite != null)
+                {
+                    output.WriteLine("prompt: " + prompt.name + " = " + image.sprite.name);
+                }
             }
         }
 

@@ -111,5 +111,33 @@ namespace TerraScape.Tests
                 Assert.NotEqual(before, Control<UnityEngine.UI.CanvasScaler>("Canvas").scaleFactor);
             }
         }
+    
+        [Fact]
+        public void ThePromptsShowTheKeysOfTheOpenPanelForTheDeviceInUse()
+        {
+            using (Start game = new Start())
+            {
+                game.Type(NewGame.Split('|'));
+                Assert.Contains("prompt: BackPrompt = keyboard_escape", game.Type("key Escape", "show"));
+                Assert.Contains("prompt: BackPrompt = xinputcontrollerwindows_buttonEast", game.Type("pad dpad 0 -1 0.1", "show"));
+                Assert.DoesNotContain("prompt: BackPrompt", game.Type("key Escape", "show"));
+            }
+        }
+
+        [Fact]
+        public void TheGamepadScrollsMovesTheCursorAndNavigatesThePauseMenu()
+        {
+            using (Start game = new Start())
+            {
+                game.Type("click Settings", "click KeybindScroll", "pad leftStick 0 -1 0.1");
+                Assert.True(Control<UnityEngine.UI.ScrollRect>("KeybindScroll").verticalNormalizedPosition < 1f);
+                float x = Gameplay.PlayerInput.CurrentMouse.position.ReadValue().x;
+                game.Type("pad leftStick 1 0 0.2");
+                Assert.True(Gameplay.PlayerInput.CurrentMouse.position.ReadValue().x > x + 100f);
+                game.Type("click Cancel");
+                game.Type(NewGame.Split('|'));
+                Assert.Contains("selected: Save", game.Type("key Escape", "pad dpad 0 -1 0.1", "show"));
+            }
+        }
     }
 }

@@ -29,6 +29,15 @@ namespace TerraScape.Tests
             // the input actions as the program loads them, without the keybinds an earlier start loaded
             UnityEngine.InputSystem.InputSystem.actions?.LoadBindingOverridesFromJson(string.Empty);
             TerraScape.Gameplay.PlayerInput.InitialzedBindingOverrides = false;
+            // and no gamepad connected yet
+            foreach (UnityEngine.InputSystem.InputDevice device in UnityEngine.InputSystem.InputSystem.devices)
+            {
+                if (device is UnityEngine.InputSystem.Gamepad)
+                {
+                    UnityEngine.InputSystem.InputSystem.RemoveDevice(device);
+                }
+            }
+            TerraScape.UI.SelectionManager.Mode = TerraScape.UI.SelectionMode.None;
             // and no leaderboard request of an earlier start is under way (one started as the program quit never ends)
             typeof(TerraScape.Leaderboards.SteamLeaderboard).GetProperty(nameof(TerraScape.Leaderboards.SteamLeaderboard.IsRequesting)).SetValue(null, false);
             ((System.Collections.IList)typeof(TerraScape.Leaderboards.SteamLeaderboard).GetField("requests", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();

@@ -127,7 +127,7 @@ namespace UnityEngine.InputSystem
                 List<InputControl> result = new List<InputControl>();
                 foreach (InputBinding binding in bindings)
                 {
-                    if (binding.isComposite)
+                    if (binding.isComposite || !InControlScheme(binding))
                     {
                         continue;
                     }
@@ -264,12 +264,19 @@ namespace UnityEngine.InputSystem
             return prefix + (name ?? "<Unnamed>");
         }
 
+        /// <summary>Whether the binding belongs to the player's control scheme (the bindings of other schemes are masked out).</summary>
+        private bool InControlScheme(InputBinding binding)
+        {
+            string group = m_ActionMap.asset != null ? m_ActionMap.asset.m_BindingGroup : null;
+            return group == null || string.IsNullOrEmpty(binding.groups) || Array.IndexOf(binding.groups.Split(';'), group) >= 0;
+        }
+
         internal bool IsBoundTo(InputControl control)
         {
             foreach (int index in m_ActionMap.BindingIndicesOf(this))
             {
                 InputBinding binding = m_ActionMap.m_Bindings[index];
-                if (!binding.isComposite && InputControlPath.Matches(binding.effectivePath, control))
+                if (!binding.isComposite && InControlScheme(binding) && InputControlPath.Matches(binding.effectivePath, control))
                 {
                     return true;
                 }
@@ -283,7 +290,7 @@ namespace UnityEngine.InputSystem
             for (int k = 0; k < indices.Count; k++)
             {
                 InputBinding binding = m_ActionMap.m_Bindings[indices[k]];
-                if (binding.isComposite || !InputControlPath.Matches(binding.effectivePath, control))
+                if (binding.isComposite || !InControlScheme(binding) || !InputControlPath.Matches(binding.effectivePath, control))
                 {
                     continue;
                 }

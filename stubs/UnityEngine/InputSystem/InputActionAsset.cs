@@ -10,6 +10,7 @@ namespace UnityEngine.InputSystem
     {
         private readonly List<InputActionMap> m_ActionMaps = new List<InputActionMap>();
         private readonly List<InputControlScheme> m_ControlSchemes = new List<InputControlScheme>();
+        internal string m_BindingGroup;
 
         public ReadOnlyArray<InputActionMap> actionMaps
         {

@@ -3,9 +3,10 @@ namespace UnityEngine.InputSystem.LowLevel
 {
     public static class InputState
     {
+        /// <summary>A state written without an input event: the device does not become current nor switch a player's control scheme.</summary>
         public static void Change<TValue>(InputControl<TValue> control, TValue value) where TValue : struct
         {
-            InputSystem.ChangeControl(control, value);
+            InputSystem.ChangeControl(control, value, false);
         }
     }
 }

@@ -82,6 +82,7 @@ namespace UnityEngine.InputSystem
                 {
                     m_SchemeChosen = true;
                     m_CurrentControlScheme = ChooseInitialScheme();
+                    MaskBindings();
                 }
                 return m_CurrentControlScheme;
             }
@@ -95,6 +96,7 @@ namespace UnityEngine.InputSystem
                 return true;
             }
             m_CurrentControlScheme = controlScheme;
+            MaskBindings();
             foreach (InputDevice device in devices)
             {
                 InputUser.PerformPairingWithDevice(device, user);
@@ -133,6 +135,22 @@ namespace UnityEngine.InputSystem
             else
             {
                 asset.Enable();
+            }
+        }
+
+        /// <summary>The actions resolve to the controls of the current control scheme's bindings.</summary>
+        private void MaskBindings()
+        {
+            InputActionAsset asset = actions;
+            if (asset != null)
+            {
+                foreach (InputControlScheme scheme in asset.controlSchemes)
+                {
+                    if (scheme.name == m_CurrentControlScheme)
+                    {
+                        asset.m_BindingGroup = scheme.bindingGroup;
+                    }
+                }
             }
         }
 

@@ -1,0 +1,89 @@
+using System.Linq;
+using TerraScape.Gameplay;
+using TerraScape.UI;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.UI;
+using static TerraScape.Host.Scenes;
+
+namespace TerraScape.Host
+{
+    /// <summary>The game's input prompts and the gamepad's navigation of the pause menu.</summary>
+    public static partial class GameScene
+    {
+        /// <summary>
+        /// The selection manager's navigation on the UI's actions; the pause menu's buttons one under the other, navigated by the
+        /// gamepad, with the prompt of its Back key; the prompt bar of the keys for the keyboard and for the gamepad.
+        /// </summary>
+        private static void CreateInputPrompts(Transform menu)
+        {
+            SelectionManager selection = menu.GetComponentInChildren<SelectionManager>(true);
+            Set(selection, "defaultNavigationReference", Reference("UI/Navigate"));
+            Set(selection, "defaultSubmitReference", Reference("UI/Submit"));
+
+            EscMenuPanel escMenu = menu.GetComponentInChildren<EscMenuPanel>(true);
+            Set(escMenu, "selectionType", PanelSelectionType.SearchAndSelectFirst);
+            Set(escMenu, "registerAsActive", true);
+            RectTransform content = Get<RectTransform>(escMenu, "content");
+            Button[] buttons = content.GetComponentsInChildren<Button>(true);
+            for (int i = 0; i < buttons.Length; i++)
+            {
+                buttons[i].transform.localPosition = new Vector3(0f, -50f * i, 0f);
+            }
+            RestrictedAutoNavigation navigation = Unfilled<RestrictedAutoNavigation>(content.gameObject);
+            Set(navigation, "staticSelectables", buttons.Cast<UnityEngine.UI.Selectable>().ToArray());
+            Prompt(content, "BackPrompt", "Player/Back", true).SetActive(true);
+
+            GameObject bar = new GameObject("InputOverlayPanel", typeof(RectTransform));
+            bar.transform.SetParent(menu, false);
+            bar.SetActive(false);
+            InputOverlayPanel overlay = bar.AddComponent<InputOverlayPanel>();
+            GameObject container = new GameObject("Prompts", typeof(RectTransform));
+            container.transform.SetParent(bar.transform, false);
+            Set(overlay, "container", container.transform);
+            GameObject prefab = EngineLoop.CreatePrefab("InputOverlayElement", typeof(RectTransform));
+            Prompt(prefab.transform, null, null, false);
+            Set(overlay, "elementPrefab", prefab);
+            System.Type groupType = typeof(InputOverlayPanel).GetNestedType("InputActionGroup", System.Reflection.BindingFlags.NonPublic);
+            System.Array groups = System.Array.CreateInstance(groupType, 2);
+            groups.SetValue(PromptGroup(groupType, SelectionMode.None, "UI/Cancel", "Player/ToggleDeckSelection", "Player/PreviewRotate"), 0);
+            groups.SetValue(PromptGroup(groupType, SelectionMode.Gamepad, "Player/Build", "Player/Deselect", "Player/PreviewRotate", "Player/ToggleDeckSelection"), 1);
+            Set(overlay, "actionGroups", groups);
+            bar.SetActive(true);
+        }
+
+        /// <summary>An input prompt: the icon of the action's key for the current device, in its content.</summary>
+        private static GameObject Prompt(Transform parent, string name, string action, bool selfUpdate)
+        {
+            GameObject prompt = parent.gameObject;
+            if (name != null)
+            {
+                prompt = new GameObject(name, typeof(RectTransform));
+                prompt.transform.SetParent(parent, false);
+                prompt.SetActive(false);
+            }
+            InputOverlayElement element = prompt.AddComponent<InputOverlayElement>();
+            GameObject content = new GameObject("content", typeof(RectTransform));
+            content.transform.SetParent(prompt.transform, false);
+            Set(element, "content", content);
+            Set(element, "image", content.AddComponent<Image>());
+            Set(element, "holdSlider", null);
+            Set(element, "conditions", new InputOverlayCondition[0]);
+            Set(element, "selfUpdate", selfUpdate);
+            if (action != null)
+            {
+                Set(element, "inputActionReference", Reference(action));
+            }
+            return prompt;
+        }
+
+        /// <summary>The prompt bar's keys in a selection mode (the keyboard's, the gamepad's).</summary>
+        private static object PromptGroup(System.Type type, SelectionMode mode, params string[] actions)
+        {
+            object group = System.Activator.CreateInstance(type);
+            Set(group, "selectionMode", mode);
+            Set(group, "actions", actions.Select(Reference).ToArray());
+            return group;
+        }
+    }
+}
