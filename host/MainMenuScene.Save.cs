@@ -69,6 +69,7 @@ namespace TerraScape.Host
             Set(panel, "saveSlotsContainer", Rect(content.gameObject, "saveSlotsContainer"));
             Set(panel, "saveSlotPrefab", SaveSlotPrefab());
             Set(panel, "newSaveNameInput", Child<TMPro.InputFieldExtended>(content.gameObject, "newSaveNameInput"));
+            SceneGlue.SteamKeyboard(Get<TMPro.InputFieldExtended>(panel, "newSaveNameInput"));
             Button save = Child<Button>(content.gameObject, "newSaveButton");
             Set(panel, "newSaveButton", save);
             PersistentCall.Add(save, panel, nameof(SavePanel.OnSelectSave));

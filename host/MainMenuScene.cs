@@ -53,6 +53,7 @@ namespace TerraScape.Host
             freeGame.onClick.AddListener(() => freeGamePanel.SetContentActiveAndSelectFirstEntry(true));
             Button quit = Child<Button>(menu, "Quit");
             quit.onClick.AddListener(mainMenu.SelectQuit);
+            SceneGlue.Label(quit.gameObject, "ui_quit_game_heading");
             Get<Button>(freeGamePanel, "startButton").onClick.AddListener(freeGamePanel.SelectStart);
             Get<Button>(freeGamePanel, "cancelButton")?.onClick.AddListener(freeGamePanel.SelectCancel);
             CreateProfile(canvas, menu);

@@ -184,6 +184,8 @@ namespace TerraScape.Host
             {
                 throw new HostInputException("no input field has the focus: click one first");
             }
+            // text typed on Steam's floating keyboard closes it
+            Steamworks.SteamUtils.DismissFloatingGamepadTextInput();
         }
 
         private void Key(string name)
@@ -412,6 +414,13 @@ namespace TerraScape.Host
         {
             Dictionary<int, string> texts = new Dictionary<int, string>();
             foreach (TMP_Text text in UnityEngine.Object.FindObjectsOfType<TMP_Text>())
+            {
+                if (text.gameObject.activeInHierarchy && !string.IsNullOrWhiteSpace(text.text))
+                {
+                    texts[text.GetInstanceID()] = text.gameObject.name + " = " + text.text.Trim();
+                }
+            }
+            foreach (UnityEngine.UI.Text text in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>())
             {
                 if (text.gameObject.activeInHierarchy && !string.IsNullOrWhiteSpace(text.text))
                 {

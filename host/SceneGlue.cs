@@ -22,6 +22,24 @@ namespace TerraScape.Host
             new GameObject("Steam Functions Manager").AddComponent<SteamFunctionsManager>();
         }
 
+        /// <summary>A plain text label on the control, localised in the current language.</summary>
+        public static void Label(GameObject control, string locaId)
+        {
+            GameObject label = new GameObject("label", typeof(RectTransform));
+            label.transform.SetParent(control.transform, false);
+            label.SetActive(false);
+            label.AddComponent<Text>();
+            Set(label.AddComponent<TextLocalization>(), "locaId", locaId);
+            label.SetActive(true);
+        }
+
+        /// <summary>The input field opens Steam's floating keyboard when it is selected (on the Steam Deck).</summary>
+        public static void SteamKeyboard(TMP_InputField field)
+        {
+            SteamKeyboardOverlayHelper helper = field.gameObject.AddComponent<SteamKeyboardOverlayHelper>();
+            field.onSelect.AddListener(text => helper.ShowFloatingOverlay());
+        }
+
         /// <summary>The scene canvas scales with the resolution and the UI scale setting.</summary>
         public static void Canvas(GameObject canvas)
         {

@@ -1,4 +1,4 @@
-// Stand-in for Steamworks.NET's SteamUser, SteamApps and SteamUtils (Steamworks.NET): the local user, the game's language (the Steam client's setting, else the system's) and the device.
+// Stand-in for Steamworks.NET's SteamUser, SteamApps and SteamUtils (Steamworks.NET): the local user, the game's language (the Steam client's setting, else the system's), the device and its floating keyboard.
 using System;
 using System.Globalization;
 
@@ -47,9 +47,25 @@ namespace Steamworks
             return Environment.GetEnvironmentVariable("SteamDeck") == "1";
         }
 
+        private static bool s_FloatingGamepadTextInputShown;
+
+        /// <summary>Steam shows its floating keyboard on the Steam Deck.</summary>
         public static bool ShowFloatingGamepadTextInput(EFloatingGamepadTextInputMode eKeyboardMode, int nTextFieldXPosition, int nTextFieldYPosition, int nTextFieldWidth, int nTextFieldHeight)
         {
-            return false;
+            s_FloatingGamepadTextInputShown = IsSteamRunningOnSteamDeck();
+            return s_FloatingGamepadTextInputShown;
+        }
+
+        /// <summary>Closes the floating keyboard, which tells the game by the dismissed callback.</summary>
+        public static bool DismissFloatingGamepadTextInput()
+        {
+            if (!s_FloatingGamepadTextInputShown)
+            {
+                return false;
+            }
+            s_FloatingGamepadTextInputShown = false;
+            SteamDispatcher.Post(new FloatingGamepadTextInputDismissed_t());
+            return true;
         }
     }
 }

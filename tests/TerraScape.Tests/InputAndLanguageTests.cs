@@ -92,6 +92,7 @@ namespace TerraScape.Tests
                     Assert.Equal(LocaLanguage.german, CurrentSettings.currentLanguage);
                     game.Type("click Settings", "click languagesDropdown", "click 日本語", "click Apply");
                     Assert.Equal("NotoSansJP SDF", Host.SceneGlue.Font.fallbackFontAssetTable.Single().name);
+                    Assert.Equal("Quit Game", Control<UnityEngine.UI.Text>("label").text);
                 }
             }
             finally
@@ -101,14 +102,26 @@ namespace TerraScape.Tests
         }
 
         [Fact]
-        public void TheUiScaleSettingScalesTheCanvas()
+        public void TheUiScaleScalesTheCanvasAndANameFieldOpensSteamsKeyboardOnTheSteamDeck()
         {
-            using (Start game = new Start())
+            Environment.SetEnvironmentVariable("SteamDeck", "1");
+            try
             {
-                float before = Control<UnityEngine.UI.CanvasScaler>("Canvas").scaleFactor;
-                game.Type("click Settings", "click uiScaleSlider", "key LeftArrow", "click Apply");
-                Assert.Equal(before * CurrentSettings.ReadCurrentUiScaleValue(), Control<UnityEngine.UI.CanvasScaler>("Canvas").scaleFactor, 3);
-                Assert.NotEqual(before, Control<UnityEngine.UI.CanvasScaler>("Canvas").scaleFactor);
+                using (Start game = new Start())
+                {
+                    float before = Control<UnityEngine.UI.CanvasScaler>("Canvas").scaleFactor;
+                    game.Type("click Settings", "click uiScaleSlider", "key LeftArrow", "click Apply");
+                    Assert.Equal(before * CurrentSettings.ReadCurrentUiScaleValue(), Control<UnityEngine.UI.CanvasScaler>("Canvas").scaleFactor, 3);
+                    Assert.NotEqual(before, Control<UnityEngine.UI.CanvasScaler>("Canvas").scaleFactor);
+                    game.Type("click Free Game", "click Medium Square", "click saveSandboxModeToggle", "click startButton", "wait 2", "key Escape", "click Save", "click newSaveNameInput");
+                    Assert.True(Gameplay.PlayerInput.BlockDeviceChange);
+                    game.Type("type Deck Garden");
+                    Assert.False(Gameplay.PlayerInput.BlockDeviceChange);
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("SteamDeck", null);
             }
         }
     
