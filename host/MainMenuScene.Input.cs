@@ -50,7 +50,8 @@ namespace TerraScape.Host
         /// </summary>
         public static void BuildSettingsLists(SettingsPanel settings)
         {
-            Set(settings, "entitiesSettings", Configurations().entities);
+            // the panel's own copy of the entity settings (serialized in the scene), with the quality levels of the configuration
+            Set(settings, "entitiesSettings", new TerraScape.Configs.Entities { amountSettings = Configurations().entities.amountSettings });
             RectTransform content = Get<RectTransform>(settings, "content");
             content.gameObject.SetActive(false);
             ScrollRect scroll = Child<ScrollRect>(content.gameObject, "KeybindScroll");
