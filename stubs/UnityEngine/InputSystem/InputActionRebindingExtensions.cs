@@ -26,17 +26,6 @@ namespace UnityEngine.InputSystem
                 m_BindingIndex = bindingIndex;
             }
 
-            public InputAction action
-            {
-                get { return m_Action; }
-            }
-
-            public InputControl selectedControl { get; private set; }
-
-            public bool completed { get; private set; }
-
-            public bool canceled { get; private set; }
-
             public RebindingOperation WithCancelingThrough(string binding)
             {
                 m_CancelPath = binding;
@@ -69,7 +58,6 @@ namespace UnityEngine.InputSystem
                     return;
                 }
                 s_Active = null;
-                canceled = true;
                 m_OnCancel?.Invoke(this);
             }
 
@@ -94,12 +82,10 @@ namespace UnityEngine.InputSystem
                     return;
                 }
                 s_Active = null;
-                selectedControl = control;
                 int index = m_Action.m_ActionMap.BindingIndicesOf(m_Action)[m_BindingIndex];
                 InputBinding binding = m_Action.m_ActionMap.m_Bindings[index];
-                binding.overridePath = "<" + control.device.layout + ">/" + control.name;
+                binding.overridePath = "<" + (control.device is Gamepad ? "Gamepad" : control.device.layout) + ">/" + control.name;
                 m_Action.m_ActionMap.ApplyBindingOverride(index, binding);
-                completed = true;
                 m_OnComplete?.Invoke(this);
             }
         }
