@@ -13,7 +13,8 @@ namespace TerraScape.Host
     {
         /// <summary>
         /// The selection manager's navigation on the UI's actions; the pause menu's buttons one under the other, navigated by the
-        /// gamepad, with the prompt of its Back key; the prompt bar of the keys for the keyboard and for the gamepad.
+        /// gamepad, with the prompt of its Back key; the hand's prompt of the rotation's button while the gamepad is in use;
+        /// the prompt bar of the keys for the keyboard and for the gamepad.
         /// </summary>
         private static void CreateInputPrompts(Transform menu)
         {
@@ -33,6 +34,13 @@ namespace TerraScape.Host
             RestrictedAutoNavigation navigation = Unfilled<RestrictedAutoNavigation>(content.gameObject);
             Set(navigation, "staticSelectables", buttons.Cast<UnityEngine.UI.Selectable>().ToArray());
             Prompt(content, "BackPrompt", "Player/Back", true).SetActive(true);
+
+            BuildingsPanel hand = menu.GetComponentInChildren<BuildingsPanel>(true);
+            GameObject rotatePrompt = Prompt(hand.transform, "RotatePrompt", "Player/PreviewRotate", true);
+            InputOverlayCondition gamepad = new InputOverlayCondition();
+            Set(gamepad, "condition", InputOverlayCondition.InputOverlayConditionType.SelectionModeGamepad);
+            Set(rotatePrompt.GetComponent<InputOverlayElement>(), "conditions", new[] { gamepad });
+            rotatePrompt.SetActive(true);
 
             GameObject bar = new GameObject("InputOverlayPanel", typeof(RectTransform));
             bar.transform.SetParent(menu, false);

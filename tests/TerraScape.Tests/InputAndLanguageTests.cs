@@ -131,8 +131,11 @@ namespace TerraScape.Tests
             using (Start game = new Start())
             {
                 game.Type(NewGame.Split('|'));
+                Assert.DoesNotContain("RotatePrompt", game.Type("show"));
                 Assert.Contains("prompt: BackPrompt = keyboard_escape", game.Type("key Escape", "show"));
-                Assert.Contains("prompt: BackPrompt = xinputcontrollerwindows_buttonEast", game.Type("pad dpad 0 -1 0.1", "show"));
+                string gamepad = game.Type("pad dpad 0 -1 0.1", "show");
+                Assert.Contains("prompt: BackPrompt = xinputcontrollerwindows_buttonEast", gamepad);
+                Assert.Contains("prompt: RotatePrompt = xinputcontrollerwindows_buttonWest", gamepad);
                 Assert.DoesNotContain("prompt: BackPrompt", game.Type("key Escape", "show"));
             }
         }
