@@ -35,6 +35,7 @@ namespace TerraScape.Host
             RectTransform content = Get<RectTransform>(settings, "content");
             Child<Button>(content.gameObject, "Apply").onClick.AddListener(mainMenu.SelectApply);
             Child<Button>(content.gameObject, "Cancel").onClick.AddListener(settings.CancelAndClose);
+            BuildSettingsLists(settings);
         }
 
         /// <summary>The load panel: its slots stand in a container in its content, each slot's button loads its game, the close button hides the panel.</summary>
@@ -69,6 +70,7 @@ namespace TerraScape.Host
             Set(panel, "saveSlotsContainer", Rect(content.gameObject, "saveSlotsContainer"));
             Set(panel, "saveSlotPrefab", SaveSlotPrefab());
             Set(panel, "newSaveNameInput", Child<TMPro.InputFieldExtended>(content.gameObject, "newSaveNameInput"));
+            SceneGlue.SteamKeyboard(Get<TMPro.InputFieldExtended>(panel, "newSaveNameInput"));
             Button save = Child<Button>(content.gameObject, "newSaveButton");
             Set(panel, "newSaveButton", save);
             PersistentCall.Add(save, panel, nameof(SavePanel.OnSelectSave));

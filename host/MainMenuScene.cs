@@ -53,13 +53,16 @@ namespace TerraScape.Host
             freeGame.onClick.AddListener(() => freeGamePanel.SetContentActiveAndSelectFirstEntry(true));
             Button quit = Child<Button>(menu, "Quit");
             quit.onClick.AddListener(mainMenu.SelectQuit);
+            SceneGlue.Label(quit.gameObject, "ui_quit_game_heading");
             Get<Button>(freeGamePanel, "startButton").onClick.AddListener(freeGamePanel.SelectStart);
             Get<Button>(freeGamePanel, "cancelButton")?.onClick.AddListener(freeGamePanel.SelectCancel);
             CreateProfile(canvas, menu);
+            BuildInput(menu);
             CreateGameManager();
             CreateSaveAndSettings(canvas, menu, mainMenu);
             CreateDebugOptions(canvas, menu);
             GameScene.CreateHints(canvas.transform, false);
+            SceneGlue.Localizer(canvas);
             GameManager.onInitializationComplete += InitializeMainMenu;
             // the menu's panels are closed until a button opens them; what they hold is open with them
             foreach (Panel panel in canvas.GetComponentsInChildren<Panel>(true))

@@ -1,0 +1,159 @@
+using System;
+using System.IO;
+using System.Linq;
+using TerraScape.Settings;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using Xunit;
+
+namespace TerraScape.Tests
+{
+    /// <summary>Key rebinding, the main menu's input, input prompts, the gamepad, the quality lists, the language and the Steam glue, from the start.</summary>
+    public class InputAndLanguageTests
+    {
+        private const string NewGame = "click Free Game|click Medium Square|click startButton|wait 2";
+
+        /// <summary>Runs the steps on two starts of the program over one data folder.</summary>
+        private static void Restarted(Action<Start> first, Action<Start> second)
+        {
+            string dataFolder = Path.Combine(Path.GetTempPath(), "terrascape-tests-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                using (Start game = new Start(dataFolder))
+                {
+                    first(game);
+                }
+                using (Start game = new Start(dataFolder))
+                {
+                    second(game);
+                }
+            }
+            finally
+            {
+                Directory.Delete(dataFolder, true);
+            }
+        }
+
+        private static T Control<T>(string name) where T : Component
+        {
+            return UnityEngine.Object.FindObjectsOfType<T>(true).Single(c => c.name == name);
+        }
+
+        [Fact]
+        public void AKeyReboundInThePauseMenuTakesEffectInTheGame()
+        {
+            using (Start game = new Start())
+            {
+                game.Type(NewGame.Split('|'));
+                Assert.Contains("Console = Backquote", game.Type("key Escape", "click Settings"));
+                Assert.Contains("Console = K", game.Type("click Rebind Console", "key K", "click Apply", "click Cancel", "key Escape"));
+                Assert.DoesNotContain("opened: ConsolePanel", game.Type("key Backquote"));
+                Assert.Contains("opened: ConsolePanel", game.Type("key K"));
+            }
+        }
+
+        [Fact]
+        public void AKeyReboundInTheMainMenuHoldsThereAndInTheGameAfterARestart()
+        {
+            Restarted(game => game.Type("click Settings", "click Rebind Console", "key K", "click Apply"), game =>
+            {
+                Assert.Equal("<Keyboard>/k", InputSystem.actions.FindAction("Player/Console").bindings[0].effectivePath);
+                Assert.Contains("Console = K", game.Type("click Settings"));
+                game.Type("click Cancel");
+                game.Type(NewGame.Split('|'));
+                Assert.Contains("opened: ConsolePanel", game.Type("key K"));
+            });
+        }
+
+        [Fact]
+        public void AChosenGraphicsAndEntityQualityIsAppliedAndKept()
+        {
+            Restarted(game =>
+            {
+                game.Type("click Settings", "click qualityDropdown", "click Ultra", "click entitiesDropdown", "click High", "click Apply");
+                Assert.Equal(3, QualitySettings.GetQualityLevel());
+            }, game =>
+            {
+                Assert.Equal(3, CurrentSettings.ReadCurrentGraphicQuality());
+                Assert.Equal(3, CurrentSettings.ReadCurrentEntityQualityLevel());
+                game.Type("click Settings");
+                Assert.Equal(3, Control<TMPro.TMP_Dropdown>("qualityDropdown").value);
+            });
+        }
+    
+        [Fact]
+        public void TheSteamLanguageIsTheDefaultAndAChosenLanguageSetsTheFonts()
+        {
+            Environment.SetEnvironmentVariable("TERRASCAPE_STEAM_LANGUAGE", "german");
+            try
+            {
+                using (Start game = new Start())
+                {
+                    Assert.Equal(LocaLanguage.german, CurrentSettings.currentLanguage);
+                    game.Type("click Settings", "click languagesDropdown", "click 日本語", "click Apply");
+                    Assert.Equal("NotoSansJP SDF", Host.SceneGlue.Font.fallbackFontAssetTable.Single().name);
+                    Assert.Equal("Quit Game", Control<UnityEngine.UI.Text>("label").text);
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TERRASCAPE_STEAM_LANGUAGE", null);
+            }
+        }
+
+        [Fact]
+        public void TheUiScaleScalesTheCanvasAndANameFieldOpensSteamsKeyboardOnTheSteamDeck()
+        {
+            Environment.SetEnvironmentVariable("SteamDeck", "1");
+            try
+            {
+                using (Start game = new Start())
+                {
+                    float before = Control<UnityEngine.UI.CanvasScaler>("Canvas").scaleFactor;
+                    game.Type("click Settings", "click uiScaleSlider", "key LeftArrow", "click Apply");
+                    Assert.Equal(before * CurrentSettings.ReadCurrentUiScaleValue(), Control<UnityEngine.UI.CanvasScaler>("Canvas").scaleFactor, 3);
+                    Assert.NotEqual(before, Control<UnityEngine.UI.CanvasScaler>("Canvas").scaleFactor);
+                    game.Type("click Free Game", "click Medium Square", "click saveSandboxModeToggle", "click startButton", "wait 2", "key Escape", "click Save", "click newSaveNameInput");
+                    Assert.True(Gameplay.PlayerInput.BlockDeviceChange);
+                    game.Type("type Deck Garden");
+                    Assert.False(Gameplay.PlayerInput.BlockDeviceChange);
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("SteamDeck", null);
+            }
+        }
+    
+        [Fact]
+        public void ThePromptsShowTheKeysOfTheOpenPanelForTheDeviceInUse()
+        {
+            using (Start game = new Start())
+            {
+                game.Type(NewGame.Split('|'));
+                Assert.DoesNotContain("RotatePrompt", game.Type("show"));
+                Assert.Contains("prompt: BackPrompt = keyboard_escape", game.Type("key Escape", "show"));
+                string gamepad = game.Type("pad dpad 0 -1 0.1", "show");
+                Assert.Contains("prompt: BackPrompt = xinputcontrollerwindows_buttonEast", gamepad);
+                Assert.Contains("prompt: RotatePrompt = xinputcontrollerwindows_buttonWest", gamepad);
+                Assert.DoesNotContain("prompt: BackPrompt", game.Type("key Escape", "show"));
+            }
+        }
+
+        [Fact]
+        public void TheGamepadScrollsMovesTheCursorAndNavigatesThePauseMenu()
+        {
+            using (Start game = new Start())
+            {
+                game.Type("click Settings", "click KeybindScroll", "pad leftStick 0 -1 0.1");
+                Assert.True(Control<UnityEngine.UI.ScrollRect>("KeybindScroll").verticalNormalizedPosition < 1f);
+                float x = Gameplay.PlayerInput.CurrentMouse.position.ReadValue().x;
+                game.Type("pad leftStick 1 0 0.2");
+                Assert.True(Gameplay.PlayerInput.CurrentMouse.position.ReadValue().x > x + 100f);
+                game.Type("click Cancel");
+                game.Type(NewGame.Split('|'));
+                Assert.Contains("selected: Save", game.Type("key Escape", "pad dpad 0 -1 0.1", "show"));
+            }
+        }
+    }
+}
