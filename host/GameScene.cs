@@ -227,6 +227,7 @@ namespace TerraScape.Host
             Set(preview, "canvasPrefab", EngineLoop.CreatePrefab("PreviewCanvas", typeof(RectTransform), typeof(Canvas), typeof(CanvasGroup)));
             Set(preview, "elementPrefab", OverlayElementPrefab<UIBuildingInfluenceElement>("InfluenceElement"));
             Set(preview, "centerElement", OverlayElementPrefab<UIPreviewCenterElement>("PreviewCenterElement"));
+            CreateToggleOverlays(overlays);
         }
 
         /// <summary>A label of an overlay, placed through its own RectTransform.</summary>

@@ -317,6 +317,10 @@ namespace TerraScape.Host
             {
                 output.WriteLine("text: " + text.Value);
             }
+            foreach (string overlay in GameScene.DescribeOverlays())
+            {
+                output.WriteLine(overlay);
+            }
         }
 
         /// <summary>Prints the scene, the panels that opened or closed and the texts that changed since the last call.</summary>
