@@ -78,6 +78,7 @@ namespace TerraScape.Host
             gameObject.SetActive(true);
             CreateGameOver(gameMenu);
             CreateChallengeRatings(gameMenu);
+            CreateSceneParts(gameMenu);
             CreateWorld();
 
             // the panels that are not on the screen at the start of a game are closed

@@ -36,5 +36,97 @@ namespace TerraScape.Tests
                 Assert.Matches("overlay: BuildingMode \\(BuildModeOverlay\\) marks [1-9]", game.Type("click Tree", "show"));
             }
         }
+
+        [Fact]
+        public void AFinishedGameShowsItsStatisticsAndTheExperienceOfItsBuildings()
+        {
+            using (Start game = new Start())
+            {
+                game.Type(NewMediumSquareGame);
+                game.Type("click Tree");
+                foreach (HexCell cell in Game.currentGame.hexGrid.cells.Where(c => !c.IsGhostCell && !c.IsUnderwater && c.CurrentFeatureType == HexCellFeature.Forest).Take(2).ToArray())
+                {
+                    game.Type("cell " + Offset(cell));
+                }
+                string shown = game.Type("click Finish Game", "click positiveButton", "wait 5");
+                int built = Game.currentGame.localPlayer.GetGameStats().GetStatByType(GameStatType.BuildingsBuiltTotal);
+                Assert.Equal(2, built);
+                Assert.Contains("text: playerLevelField = 1", shown);
+                Assert.Contains("text: mergedBuildingsLoca = Buildings Built", shown);
+                Assert.Contains("text: mergedBuildingsCountField = 2", shown);
+                Assert.Contains("text: mergedBuildingsExpField = " + 2 * Configurations._configs.rewardXPs.GetRewardByType(GameStatType.BuildingsBuiltTotal).xp, shown);
+                Assert.DoesNotContain("statName", shown);
+                string statistics = game.Type("click Toggle Statistics");
+                Assert.Contains("text: statName = Buildings Built\ntext: statValue = 2\n", statistics);
+                Assert.Contains("text: statName = Most Built Building\ntext: statValue = Tree\n", statistics);
+            }
+        }
+
+        [Fact]
+        public void TheMedalRankShowsDuringAChallengeAndANoticeWhenAMedalIsReached()
+        {
+            using (Start game = new Start())
+            {
+                string shown = game.Type("click Challenges", "click Challenge_challenge_1", "click Start Challenge", "wait 2", "click Tree");
+                Assert.DoesNotContain("medalRank", shown);
+                foreach (HexCell cell in Game.currentGame.hexGrid.cells.Where(c => !c.IsGhostCell && !c.IsUnderwater && c.CurrentFeatureType == HexCellFeature.Forest).Take(5).ToArray())
+                {
+                    if (Game.currentGame.localPlayer.playerData.points < 10)
+                    {
+                        shown += game.Type("cell " + Offset(cell));
+                    }
+                }
+                Assert.Equal(MapRanking.Bronze, TerraScape.UI.MapRankingManager.GetCurrentMapRanking());
+                Assert.Contains("text: medalRank = Bronze", shown);
+                Assert.Contains("text: notice = Bronze medal reached", shown);
+            }
+        }
+
+        [Fact]
+        public void PointingAtACellShowsItsTooltip()
+        {
+            using (Start game = new Start())
+            {
+                game.Type(NewMediumSquareGame);
+                HexCell forest = Game.currentGame.hexGrid.cells.First(c => !c.IsGhostCell && c.CurrentFeatureType == HexCellFeature.Forest);
+                string shown = game.Type("point " + Offset(forest), "wait 2");
+                Assert.Contains("opened: WorldTooltipPanel", shown);
+                Assert.Matches("(?i)text: tooltipBiomeName = Biome: " + forest.CurrentBiome + "\n", shown);
+                Assert.Contains("text: tooltipFeatureName = Feature: Forest", shown);
+            }
+        }
+
+        [Fact]
+        public void APingOffTheScreenShowsItsArrowAtTheScreensEdge()
+        {
+            using (Start game = new Start())
+            {
+                game.Type(NewMediumSquareGame);
+                Assert.DoesNotContain("pingHint", game.Type("click MarkerPing", "cell 2 2", "wait 1"));
+                PositionHint arrow = UnityEngine.Object.FindObjectsOfType<PositionHint>().Single();
+                string shown = game.Type("hold CameraZoom 0 1", "hold CameraMove 1 1", "hold CameraMove 1 1");
+                UnityEngine.Vector2 ping = TerraScape.Host.Runner.CellScreenPoint(2, 2);
+                Assert.True(ping.y < 0f);
+                Assert.Contains("text: pingHint = Ping", shown);
+                Assert.Equal(new UnityEngine.Vector3(UnityEngine.Mathf.Clamp(ping.x, 50f, UnityEngine.Screen.width - 50f), 50f, 0f), arrow.transform.position);
+            }
+        }
+
+        [Fact]
+        public void APlacedKeepCarriesThePlayersBanner()
+        {
+            using (Start game = new Start())
+            {
+                game.Type(NewMediumSquareGame);
+                HexCell keep = Game.currentGame.hexGrid.cells.First(c => !c.IsGhostCell && !c.IsUnderwater && c.CurrentFeatureType == HexCellFeature.None
+                    && System.Enum.GetValues(typeof(HexDirection)).Cast<HexDirection>().All(d => c.GetNeighbor(d) != null && !c.GetNeighbor(d).IsGhostCell));
+                game.Type("action Console", "type buildings add Keep", "key Enter", "click Keep", "cell " + Offset(keep), "wait 3");
+                TerraScape.PlayerProfile.MetaBannerData banner = Game.currentGame.localPlayer.GetMetaBannerData();
+                UnityEngine.Renderer[] flags = keep.placedBuilding.GetComponentsInChildren<TerraScape.PlayerProfile.PlayerBanner3D>().Select(b => b.GetComponent<UnityEngine.Renderer>()).ToArray();
+                Assert.Equal(2, flags.Length);
+                Assert.All(flags, f => Assert.Equal(banner.GetCurrentBannerColor(PlayerConfig.PlayerBannerCategoryType.Flag), f.material.GetColor("_FlagColor")));
+                Assert.All(flags, f => Assert.Equal(banner.GetCurrentBannerColor(PlayerConfig.PlayerBannerCategoryType.Symbol), f.material.GetColor("_SymbolColor")));
+            }
+        }
     }
 }

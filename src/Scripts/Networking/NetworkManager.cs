@@ -246,6 +246,8 @@ namespace TerraScape.Networking
         public void OnClientPlayerDataChanged(NetworkPlayer.NetworkPlayerData playerData)
         {
             Debug.LogFormat("NETWORK MANAGER: OnPlayerDataChanged [displayName = {0}, playerName = {1}, playerId = {2}]", playerData.displayName, playerData.playerName, playerData.playerId);
+            allPlayerDatas.RemoveAll(data => data.playerId == playerData.playerId);
+            allPlayerDatas.Add(playerData);
             onClientPlayerDataChanged?.Invoke(playerData);
         }
 
