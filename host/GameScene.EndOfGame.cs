@@ -26,8 +26,29 @@ namespace TerraScape.Host
             CreateMapRanking(gameMenu);
             CreateNoticeManager(gameMenu);
             CreateKeepBanners();
+            CreateRadialOverlays(gameMenu);
             CreateWorldTooltip(gameMenu);
             CreatePositionHints(gameMenu);
+            CreateScenarioText(gameMenu);
+        }
+
+        /// <summary>A scenario's goal on the map rating, set each time the rating opens (shown only in a scenario map's free game).</summary>
+        private static void CreateScenarioText(GameMenu gameMenu)
+        {
+            MapRatingPanel mapRating = Get<MapRatingPanel>(gameMenu, "mapRatingPanel");
+            ScenarioTextDisplayer displayer = Ui<ScenarioTextDisplayer>(Get<RectTransform>(mapRating, "content"));
+            RectTransform container = Ui<RectTransform>(displayer.transform, "ScenarioText");
+            container.gameObject.SetActive(false);
+            Set(displayer, "scenarioTextContainer", container.gameObject);
+            Set(displayer, "locaField", Ui<TMPLocalization>(container, "scenarioText"));
+            Set(displayer, "additionalContainer", null);
+            UnityEngine.Events.UnityEvent opened = Get<UnityEngine.Events.UnityEvent>(mapRating, "onActivateContentEvent");
+            if (opened == null)
+            {
+                opened = new UnityEngine.Events.UnityEvent();
+                Set(mapRating, "onActivateContentEvent", opened);
+            }
+            opened.AddListener(displayer.SetText);
         }
 
         /// <summary>

@@ -16,7 +16,7 @@ namespace TerraScape.Host
         /// <summary>
         /// The map's hover tooltip: the panel with a line for each kind of thing on a cell (its biome, feature, blocker,
         /// building, merged building), the system that shows it once the pointer rests on a cell, started once the game
-        /// is initialized (no script of the game starts it), and the radial menu that it checks is closed.
+        /// is initialized (no script of the game starts it).
         /// </summary>
         private static void CreateWorldTooltip(GameMenu gameMenu)
         {
@@ -28,14 +28,6 @@ namespace TerraScape.Host
                     Object.DestroyImmediate(component.gameObject);
                 }
             }
-            GameObject radial = new GameObject("RadialPanel", typeof(RectTransform));
-            radial.transform.SetParent(gameMenu.transform, false);
-            radial.SetActive(false);
-            RadialPanel radialPanel = radial.AddComponent<RadialPanel>();
-            Set(radialPanel, "menuContents", System.Array.CreateInstance(typeof(RadialPanel).GetNestedType("MenuContent", System.Reflection.BindingFlags.NonPublic), 0));
-            Set(radialPanel, "deactivateContentAtStart", true);
-            radial.SetActive(true);
-
             WorldTooltipPanel panel = HiddenPanel<WorldTooltipPanel>(gameMenu.transform);
             RectTransform content = Get<RectTransform>(panel, "content");
             Set(panel, "tooltipRectTransform", content);

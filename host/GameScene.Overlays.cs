@@ -65,6 +65,39 @@ namespace TerraScape.Host
             CellOverlay<BuildModeMbOverlay, UIOverlayBillboardJobElement>(overlays, MapOverlayManager.OverlayType.BuildingMode, MapOverlayManager.UpdateType.OnBuildingPlacementUpdate);
         }
 
+        /// <summary>
+        /// The radial menu, closed, opened over a cell by a gamepad: its overlays' content holds a toggle for each overlay
+        /// type that the Toggle* actions toggle (each finds its overlay when the content first opens).
+        /// </summary>
+        private static void CreateRadialOverlays(GameMenu gameMenu)
+        {
+            GameObject radial = new GameObject("RadialPanel", typeof(RectTransform));
+            radial.transform.SetParent(gameMenu.transform, false);
+            radial.SetActive(false);
+            RadialPanel radialPanel = radial.AddComponent<RadialPanel>();
+            Set(radialPanel, "content", Ui<RectTransform>(radial.transform, "content"));
+            // beside the content: the content opens after the menu's content looks for its toggles
+            RectTransform container = Ui<RectTransform>(radial.transform, "Overlays");
+            container.gameObject.SetActive(false);
+            foreach (MapOverlayManager.OverlayType type in new[] { MapOverlayManager.OverlayType.Grid, MapOverlayManager.OverlayType.Cliffs, MapOverlayManager.OverlayType.Resources,
+                MapOverlayManager.OverlayType.Buildings, MapOverlayManager.OverlayType.BuildingSpots, MapOverlayManager.OverlayType.BuildingMode })
+            {
+                UiRadialOverlayToggle toggle = Ui<Button>(container, "Radial" + type).gameObject.AddComponent<UiRadialOverlayToggle>();
+                Set(toggle, "overlayType", type);
+                Set(toggle, "button", toggle.GetComponent<Button>());
+                Set(toggle, "image", toggle.gameObject.AddComponent<Image>());
+            }
+            System.Type contentType = typeof(RadialPanel).GetNestedType("MenuContent", System.Reflection.BindingFlags.NonPublic);
+            Array contents = Array.CreateInstance(contentType, 1);
+            object overlays = Activator.CreateInstance(contentType);
+            Set(overlays, "container", container.gameObject);
+            Set(overlays, "type", RadialMenuContentType.Overlays);
+            contents.SetValue(overlays, 0);
+            Set(radialPanel, "menuContents", contents);
+            Set(radialPanel, "deactivateContentAtStart", true);
+            radial.SetActive(true);
+        }
+
         /// <summary>An overlay of a cell element each, with its canvas and element prefabs.</summary>
         private static T CellOverlay<T, TElement>(GameObject overlays, MapOverlayManager.OverlayType type, params MapOverlayManager.UpdateType[] updates) where T : MapOverlay where TElement : UIOverlayCellElement
         {

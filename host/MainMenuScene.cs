@@ -48,6 +48,7 @@ namespace TerraScape.Host
             Set(mainMenu, "scenariosPanel", scenariosPanel);
             BuildChallenges(canvas, mainMenu, menu);
             BuildMultiplayer(canvas, mainMenu, menu);
+            BuildNewsAndLeaderboards(canvas, menu);
             menu.SetActive(true);
             Button freeGame = Child<Button>(menu, "Free Game");
             freeGame.onClick.AddListener(() => freeGamePanel.SetContentActiveAndSelectFirstEntry(true));

@@ -99,13 +99,15 @@ namespace TerraScape.Leaderboards
                 return;
 
             LeaderboardStat[] stats = GameStatsHelper.GetLeaderboardStats();
+            // the details hold the version, the date and the time, then the banner's 25 numbers, then the stats
+            const int statsStart = 28;
 
             for (int i = 0; i < additionalUserData.Length; i++)
             {
-                if (i < userData.details.Length)
+                if (statsStart + i < userData.details.Length)
                 {
                     additionalUserData[i].SetState(true);
-                    additionalUserData[i].SetValues(stats[i].LocaID(), userData.details[i].ToString());
+                    additionalUserData[i].SetValues(stats[i].LocaID(), userData.details[statsStart + i].ToString());
                 }
                 else
                     additionalUserData[i].SetState(false);

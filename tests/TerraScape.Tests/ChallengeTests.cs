@@ -88,9 +88,8 @@ namespace TerraScape.Tests
         public void TheWeeklyChallengeOfTheNetworkDateStarts()
         {
             using (TimeServer server = new TimeServer("Wed, 14 Jan 2026 12:00:00 GMT"))
-            using (Start game = new Start())
+            using (Start game = new Start(connectivityHost: server.Address))
             {
-                System.Environment.SetEnvironmentVariable("TERRASCAPE_CONNECTIVITY_HOST", server.Address);
                 string shown = game.Type("click Weekly Challenge");
                 for (int i = 0; i < 50 && !shown.Contains("titleTextField"); i++)
                 {
@@ -106,7 +105,7 @@ namespace TerraScape.Tests
         }
 
         /// <summary>A time server on this machine: answers every request with the given date.</summary>
-        private sealed class TimeServer : System.IDisposable
+        internal sealed class TimeServer : System.IDisposable
         {
             private readonly System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
             private readonly string date;

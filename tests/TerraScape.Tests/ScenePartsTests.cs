@@ -128,5 +128,81 @@ namespace TerraScape.Tests
                 Assert.All(flags, f => Assert.Equal(banner.GetCurrentBannerColor(PlayerConfig.PlayerBannerCategoryType.Symbol), f.material.GetColor("_SymbolColor")));
             }
         }
+
+        [Fact]
+        public void TheNewGamePanelAndTheWeeklyPanelListAnotherPlayersLeaderboardEntries()
+        {
+            string steam = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "terrascape-steam-" + System.Guid.NewGuid().ToString("N"));
+            System.Environment.SetEnvironmentVariable("TERRASCAPE_STEAM_DIR", steam);
+            try
+            {
+                using (ChallengeTests.TimeServer server = new ChallengeTests.TimeServer("Wed, 14 Jan 2026 12:00:00 GMT"))
+                {
+                    System.Environment.SetEnvironmentVariable("TERRASCAPE_STEAM_NAME", "Anna");
+                    System.Environment.SetEnvironmentVariable("TERRASCAPE_STEAM_ID", "76561198000000201");
+                    using (Start anna = new Start(connectivityHost: server.Address))
+                    {
+                        anna.Type(NewMediumSquareGame);
+                        PlaceATreeAndReturn(anna, "click Finish Game", "click positiveButton", "wait 3");
+                        WaitFor(anna, "titleTextField", "click Weekly Challenge");
+                        anna.Type("click Start Weekly Challenge", "wait 2");
+                        PlaceATreeAndReturn(anna);
+                    }
+                    System.Environment.SetEnvironmentVariable("TERRASCAPE_STEAM_NAME", "Ben");
+                    System.Environment.SetEnvironmentVariable("TERRASCAPE_STEAM_ID", "76561198000000202");
+                    using (Start ben = new Start(connectivityHost: server.Address))
+                    {
+                        string entries = ben.Type("click Free Game", "click Medium Square", "wait 2");
+                        Assert.Contains("text: entryRank = #1\ntext: entryName = Anna\ntext: entryScore = ", entries);
+                        Assert.Contains("text: entryStatName = Buildings Built\ntext: entryStatValue = 1\n", entries);
+                        Assert.Matches("text: topPlayerName = 1. Anna\ntext: topPlayerScore = [1-9]", WaitFor(ben, "topPlayerName = 1. Anna", "click Weekly Challenge"));
+                    }
+                }
+            }
+            finally
+            {
+                foreach (string name in new[] { "TERRASCAPE_STEAM_DIR", "TERRASCAPE_STEAM_ID", "TERRASCAPE_STEAM_NAME" })
+                {
+                    System.Environment.SetEnvironmentVariable(name, null);
+                }
+            }
+        }
+
+        /// <summary>Places a tree on a forest, ends the game with the given lines and returns to the main menu.</summary>
+        private static void PlaceATreeAndReturn(Start game, params string[] end)
+        {
+            game.Type("click Tree", "cell " + Offset(Game.currentGame.hexGrid.cells.First(c => !c.IsGhostCell && !c.IsUnderwater && c.CurrentFeatureType == HexCellFeature.Forest)));
+            game.Type(end);
+            game.Type("key Escape", "click Main Menu", "click positiveButton", "wait 2");
+        }
+
+        /// <summary>Types the line and waits (the network's answer takes real time) until the text shows.</summary>
+        private static string WaitFor(Start game, string text, string line)
+        {
+            string shown = game.Type(line);
+            for (int i = 0; i < 50 && !shown.Contains(text); i++)
+            {
+                System.Threading.Thread.Sleep(100);
+                shown += game.Type("wait 0.1");
+            }
+            return shown;
+        }
+
+        [Fact]
+        public void TheMainMenuShowsTheNewsTheVersionAndOnlineTheWeeklyChallengesNewsAndAScenarioShowsItsGoal()
+        {
+            using (ChallengeTests.TimeServer server = new ChallengeTests.TimeServer("Wed, 14 Jan 2026 12:00:00 GMT"))
+            using (Start game = new Start(connectivityHost: server.Address))
+            {
+                string menu = WaitFor(game, "titleTextField", "wait 0.1") + game.Output;
+                Assert.Contains("text: newsLabel = News", menu);
+                Assert.Contains("text: versionNumber = " + UnityEngine.Application.version, menu);
+                Assert.Contains("text: titleTextField = ui_weekly_title", menu);
+                Assert.Contains("text: newsTopPlayerName = 1.  -", menu);
+                string scenario = game.Type("click Free Game", "click Medium Full Land");
+                Assert.Contains("text: goalDescriptionLoca = Cover the whole land with buildings.", scenario);
+                Assert.Contains("text: scenarioText = Cover the whole land with buildings.", game.Type("click startButton", "wait 2", "action RatingPanel"));
+            }
+        }
     }
 }

@@ -15,8 +15,8 @@ namespace TerraScape.Tests
         private readonly StringWriter output = new StringWriter();
         private readonly bool keepDataFolder;
 
-        /// <summary>A start on a fresh data folder, or on the given one, which then stays when the program ends (a restart finds it).</summary>
-        public Start(string keptDataFolder = null)
+        /// <summary>A start on a fresh data folder, or on the given one, which then stays when the program ends (a restart finds it); offline, or online with the given time server.</summary>
+        public Start(string keptDataFolder = null, string connectivityHost = null)
         {
             dataFolder = keptDataFolder ?? dataFolder;
             keepDataFolder = keptDataFolder != null;
@@ -29,7 +29,7 @@ namespace TerraScape.Tests
             // and no leaderboard request of an earlier start is under way (one started as the program quit never ends)
             typeof(TerraScape.Leaderboards.SteamLeaderboard).GetProperty(nameof(TerraScape.Leaderboards.SteamLeaderboard.IsRequesting)).SetValue(null, false);
             ((System.Collections.IList)typeof(TerraScape.Leaderboards.SteamLeaderboard).GetField("requests", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
-            Environment.SetEnvironmentVariable("TERRASCAPE_CONNECTIVITY_HOST", "127.0.0.1:1");
+            Environment.SetEnvironmentVariable("TERRASCAPE_CONNECTIVITY_HOST", connectivityHost ?? "127.0.0.1:1");
             Environment.SetEnvironmentVariable("TERRASCAPE_KCP_PORT", "0");
             EngineLoop.Reset();
             Runner = Runner.Start(output);
