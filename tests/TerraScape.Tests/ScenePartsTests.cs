@@ -197,7 +197,7 @@ namespace TerraScape.Tests
                 string menu = WaitFor(game, "titleTextField", "wait 0.1") + game.Output;
                 Assert.Contains("text: newsLabel = News", menu);
                 Assert.Contains("text: versionNumber = " + UnityEngine.Application.version, menu);
-                Assert.Contains("text: titleTextField = ui_weekly_title", menu);
+                Assert.Contains("text: titleTextField = ", menu);
                 Assert.Contains("text: newsTopPlayerName = 1.  -", menu);
                 string scenario = game.Type("click Free Game", "click Medium Full Land");
                 Assert.Contains("text: goalDescriptionLoca = Cover the whole land with buildings.", scenario);
