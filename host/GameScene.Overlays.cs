@@ -39,7 +39,6 @@ namespace TerraScape.Host
                     feature.BakedImage = feature.BakedImage ?? feature.Image;
                 }
             }
-            CellOverlay<ResourcesOverlay3D, UIOverlayBillboardElement>(overlays, MapOverlayManager.OverlayType.Resources, MapOverlayManager.UpdateType.OnFeatureUpdate, MapOverlayManager.UpdateType.OnElevationUpdate);
             CellOverlay<ResourcesOverlay2D, UIOverlayScreenSpaceElement>(overlays, MapOverlayManager.OverlayType.Resources, MapOverlayManager.UpdateType.OnFeatureUpdate, MapOverlayManager.UpdateType.OnBlockerUpdate);
             CellOverlay<BuildingsOverlay, UIOverlayCanvasGroupElement>(overlays, MapOverlayManager.OverlayType.Buildings, MapOverlayManager.UpdateType.OnBuildingPlacementUpdate);
             CellOverlay<BuildableMultiStateCellOverlay, UIOverlayImageElement>(overlays, MapOverlayManager.OverlayType.BuildingSpots, MapOverlayManager.UpdateType.OnAnyChange);
@@ -61,8 +60,8 @@ namespace TerraScape.Host
                 mappings.SetValue(mapping, i);
             }
             Set(buildMode, "highlightMappings", mappings);
-            CellOverlay<BuildModeBuildingOverlay, UIOverlayBillboardJobElement>(overlays, MapOverlayManager.OverlayType.BuildingMode, MapOverlayManager.UpdateType.OnBuildingPlacementUpdate);
-            CellOverlay<BuildModeMbOverlay, UIOverlayBillboardJobElement>(overlays, MapOverlayManager.OverlayType.BuildingMode, MapOverlayManager.UpdateType.OnBuildingPlacementUpdate);
+            CellOverlay<BuildModeBuildingOverlay, UIOverlayImageElement>(overlays, MapOverlayManager.OverlayType.BuildingMode, MapOverlayManager.UpdateType.OnBuildingPlacementUpdate);
+            CellOverlay<BuildModeMbOverlay, UIOverlayImageElement>(overlays, MapOverlayManager.OverlayType.BuildingMode, MapOverlayManager.UpdateType.OnBuildingPlacementUpdate);
         }
 
         /// <summary>

@@ -23,10 +23,10 @@ namespace TerraScape.Tests
             {
                 game.Type(NewMediumSquareGame);
                 HexCell[] features = Game.currentGame.hexGrid.cells.Where(c => !c.IsGhostCell && c.CurrentFeatureType != HexCellFeature.None).ToArray();
-                string resources = game.Type("action ToggleResources", "show").Split('\n').Single(l => l.StartsWith("overlay: Resources"));
-                Assert.Contains("(ResourcesOverlay3D) marks " + features.Length + " cells: ", resources);
-                Assert.All(features, c => Assert.Contains(Offset(c) + " " + c.CurrentFeatureType, resources));
-                Assert.DoesNotContain("overlay: Resources", game.Type("action ToggleResources", "show"));
+                string resources = game.Type("action ToggleResources", "show").Split('\n').Single(l => l.StartsWith("overlay: Resources (ResourcesOverlay2D) marks "));
+                // a label shows over each feature on the screen
+                Assert.All(features, c => Assert.Equal(new UnityEngine.Rect(0f, 0f, UnityEngine.Screen.width, UnityEngine.Screen.height).Contains(TerraScape.Host.Runner.CellScreenPoint(c.Coordinates.X + c.Coordinates.Z / 2, c.Coordinates.Z)), (resources + ",").Contains(" " + Offset(c) + " " + c.CurrentFeatureType + ",")));
+                Assert.DoesNotContain("overlay: Resources (ResourcesOverlay2D)", game.Type("action ToggleResources", "show"));
                 string shown = game.Type("action ToggleGrid", "action ToggleCliffs", "action ToggleBuildings", "action ToggleCellState", "action ToggleSynergies", "show");
                 Assert.Contains("overlay: Grid (GridOverlay) on the terrain: _GridOverlayWeight 0.35", shown);
                 Assert.Contains("overlay: Cliffs (CliffOverlay) on the terrain: _CliffOverlayWeight 0.35", shown);
@@ -147,6 +147,8 @@ namespace TerraScape.Tests
                         WaitFor(anna, "titleTextField", "click Weekly Challenge");
                         anna.Type("click Start Weekly Challenge", "wait 2");
                         PlaceATreeAndReturn(anna);
+                        // her score is on the leaderboard once her list shows it
+                        WaitFor(anna, "topPlayerName = 1. Anna", "click Weekly Challenge");
                     }
                     System.Environment.SetEnvironmentVariable("TERRASCAPE_STEAM_NAME", "Ben");
                     System.Environment.SetEnvironmentVariable("TERRASCAPE_STEAM_ID", "76561198000000202");
