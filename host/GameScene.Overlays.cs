@@ -75,7 +75,7 @@ namespace TerraScape.Host
             radial.SetActive(false);
             RadialPanel radialPanel = radial.AddComponent<RadialPanel>();
             Set(radialPanel, "content", Ui<RectTransform>(radial.transform, "content"));
-            // beside the content: the content opens after the menu's content looks for its toggles
+            // beside the panel's content, which opens only after the menu's content has looked for its toggles
             RectTransform container = Ui<RectTransform>(radial.transform, "Overlays");
             container.gameObject.SetActive(false);
             foreach (MapOverlayManager.OverlayType type in new[] { MapOverlayManager.OverlayType.Grid, MapOverlayManager.OverlayType.Cliffs, MapOverlayManager.OverlayType.Resources,

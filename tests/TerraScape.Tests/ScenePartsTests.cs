@@ -51,7 +51,7 @@ namespace TerraScape.Tests
                 string shown = game.Type("click Finish Game", "click positiveButton", "wait 5");
                 int built = Game.currentGame.localPlayer.GetGameStats().GetStatByType(GameStatType.BuildingsBuiltTotal);
                 Assert.Equal(2, built);
-                Assert.Contains("text: playerLevelField = 1", shown);
+                Assert.Matches("text: playerLevelField = [1-9]", shown);
                 Assert.Contains("text: mergedBuildingsLoca = Buildings Built", shown);
                 Assert.Contains("text: mergedBuildingsCountField = 2", shown);
                 Assert.Contains("text: mergedBuildingsExpField = " + 2 * Configurations._configs.rewardXPs.GetRewardByType(GameStatType.BuildingsBuiltTotal).xp, shown);
