@@ -79,6 +79,7 @@ namespace TerraScape.Host
             gameObject.SetActive(true);
             CreateGameOver(gameMenu);
             CreateChallengeRatings(gameMenu);
+            CreateSceneParts(gameMenu);
             CreateWorld();
 
             // the panels that are not on the screen at the start of a game are closed
@@ -229,6 +230,7 @@ namespace TerraScape.Host
             Set(preview, "canvasPrefab", EngineLoop.CreatePrefab("PreviewCanvas", typeof(RectTransform), typeof(Canvas), typeof(CanvasGroup)));
             Set(preview, "elementPrefab", OverlayElementPrefab<UIBuildingInfluenceElement>("InfluenceElement"));
             Set(preview, "centerElement", OverlayElementPrefab<UIPreviewCenterElement>("PreviewCenterElement"));
+            CreateToggleOverlays(overlays);
         }
 
         /// <summary>A label of an overlay, placed through its own RectTransform.</summary>

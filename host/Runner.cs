@@ -388,6 +388,10 @@ namespace TerraScape.Host
                     output.WriteLine("prompt: " + prompt.name + " = " + image.sprite.name);
                 }
             }
+            foreach (string overlay in GameScene.DescribeOverlays())
+            {
+                output.WriteLine(overlay);
+            }
         }
 
         public void Find(string name)
