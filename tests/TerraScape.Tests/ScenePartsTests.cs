@@ -119,7 +119,7 @@ namespace TerraScape.Tests
             {
                 game.Type(NewMediumSquareGame);
                 HexCell keep = Game.currentGame.hexGrid.cells.First(c => !c.IsGhostCell && !c.IsUnderwater && c.CurrentFeatureType == HexCellFeature.None
-                    && System.Enum.GetValues(typeof(HexDirection)).Cast<HexDirection>().All(d => c.GetNeighbor(d) != null && !c.GetNeighbor(d).IsGhostCell));
+                    && System.Enum.GetValues(typeof(HexDirection)).Cast<HexDirection>().All(d => c.GetNeighbor(d) != null && !c.GetNeighbor(d).IsGhostCell && !c.GetNeighbor(d).IsUnderwater));
                 game.Type("action Console", "type buildings add Keep", "key Enter", "click Keep", "cell " + Offset(keep), "wait 3");
                 TerraScape.PlayerProfile.MetaBannerData banner = Game.currentGame.localPlayer.GetMetaBannerData();
                 UnityEngine.Renderer[] flags = keep.placedBuilding.GetComponentsInChildren<TerraScape.PlayerProfile.PlayerBanner3D>().Select(b => b.GetComponent<UnityEngine.Renderer>()).ToArray();
