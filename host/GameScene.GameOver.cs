@@ -68,6 +68,7 @@ namespace TerraScape.Host
             Set(overlay.GetComponent<HintPositionHelper>(), "uiReferenceHelpers", new System.Collections.Generic.List<UIReferenceHelper> { center });
 
             Hints hints = Configurations().hints;
+            CreateHintPrefabs(hints, tooltip);
             foreach (GameEventSetting setting in hints.GetAllSettings())
             {
                 if (setting.Prefab == null && setting.ID == "hint_placing_buildings")

@@ -63,6 +63,7 @@ namespace TerraScape.Host
             new GameObject("GlobalObjectiveManager").AddComponent<TerraScape.Objectives.GlobalObjectiveManager>();
             CreateIngameMultiplayerPanel(menu.transform, gameMenu);
             CreateNotices(menu.transform, gameMenu);
+            CreateGlossaryButton(menu.transform, gameMenu);
             menu.SetActive(true);
 
             GameObject gameObject = new GameObject("Game");

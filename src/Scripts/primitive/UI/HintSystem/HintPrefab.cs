@@ -30,7 +30,7 @@ namespace TerraScape.HintSystem
         
         private void CompleteAction()
         {
-            Destroy(hint);
+            Destroy(hint.gameObject);
         }
     }
 }
