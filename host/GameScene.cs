@@ -64,6 +64,7 @@ namespace TerraScape.Host
             CreateIngameMultiplayerPanel(menu.transform, gameMenu);
             CreateNotices(menu.transform, gameMenu);
             CreateGlossaryButton(menu.transform, gameMenu);
+            CreateObjectivePanel(menu.transform, gameMenu);
             menu.SetActive(true);
 
             GameObject gameObject = new GameObject("Game");

@@ -56,6 +56,7 @@ namespace TerraScape.Host
             Get<Button>(freeGamePanel, "startButton").onClick.AddListener(freeGamePanel.SelectStart);
             Get<Button>(freeGamePanel, "cancelButton")?.onClick.AddListener(freeGamePanel.SelectCancel);
             CreateProfile(canvas, menu);
+            CreateQuests(canvas, menu);
             CreateGameManager();
             CreateSaveAndSettings(canvas, menu, mainMenu);
             GameManager.onInitializationComplete += InitializeMainMenu;

@@ -50,6 +50,39 @@ namespace TerraScape.Tests
             }
         }
 
+        /// <summary>Places trees on the first free cells.</summary>
+        private static string PlaceTrees(Start game, int count)
+        {
+            string shown = game.Type("click Tree");
+            foreach (HexCell cell in Game.currentGame.hexGrid.cells.Where(IsFree).Take(count).ToList())
+            {
+                shown += game.Type("cell " + Offset(cell));
+            }
+            return shown + game.Type("wait 2");
+        }
+
+        [Fact]
+        public void TheQuestLogListsTheQuestChainWhoseQuestIsPlayedRewardedAndFollowed()
+        {
+            using (Start game = new Start())
+            {
+                string log = game.Type("click Quests", "click Builder I");
+                Assert.Contains("text: descriptionField = Place 5 buildings.", log);
+                Assert.Contains("text: rewardExperience = 50", log);
+                game.Type("click Quests");
+                game.Type(NewMediumSquareGame.Split('|'));
+                int experience = MetaProgression.GetPlayerProfileData().GetThemeExperience(TerraScape.PlayerProfile.ThemeType.Default);
+                string played = PlaceTrees(game, 5);
+                Assert.Contains("text: progressField = 4/5", played);
+                Assert.Contains("text: questTitleLocafield = Builder I", played);
+                Assert.True(MetaProgression.GetPlayerProfileData().GetThemeExperience(TerraScape.PlayerProfile.ThemeType.Default) >= experience + 50);
+                game.Type("key Escape", "click Main Menu", "click positiveButton", "wait 2");
+                log = game.Type("click Quests");
+                Assert.Contains("text: progressField = 5/5", log);
+                Assert.Contains("text: titleField = Builder II", log);
+            }
+        }
+
         [Fact]
         public void TheGlossaryButtonOpensAndClosesTheGlossary()
         {

@@ -20,14 +20,7 @@ namespace TerraScape.Configs
             {
                 return false;
             }
-            foreach (ICanCreateGameEvent condition in Prefab.GetComponents<ICanCreateGameEvent>())
-            {
-                if (!condition.CanCreate())
-                {
-                    return false;
-                }
-            }
-            return true;
+            return Prefab.GetComponent<GameEvent>().CanCreateEvent();
         }
     }
 }

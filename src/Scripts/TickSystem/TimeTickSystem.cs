@@ -32,7 +32,6 @@ namespace TerraScape.TickSystem
                 if (instance == null)
                 {
                     GameObject tickSystemObject = new GameObject(nameof(TimeTickSystem));
-                    DontDestroyOnLoad(tickSystemObject);
                     instance = tickSystemObject.AddComponent<TimeTickSystem>();
                 }
                 return instance;

@@ -1,0 +1,70 @@
+using System;
+using TerraScape.Configs;
+using TerraScape.Objectives;
+using TerraScape.UI;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using static TerraScape.Host.Scenes;
+
+namespace TerraScape.Host
+{
+    /// <summary>The main menu's quest log and the player's statistics.</summary>
+    public static partial class MainMenuScene
+    {
+        /// <summary>
+        /// The menu's Quests button opens and closes the quest log: a line for each quest (its title, its progress; a click on the title
+        /// shows its details: title, description, progress and its rewards); and in the profile panel a field for each statistic.
+        /// </summary>
+        private static void CreateQuests(GameObject canvas, GameObject menu)
+        {
+            GameObject panelObject = new GameObject("QuestPanel", typeof(RectTransform));
+            panelObject.transform.SetParent(canvas.transform);
+            panelObject.SetActive(false);
+            QuestPanel panel = panelObject.AddComponent<QuestPanel>();
+            RectTransform content = Rect(panelObject, "content");
+            Set(panel, "content", content);
+            Set(panel, "questContainer", Rect(content.gameObject, "questContainer"));
+            GameObject quest = ButtonPrefab("Quest", typeof(UiQuestObjective));
+            Set(quest.GetComponent<UiQuestObjective>(), "completedElements", new GameObject[0]);
+            Set(panel, "questPrefab", quest);
+            RectTransform details = Rect(content.gameObject, "details");
+            Set(panel, "detailsContainer", details.gameObject);
+            foreach (string field in new[] { "titleField", "descriptionField", "progressField" })
+            {
+                Set(panel, field, Child<TextMeshProUGUI>(details.gameObject, field));
+            }
+            Set(panel, "progressbar", Child<Slider>(details.gameObject, "progressbar"));
+            Set(panel, "rewardContainer", Rect(details.gameObject, "rewardContainer"));
+            Set(panel, "rewardPrefab", ExperienceRewardPrefab());
+            panelObject.SetActive(true);
+            Button quests = Child<Button>(menu, "Quests");
+            quests.onClick.AddListener(() => panel.SetContentActive(!panel.isActive));
+
+            Transform profile = Get<RectTransform>(canvas.GetComponentInChildren<TerraScape.PlayerProfile.PlayerProfilePanel>(true), "content");
+            foreach (GlobalStatType type in Enum.GetValues(typeof(GlobalStatType)))
+            {
+                GameObject stat = new GameObject("GlobalStat" + type, typeof(RectTransform));
+                stat.transform.SetParent(profile, false);
+                stat.SetActive(false);
+                GlobalStatsDisplay display = stat.AddComponent<GlobalStatsDisplay>();
+                Set(display, "textField", Child<TextMeshProUGUI>(stat, type.ToString()));
+                Set(display, "globalStatType", type);
+                stat.SetActive(true);
+            }
+        }
+
+        /// <summary>A reward of the quest log: the experience it grants.</summary>
+        private static GameObject ExperienceRewardPrefab()
+        {
+            GameObject prefab = EngineLoop.CreatePrefab("Reward", typeof(RectTransform), typeof(UiMetaReward));
+            UiMetaReward.DisplayReward experience = new UiMetaReward.DisplayReward();
+            GameObject container = Rect(prefab, "Experience").gameObject;
+            Set(experience, "type", UiMetaReward.DisplayReward.DisplayRewardType.Experience);
+            Set(experience, "rewardContainer", container);
+            Set(experience, "amountField", Child<TextMeshProUGUI>(container, "rewardExperience"));
+            Set(prefab.GetComponent<UiMetaReward>(), "rewardSettings", new System.Collections.Generic.List<UiMetaReward.DisplayReward> { experience });
+            return prefab;
+        }
+    }
+}

@@ -1,0 +1,117 @@
+using System;
+using TerraScape.Configs;
+using TerraScape.Gameplay;
+using TerraScape.Objectives;
+using TerraScape.PlayerProfile;
+using UnityEngine;
+
+namespace TerraScape.Host
+{
+    /// <summary>The objective prefabs of the configuration's quests, map goal, achievement, statistics and the in-game highscore lines.</summary>
+    public static partial class Scenes
+    {
+        /// <summary>
+        /// The prefabs of the settings still without one: the quest chain Builder I (5 buildings placed, 50 experience, then Builder II,
+        /// 15 buildings, 100 experience); on Medium Full Land the map goal of 10 buildings that wins the map; the achievement of the first
+        /// keep upgrade, written to Steam; the statistics of played special cards (Raise Elevation) and of the gold medals of the maps
+        /// and of the challenges; the map's highscore line of a single player game and the map's name line of a multiplayer game.
+        /// </summary>
+        private static void CreateContentObjectivePrefabs()
+        {
+            foreach (GameEventSetting setting in configurations.objectives.GetAllSettings())
+            {
+                if (setting.Prefab != null)
+                {
+                    continue;
+                }
+                GameObject prefab;
+                switch (setting.ID)
+                {
+                    case "quest_builder_1":
+                    case "quest_builder_2":
+                        bool first = setting.ID == "quest_builder_1";
+                        prefab = ObjectivePrefab(setting, typeof(QuestObjective), ObjectiveType.Quest, typeof(PlaceBuildingCounter), typeof(PlayerExperienceReward));
+                        QuestObjective quest = prefab.GetComponent<QuestObjective>();
+                        Set(quest, first ? "followUpQuestID" : "previousQuestID", first ? "quest_builder_2" : "quest_builder_1");
+                        Set(quest, "showInObjectivePanel", true);
+                        Set(quest, "orderNumber", first ? 1 : 2);
+                        PlaceBuildings(prefab, first ? 5 : 15);
+                        Set(prefab.GetComponent<PlayerExperienceReward>(), "experience", first ? 50 : 100);
+                        Set(prefab.GetComponent<PlayerExperienceReward>(), "theme", ThemeType.Default);
+                        break;
+                    case "mapgoal_fullland_buildings":
+                        prefab = ObjectivePrefab(setting, typeof(MapGoalObjective), ObjectiveType.MapGoal, typeof(PlaceBuildingCounter), typeof(SetGameOverStateCompletion));
+                        TerraCounterParamter fullLand = PlaceBuildings(prefab, 10);
+                        fullLand.Active = true;
+                        Set(fullLand, "mapCounterType", Option.Specific);
+                        fullLand.mapSize = MapSize.MEDIUM;
+                        fullLand.mapShape = MapShape.FullLand;
+                        Set(prefab.GetComponent<SetGameOverStateCompletion>(), "gameOverState", GameOverState.ScenarioJustWon);
+                        break;
+                    case "achievement_upgrade_keep":
+                        prefab = ObjectivePrefab(setting, typeof(AchievementObjective), ObjectiveType.Achievement, typeof(KeepLevelCounter), typeof(UnlockAchievementReward));
+                        Set(prefab.GetComponent<KeepLevelCounter>(), "terraCounterParamter", new TerraCounterParamter());
+                        Set(prefab.GetComponent<UnlockAchievementReward>(), "achievementID", "ACH_UPGRADE_KEEP");
+                        break;
+                    case "globalstat_playedspecialcard":
+                        prefab = ObjectivePrefab(setting, typeof(GlobalStatObjective), ObjectiveType.GlobalStat, typeof(SpecialCardCounter));
+                        Set(prefab.GetComponent<SpecialCardCounter>(), "extraCardType", ExtraCardType.RaiseElevation);
+                        Set(prefab.GetComponent<SpecialCardCounter>(), "requiredAmount", int.MaxValue);
+                        Set(prefab.GetComponent<GlobalStatObjective>(), "globalStatType", GlobalStatType.PlayedSpecialCard);
+                        break;
+                    case "globalstat_totalgoldscapemoderanking":
+                    case "globalstat_totalgoldchallengemapranking":
+                        bool maps = setting.ID == "globalstat_totalgoldscapemoderanking";
+                        prefab = ObjectivePrefab(setting, typeof(GlobalStatObjective), ObjectiveType.GlobalStat, typeof(HighscoreMedalCounter));
+                        HighscoreMedalCounter medals = prefab.GetComponent<HighscoreMedalCounter>();
+                        Set(medals, "mapRanking", MapRanking.Gold);
+                        Set(medals, "requiredAmount", int.MaxValue);
+                        Set(medals, "optionalTerraCounterParameter", new TerraCounterParamter { Active = maps });
+                        Set(medals, "optionalChallengeMapParameter", new ChallengeMapCounterParameter { Active = !maps });
+                        Set(prefab.GetComponent<GlobalStatObjective>(), "globalStatType", maps ? GlobalStatType.TotalGoldScapeModeRanking : GlobalStatType.TotalGoldChallengeMapRanking);
+                        break;
+                    case "highscore_map":
+                    case "terraname_multiplayer":
+                        bool highscore = setting.ID == "highscore_map";
+                        prefab = ObjectivePrefab(setting, highscore ? typeof(HighscoreObjective) : typeof(TerraNameObjective), ObjectiveType.Highscore);
+                        Component objective = prefab.GetComponent<DisplayedObjective>();
+                        Set(objective, "terraCounterParamter", new TerraCounterParamter { Active = highscore });
+                        Set(objective, "challengeMapParameter", new ChallengeMapCounterParameter());
+                        Set(objective, "mpTerraCounterParamter", new MpTerraCounterParamter { Active = !highscore });
+                        break;
+                    default:
+                        continue;
+                }
+                setting.Prefab = prefab;
+            }
+        }
+
+        /// <summary>An objective of the type with its id, texts (the setting's id with _title and _description), its counter and completions, and the panels' own entry prefabs.</summary>
+        private static GameObject ObjectivePrefab(GameEventSetting setting, Type objectiveType, ObjectiveType type, params Type[] parts)
+        {
+            Type[] components = new Type[parts.Length + 1];
+            components[0] = objectiveType;
+            parts.CopyTo(components, 1);
+            GameObject prefab = EngineLoop.CreatePrefab(setting.GetName, components);
+            BaseObjective objective = prefab.GetComponent<BaseObjective>();
+            Set(objective, "id", setting.ID);
+            Set(objective, "objectiveType", type);
+            Set(objective, "titleID", setting.ID + "_title");
+            Set(objective, "descriptionID", setting.ID + "_description");
+            Set(objective, "customUiPrefab", null);
+            Set(objective, "customMainMenuUiPrefab", null);
+            return prefab;
+        }
+
+        /// <summary>The prefab's counter of placed buildings of any type up to the amount; returns its parameter of the maps it counts on (any map).</summary>
+        private static TerraCounterParamter PlaceBuildings(GameObject prefab, int amount)
+        {
+            PlaceBuildingCounter counter = prefab.GetComponent<PlaceBuildingCounter>();
+            TerraCounterParamter terra = new TerraCounterParamter();
+            Set(counter, "buildingCounterParameter", new BuildingCounterParameter());
+            Set(counter, "optionalTerraMapParameter", terra);
+            Set(counter, "requiredAmount", amount);
+            return terra;
+        }
+    }
+}
