@@ -3,6 +3,7 @@ using TerraScape.Configs;
 using TerraScape.Gameplay;
 using TerraScape.HintSystem;
 using TerraScape.Map;
+using TerraScape.Objectives;
 using Xunit;
 
 namespace TerraScape.Tests
@@ -80,6 +81,75 @@ namespace TerraScape.Tests
                 log = game.Type("click Quests");
                 Assert.Contains("text: progressField = 5/5", log);
                 Assert.Contains("text: titleField = Builder II", log);
+            }
+        }
+
+        [Fact]
+        public void AGameOnFullLandHoldsTheConfigurationsObjectivesOfEachKind()
+        {
+            using (Start game = new Start())
+            {
+                Assert.Contains("text: textField = Highscore: Medium Full Land", game.Type("click Free Game", "click Medium Full Land", "click startButton", "wait 2"));
+                foreach (System.Type type in new[] { typeof(QuestObjective), typeof(MapGoalObjective), typeof(AchievementObjective), typeof(GlobalStatObjective), typeof(UnlockObjective) })
+                {
+                    Assert.NotEmpty((System.Collections.IList)typeof(GlobalObjectiveManager).GetMethod(nameof(GlobalObjectiveManager.GetObjectivesOfType)).MakeGenericMethod(type).Invoke(null, null));
+                }
+                Assert.Null(GlobalObjectiveManager.GetObjective("quest_builder_2"));
+            }
+        }
+
+        [Fact]
+        public void TheFullLandMapGoalShowsInTheMatchAndWinsTheMap()
+        {
+            using (Start game = new Start())
+            {
+                Assert.Contains("text: textField = Place 10 buildings on this land.", game.Type("click Free Game", "click Medium Full Land", "click startButton", "wait 2"));
+                Game.currentGame.AddBuilding(BuildingType.Tree, LegendaryBuildingType.None, 5);
+                string shown = game.Type("click Tree");
+                foreach (HexCell cell in Game.currentGame.hexGrid.cells.Where(IsFree).ToList())
+                {
+                    if (Game.currentGame.localPlayer.GetOwnBuiltBuildings().Count == 10)
+                    {
+                        break;
+                    }
+                    Assert.Equal(GameOverState.running, Game.currentGame.localPlayer.GetGameOverState());
+                    shown += game.Type("cell " + Offset(cell));
+                }
+                Assert.Contains("text: progressField = 10/10", shown + game.Type("wait 2"));
+                Assert.Equal(GameOverState.ScenarioJustWon, Game.currentGame.localPlayer.GetGameOverState());
+            }
+        }
+
+        /// <summary>Places a keep and upgrades it once, choosing the medieval deck.</summary>
+        private static void UpgradeKeep(Start game)
+        {
+            HexCell keep = Game.currentGame.hexGrid.cells.First(c => IsFree(c) && System.Enum.GetValues(typeof(HexDirection)).Cast<HexDirection>().All(d => c.GetNeighbor(d) != null && !c.GetNeighbor(d).IsGhostCell));
+            Game.currentGame.AddBuilding(BuildingType.Keep, LegendaryBuildingType.None, 1);
+            game.Type("click Keep", "cell " + Offset(keep), "wait 2", "click KeepButton", "click DeckTreeButton_Medieval", "click Confirm", "wait 2");
+        }
+
+        [Fact]
+        public void TheFirstKeepUpgradeWritesItsAchievementToSteam()
+        {
+            using (Start game = StartGame())
+            {
+                string stats = System.IO.Path.Combine(System.Environment.GetEnvironmentVariable("TERRASCAPE_DATA"), "steam", "stats", Steamworks.SteamUser.GetSteamID().m_SteamID + ".json");
+                Assert.False(System.IO.File.Exists(stats) && System.IO.File.ReadAllText(stats).Contains("ACH_UPGRADE_KEEP"));
+                UpgradeKeep(game);
+                Assert.Contains("ACH_UPGRADE_KEEP", System.IO.File.ReadAllText(stats));
+            }
+        }
+
+        [Fact]
+        public void TheProfileShowsTheStatisticsAfterAGame()
+        {
+            using (Start game = StartGame())
+            {
+                UpgradeKeep(game);
+                string profile = game.Type("key Escape", "click Main Menu", "click positiveButton", "wait 2", "click PlayerProfileMenuItem");
+                Assert.Contains("text: UpgradedKeep = 1", profile);
+                Assert.Contains("text: TerraCount = 0", profile);
+                Assert.Contains("text: TotalGoldChallengeMapRanking = 0", profile);
             }
         }
 

@@ -26,6 +26,9 @@ namespace TerraScape.Tests
             typeof(TerraScape.Saving.PCFileAccess).GetField("persitentPath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, Application.persistentDataPath);
             typeof(TerraScape.Gameplay.PreviewSystem).GetField("_previewSettings", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             UnityEngine.InputSystem.InputSimulation.SetPointer(Vector2.zero);
+            // the profile's meta progression is read anew from the data folder
+            typeof(TerraScape.Gameplay.MetaProgression).GetField("data", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            typeof(TerraScape.Gameplay.PlayerInfo).GetField("_metaPlayerData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             // and no leaderboard request of an earlier start is under way (one started as the program quit never ends)
             typeof(TerraScape.Leaderboards.SteamLeaderboard).GetProperty(nameof(TerraScape.Leaderboards.SteamLeaderboard.IsRequesting)).SetValue(null, false);
             ((System.Collections.IList)typeof(TerraScape.Leaderboards.SteamLeaderboard).GetField("requests", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
