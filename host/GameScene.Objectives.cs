@@ -6,12 +6,12 @@ using static TerraScape.Host.Scenes;
 
 namespace TerraScape.Host
 {
-    /// <summary>The game scene's objectives: the objective panel with its entries, and the notice of a completed quest.</summary>
+    /// <summary>The game scene's objectives: the objective panel with its entries, and the objective dialog.</summary>
     public static partial class GameScene
     {
         /// <summary>
         /// The objective panel, shown once an objective is in it: a line for each map goal and quest (its description, progress and rewards),
-        /// a line for each map requirement, and the line of the map's highscore; the notice of a completed quest, with its title and rewards.
+        /// a line for each map requirement, and the line of the map's highscore; the objective dialog, with its text and its Close Dialog button.
         /// </summary>
         private static void CreateObjectivePanel(Transform menu, GameMenu gameMenu)
         {
@@ -33,6 +33,11 @@ namespace TerraScape.Host
 
             Set(panel, "highscoreObjectivePrefab", EngineLoop.CreatePrefab("HighscoreObjective", typeof(RectTransform), typeof(UiHighscoreObjective)));
             Set(gameMenu, "objectivePanel", panel);
+
+            ObjectiveDialogPanel dialog = HiddenPanel<ObjectiveDialogPanel>(menu);
+            Transform dialogContent = Get<RectTransform>(dialog, "content");
+            Set(dialog, "textLoca", Ui<TerraScape.Loca.TMPLocalization>(dialogContent, "dialogText"));
+            MenuButton(dialogContent, "Close Dialog", dialog, nameof(ObjectiveDialogPanel.Close));
         }
     }
 }

@@ -12,7 +12,7 @@ namespace TerraScape.Host
     {
         /// <summary>
         /// The prefabs of the settings still without one: the quest chain Builder I (5 buildings placed, 50 experience, then Builder II,
-        /// 15 buildings, 100 experience); on Medium Full Land the map goal of 10 buildings that wins the map; the achievement of the first
+        /// 15 buildings, 100 experience); on Medium Full Land its goal told in the objective dialog, the map goal of 10 buildings that wins the map and the requirement of a keep upgrade that the win waits for; the achievement of the first
         /// keep upgrade, written to Steam; the statistics of played special cards (Raise Elevation) and of the gold medals of the maps
         /// and of the challenges; the map's highscore line of a single player game and the map's name line of a multiplayer game.
         /// </summary>
@@ -41,12 +41,22 @@ namespace TerraScape.Host
                         break;
                     case "mapgoal_fullland_buildings":
                         prefab = ObjectivePrefab(setting, typeof(MapGoalObjective), ObjectiveType.MapGoal, typeof(PlaceBuildingCounter), typeof(SetGameOverStateCompletion));
-                        TerraCounterParamter fullLand = PlaceBuildings(prefab, 10);
-                        fullLand.Active = true;
-                        Set(fullLand, "mapCounterType", Option.Specific);
-                        fullLand.mapSize = MapSize.MEDIUM;
-                        fullLand.mapShape = MapShape.FullLand;
+                        Set(prefab.GetComponent<PlaceBuildingCounter>(), "optionalTerraMapParameter", FullLand());
+                        PlaceBuildings(prefab, 10);
                         Set(prefab.GetComponent<SetGameOverStateCompletion>(), "gameOverState", GameOverState.ScenarioJustWon);
+                        break;
+                    case "mapgoal_fullland_intro":
+                        prefab = ObjectivePrefab(setting, typeof(DescriptiveMapGoalObjective), ObjectiveType.Descriptive, typeof(ShowDialogPanelCreation));
+                        Set(prefab.GetComponent<DescriptiveMapGoalObjective>(), "descriptionID", "goal_map_medium_fullland");
+                        Set(prefab.GetComponent<DescriptiveMapGoalObjective>(), "challengeMapParameter", new ChallengeMapCounterParameter());
+                        Set(prefab.GetComponent<DescriptiveMapGoalObjective>(), "terraCounterParamter", FullLand());
+                        Set(prefab.GetComponent<ShowDialogPanelCreation>(), "locaId", "goal_map_medium_fullland");
+                        break;
+                    case "mapreq_fullland_keep":
+                        prefab = ObjectivePrefab(setting, typeof(MapGoalRequirementObjective), ObjectiveType.MapRequirement, typeof(KeepLevelCounter));
+                        Set(prefab.GetComponent<MapGoalRequirementObjective>(), "mapGoalRequirementType", MapGoalRequirementType.Win);
+                        Set(prefab.GetComponent<KeepLevelCounter>(), "terraCounterParamter", FullLand());
+                        Set(prefab.GetComponent<KeepLevelCounter>(), "exactKeepLevel", true);
                         break;
                     case "achievement_upgrade_keep":
                         prefab = ObjectivePrefab(setting, typeof(AchievementObjective), ObjectiveType.Achievement, typeof(KeepLevelCounter), typeof(UnlockAchievementReward));
@@ -103,15 +113,24 @@ namespace TerraScape.Host
             return prefab;
         }
 
-        /// <summary>The prefab's counter of placed buildings of any type up to the amount; returns its parameter of the maps it counts on (any map).</summary>
-        private static TerraCounterParamter PlaceBuildings(GameObject prefab, int amount)
+        /// <summary>The prefab's counter of placed buildings of any type up to the amount (on any map unless its map parameter is set).</summary>
+        private static void PlaceBuildings(GameObject prefab, int amount)
         {
             PlaceBuildingCounter counter = prefab.GetComponent<PlaceBuildingCounter>();
-            TerraCounterParamter terra = new TerraCounterParamter();
             Set(counter, "buildingCounterParameter", new BuildingCounterParameter());
-            Set(counter, "optionalTerraMapParameter", terra);
+            if (Get<TerraCounterParamter>(counter, "optionalTerraMapParameter") == null)
+            {
+                Set(counter, "optionalTerraMapParameter", new TerraCounterParamter());
+            }
             Set(counter, "requiredAmount", amount);
-            return terra;
+        }
+
+        /// <summary>The maps parameter of Medium Full Land alone.</summary>
+        private static TerraCounterParamter FullLand()
+        {
+            TerraCounterParamter fullLand = new TerraCounterParamter { Active = true, mapSize = MapSize.MEDIUM, mapShape = MapShape.FullLand };
+            Set(fullLand, "mapCounterType", Option.Specific);
+            return fullLand;
         }
     }
 }

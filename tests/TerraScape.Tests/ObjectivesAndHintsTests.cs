@@ -90,7 +90,7 @@ namespace TerraScape.Tests
             using (Start game = new Start())
             {
                 Assert.Contains("text: textField = Highscore: Medium Full Land", game.Type("click Free Game", "click Medium Full Land", "click startButton", "wait 2"));
-                foreach (System.Type type in new[] { typeof(QuestObjective), typeof(MapGoalObjective), typeof(AchievementObjective), typeof(GlobalStatObjective), typeof(UnlockObjective) })
+                foreach (System.Type type in new[] { typeof(QuestObjective), typeof(MapGoalObjective), typeof(AchievementObjective), typeof(GlobalStatObjective), typeof(UnlockObjective), typeof(DescriptiveMapGoalObjective), typeof(MapGoalRequirementObjective) })
                 {
                     Assert.NotEmpty((System.Collections.IList)typeof(GlobalObjectiveManager).GetMethod(nameof(GlobalObjectiveManager.GetObjectivesOfType)).MakeGenericMethod(type).Invoke(null, null));
                 }
@@ -103,7 +103,11 @@ namespace TerraScape.Tests
         {
             using (Start game = new Start())
             {
-                Assert.Contains("text: textField = Place 10 buildings on this land.", game.Type("click Free Game", "click Medium Full Land", "click startButton", "wait 2"));
+                string started = game.Type("click Free Game", "click Medium Full Land", "click startButton", "wait 2");
+                Assert.Contains("text: dialogText = Cover the whole land with buildings.", started);
+                Assert.Contains("text: textField = Place 10 buildings on this land.", started);
+                Assert.Contains("text: requirementText = Upgrade your keep once.", started);
+                Assert.Contains("closed: ObjectiveDialogPanel", game.Type("click Close Dialog"));
                 Game.currentGame.AddBuilding(BuildingType.Tree, LegendaryBuildingType.None, 5);
                 string shown = game.Type("click Tree");
                 foreach (HexCell cell in Game.currentGame.hexGrid.cells.Where(IsFree).ToList())
