@@ -54,7 +54,7 @@ namespace TerraScape.Host
             }
         }
 
-        /// <summary>A reward of the quest log: the experience it grants.</summary>
+        /// <summary>A reward of the quest log: the experience or the title it grants.</summary>
         private static GameObject ExperienceRewardPrefab()
         {
             GameObject prefab = EngineLoop.CreatePrefab("Reward", typeof(RectTransform), typeof(UiMetaReward));
@@ -63,7 +63,12 @@ namespace TerraScape.Host
             Set(experience, "type", UiMetaReward.DisplayReward.DisplayRewardType.Experience);
             Set(experience, "rewardContainer", container);
             Set(experience, "amountField", Child<TextMeshProUGUI>(container, "rewardExperience"));
-            Set(prefab.GetComponent<UiMetaReward>(), "rewardSettings", new System.Collections.Generic.List<UiMetaReward.DisplayReward> { experience });
+            UiMetaReward.DisplayReward title = new UiMetaReward.DisplayReward();
+            GameObject titleContainer = Rect(prefab, "Title").gameObject;
+            Set(title, "type", UiMetaReward.DisplayReward.DisplayRewardType.Title);
+            Set(title, "rewardContainer", titleContainer);
+            Set(title, "textLoca", Child<TerraScape.Loca.TMPLocalization>(titleContainer, "rewardTitle"));
+            Set(prefab.GetComponent<UiMetaReward>(), "rewardSettings", new System.Collections.Generic.List<UiMetaReward.DisplayReward> { experience, title });
             return prefab;
         }
     }

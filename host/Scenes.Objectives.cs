@@ -12,7 +12,9 @@ namespace TerraScape.Host
     {
         /// <summary>
         /// The prefabs of the settings still without one: the quest chain Builder I (5 buildings placed, 50 experience, then Builder II,
-        /// 15 buildings, 100 experience); on Medium Full Land its goal told in the objective dialog, the map goal of 10 buildings that wins the map and the requirement of a keep upgrade that the win waits for; the achievement of the first
+        /// 15 buildings, 100 experience); the quests Keeper (once a keep was upgraded: the keep at level 2 in a game, the title Ruler),
+        /// Merger (once the sawmill was merged and Builder I done: 3 merged buildings) and Land Shaper (once a special card was played:
+        /// 3 Raise Elevation cards); on Medium Full Land its goal told in the objective dialog, the map goal of 10 buildings that scores 25 points and wins the map and the requirement of a keep upgrade that the win waits for; the achievement of the first
         /// keep upgrade, written to Steam; the statistics of played special cards (Raise Elevation) and of the gold medals of the maps
         /// and of the challenges; the map's highscore line of a single player game and the map's name line of a multiplayer game.
         /// </summary>
@@ -39,8 +41,40 @@ namespace TerraScape.Host
                         Set(prefab.GetComponent<PlayerExperienceReward>(), "experience", first ? 50 : 100);
                         Set(prefab.GetComponent<PlayerExperienceReward>(), "theme", ThemeType.Default);
                         break;
+                    case "quest_keeper":
+                        prefab = ObjectivePrefab(setting, typeof(QuestObjective), ObjectiveType.Quest, typeof(KeepLevelCounter), typeof(UpgradeKeepCondition), typeof(UnlockPlayerTitleReward), typeof(PlayerExperienceReward));
+                        Set(prefab.GetComponent<KeepLevelCounter>(), "terraCounterParamter", new TerraCounterParamter());
+                        Set(prefab.GetComponent<KeepLevelCounter>(), "exactKeepLevel", true);
+                        Set(prefab.GetComponent<KeepLevelCounter>(), "requiredAmount", 2);
+                        Set(prefab.GetComponent<UpgradeKeepCondition>(), "requiredAmount", 1);
+                        prefab.GetComponent<UnlockPlayerTitleReward>().TitleID = "ruler";
+                        Set(prefab.GetComponent<PlayerExperienceReward>(), "experience", 150);
+                        Set(prefab.GetComponent<QuestObjective>(), "showInObjectivePanel", true);
+                        break;
+                    case "quest_merger":
+                        prefab = ObjectivePrefab(setting, typeof(QuestObjective), ObjectiveType.Quest, typeof(MergedBuildingCounter), typeof(MergeBuildingFirstTimeCondition), typeof(CompleteSpecificQuestCondition), typeof(PlayerExperienceReward));
+                        MergedBuildingCounter merged = prefab.GetComponent<MergedBuildingCounter>();
+                        Set(merged, "mergedBuildingParameter", new MergedBuildingCounterParameter());
+                        Set(merged, "optionalTerraCounterParameter", new TerraCounterParamter());
+                        Set(merged, "optionalChallengeMapParameter", new ChallengeMapCounterParameter());
+                        Set(merged, "countingType", MergedBuildingCounter.CountingType.NewlyPlaced);
+                        Set(merged, "requiredAmount", 3);
+                        Set(prefab.GetComponent<MergeBuildingFirstTimeCondition>(), "objectiveID", "glossary_merged_building_sawmill");
+                        Set(prefab.GetComponent<CompleteSpecificQuestCondition>(), "questID", "quest_builder_1");
+                        Set(prefab.GetComponent<PlayerExperienceReward>(), "experience", 100);
+                        Set(prefab.GetComponent<QuestObjective>(), "showInObjectivePanel", true);
+                        break;
+                    case "quest_shaper":
+                        prefab = ObjectivePrefab(setting, typeof(QuestObjective), ObjectiveType.Quest, typeof(SpecialCardCounter), typeof(PlayedSpecialCardsCondition), typeof(PlayerExperienceReward));
+                        Set(prefab.GetComponent<SpecialCardCounter>(), "extraCardType", ExtraCardType.RaiseElevation);
+                        Set(prefab.GetComponent<SpecialCardCounter>(), "requiredAmount", 3);
+                        Set(prefab.GetComponent<PlayedSpecialCardsCondition>(), "requiredAmount", 1);
+                        Set(prefab.GetComponent<PlayerExperienceReward>(), "experience", 100);
+                        Set(prefab.GetComponent<QuestObjective>(), "showInObjectivePanel", true);
+                        break;
                     case "mapgoal_fullland_buildings":
-                        prefab = ObjectivePrefab(setting, typeof(MapGoalObjective), ObjectiveType.MapGoal, typeof(PlaceBuildingCounter), typeof(SetGameOverStateCompletion));
+                        prefab = ObjectivePrefab(setting, typeof(MapGoalObjective), ObjectiveType.MapGoal, typeof(PlaceBuildingCounter), typeof(SessionScoreReward), typeof(SetGameOverStateCompletion));
+                        Set(prefab.GetComponent<SessionScoreReward>(), "amount", 25);
                         Set(prefab.GetComponent<PlaceBuildingCounter>(), "optionalTerraMapParameter", FullLand());
                         PlaceBuildings(prefab, 10);
                         Set(prefab.GetComponent<SetGameOverStateCompletion>(), "gameOverState", GameOverState.ScenarioJustWon);

@@ -154,6 +154,7 @@ namespace TerraScape.Tests
                 Assert.Contains("text: UpgradedKeep = 1", profile);
                 Assert.Contains("text: TerraCount = 0", profile);
                 Assert.Contains("text: TotalGoldChallengeMapRanking = 0", profile);
+                Assert.Contains("text: titleField = Keeper", game.Type("click Quests"));
             }
         }
 
