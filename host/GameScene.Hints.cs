@@ -26,7 +26,8 @@ namespace TerraScape.Host
 
         /// <summary>
         /// Each hint of the configuration: its title and text, and the conditions that show it (all of them, each once) and end it
-        /// (any of them while it shows; the tooltip's Continue button where it is TooltipContinueHintCondition).
+        /// (any of them while it shows; the tooltip's Continue button where it is TooltipContinueHintCondition). A hint whose conditions do not say
+        /// where it is made is made in a game only (AnyGameModeStartHintCondition), as the main menu has hints too.
         /// </summary>
         private static readonly Dictionary<string, (string title, string text, HintConditionData[] conditions)> HintPrefabs = new Dictionary<string, (string, string, HintConditionData[])>
         {
@@ -73,6 +74,10 @@ namespace TerraScape.Host
                 if (prefabHint)
                 {
                     Set(hint, "hintPrefab", HintPanelPrefab(setting.ID));
+                }
+                if (!Array.Exists(data.conditions, c => typeof(TerraScape.GameEvents.ICanCreateGameEvent).IsAssignableFrom(c.type)))
+                {
+                    Set(prefab.AddComponent<AnyGameModeStartHintCondition>(), "hintTrigger", HintTrigger.Appears);
                 }
                 foreach (HintConditionData condition in data.conditions)
                 {

@@ -26,7 +26,9 @@ namespace TerraScape.Tests
             typeof(TerraScape.Saving.PCFileAccess).GetField("persitentPath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, Application.persistentDataPath);
             typeof(TerraScape.Gameplay.PreviewSystem).GetField("_previewSettings", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             UnityEngine.InputSystem.InputSimulation.SetPointer(Vector2.zero);
-            // the profile's meta progression is read anew from the data folder
+            // no configuration and no profile are loaded yet: the host and the game load them anew
+            TerraScape.Configs.Configurations._configs = null;
+            typeof(Scenes).GetField("configurations", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             typeof(TerraScape.Gameplay.MetaProgression).GetField("data", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             typeof(TerraScape.Gameplay.PlayerInfo).GetField("_metaPlayerData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             // and no leaderboard request of an earlier start is under way (one started as the program quit never ends)
