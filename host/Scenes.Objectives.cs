@@ -14,8 +14,9 @@ namespace TerraScape.Host
         /// The prefabs of the settings still without one: the quest chain Builder I (5 buildings placed, 50 experience, then Builder II,
         /// 15 buildings, 100 experience); the quests Keeper (once a keep was upgraded: the keep at level 2 in a game, the title Ruler),
         /// Merger (once the sawmill was merged and Builder I done: 3 merged buildings) and Land Shaper (once a special card was played:
-        /// 3 Raise Elevation cards); on Medium Full Land its goal told in the objective dialog, the map goal of 10 buildings that scores 25 points and wins the map and the requirement of a keep upgrade that the win waits for; the achievement of the first
-        /// keep upgrade, written to Steam; the statistics of played special cards (Raise Elevation) and of the gold medals of the maps
+        /// 3 Raise Elevation cards); on Medium Full Land its goal told in the objective dialog, the map goal of 10 buildings that scores 25 points and wins the map and the requirement of a keep upgrade that the win waits for; the achievements, written to Steam, of the first
+        /// keep upgrade, the first game started, the first game finished, the first map goal won, 100 points scored (over all games)
+        /// and player level 5; the statistics of played special cards (Raise Elevation) and of the gold medals of the maps
         /// and of the challenges; the map's highscore line of a single player game and the map's name line of a multiplayer game.
         /// </summary>
         private static void CreateContentObjectivePrefabs()
@@ -96,6 +97,35 @@ namespace TerraScape.Host
                         prefab = ObjectivePrefab(setting, typeof(AchievementObjective), ObjectiveType.Achievement, typeof(KeepLevelCounter), typeof(UnlockAchievementReward));
                         Set(prefab.GetComponent<KeepLevelCounter>(), "terraCounterParamter", new TerraCounterParamter());
                         Set(prefab.GetComponent<UnlockAchievementReward>(), "achievementID", "ACH_UPGRADE_KEEP");
+                        break;
+                    case "achievement_first_game":
+                        prefab = ObjectivePrefab(setting, typeof(AchievementObjective), ObjectiveType.Achievement, typeof(StartGameModeCounter), typeof(UnlockAchievementReward));
+                        Set(prefab.GetComponent<StartGameModeCounter>(), "gameModeCounterParameter", new GameModeCounterParameter());
+                        Set(prefab.GetComponent<UnlockAchievementReward>(), "achievementID", "ACH_FIRST_GAME");
+                        break;
+                    case "achievement_finish_game":
+                        prefab = ObjectivePrefab(setting, typeof(AchievementObjective), ObjectiveType.Achievement, typeof(FinishGameModeCounter), typeof(UnlockAchievementReward));
+                        Set(prefab.GetComponent<FinishGameModeCounter>(), "gameModeCounterParameter", new GameModeCounterParameter());
+                        Set(prefab.GetComponent<FinishGameModeCounter>(), "gameOverStates", new System.Collections.Generic.List<GameOverState> { GameOverState.SPCannotBuildWon, GameOverState.SPMapFullWon, GameOverState.SPWon, GameOverState.SPLost, GameOverState.ScenarioJustWon });
+                        Set(prefab.GetComponent<UnlockAchievementReward>(), "achievementID", "ACH_FINISH_GAME");
+                        break;
+                    case "achievement_win_scenario":
+                        prefab = ObjectivePrefab(setting, typeof(AchievementObjective), ObjectiveType.Achievement, typeof(GameOverStateCounter), typeof(UnlockAchievementReward));
+                        Set(prefab.GetComponent<GameOverStateCounter>(), "gameOverState", GameOverState.ScenarioJustWon);
+                        Set(prefab.GetComponent<GameOverStateCounter>(), "terraCounterParamter", new TerraCounterParamter());
+                        Set(prefab.GetComponent<UnlockAchievementReward>(), "achievementID", "ACH_WIN_SCENARIO");
+                        break;
+                    case "achievement_score_100":
+                        prefab = ObjectivePrefab(setting, typeof(AchievementObjective), ObjectiveType.Achievement, typeof(ScoreTerraCounter), typeof(UnlockAchievementReward));
+                        Set(prefab.GetComponent<ScoreTerraCounter>(), "terraMapParameter", new TerraCounterParamter());
+                        Set(prefab.GetComponent<ScoreTerraCounter>(), "optionalDeckCounterParameter", new DeckCounterParameter());
+                        Set(prefab.GetComponent<ScoreTerraCounter>(), "requiredAmount", 100);
+                        Set(prefab.GetComponent<UnlockAchievementReward>(), "achievementID", "ACH_SCORE_100");
+                        break;
+                    case "achievement_level_5":
+                        prefab = ObjectivePrefab(setting, typeof(AchievementObjective), ObjectiveType.Achievement, typeof(PlayerLevelCounter), typeof(UnlockAchievementReward));
+                        Set(prefab.GetComponent<PlayerLevelCounter>(), "requiredAmount", 5);
+                        Set(prefab.GetComponent<UnlockAchievementReward>(), "achievementID", "ACH_LEVEL_5");
                         break;
                     case "globalstat_playedspecialcard":
                         prefab = ObjectivePrefab(setting, typeof(GlobalStatObjective), ObjectiveType.GlobalStat, typeof(SpecialCardCounter));
