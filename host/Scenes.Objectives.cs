@@ -14,7 +14,7 @@ namespace TerraScape.Host
         /// The prefabs of the settings still without one: the quest chain Builder I (5 buildings placed, 50 experience, then Builder II,
         /// 15 buildings, 100 experience); the quests Keeper (once a keep was upgraded: the keep at level 2 in a game, the title Ruler),
         /// Merger (once the sawmill was merged and Builder I done: 3 merged buildings) and Land Shaper (once a special card was played:
-        /// 3 Raise Elevation cards); on Medium Full Land its goal told in the objective dialog, the map goal of 10 buildings that scores 25 points and wins the map and the requirement of a keep upgrade that the win waits for; the achievements, written to Steam, of the first
+        /// 3 Raise Elevation cards); on Medium Full Land its goal told in the objective dialog, the map goal of 10 buildings that scores 25 points, wins the map and says so in the dialog and the requirement of a keep upgrade that the win waits for; the achievements, written to Steam, of the first
         /// keep upgrade, the first game started, the first game finished, the first map goal won, 100 points scored (over all games)
         /// and player level 5; the statistics of played special cards (Raise Elevation) and of the gold medals of the maps
         /// and of the challenges; the map's highscore line of a single player game and the map's name line of a multiplayer game.
@@ -74,14 +74,19 @@ namespace TerraScape.Host
                         Set(prefab.GetComponent<QuestObjective>(), "showInObjectivePanel", true);
                         break;
                     case "mapgoal_fullland_buildings":
-                        prefab = ObjectivePrefab(setting, typeof(MapGoalObjective), ObjectiveType.MapGoal, typeof(PlaceBuildingCounter), typeof(SessionScoreReward), typeof(SetGameOverStateCompletion));
+                        prefab = ObjectivePrefab(setting, typeof(MapGoalObjective), ObjectiveType.MapGoal, typeof(PlaceBuildingCounter), typeof(SessionScoreReward), typeof(SetGameOverStateCompletion), typeof(ShowDialogPanelCompletion));
+                        Set(prefab.GetComponent<ShowDialogPanelCompletion>(), "locaId", "mapgoal_fullland_buildings_won");
                         Set(prefab.GetComponent<SessionScoreReward>(), "amount", 25);
                         Set(prefab.GetComponent<PlaceBuildingCounter>(), "optionalTerraMapParameter", FullLand());
                         PlaceBuildings(prefab, 10);
                         Set(prefab.GetComponent<SetGameOverStateCompletion>(), "gameOverState", GameOverState.ScenarioJustWon);
                         break;
                     case "mapgoal_fullland_intro":
-                        prefab = ObjectivePrefab(setting, typeof(DescriptiveMapGoalObjective), ObjectiveType.Descriptive, typeof(ShowDialogPanelCreation));
+                        prefab = ObjectivePrefab(setting, typeof(DescriptiveMapGoalObjective), ObjectiveType.Descriptive, typeof(TerraMapCondition), typeof(ShowDialogPanelCreation));
+                        TerraMapCondition.TerraMapChecker map = new TerraMapCondition.TerraMapChecker();
+                        Set(map, "mode", TerraMapCondition.Mode.SpecificMap);
+                        Set(map, "mapID", "map_medium_fullland");
+                        Set(prefab.GetComponent<TerraMapCondition>(), "activeTerra", map);
                         Set(prefab.GetComponent<DescriptiveMapGoalObjective>(), "descriptionID", "goal_map_medium_fullland");
                         Set(prefab.GetComponent<DescriptiveMapGoalObjective>(), "challengeMapParameter", new ChallengeMapCounterParameter());
                         Set(prefab.GetComponent<DescriptiveMapGoalObjective>(), "terraCounterParamter", FullLand());

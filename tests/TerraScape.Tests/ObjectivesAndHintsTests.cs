@@ -119,7 +119,9 @@ namespace TerraScape.Tests
                     Assert.Equal(GameOverState.running, Game.currentGame.localPlayer.GetGameOverState());
                     shown += game.Type("cell " + Offset(cell));
                 }
-                Assert.Contains("text: progressField = 10/10", shown + game.Type("wait 2"));
+                shown += game.Type("wait 2");
+                Assert.Contains("text: progressField = 10/10", shown);
+                Assert.Contains("text: dialogText = The land is built up: the map is won.", shown);
                 Assert.Equal(GameOverState.ScenarioJustWon, Game.currentGame.localPlayer.GetGameOverState());
             }
         }
