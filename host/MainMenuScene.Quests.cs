@@ -54,6 +54,17 @@ namespace TerraScape.Host
             }
         }
 
+        /// <summary>The new-game panels' description of a map's goal (Medium Full Land's), shown when the map is picked.</summary>
+        private static void CreateGoalDescriptions(GameObject canvas)
+        {
+            foreach (NewGamePanel panel in canvas.GetComponentsInChildren<NewGamePanel>(true))
+            {
+                RectTransform container = Rect(Get<RectTransform>(panel, "content").gameObject, "goalDescription");
+                Set(panel, "goalDescriptionContainer", container.gameObject);
+                Set(panel, "goalDescriptionLoca", Child<TerraScape.Loca.TMPLocalization>(container.gameObject, "goalDescriptionLoca"));
+            }
+        }
+
         /// <summary>A reward of the quest log: the experience or the title it grants.</summary>
         private static GameObject ExperienceRewardPrefab()
         {

@@ -57,6 +57,7 @@ namespace TerraScape.Host
             Get<Button>(freeGamePanel, "cancelButton")?.onClick.AddListener(freeGamePanel.SelectCancel);
             CreateProfile(canvas, menu);
             CreateQuests(canvas, menu);
+            CreateGoalDescriptions(canvas);
             CreateGameManager();
             CreateSaveAndSettings(canvas, menu, mainMenu);
             GameManager.onInitializationComplete += InitializeMainMenu;

@@ -104,6 +104,7 @@ namespace TerraScape.Tests
             using (Start game = new Start())
             {
                 string started = game.Type("click Free Game", "click Medium Full Land", "click startButton", "wait 2");
+                Assert.Contains("text: goalDescriptionLoca = Cover the whole land with buildings.", started);
                 Assert.Contains("text: dialogText = Cover the whole land with buildings.", started);
                 Assert.Contains("text: textField = Place 10 buildings on this land.", started);
                 Assert.Contains("text: requirementText = Upgrade your keep once.", started);
