@@ -14,7 +14,8 @@ namespace TerraScape.Host
         /// The prefabs of the settings still without one: the quest chain Builder I (5 buildings placed, 50 experience, then Builder II,
         /// 15 buildings, 100 experience); the quests Keeper (once a keep was upgraded: the keep at level 2 in a game, the title Ruler),
         /// Merger (once the sawmill was merged and Builder I done: 3 merged buildings) and Land Shaper (once a special card was played:
-        /// 3 Raise Elevation cards); on Medium Full Land its goal told in the objective dialog, the map goal of 10 buildings that scores 25 points, wins the map and says so in the dialog and the requirement of a keep upgrade that the win waits for; the achievements, written to Steam, of the first
+        /// 3 Raise Elevation cards); Medieval (its deck unlocked), Forester (every building of the Forest deck placed in a game) and
+        /// First Tier (a map's first tier reached), 50 experience each; on Medium Full Land its goal told in the objective dialog, the map goal of 10 buildings that scores 25 points, wins the map and says so in the dialog and the requirement of a keep upgrade that the win waits for; the achievements, written to Steam, of the first
         /// keep upgrade, the first game started, the first game finished, the first map goal won, 100 points scored (over all games)
         /// and player level 5; the statistics of played special cards (Raise Elevation) and of the gold medals of the maps
         /// and of the challenges; the map's highscore line of a single player game and the map's name line of a multiplayer game.
@@ -71,6 +72,26 @@ namespace TerraScape.Host
                         Set(prefab.GetComponent<SpecialCardCounter>(), "requiredAmount", 3);
                         Set(prefab.GetComponent<PlayedSpecialCardsCondition>(), "requiredAmount", 1);
                         Set(prefab.GetComponent<PlayerExperienceReward>(), "experience", 100);
+                        Set(prefab.GetComponent<QuestObjective>(), "showInObjectivePanel", true);
+                        break;
+                    case "quest_medieval":
+                    case "quest_forester":
+                    case "quest_tier":
+                        Type counterType = setting.ID == "quest_medieval" ? typeof(DeckCounter) : setting.ID == "quest_forester" ? typeof(PlaceBuildingTypeCounter) : typeof(ReachTierCounter);
+                        prefab = ObjectivePrefab(setting, typeof(QuestObjective), ObjectiveType.Quest, counterType, typeof(PlayerExperienceReward));
+                        DeckCounterParameter deck = new DeckCounterParameter { Active = true };
+                        Set(deck, "deckType", setting.ID == "quest_medieval" ? DeckType.Medieval : DeckType.Forest);
+                        Set(deck, "deckCount", setting.ID == "quest_medieval" ? DeckCounterParameter.DeckCount.Unlocked : DeckCounterParameter.DeckCount.AllFromDeckPlaced);
+                        if (setting.ID == "quest_medieval")
+                        {
+                            Set(prefab.GetComponent<DeckCounter>(), "config", deck);
+                        }
+                        else if (setting.ID == "quest_forester")
+                        {
+                            Set(prefab.GetComponent<PlaceBuildingTypeCounter>(), "deckCounterParameter", deck);
+                            Set(prefab.GetComponent<PlaceBuildingTypeCounter>(), "optionalTerraMapParameter", new TerraCounterParamter());
+                        }
+                        Set(prefab.GetComponent<PlayerExperienceReward>(), "experience", 50);
                         Set(prefab.GetComponent<QuestObjective>(), "showInObjectivePanel", true);
                         break;
                     case "mapgoal_fullland_buildings":
