@@ -13,7 +13,7 @@ namespace TerraScape.Host
     public static partial class MainMenuScene
     {
         /// <summary>
-        /// The menu's Quests button opens and closes the quest log: a line for each quest (its title, its progress; a click on the title
+        /// The menu's Quests button opens and closes the quest log: a line for each quest (its title, its progress, its mark once completed; a click on the title
         /// shows its details: title, description, progress and its rewards); and in the profile panel a field for each statistic.
         /// </summary>
         private static void CreateQuests(GameObject canvas, GameObject menu)
@@ -26,7 +26,10 @@ namespace TerraScape.Host
             Set(panel, "content", content);
             Set(panel, "questContainer", Rect(content.gameObject, "questContainer"));
             GameObject quest = ButtonPrefab("Quest", typeof(UiQuestObjective));
-            Set(quest.GetComponent<UiQuestObjective>(), "completedElements", new GameObject[0]);
+            TerraScape.Loca.TMPLocalization completed = Child<TerraScape.Loca.TMPLocalization>(quest, "questCompleted");
+            Set(completed, "locaId", "ui_quest_completed");
+            completed.gameObject.SetActive(false);
+            Set(quest.GetComponent<UiQuestObjective>(), "completedElements", new[] { completed.gameObject });
             Set(panel, "questPrefab", quest);
             RectTransform details = Rect(content.gameObject, "details");
             Set(panel, "detailsContainer", details.gameObject);

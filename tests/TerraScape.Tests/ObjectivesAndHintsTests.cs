@@ -80,6 +80,7 @@ namespace TerraScape.Tests
                 game.Type("key Escape", "click Main Menu", "click positiveButton", "wait 2");
                 log = game.Type("click Quests");
                 Assert.Contains("text: progressField = 5/5", log);
+                Assert.Contains("text: questCompleted = Completed", log);
                 Assert.Contains("text: titleField = Builder II", log);
             }
         }

@@ -54,7 +54,7 @@ namespace TerraScape.Objectives
 
         private void ShowCompletedQuest()
         {
-            if (Objective.GameEventState == GameEvents.GameEventState.Failed)
+            if (Objective.GameEventState == GameEvents.GameEventState.Completed)
             {
                 if (completedElements != null)
                 {
