@@ -15,7 +15,8 @@ namespace TerraScape.Host
         /// 15 buildings, 100 experience); the quests Keeper (once a keep was upgraded: the keep at level 2 in a game, the title Ruler),
         /// Merger (once the sawmill was merged and Builder I done: 3 merged buildings) and Land Shaper (once a special card was played:
         /// 3 Raise Elevation cards); Medieval (its deck unlocked), Forester (every building of the Forest deck placed in a game) and
-        /// First Tier (a map's first tier reached), 50 experience each; on Medium Full Land its goal told in the objective dialog, the map goal of 10 buildings that scores 25 points, wins the map and says so in the dialog and the requirement of a keep upgrade that the win waits for; the achievements, written to Steam, of the first
+        /// First Tier (a map's first tier reached), 50 experience each; on Medium Full Land its goal told in the objective dialog, the map goal of 10 buildings that scores 25 points, wins the map and says so in the dialog the requirement of a keep upgrade that the win waits for, and the map goal kept over games of 30 buildings there (100 experience),
+        /// whose completion is an achievement; the achievements, written to Steam, of the first
         /// keep upgrade, the first game started, the first game finished, the first map goal won, 100 points scored (over all games)
         /// and player level 5; the statistics of played special cards (Raise Elevation) and of the gold medals of the maps
         /// and of the challenges; the map's highscore line of a single player game and the map's name line of a multiplayer game.
@@ -118,6 +119,18 @@ namespace TerraScape.Host
                         Set(prefab.GetComponent<MapGoalRequirementObjective>(), "mapGoalRequirementType", MapGoalRequirementType.Win);
                         Set(prefab.GetComponent<KeepLevelCounter>(), "terraCounterParamter", FullLand());
                         Set(prefab.GetComponent<KeepLevelCounter>(), "exactKeepLevel", true);
+                        break;
+                    case "unlockgoal_fullland":
+                        prefab = ObjectivePrefab(setting, typeof(UnlockMapGoalObjective), ObjectiveType.Unlock, typeof(PlaceBuildingCounter), typeof(PlayerExperienceReward));
+                        Set(prefab.GetComponent<PlaceBuildingCounter>(), "optionalTerraMapParameter", FullLand());
+                        PlaceBuildings(prefab, 30);
+                        Set(prefab.GetComponent<PlayerExperienceReward>(), "experience", 100);
+                        break;
+                    case "achievement_fullland":
+                        prefab = ObjectivePrefab(setting, typeof(AchievementObjective), ObjectiveType.Achievement, typeof(UnlockTerraMapGoalCounter), typeof(UnlockAchievementReward));
+                        prefab.GetComponent<UnlockTerraMapGoalCounter>().TerraGoalIds = new System.Collections.Generic.List<string> { "unlockgoal_fullland" };
+                        Set(prefab.GetComponent<UnlockTerraMapGoalCounter>(), "terraCounterParameter", FullLand());
+                        Set(prefab.GetComponent<UnlockAchievementReward>(), "achievementID", "ACH_FULLLAND");
                         break;
                     case "achievement_upgrade_keep":
                         prefab = ObjectivePrefab(setting, typeof(AchievementObjective), ObjectiveType.Achievement, typeof(KeepLevelCounter), typeof(UnlockAchievementReward));

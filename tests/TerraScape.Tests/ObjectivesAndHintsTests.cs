@@ -91,7 +91,7 @@ namespace TerraScape.Tests
             using (Start game = new Start())
             {
                 Assert.Contains("text: textField = Highscore: Medium Full Land", game.Type("click Free Game", "click Medium Full Land", "click startButton", "wait 2"));
-                foreach (System.Type type in new[] { typeof(QuestObjective), typeof(MapGoalObjective), typeof(AchievementObjective), typeof(GlobalStatObjective), typeof(UnlockObjective), typeof(DescriptiveMapGoalObjective), typeof(MapGoalRequirementObjective) })
+                foreach (System.Type type in new[] { typeof(QuestObjective), typeof(MapGoalObjective), typeof(AchievementObjective), typeof(GlobalStatObjective), typeof(UnlockObjective), typeof(DescriptiveMapGoalObjective), typeof(MapGoalRequirementObjective), typeof(UnlockMapGoalObjective) })
                 {
                     Assert.NotEmpty((System.Collections.IList)typeof(GlobalObjectiveManager).GetMethod(nameof(GlobalObjectiveManager.GetObjectivesOfType)).MakeGenericMethod(type).Invoke(null, null));
                 }
