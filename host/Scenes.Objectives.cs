@@ -17,8 +17,8 @@ namespace TerraScape.Host
         /// 3 Raise Elevation cards); Medieval (its deck unlocked), Forester (every building of the Forest deck placed in a game) and
         /// First Tier (a map's first tier reached), 50 experience each; on Medium Full Land its goal told in the objective dialog, the map goal of 10 buildings that scores 25 points, wins the map and says so in the dialog the requirement of a keep upgrade that the win waits for, and the map goal kept over games of 30 buildings there (100 experience),
         /// whose completion is an achievement; the achievements, written to Steam, of the first
-        /// keep upgrade, the first game started, the first game finished, the first map goal won, 100 points scored (over all games)
-        /// and player level 5; the statistics of played special cards (Raise Elevation) and of the gold medals of the maps
+        /// keep upgrade, the first game started, the first game finished, the first map goal won, 100 points scored (over all games),
+        /// player level 5, the multiplayer screen opened, all of Full Land's map goals met, a gold medal, and medals worth 3 in all; the statistics of played special cards (Raise Elevation) and of the gold medals of the maps
         /// and of the challenges; the map's highscore line of a single player game and the map's name line of a multiplayer game.
         /// </summary>
         private static void CreateContentObjectivePrefabs()
@@ -131,6 +131,28 @@ namespace TerraScape.Host
                         prefab.GetComponent<UnlockTerraMapGoalCounter>().TerraGoalIds = new System.Collections.Generic.List<string> { "unlockgoal_fullland" };
                         Set(prefab.GetComponent<UnlockTerraMapGoalCounter>(), "terraCounterParameter", FullLand());
                         Set(prefab.GetComponent<UnlockAchievementReward>(), "achievementID", "ACH_FULLLAND");
+                        break;
+                    case "achievement_multiplayer_screen":
+                        prefab = ObjectivePrefab(setting, typeof(AchievementObjective), ObjectiveType.Achievement, typeof(OpenMultiplayerScreenCounter), typeof(UnlockAchievementReward));
+                        Set(prefab.GetComponent<UnlockAchievementReward>(), "achievementID", "ACH_MULTIPLAYER_SCREEN");
+                        break;
+                    case "achievement_all_fullland_goals":
+                        prefab = ObjectivePrefab(setting, typeof(AchievementObjective), ObjectiveType.Achievement, typeof(AllMapGoalsCompletedCounter), typeof(UnlockAchievementReward));
+                        Set(prefab.GetComponent<AllMapGoalsCompletedCounter>(), "terraCounterParamter", FullLand());
+                        Set(prefab.GetComponent<AllMapGoalsCompletedCounter>(), "mapGoalObjectives", new[] { configurations.objectives.GetSettingByID("mapgoal_fullland_buildings").Prefab.GetComponent<MapGoalObjective>() });
+                        Set(prefab.GetComponent<UnlockAchievementReward>(), "achievementID", "ACH_ALL_GOALS");
+                        break;
+                    case "achievement_gold_medal":
+                        prefab = ObjectivePrefab(setting, typeof(AchievementObjective), ObjectiveType.Achievement, typeof(MedalCounter), typeof(UnlockAchievementReward));
+                        Set(prefab.GetComponent<MedalCounter>(), "mapRanking", MapRanking.Gold);
+                        Set(prefab.GetComponent<MedalCounter>(), "optionalTerraCounterParameter", new TerraCounterParamter());
+                        Set(prefab.GetComponent<MedalCounter>(), "optionalChallengeMapParameter", new ChallengeMapCounterParameter());
+                        Set(prefab.GetComponent<UnlockAchievementReward>(), "achievementID", "ACH_GOLD_MEDAL");
+                        break;
+                    case "achievement_medals":
+                        prefab = ObjectivePrefab(setting, typeof(AchievementObjective), ObjectiveType.Achievement, typeof(GlobalHighscoreMedalCounter), typeof(UnlockAchievementReward));
+                        Set(prefab.GetComponent<GlobalHighscoreMedalCounter>(), "requiredAmount", 3);
+                        Set(prefab.GetComponent<UnlockAchievementReward>(), "achievementID", "ACH_MEDALS");
                         break;
                     case "achievement_upgrade_keep":
                         prefab = ObjectivePrefab(setting, typeof(AchievementObjective), ObjectiveType.Achievement, typeof(KeepLevelCounter), typeof(UnlockAchievementReward));
