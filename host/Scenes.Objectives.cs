@@ -15,7 +15,8 @@ namespace TerraScape.Host
         /// 15 buildings, 100 experience); the quests Keeper (once a keep was upgraded: the keep at level 2 in a game, the title Ruler),
         /// Merger (once the sawmill was merged and Builder I done: 3 merged buildings) and Land Shaper (once a special card was played:
         /// 3 Raise Elevation cards); Medieval (its deck unlocked), Forester (every building of the Forest deck placed in a game) and
-        /// First Tier (a map's first tier reached), 50 experience each; on Medium Full Land its goal told in the objective dialog, the map goal of 10 buildings that scores 25 points, wins the map and says so in the dialog the requirement of a keep upgrade that the win waits for, and the map goal kept over games of 30 buildings there (100 experience),
+        /// First Tier (a map's first tier reached), 50 experience each; on Medium Full Land its goal told in the objective dialog, the map goal of 5 buildings (5 trees and a Raise Elevation
+        /// card), which then opens the map goal of 10 more buildings that scores 25 points, wins the map and says so in the dialog the requirement of a keep upgrade that the win waits for, and the map goal kept over games of 30 buildings there (100 experience),
         /// whose completion is an achievement; the achievements, written to Steam, of the first
         /// keep upgrade, the first game started, the first game finished, the first map goal won, 100 points scored (over all games),
         /// player level 5, the multiplayer screen opened, all of Full Land's map goals met, a gold medal, and medals worth 3 in all; the statistics of played special cards (Raise Elevation) and of the gold medals of the maps
@@ -95,8 +96,19 @@ namespace TerraScape.Host
                         Set(prefab.GetComponent<PlayerExperienceReward>(), "experience", 50);
                         Set(prefab.GetComponent<QuestObjective>(), "showInObjectivePanel", true);
                         break;
+                    case "mapgoal_fullland_first":
+                        prefab = ObjectivePrefab(setting, typeof(MapGoalObjective), ObjectiveType.MapGoal, typeof(PlaceBuildingCounter), typeof(SessionBuildingReward), typeof(SessionSpecialCardReward), typeof(CreateMapGoalCompletion));
+                        Set(prefab.GetComponent<PlaceBuildingCounter>(), "optionalTerraMapParameter", FullLand());
+                        PlaceBuildings(prefab, 5);
+                        Set(prefab.GetComponent<SessionBuildingReward>(), "buildingType", BuildingType.Tree);
+                        Set(prefab.GetComponent<SessionBuildingReward>(), "amount", 5);
+                        Set(prefab.GetComponent<SessionSpecialCardReward>(), "extraCardType", ExtraCardType.RaiseElevation);
+                        Set(prefab.GetComponent<CreateMapGoalCompletion>(), "mapGoalObjective", null);
+                        Set(prefab.GetComponent<CreateMapGoalCompletion>(), "mapGoalID", "mapgoal_fullland_buildings");
+                        break;
                     case "mapgoal_fullland_buildings":
-                        prefab = ObjectivePrefab(setting, typeof(MapGoalObjective), ObjectiveType.MapGoal, typeof(PlaceBuildingCounter), typeof(SessionScoreReward), typeof(SetGameOverStateCompletion), typeof(ShowDialogPanelCompletion));
+                        prefab = ObjectivePrefab(setting, typeof(MapGoalObjective), ObjectiveType.MapGoal, typeof(PlaceBuildingCounter), typeof(CompletedMapGoalsCondition), typeof(SessionScoreReward), typeof(SetGameOverStateCompletion), typeof(ShowDialogPanelCompletion));
+                        Set(prefab.GetComponent<CompletedMapGoalsCondition>(), "mapGoalObjectives", new[] { configurations.objectives.GetSettingByID("mapgoal_fullland_first").Prefab.GetComponent<MapGoalObjective>() });
                         Set(prefab.GetComponent<ShowDialogPanelCompletion>(), "locaId", "mapgoal_fullland_buildings_won");
                         Set(prefab.GetComponent<SessionScoreReward>(), "amount", 25);
                         Set(prefab.GetComponent<PlaceBuildingCounter>(), "optionalTerraMapParameter", FullLand());
@@ -139,7 +151,7 @@ namespace TerraScape.Host
                     case "achievement_all_fullland_goals":
                         prefab = ObjectivePrefab(setting, typeof(AchievementObjective), ObjectiveType.Achievement, typeof(AllMapGoalsCompletedCounter), typeof(UnlockAchievementReward));
                         Set(prefab.GetComponent<AllMapGoalsCompletedCounter>(), "terraCounterParamter", FullLand());
-                        Set(prefab.GetComponent<AllMapGoalsCompletedCounter>(), "mapGoalObjectives", new[] { configurations.objectives.GetSettingByID("mapgoal_fullland_buildings").Prefab.GetComponent<MapGoalObjective>() });
+                        Set(prefab.GetComponent<AllMapGoalsCompletedCounter>(), "mapGoalObjectives", new[] { configurations.objectives.GetSettingByID("mapgoal_fullland_first").Prefab.GetComponent<MapGoalObjective>(), configurations.objectives.GetSettingByID("mapgoal_fullland_buildings").Prefab.GetComponent<MapGoalObjective>() });
                         Set(prefab.GetComponent<UnlockAchievementReward>(), "achievementID", "ACH_ALL_GOALS");
                         break;
                     case "achievement_gold_medal":

@@ -100,26 +100,32 @@ namespace TerraScape.Tests
         }
 
         [Fact]
-        public void TheFullLandMapGoalShowsInTheMatchAndWinsTheMap()
+        public void TheFullLandMapGoalsShowInTheMatchRewardOpenTheNextAndWinTheMap()
         {
             using (Start game = new Start())
             {
                 string started = game.Type("click Free Game", "click Medium Full Land", "click startButton", "wait 2");
                 Assert.Contains("text: goalDescriptionLoca = Cover the whole land with buildings.", started);
                 Assert.Contains("text: dialogText = Cover the whole land with buildings.", started);
-                Assert.Contains("text: textField = Place 10 buildings on this land.", started);
+                Assert.Contains("text: textField = Place 5 buildings on this land.", started);
                 Assert.Contains("text: requirementText = Upgrade your keep once.", started);
                 Assert.Contains("closed: ObjectiveDialogPanel", game.Type("click Close Dialog"));
                 Game.currentGame.AddBuilding(BuildingType.Tree, LegendaryBuildingType.None, 5);
                 string shown = game.Type("click Tree");
                 foreach (HexCell cell in Game.currentGame.hexGrid.cells.Where(IsFree).ToList())
                 {
-                    if (Game.currentGame.localPlayer.GetOwnBuiltBuildings().Count == 10)
+                    if (Game.currentGame.localPlayer.GetOwnBuiltBuildings().Count == 15)
                     {
                         break;
                     }
                     Assert.Equal(GameOverState.running, Game.currentGame.localPlayer.GetGameOverState());
                     shown += game.Type("cell " + Offset(cell));
+                    if (Game.currentGame.localPlayer.GetOwnBuiltBuildings().Count == 5)
+                    {
+                        shown += game.Type("wait 2");
+                        Assert.Equal(1, Game.currentGame.localPlayer.GetCurrentSelectableExtraCardCount(ExtraCardType.RaiseElevation));
+                        Assert.Contains("text: textField = Place 10 more buildings on this land.", shown);
+                    }
                 }
                 shown += game.Type("wait 2");
                 Assert.Contains("text: progressField = 10/10", shown);
