@@ -15,7 +15,9 @@ namespace TerraScape.Host
         /// 15 buildings, 100 experience); the quests Keeper (once a keep was upgraded: the keep at level 2 in a game, the title Ruler),
         /// Merger (once the sawmill was merged and Builder I done: 3 merged buildings) and Land Shaper (once a special card was played:
         /// 3 Raise Elevation cards); Medieval (its deck unlocked), Forester (every building of the Forest deck placed in a game) and
-        /// First Tier (a map's first tier reached), 50 experience each; on Medium Full Land its goal told in the objective dialog, the map goal of 5 buildings (5 trees and a Raise Elevation
+        /// First Tier (a map's first tier reached), 50 experience each; Champion (once a map has gold: 2 gold maps), Challenger (once a
+        /// challenge has a medal: 3 challenges with medals) and Challenge Master (once a challenge has gold: 3 gold challenges), 200 each;
+        /// the achievement of the first challenge started; on Medium Full Land its goal told in the objective dialog, the map goal of 5 buildings (5 trees and a Raise Elevation
         /// card), which then opens the map goal of 10 more buildings that scores 25 points, wins the map and says so in the dialog the requirement of a keep upgrade that the win waits for, and the map goal kept over games of 30 buildings there (100 experience),
         /// whose completion is an achievement; the achievements, written to Steam, of the first
         /// keep upgrade, the first game started, the first game finished, the first map goal won, 100 points scored (over all games),
@@ -95,6 +97,41 @@ namespace TerraScape.Host
                         }
                         Set(prefab.GetComponent<PlayerExperienceReward>(), "experience", 50);
                         Set(prefab.GetComponent<QuestObjective>(), "showInObjectivePanel", true);
+                        break;
+                    case "quest_champion":
+                    case "quest_challenger":
+                    case "quest_challenge_master":
+                        bool onMaps = setting.ID == "quest_champion";
+                        Type[] gates = onMaps ? new[] { typeof(EarnGoldMedalsInScapeMode), typeof(CompleteScapeModeTerrasCondition) } : setting.ID == "quest_challenger" ? new[] { typeof(CompleteChallengeMapsCondition) } : new[] { typeof(EarnGoldMedalChallengeMapsCondition) };
+                        prefab = ObjectivePrefab(setting, typeof(QuestObjective), ObjectiveType.Quest, typeof(HighscoreMedalCounter), typeof(PlayerExperienceReward));
+                        foreach (Type gate in gates)
+                        {
+                            Set(prefab.AddComponent(gate), "requiredAmount", 1);
+                        }
+                        if (onMaps)
+                        {
+                            Set(prefab.GetComponent<CompleteScapeModeTerrasCondition>(), "mapRanking", MapRanking.Gold);
+                        }
+                        else if (setting.ID == "quest_challenger")
+                        {
+                            Set(prefab.GetComponent<CompleteChallengeMapsCondition>(), "mapRanking", MapRanking.Bronze);
+                        }
+                        HighscoreMedalCounter questMedals = prefab.GetComponent<HighscoreMedalCounter>();
+                        Set(questMedals, "mapRanking", setting.ID == "quest_challenger" ? MapRanking.Bronze : MapRanking.Gold);
+                        Set(questMedals, "requiredAmount", onMaps ? 2 : 3);
+                        Set(questMedals, "optionalTerraCounterParameter", new TerraCounterParamter { Active = onMaps });
+                        ChallengeMapCounterParameter anyChallenge = new ChallengeMapCounterParameter { Active = !onMaps };
+                        Set(anyChallenge, "mapCounterType", ChallengeMapCounterParameter.MapCounterType.Any);
+                        Set(questMedals, "optionalChallengeMapParameter", anyChallenge);
+                        Set(prefab.GetComponent<PlayerExperienceReward>(), "experience", 200);
+                        break;
+                    case "achievement_first_challenge":
+                        prefab = ObjectivePrefab(setting, typeof(AchievementObjective), ObjectiveType.Achievement, typeof(StartGameModeCounter), typeof(ChallengeMapCondition), typeof(UnlockAchievementReward));
+                        Set(prefab.GetComponent<StartGameModeCounter>(), "gameModeCounterParameter", new GameModeCounterParameter());
+                        ChallengeMapCounterParameter challenge = new ChallengeMapCounterParameter { Active = true };
+                        Set(challenge, "mapCounterType", ChallengeMapCounterParameter.MapCounterType.Any);
+                        Set(prefab.GetComponent<ChallengeMapCondition>(), "activeChallenge", challenge);
+                        Set(prefab.GetComponent<UnlockAchievementReward>(), "achievementID", "ACH_FIRST_CHALLENGE");
                         break;
                     case "mapgoal_fullland_first":
                         prefab = ObjectivePrefab(setting, typeof(MapGoalObjective), ObjectiveType.MapGoal, typeof(PlaceBuildingCounter), typeof(SessionBuildingReward), typeof(SessionSpecialCardReward), typeof(CreateMapGoalCompletion));
