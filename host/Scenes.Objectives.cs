@@ -21,7 +21,8 @@ namespace TerraScape.Host
         /// card), which then opens the map goal of 10 more buildings that scores 25 points, wins the map and says so in the dialog the requirement of a keep upgrade that the win waits for, and the map goal kept over games of 30 buildings there (100 experience),
         /// whose completion is an achievement; the achievements, written to Steam, of the first
         /// keep upgrade, the first game started, the first game finished, the first map goal won, 100 points scored (over all games),
-        /// player level 5, the multiplayer screen opened, all of Full Land's map goals met, a gold medal, and medals worth 3 in all; the statistics of played special cards (Raise Elevation) and of the gold medals of the maps
+        /// player level 5, the multiplayer screen opened, all of Full Land's map goals met, a gold medal, medals worth 3 in all,
+        /// 20 trees placed (over all games) and a building placed for gold-quality points; the statistics of played special cards (Raise Elevation) and of the gold medals of the maps
         /// and of the challenges; the map's highscore line of a single player game and the map's name line of a multiplayer game.
         /// </summary>
         private static void CreateContentObjectivePrefabs()
@@ -202,6 +203,18 @@ namespace TerraScape.Host
                         prefab = ObjectivePrefab(setting, typeof(AchievementObjective), ObjectiveType.Achievement, typeof(GlobalHighscoreMedalCounter), typeof(UnlockAchievementReward));
                         Set(prefab.GetComponent<GlobalHighscoreMedalCounter>(), "requiredAmount", 3);
                         Set(prefab.GetComponent<UnlockAchievementReward>(), "achievementID", "ACH_MEDALS");
+                        break;
+                    case "achievement_trees_20":
+                        prefab = ObjectivePrefab(setting, typeof(AchievementObjective), ObjectiveType.Achievement, typeof(BuildingCounter), typeof(UnlockAchievementReward));
+                        Set(prefab.GetComponent<BuildingCounter>(), "buildingType", BuildingType.Tree);
+                        Set(prefab.GetComponent<BuildingCounter>(), "requiredAmount", 20);
+                        Set(prefab.GetComponent<UnlockAchievementReward>(), "achievementID", "ACH_TREES_20");
+                        break;
+                    case "achievement_gold_building":
+                        prefab = ObjectivePrefab(setting, typeof(AchievementObjective), ObjectiveType.Achievement, typeof(BuildingPointsQualityCounter), typeof(UnlockAchievementReward));
+                        Set(prefab.GetComponent<BuildingPointsQualityCounter>(), "optionalTerraCounterParameter", new TerraCounterParamter());
+                        Set(prefab.GetComponent<BuildingPointsQualityCounter>(), "optionalChallengeMapParameter", new ChallengeMapCounterParameter());
+                        Set(prefab.GetComponent<UnlockAchievementReward>(), "achievementID", "ACH_GOLD_BUILDING");
                         break;
                     case "achievement_upgrade_keep":
                         prefab = ObjectivePrefab(setting, typeof(AchievementObjective), ObjectiveType.Achievement, typeof(KeepLevelCounter), typeof(UnlockAchievementReward));
