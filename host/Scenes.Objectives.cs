@@ -22,7 +22,8 @@ namespace TerraScape.Host
         /// whose completion is an achievement; the achievements, written to Steam, of the first
         /// keep upgrade, the first game started, the first game finished, the first map goal won, 100 points scored (over all games),
         /// player level 5, the multiplayer screen opened, all of Full Land's map goals met, a gold medal, medals worth 3 in all,
-        /// 20 trees placed (over all games) and a building placed for gold-quality points; the statistics of played special cards (Raise Elevation) and of the gold medals of the maps
+        /// 20 trees placed (over all games), a building placed for gold-quality points, a demolition by a special card, a feature
+        /// destroyed, 300 points scored in games and a game played at Christmas 2026; the statistics of played special cards (Raise Elevation) and of the gold medals of the maps
         /// and of the challenges; the map's highscore line of a single player game and the map's name line of a multiplayer game.
         /// </summary>
         private static void CreateContentObjectivePrefabs()
@@ -215,6 +216,33 @@ namespace TerraScape.Host
                         Set(prefab.GetComponent<BuildingPointsQualityCounter>(), "optionalTerraCounterParameter", new TerraCounterParamter());
                         Set(prefab.GetComponent<BuildingPointsQualityCounter>(), "optionalChallengeMapParameter", new ChallengeMapCounterParameter());
                         Set(prefab.GetComponent<UnlockAchievementReward>(), "achievementID", "ACH_GOLD_BUILDING");
+                        break;
+                    case "achievement_demolish":
+                        prefab = ObjectivePrefab(setting, typeof(AchievementObjective), ObjectiveType.Achievement, typeof(DemolishCounter), typeof(UnlockAchievementReward));
+                        Set(prefab.GetComponent<DemolishCounter>(), "optionalTerraCounterParameter", new TerraCounterParamter());
+                        Set(prefab.GetComponent<DemolishCounter>(), "demolishType", Enum.Parse(typeof(DemolishCounter).GetNestedType("DemolishType", System.Reflection.BindingFlags.NonPublic), "All"));
+                        Set(prefab.GetComponent<UnlockAchievementReward>(), "achievementID", "ACH_DEMOLISH");
+                        break;
+                    case "achievement_destroy_feature":
+                        prefab = ObjectivePrefab(setting, typeof(AchievementObjective), ObjectiveType.Achievement, typeof(DestroyFeatureCounter), typeof(UnlockAchievementReward));
+                        Set(prefab.GetComponent<DestroyFeatureCounter>(), "featureCounterParameter", new FeatureCounterParameter());
+                        Set(prefab.GetComponent<DestroyFeatureCounter>(), "optionalTerraCounterParameter", new TerraCounterParamter());
+                        Set(prefab.GetComponent<UnlockAchievementReward>(), "achievementID", "ACH_DESTROY_FEATURE");
+                        break;
+                    case "achievement_score_300":
+                        prefab = ObjectivePrefab(setting, typeof(AchievementObjective), ObjectiveType.Achievement, typeof(ScoreModeCounter), typeof(UnlockAchievementReward));
+                        Set(prefab.GetComponent<ScoreModeCounter>(), "gameModeCounterParameter", new GameModeCounterParameter());
+                        Set(prefab.GetComponent<ScoreModeCounter>(), "optionalDeckCounterParameter", new DeckCounterParameter());
+                        Set(prefab.GetComponent<ScoreModeCounter>(), "requiredAmount", 300);
+                        Set(prefab.GetComponent<UnlockAchievementReward>(), "achievementID", "ACH_SCORE_300");
+                        break;
+                    case "achievement_christmas":
+                        prefab = ObjectivePrefab(setting, typeof(AchievementObjective), ObjectiveType.Achievement, typeof(WithinDateTimeRangeCounter), typeof(UnlockAchievementReward));
+                        Set(prefab.GetComponent<WithinDateTimeRangeCounter>(), "startDate", "2026-12-01 00-00-00");
+                        Set(prefab.GetComponent<WithinDateTimeRangeCounter>(), "endDate", "2027-01-06 23-59-59");
+                        Set(prefab.GetComponent<WithinDateTimeRangeCounter>(), "optionalTerraCounterParameter", new TerraCounterParamter());
+                        Set(prefab.GetComponent<WithinDateTimeRangeCounter>(), "optionalChallengeMapParameter", new ChallengeMapCounterParameter());
+                        Set(prefab.GetComponent<UnlockAchievementReward>(), "achievementID", "ACH_CHRISTMAS_2026");
                         break;
                     case "achievement_upgrade_keep":
                         prefab = ObjectivePrefab(setting, typeof(AchievementObjective), ObjectiveType.Achievement, typeof(KeepLevelCounter), typeof(UnlockAchievementReward));
