@@ -64,6 +64,8 @@ namespace TerraScape.Host
             CreateIngameMultiplayerPanel(menu.transform, gameMenu);
             CreateNotices(menu.transform, gameMenu);
             CreateInputPrompts(menu.transform);
+            CreateGlossaryButton(menu.transform, gameMenu);
+            CreateObjectivePanel(menu.transform, gameMenu);
             menu.SetActive(true);
 
             GameObject gameObject = new GameObject("Game");

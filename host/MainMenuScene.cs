@@ -59,6 +59,7 @@ namespace TerraScape.Host
             Get<Button>(freeGamePanel, "cancelButton")?.onClick.AddListener(freeGamePanel.SelectCancel);
             CreateProfile(canvas, menu);
             BuildInput(menu);
+            CreateQuests(canvas, menu);
             CreateGameManager();
             CreateSaveAndSettings(canvas, menu, mainMenu);
             CreateDebugOptions(canvas, menu);
