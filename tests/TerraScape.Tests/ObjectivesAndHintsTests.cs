@@ -137,7 +137,7 @@ namespace TerraScape.Tests
         /// <summary>Places a keep and upgrades it once, choosing the medieval deck.</summary>
         private static void UpgradeKeep(Start game)
         {
-            HexCell keep = Game.currentGame.hexGrid.cells.First(c => IsFree(c) && System.Enum.GetValues(typeof(HexDirection)).Cast<HexDirection>().All(d => c.GetNeighbor(d) != null && !c.GetNeighbor(d).IsGhostCell));
+            HexCell keep = Game.currentGame.hexGrid.cells.First(c => IsFree(c) && System.Enum.GetValues(typeof(HexDirection)).Cast<HexDirection>().All(d => c.GetNeighbor(d) != null && !c.GetNeighbor(d).IsGhostCell && !c.GetNeighbor(d).IsUnderwater));
             Game.currentGame.AddBuilding(BuildingType.Keep, LegendaryBuildingType.None, 1);
             game.Type("click Keep", "cell " + Offset(keep), "wait 2", "click KeepButton", "click DeckTreeButton_Medieval", "click Confirm", "wait 2");
         }
