@@ -67,7 +67,7 @@ namespace TerraScape.Tests
         {
             string hosted = game.Type("click Multiplayer", "click Host Game", "click Host Online");
             Assert.Contains("lobbyName = Hosty's Lobby", hosted);
-            second = new Player(steamFolder, port);
+            second = new Player(game, steamFolder, port);
             second.Type("click Multiplayer", "click Join Game");
             Assert.True(second.WaitFor("lobbyName = Hosty's Lobby"), second.Output);
             second.Type("click Join");
@@ -79,7 +79,7 @@ namespace TerraScape.Tests
             return TerraScape.Networking.NetworkManager._networkManager.connectedPlayersCount;
         }
 
-        /// <summary>Runs both games a second at a time until the condition holds (at most a minute).</summary>
+        /// <summary>Runs both games a second at a time, the host on while the second program runs, until the condition holds (at most a minute).</summary>
         private bool Pump(Start game, Func<bool> done)
         {
             Stopwatch clock = Stopwatch.StartNew();
@@ -91,7 +91,6 @@ namespace TerraScape.Tests
                 }
                 game.Type("wait");
                 second.Type("wait");
-                Thread.Sleep(200);
             }
             return true;
         }
@@ -152,14 +151,11 @@ namespace TerraScape.Tests
                 game.Type("wait 1");
             }
             current.AddBuilding(BuildingType.Keep, LegendaryBuildingType.None, 1);
-            // the first cell inland where the game lets the keep stand
-            HexCell keep = free.Where(c => Enum.GetValues(typeof(HexDirection)).Cast<HexDirection>().All(d => c.GetNeighbor(d) != null && !c.GetNeighbor(d).IsGhostCell)).First(c =>
-            {
-                game.Type("click Keep", "cell " + Offset(c));
-                return c.BuildingType == BuildingType.Keep;
-            });
-            game.Type("wait 2", "click Tree");
-            foreach (HexCell cell in free.Where(c => c != keep).OrderByDescending(Forests).ToList())
+            // the first cell where the game lets the keep stand
+            HexCell keep = free.First(c => current.CheckBuildable(Configurations._configs.buildings.GetBuildingByType(BuildingType.Keep), c));
+            game.Type("click Keep", "cell " + Offset(keep), "wait 2", "click Tree");
+            Assert.Equal(BuildingType.Keep, keep.BuildingType);
+            foreach (HexCell cell in free.Where(c => current.CheckBuildable(Configurations._configs.buildings.GetBuildingByType(BuildingType.Tree), c)).OrderByDescending(Forests).ToList())
             {
                 if (current.localPlayer.GetNumberOfLeftDeckSelections() > 0)
                 {
@@ -172,7 +168,7 @@ namespace TerraScape.Tests
             return keep;
         }
 
-        [Fact(Skip = "In about one full run in two, none of the host's clicks places the keep on its first turn; to be found before it counts")]
+        [Fact]
         public void TheHostEndsItsTurnByTheButtonAndTheOtherPlayerSeesItsBuildings()
         {
             using (Start game = new Start())
@@ -197,7 +193,7 @@ namespace TerraScape.Tests
             }
         }
 
-        [Fact(Skip = "In about one full run in two, none of the host's clicks places the keep on its first turn; to be found before it counts")]
+        [Fact]
         public void APlayerWhoLeavesIsWaitedForUntilTheHostStopsWaitingAndTheTurnComesBack()
         {
             using (Start game = new Start())
@@ -233,7 +229,7 @@ namespace TerraScape.Tests
                 Assert.Contains("text: lobbyName = LAN Lobby", game.Type("click inputField", "type Hosty", "click positiveButton", "wait"));
                 Assert.True(NetworkServer.active);
                 Assert.IsType<kcp2k.KcpTransport>(Mirror.Transport.active);
-                second = new Player(steamFolder, port, null, lanPort);
+                second = new Player(game, steamFolder, port, null, lanPort);
                 second.Type("click Multiplayer", "click Join Game", "click Join LAN", "click inputField", "type Joey", "click positiveButton", "click inputField", "type 127.0.0.1", "click positiveButton");
                 Assert.True(Pump(game, () => Players() == 2 && second.Output.Contains("text: nameText = Hosty")), second.Output);
                 Assert.Contains("JOIN SERVER LAN... tcp4://127.0.0.1/", second.Output);
@@ -277,7 +273,7 @@ namespace TerraScape.Tests
             using (Start game = new Start())
             {
                 game.Type("click Multiplayer", "click Host Game", "click Host Online");
-                second = new Player(steamFolder, port, "0.9.0");
+                second = new Player(game, steamFolder, port, "0.9.0");
                 second.Type("click Multiplayer", "click Join Game");
                 Assert.True(second.WaitFor("versionText = 1.0.0"), second.Output);
                 second.Type("click Join");
@@ -291,11 +287,13 @@ namespace TerraScape.Tests
         private sealed class Player : IDisposable
         {
             private readonly Process process;
+            private readonly Start host;
             private readonly StringBuilder output = new StringBuilder();
             private readonly string dataFolder = Path.Combine(Path.GetTempPath(), "terrascape-tests-" + Guid.NewGuid().ToString("N"));
 
-            public Player(string steamFolder, string port, string version = null, string lanPort = "0")
+            public Player(Start host, string steamFolder, string port, string version = null, string lanPort = "0")
             {
+                this.host = host;
                 Directory.CreateDirectory(dataFolder);
                 ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "TerraScape.Host.dll") + "\"")
                 {
@@ -359,7 +357,7 @@ namespace TerraScape.Tests
                 int seen = Count("scene: ");
                 while (Count("scene: ") < seen + shows && clock.Elapsed < TimeSpan.FromSeconds(60) && !process.HasExited)
                 {
-                    Thread.Sleep(50);
+                    Idle();
                 }
             }
 
@@ -383,9 +381,16 @@ namespace TerraScape.Tests
                     {
                         return Output.Contains(text);
                     }
-                    Thread.Sleep(50);
+                    Idle();
                 }
                 return true;
+            }
+
+            /// <summary>While this program works, the hosting game runs on at about the same pace.</summary>
+            private void Idle()
+            {
+                host.Type("wait 0.05");
+                Thread.Sleep(50);
             }
 
             public void Dispose()

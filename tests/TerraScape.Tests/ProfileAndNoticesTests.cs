@@ -126,7 +126,7 @@ namespace TerraScape.Tests
             using (Start game = new Start())
             {
                 game.Type("click Multiplayer", "click Host Game", "click Host Online", "click Start Game", "wait 3");
-                HexCell cell = Game.currentGame.hexGrid.cells.First(c => !c.IsGhostCell && !c.IsUnderwater && c.CurrentFeatureType == HexCellFeature.None && c.BuildingType == BuildingType.None);
+                HexCell cell = Game.currentGame.hexGrid.cells.First(c => Game.currentGame.CheckBuildable(Configurations._configs.buildings.GetBuildingByType(BuildingType.Tree), c));
                 game.Type("click Tree", "cell " + (cell.Coordinates.X + cell.Coordinates.Z / 2) + " " + cell.Coordinates.Z, "wait 2");
                 LogData built = GameData.loadedData.logs.Single(l => l.logType == TerraScape.Gameplay.LogType.BuiltBuilding);
                 Assert.Equal(BuildingType.Tree, built.buildingType);
