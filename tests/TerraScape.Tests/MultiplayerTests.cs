@@ -108,6 +108,21 @@ namespace TerraScape.Tests
         }
 
         [Fact]
+        public void TheJoiningPlayerKeepsTheIdAndColourTheHostGaveItAndBothLobbyListsShowIt()
+        {
+            using (Start game = new Start())
+            {
+                HostAndJoin(game);
+                Assert.True(Pump(game, () => second.Output.Contains("text: nameText = Joey")), second.Output);
+                NetworkPlayer joey = TerraScape.Networking.NetworkManager._networkManager.connectedPlayers.Single(p => !p.isLocalPlayer);
+                Assert.Equal("Joey", joey.NetworkplayerData.playerName);
+                Assert.NotEqual(new UnityEngine.Color(0, 0, 0, 0), joey.NetworkplayerData.playerColor);
+                Assert.Contains("PlayerDataChangedHook displayName = Joey, steamId = 76561198000000102 playerId = " + joey.GetPlayerId() + " ", second.Output);
+                Assert.Contains(UnityEngine.Object.FindObjectsOfType<LobbyPlayerEntry>(), e => e.name == "LobbyPlayerEntry Joey " + joey.GetPlayerId());
+            }
+        }
+
+        [Fact]
         public void TheHostStartsTheGameAndItsTurnPassesToTheSecondProgram()
         {
             using (Start game = new Start())

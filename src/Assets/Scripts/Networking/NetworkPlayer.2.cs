@@ -427,6 +427,10 @@ namespace TerraScape.Networking
 	       
 	       public void UserCode_CmdOnPlayerDataChanged__NetworkPlayerData(NetworkPlayerData playerData)
 	       {
+	       	// the id, host flag and colour are the server's, given as the player was added
+	       	playerData.playerId = this.playerData.playerId;
+	       	playerData.isHost = this.playerData.isHost;
+	       	playerData.playerColor = this.playerData.playerColor;
 	       	NetworkplayerData = playerData;
 	       }
 
