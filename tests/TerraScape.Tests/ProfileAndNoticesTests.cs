@@ -131,7 +131,9 @@ namespace TerraScape.Tests
                 LogData built = GameData.loadedData.logs.Single(l => l.logType == TerraScape.Gameplay.LogType.BuiltBuilding);
                 Assert.Equal(BuildingType.Tree, built.buildingType);
                 Assert.Equal(cell.Coordinates, built.coordinates);
-                Assert.Contains(UnityEngine.Object.FindObjectsOfType<LogEntry>(), e => e.GetComponentsInChildren<TMPro.TMP_Text>(true).Any(t => t.text.Contains("built Building")));
+                Assert.Equal(Game.currentGame.localPlayer.GetPlayerDisplayName(), built.playerName);
+                string text = string.Join("|", UnityEngine.Object.FindObjectsOfType<LogEntry>().SelectMany(e => e.GetComponentsInChildren<TMPro.TMP_Text>(true)).Select(t => t.text));
+                Assert.Contains(built.playerName + " built Building Tree for " + built.points + " points", System.Text.RegularExpressions.Regex.Replace(text, "<[^>]*>", ""));
             }
         }
 

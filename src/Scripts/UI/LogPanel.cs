@@ -37,29 +37,29 @@ namespace TerraScape.UI
 
         [Header("locas")]
 
-        [SerializeField] public string playerConnectedLoca = "[player] joined the game";
-        [SerializeField] public string playerReconnectingLoca = "[player] is reconnecting...";
-        [SerializeField] public string playerReconnectedLoca = "[player] rejoined after disconnect";
-        [SerializeField] public string playerDisconnectedUnexpectedlyLoca = "[player] disconnected unexpectedly";
-        [SerializeField] public string playerDisconnectedLoca = "[player] left the game";
+        [SerializeField] public string playerConnectedLoca = "[logplayername] joined the game";
+        [SerializeField] public string playerReconnectingLoca = "[logplayername] is reconnecting...";
+        [SerializeField] public string playerReconnectedLoca = "[logplayername] rejoined after disconnect";
+        [SerializeField] public string playerDisconnectedUnexpectedlyLoca = "[logplayername] disconnected unexpectedly";
+        [SerializeField] public string playerDisconnectedLoca = "[logplayername] left the game";
         [SerializeField] public string gamePausedForReconnectLoca = "Game is paused to wait for reconnect";
         [SerializeField] public string gamePausedForReconnectCancelledLoca = "Waiting for reconnect wass cancelled - Continue game";
         [SerializeField] public string playerEndedTurnLoca = "ui_log_player_ended_turn\r\n";
-        [SerializeField] public string playerLostLoca = "[player] lost";
-        [SerializeField] public string playerWonLoca = "[player] won";
+        [SerializeField] public string playerLostLoca = "[logplayername] lost";
+        [SerializeField] public string playerWonLoca = "[logplayername] won";
         [SerializeField] public string playerReachedTarget = "ui_multiplayer_player_reached_target_score";
-        [SerializeField] public string unlockDeckLoca = "[player] unlocked Deck [deck]";
-        [SerializeField] public string unlockedBuildingLoca = "[player] unlocked Building [building]";
+        [SerializeField] public string unlockDeckLoca = "[logplayername] unlocked Deck [deckname]";
+        [SerializeField] public string unlockedBuildingLoca = "[logplayername] unlocked Building [buildingname]";
 
-        [SerializeField] public string builtBuildingLoca = "[player] built Building [building] for [points] points";
-        [SerializeField] public string builtMergedBuildingLoca = "[player] built Merged Building [mergedbuilding]";
-        [SerializeField] public string builtExtraLoca = "[player] placed Special [extracard] for [points] points";
+        [SerializeField] public string builtBuildingLoca = "[logplayername] built Building [buildingname] for [text] points";
+        [SerializeField] public string builtMergedBuildingLoca = "[logplayername] built Merged Building [mergedbuildingname]";
+        [SerializeField] public string builtExtraLoca = "[logplayername] placed Special [extracardforlog] for [text] points";
         
         [SerializeField] public string removedBuilding = "ui_log_removed_building";
         [SerializeField] public string removedMergedBuilding = "ui_log_removed_mergedbuilding";
         [SerializeField] public string removedFeature = "ui_log_removed_feature";
 
-        [SerializeField] public string upgradedBuildingLoca = "[player] upgraded their [building] to level [points]";
+        [SerializeField] public string upgradedBuildingLoca = "[logplayername] upgraded their [buildingname] to level [text]";
 
         private bool isSelected;
         private bool deselect;
