@@ -143,6 +143,21 @@ namespace TerraScape.Tests
             }
         }
 
+        [Fact]
+        public void TheJoinersPointsPanelListsBothPlayersFromTheStart()
+        {
+            using (Start game = new Start())
+            {
+                HostAndJoin(game);
+                game.Type("click Start Game");
+                Assert.True(Pump(game, () => second.Output.Contains("TurnDataChangedHook - hasTurn: True, turn: 1, someoneWon: False [displayName = Hosty")), second.Output);
+                second.Type("show");
+                string shown = second.Output.Substring(second.Output.LastIndexOf("scene: Game", StringComparison.Ordinal));
+                Assert.Contains("text: playerNameText = Hosty", shown);
+                Assert.Contains("text: playerNameText = Joey", shown);
+            }
+        }
+
         private static string Offset(HexCell c)
         {
             return (c.Coordinates.X + c.Coordinates.Z / 2) + " " + c.Coordinates.Z;

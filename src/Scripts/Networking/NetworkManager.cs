@@ -787,6 +787,8 @@ namespace TerraScape.Networking
         public override void OnClientSceneChanged()
         {
             base.OnClientSceneChanged();
+            // ready now in the game's scene: the list of players asked for as the game started (before the server took this client as ready) is asked again
+            if (localPlayer != null && Game.currentGame != null) localPlayer.UpdatePlayersList();
         }
 
         #endregion

@@ -612,10 +612,12 @@ namespace TerraScape.Networking
 
 	       public void UserCode_CmdUpdatePlayersList()
 	       {
+		       RpcUpdatePlayersList(NetworkManager._networkManager.connectedPlayers);
 	       }
 
 	       public void UserCode_RpcUpdatePlayersList__List(List<NetworkPlayer> players)
 	       {
+		       onPlayerListChanged?.Invoke(players);
 	       }
 	       
 	       public void UserCode_RpcClientUpdateWaitingForReconnectionCountdown__Single(float waitingForReconnectCountdown)
