@@ -272,7 +272,7 @@ namespace Mirror
             }
             if (!customHandling)
             {
-                FinishLoadScene();
+                UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(newSceneName).completed += loaded => FinishLoadScene();
             }
         }
 
@@ -291,6 +291,11 @@ namespace Mirror
         private void OnServerConnectInternal(NetworkConnectionToClient conn)
         {
             conn.isAuthenticated = true;
+            // a client that connects once the server changed scene is sent to that scene (Mirror's online scene)
+            if (networkSceneName != "")
+            {
+                conn.Send(new SceneMessage { sceneName = networkSceneName });
+            }
             OnServerConnect(conn);
         }
 

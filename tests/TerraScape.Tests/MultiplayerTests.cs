@@ -249,6 +249,26 @@ namespace TerraScape.Tests
         }
 
         [Fact]
+        public void APlayerWhoLeavesAndJoinsAgainIsSentToTheGameScene()
+        {
+            using (Start game = new Start())
+            {
+                HostAndJoin(game);
+                game.Type("click Start Game");
+                Assert.True(Pump(game, () => second.Output.Contains("TurnDataChangedHook - hasTurn: True, turn: 1, someoneWon: False [displayName = Hosty")), second.Output);
+                second.Dispose();
+                second = null;
+                Assert.Contains("text: waitingForReconnectCountdownText = 4:5", game.Type("wait 2"));
+                second = new Player(game, steamFolder, port);
+                second.Type("click Multiplayer", "click Join Game");
+                Assert.True(second.WaitFor("lobbyName = Hosty's Lobby"), second.Output);
+                second.Type("click Join");
+                Assert.True(Pump(game, () => second.Output.Contains("scene: Game")), second.Output);
+                Assert.Equal(2, Players());
+            }
+        }
+
+        [Fact]
         public void ALanGameIsHostedAndJoinedByAddressThroughTheKcpTransport()
         {
             using (Start game = new Start())
