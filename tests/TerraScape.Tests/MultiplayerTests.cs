@@ -24,14 +24,13 @@ namespace TerraScape.Tests
     /// </summary>
     public sealed class MultiplayerTests : IDisposable
     {
-        private readonly string steamFolder = Path.Combine(Path.GetTempPath(), "terrascape-steam-" + Guid.NewGuid().ToString("N"));
+        private string steamFolder;
         private readonly string port = FreePort().ToString();
         private Player second;
 
         public MultiplayerTests()
         {
-            Directory.CreateDirectory(steamFolder);
-            Environment.SetEnvironmentVariable("TERRASCAPE_STEAM_DIR", steamFolder);
+            NewSteamFolder();
             Environment.SetEnvironmentVariable("TERRASCAPE_STEAM_PORT", port);
             Environment.SetEnvironmentVariable("TERRASCAPE_STEAM_ID", "76561198000000101");
             Environment.SetEnvironmentVariable("TERRASCAPE_STEAM_NAME", "Hosty");
@@ -51,6 +50,13 @@ namespace TerraScape.Tests
             catch (IOException)
             {
             }
+        }
+
+        private void NewSteamFolder()
+        {
+            steamFolder = Path.Combine(Path.GetTempPath(), "terrascape-steam-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(steamFolder);
+            Environment.SetEnvironmentVariable("TERRASCAPE_STEAM_DIR", steamFolder);
         }
 
         private static int FreePort()
@@ -169,6 +175,29 @@ namespace TerraScape.Tests
         }
 
         /// <summary>
+        /// A versus game hosted, joined and started. The map is random, and on some maps no cell lets a keep stand (all six
+        /// neighbours free): then the players start again on a new map, at most three times.
+        /// </summary>
+        private Start StartOnAMapWithRoomForAKeep()
+        {
+            for (int tries = 1; ; tries++)
+            {
+                Start game = new Start();
+                HostAndJoin(game);
+                game.Type("click Start Game");
+                Assert.True(Pump(game, () => second.Output.Contains("TurnDataChangedHook - hasTurn: True, turn: 1, someoneWon: False [displayName = Hosty")), second.Output);
+                if (tries == 3 || Game.currentGame.hexGrid.cells.Any(c => Game.currentGame.CheckBuildable(Configurations._configs.buildings.GetBuildingByType(BuildingType.Keep), c)))
+                {
+                    return game;
+                }
+                second.Dispose();
+                second = null;
+                game.Dispose();
+                NewSteamFolder();
+            }
+        }
+
+        /// <summary>
         /// The host's first turn as a person plays it: a keep (granted as the console and the rewards grant cards) placed, trees
         /// beside forests up to the deck threshold, a deck chosen; then the End Turn button shows. Returns the keep's cell.
         /// </summary>
@@ -182,7 +211,7 @@ namespace TerraScape.Tests
             }
             current.AddBuilding(BuildingType.Keep, LegendaryBuildingType.None, 1);
             // the first cell where the game lets the keep stand
-            HexCell keep = free.First(c => current.CheckBuildable(Configurations._configs.buildings.GetBuildingByType(BuildingType.Keep), c));
+            HexCell keep = current.hexGrid.cells.First(c => current.CheckBuildable(Configurations._configs.buildings.GetBuildingByType(BuildingType.Keep), c));
             game.Type("click Keep", "cell " + Offset(keep), "wait 2", "click Tree");
             Assert.Equal(BuildingType.Keep, keep.BuildingType);
             foreach (HexCell cell in free.Where(c => current.CheckBuildable(Configurations._configs.buildings.GetBuildingByType(BuildingType.Tree), c)).OrderByDescending(Forests).ToList())
@@ -201,11 +230,8 @@ namespace TerraScape.Tests
         [Fact]
         public void TheHostEndsItsTurnByTheButtonAndTheOtherPlayerSeesItsBuildings()
         {
-            using (Start game = new Start())
+            using (Start game = StartOnAMapWithRoomForAKeep())
             {
-                HostAndJoin(game);
-                game.Type("click Start Game");
-                Assert.True(Pump(game, () => second.Output.Contains("TurnDataChangedHook - hasTurn: True, turn: 1, someoneWon: False [displayName = Hosty")), second.Output);
                 game.Type("wait 2");
                 HexCell keep = PlayFirstTurn(game);
                 NetworkPlayer me = Game.currentGame.localPlayer;
@@ -226,11 +252,8 @@ namespace TerraScape.Tests
         [Fact]
         public void APlayerWhoLeavesIsWaitedForUntilTheHostStopsWaitingAndTheTurnComesBack()
         {
-            using (Start game = new Start())
+            using (Start game = StartOnAMapWithRoomForAKeep())
             {
-                HostAndJoin(game);
-                game.Type("click Start Game");
-                Assert.True(Pump(game, () => second.Output.Contains("TurnDataChangedHook - hasTurn: True, turn: 1, someoneWon: False [displayName = Hosty")), second.Output);
                 game.Type("wait 2");
                 PlayFirstTurn(game);
                 game.Type("click End Turn");
