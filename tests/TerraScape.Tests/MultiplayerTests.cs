@@ -175,18 +175,19 @@ namespace TerraScape.Tests
         }
 
         /// <summary>
-        /// A versus game hosted, joined and started. The map is random, and on some maps no cell lets a keep stand (all six
-        /// neighbours free): then the players start again on a new map, at most three times.
+        /// A versus game hosted (after the given host settings), joined and started. The map is random, and on some maps few
+        /// cells or none let a keep stand (all six neighbours free): then the players start again on a new map, at most five times.
         /// </summary>
-        private Start StartOnAMapWithRoomForAKeep()
+        private Start StartOnAMapWithRoomForKeeps(params string[] hostSettings)
         {
             for (int tries = 1; ; tries++)
             {
                 Start game = new Start();
+                game.Type(hostSettings);
                 HostAndJoin(game);
                 game.Type("click Start Game");
                 Assert.True(Pump(game, () => second.Output.Contains("TurnDataChangedHook - hasTurn: True, turn: 1, someoneWon: False [displayName = Hosty")), second.Output);
-                if (tries == 3 || Game.currentGame.hexGrid.cells.Any(c => Game.currentGame.CheckBuildable(Configurations._configs.buildings.GetBuildingByType(BuildingType.Keep), c)))
+                if (tries == 5 || Game.currentGame.hexGrid.cells.Count(c => Game.currentGame.CheckBuildable(Configurations._configs.buildings.GetBuildingByType(BuildingType.Keep), c)) >= 3)
                 {
                     return game;
                 }
@@ -230,7 +231,7 @@ namespace TerraScape.Tests
         [Fact]
         public void TheHostEndsItsTurnByTheButtonAndTheOtherPlayerSeesItsBuildings()
         {
-            using (Start game = StartOnAMapWithRoomForAKeep())
+            using (Start game = StartOnAMapWithRoomForKeeps())
             {
                 game.Type("wait 2");
                 HexCell keep = PlayFirstTurn(game);
@@ -252,7 +253,7 @@ namespace TerraScape.Tests
         [Fact]
         public void APlayerWhoLeavesIsWaitedForUntilTheHostStopsWaitingAndTheTurnComesBack()
         {
-            using (Start game = StartOnAMapWithRoomForAKeep())
+            using (Start game = StartOnAMapWithRoomForKeeps())
             {
                 game.Type("wait 2");
                 PlayFirstTurn(game);
@@ -288,6 +289,27 @@ namespace TerraScape.Tests
                 second.Type("click Join");
                 Assert.True(Pump(game, () => second.Output.Contains("scene: Game")), second.Output);
                 Assert.Equal(2, Players());
+            }
+        }
+
+        [Fact]
+        public void AVersusGameEndsAfterTheRoundInWhichAPlayerReachedTheGoal()
+        {
+            using (Start game = StartOnAMapWithRoomForKeeps("click Multiplayer", "click Host Game", "click customGoalDropdown", "click 480"))
+            {
+                game.Type("wait 2", "action Console", "type points add 500", "key Enter");
+                PlayFirstTurn(game);
+                int points = Game.currentGame.localPlayer.GetCurrentPoints();
+                game.Type("click End Turn");
+                Assert.True(Pump(game, () => second.Output.Contains("GAME: StartLocalPlayerNextTurn: ")), second.Output);
+                // the other player's turn, the round's last: a keep, a deck, End Turn
+                HexCell keep = Game.currentGame.hexGrid.cells.First(c => Game.currentGame.CheckBuildable(Configurations._configs.buildings.GetBuildingByType(BuildingType.Keep), c));
+                second.Type("action Console", "type buildings add Keep", "key Enter", "click Keep", "cell " + Offset(keep), "wait 2", "action Console", "type points add 30", "key Enter", "wait 2", "click DeckButton", "click DeckSelectionButton(Clone)", "wait 2", "click End Turn");
+                Assert.True(Pump(game, () => second.Output.Contains("opened: MultiplayerVSGameOverPanel")), second.Output);
+                foreach (string output in new[] { game.Output, second.Output })
+                {
+                    Assert.Matches("opened: MultiplayerVSGameOverPanel\\r?\\n[\\s\\S]*rankingText = 1st\\r?\\ntext: playerNameText = Hosty\\r?\\ntext: pointsText = " + points + " Points\\r?\\n[\\s\\S]*rankingText = 2nd\\r?\\ntext: playerNameText = Joey\\r?\\ntext: pointsText = 30 Points", output);
+                }
             }
         }
 

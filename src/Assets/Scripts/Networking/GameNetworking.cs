@@ -416,7 +416,8 @@ namespace TerraScape.Networking
                 {
                     lostPlayers++;
                 }
-                if (NetworkManager._networkManager.connectedPlayers[i].hasWonMultiplayer)
+                // a player at the goal has won, as the last turn that StartNextTurnOnServer gives counts it
+                if (NetworkManager._networkManager.connectedPlayers[i].hasWonMultiplayer || GameData.loadedData.GetMultiplayerMapGoal() > 0 && NetworkManager._networkManager.connectedPlayers[i].playerData.points >= GameData.loadedData.GetMultiplayerMapGoal())
                 {
                     wonPlayers++;
                     wonPlayersMaxTurn = Mathf.Max(connectedPlayersMaxTurn, NetworkManager._networkManager.connectedPlayers[i].Turn);
