@@ -24,14 +24,13 @@ namespace TerraScape.Tests
     /// </summary>
     public sealed class MultiplayerTests : IDisposable
     {
-        private readonly string steamFolder = Path.Combine(Path.GetTempPath(), "terrascape-steam-" + Guid.NewGuid().ToString("N"));
+        private string steamFolder;
         private readonly string port = FreePort().ToString();
         private Player second;
 
         public MultiplayerTests()
         {
-            Directory.CreateDirectory(steamFolder);
-            Environment.SetEnvironmentVariable("TERRASCAPE_STEAM_DIR", steamFolder);
+            NewSteamFolder();
             Environment.SetEnvironmentVariable("TERRASCAPE_STEAM_PORT", port);
             Environment.SetEnvironmentVariable("TERRASCAPE_STEAM_ID", "76561198000000101");
             Environment.SetEnvironmentVariable("TERRASCAPE_STEAM_NAME", "Hosty");
@@ -53,6 +52,13 @@ namespace TerraScape.Tests
             }
         }
 
+        private void NewSteamFolder()
+        {
+            steamFolder = Path.Combine(Path.GetTempPath(), "terrascape-steam-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(steamFolder);
+            Environment.SetEnvironmentVariable("TERRASCAPE_STEAM_DIR", steamFolder);
+        }
+
         private static int FreePort()
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
@@ -67,7 +73,7 @@ namespace TerraScape.Tests
         {
             string hosted = game.Type("click Multiplayer", "click Host Game", "click Host Online");
             Assert.Contains("lobbyName = Hosty's Lobby", hosted);
-            second = new Player(steamFolder, port);
+            second = new Player(game, steamFolder, port);
             second.Type("click Multiplayer", "click Join Game");
             Assert.True(second.WaitFor("lobbyName = Hosty's Lobby"), second.Output);
             second.Type("click Join");
@@ -79,7 +85,7 @@ namespace TerraScape.Tests
             return TerraScape.Networking.NetworkManager._networkManager.connectedPlayersCount;
         }
 
-        /// <summary>Runs both games a second at a time until the condition holds (at most a minute).</summary>
+        /// <summary>Runs both games a second at a time, the host on while the second program runs, until the condition holds (at most a minute).</summary>
         private bool Pump(Start game, Func<bool> done)
         {
             Stopwatch clock = Stopwatch.StartNew();
@@ -91,7 +97,6 @@ namespace TerraScape.Tests
                 }
                 game.Type("wait");
                 second.Type("wait");
-                Thread.Sleep(200);
             }
             return true;
         }
@@ -105,6 +110,21 @@ namespace TerraScape.Tests
                 Assert.Contains("STEAM: OnLobbyEntered: Hosty's Lobby", second.Output);
                 Assert.Contains("NETWORK PLAYER: RpcUpdateGameData", second.Output);
                 Assert.Contains("PlayerDataChangedHook displayName = Hosty, steamId = 76561198000000101", second.Output);
+            }
+        }
+
+        [Fact]
+        public void TheJoiningPlayerKeepsTheIdAndColourTheHostGaveItAndBothLobbyListsShowIt()
+        {
+            using (Start game = new Start())
+            {
+                HostAndJoin(game);
+                Assert.True(Pump(game, () => second.Output.Contains("text: nameText = Joey")), second.Output);
+                NetworkPlayer joey = TerraScape.Networking.NetworkManager._networkManager.connectedPlayers.Single(p => !p.isLocalPlayer);
+                Assert.Equal("Joey", joey.NetworkplayerData.playerName);
+                Assert.NotEqual(new UnityEngine.Color(0, 0, 0, 0), joey.NetworkplayerData.playerColor);
+                Assert.Contains("PlayerDataChangedHook displayName = Joey, steamId = 76561198000000102 playerId = " + joey.GetPlayerId() + " ", second.Output);
+                Assert.Contains(UnityEngine.Object.FindObjectsOfType<LobbyPlayerEntry>(), e => e.name == "LobbyPlayerEntry Joey " + joey.GetPlayerId());
             }
         }
 
@@ -129,6 +149,21 @@ namespace TerraScape.Tests
             }
         }
 
+        [Fact]
+        public void TheJoinersPointsPanelListsBothPlayersFromTheStart()
+        {
+            using (Start game = new Start())
+            {
+                HostAndJoin(game);
+                game.Type("click Start Game");
+                Assert.True(Pump(game, () => second.Output.Contains("TurnDataChangedHook - hasTurn: True, turn: 1, someoneWon: False [displayName = Hosty")), second.Output);
+                second.Type("show");
+                string shown = second.Output.Substring(second.Output.LastIndexOf("scene: Game", StringComparison.Ordinal));
+                Assert.Contains("text: playerNameText = Hosty", shown);
+                Assert.Contains("text: playerNameText = Joey", shown);
+            }
+        }
+
         private static string Offset(HexCell c)
         {
             return (c.Coordinates.X + c.Coordinates.Z / 2) + " " + c.Coordinates.Z;
@@ -137,6 +172,30 @@ namespace TerraScape.Tests
         private static int Forests(HexCell c)
         {
             return Enum.GetValues(typeof(HexDirection)).Cast<HexDirection>().Count(d => c.GetNeighbor(d) != null && c.GetNeighbor(d).CurrentFeatureType == HexCellFeature.Forest);
+        }
+
+        /// <summary>
+        /// A versus game hosted (after the given host settings), joined and started. The map is random, and on some maps few
+        /// cells or none let a keep stand (all six neighbours free): then the players start again on a new map, at most five times.
+        /// </summary>
+        private Start StartOnAMapWithRoomForKeeps(params string[] hostSettings)
+        {
+            for (int tries = 1; ; tries++)
+            {
+                Start game = new Start();
+                game.Type(hostSettings);
+                HostAndJoin(game);
+                game.Type("click Start Game");
+                Assert.True(Pump(game, () => second.Output.Contains("TurnDataChangedHook - hasTurn: True, turn: 1, someoneWon: False [displayName = Hosty")), second.Output);
+                if (tries == 5 || Game.currentGame.hexGrid.cells.Count(c => Game.currentGame.CheckBuildable(Configurations._configs.buildings.GetBuildingByType(BuildingType.Keep), c)) >= 3)
+                {
+                    return game;
+                }
+                second.Dispose();
+                second = null;
+                game.Dispose();
+                NewSteamFolder();
+            }
         }
 
         /// <summary>
@@ -152,14 +211,11 @@ namespace TerraScape.Tests
                 game.Type("wait 1");
             }
             current.AddBuilding(BuildingType.Keep, LegendaryBuildingType.None, 1);
-            // the first cell inland where the game lets the keep stand
-            HexCell keep = free.Where(c => Enum.GetValues(typeof(HexDirection)).Cast<HexDirection>().All(d => c.GetNeighbor(d) != null && !c.GetNeighbor(d).IsGhostCell)).First(c =>
-            {
-                game.Type("click Keep", "cell " + Offset(c));
-                return c.BuildingType == BuildingType.Keep;
-            });
-            game.Type("wait 2", "click Tree");
-            foreach (HexCell cell in free.Where(c => c != keep).OrderByDescending(Forests).ToList())
+            // the first cell where the game lets the keep stand
+            HexCell keep = current.hexGrid.cells.First(c => current.CheckBuildable(Configurations._configs.buildings.GetBuildingByType(BuildingType.Keep), c));
+            game.Type("click Keep", "cell " + Offset(keep), "wait 2", "click Tree");
+            Assert.Equal(BuildingType.Keep, keep.BuildingType);
+            foreach (HexCell cell in free.Where(c => current.CheckBuildable(Configurations._configs.buildings.GetBuildingByType(BuildingType.Tree), c)).OrderByDescending(Forests).ToList())
             {
                 if (current.localPlayer.GetNumberOfLeftDeckSelections() > 0)
                 {
@@ -172,14 +228,11 @@ namespace TerraScape.Tests
             return keep;
         }
 
-        [Fact(Skip = "In about one full run in two, none of the host's clicks places the keep on its first turn; to be found before it counts")]
+        [Fact]
         public void TheHostEndsItsTurnByTheButtonAndTheOtherPlayerSeesItsBuildings()
         {
-            using (Start game = new Start())
+            using (Start game = StartOnAMapWithRoomForKeeps())
             {
-                HostAndJoin(game);
-                game.Type("click Start Game");
-                Assert.True(Pump(game, () => second.Output.Contains("TurnDataChangedHook - hasTurn: True, turn: 1, someoneWon: False [displayName = Hosty")), second.Output);
                 game.Type("wait 2");
                 HexCell keep = PlayFirstTurn(game);
                 NetworkPlayer me = Game.currentGame.localPlayer;
@@ -197,14 +250,11 @@ namespace TerraScape.Tests
             }
         }
 
-        [Fact(Skip = "In about one full run in two, none of the host's clicks places the keep on its first turn; to be found before it counts")]
+        [Fact]
         public void APlayerWhoLeavesIsWaitedForUntilTheHostStopsWaitingAndTheTurnComesBack()
         {
-            using (Start game = new Start())
+            using (Start game = StartOnAMapWithRoomForKeeps())
             {
-                HostAndJoin(game);
-                game.Type("click Start Game");
-                Assert.True(Pump(game, () => second.Output.Contains("TurnDataChangedHook - hasTurn: True, turn: 1, someoneWon: False [displayName = Hosty")), second.Output);
                 game.Type("wait 2");
                 PlayFirstTurn(game);
                 game.Type("click End Turn");
@@ -223,6 +273,47 @@ namespace TerraScape.Tests
         }
 
         [Fact]
+        public void APlayerWhoLeavesAndJoinsAgainIsSentToTheGameScene()
+        {
+            using (Start game = new Start())
+            {
+                HostAndJoin(game);
+                game.Type("click Start Game");
+                Assert.True(Pump(game, () => second.Output.Contains("TurnDataChangedHook - hasTurn: True, turn: 1, someoneWon: False [displayName = Hosty")), second.Output);
+                second.Dispose();
+                second = null;
+                Assert.Contains("text: waitingForReconnectCountdownText = 4:5", game.Type("wait 2"));
+                second = new Player(game, steamFolder, port);
+                second.Type("click Multiplayer", "click Join Game");
+                Assert.True(second.WaitFor("lobbyName = Hosty's Lobby"), second.Output);
+                second.Type("click Join");
+                Assert.True(Pump(game, () => second.Output.Contains("scene: Game")), second.Output);
+                Assert.Equal(2, Players());
+            }
+        }
+
+        [Fact]
+        public void AVersusGameEndsAfterTheRoundInWhichAPlayerReachedTheGoal()
+        {
+            using (Start game = StartOnAMapWithRoomForKeeps("click Multiplayer", "click Host Game", "click customGoalDropdown", "click 480"))
+            {
+                game.Type("wait 2", "action Console", "type points add 500", "key Enter");
+                PlayFirstTurn(game);
+                int points = Game.currentGame.localPlayer.GetCurrentPoints();
+                game.Type("click End Turn");
+                Assert.True(Pump(game, () => second.Output.Contains("GAME: StartLocalPlayerNextTurn: ")), second.Output);
+                // the other player's turn, the round's last: a keep, a deck, End Turn
+                HexCell keep = Game.currentGame.hexGrid.cells.First(c => Game.currentGame.CheckBuildable(Configurations._configs.buildings.GetBuildingByType(BuildingType.Keep), c));
+                second.Type("action Console", "type buildings add Keep", "key Enter", "click Keep", "cell " + Offset(keep), "wait 2", "action Console", "type points add 30", "key Enter", "wait 2", "click DeckButton", "click DeckSelectionButton(Clone)", "wait 2", "click End Turn");
+                Assert.True(Pump(game, () => second.Output.Contains("opened: MultiplayerVSGameOverPanel")), second.Output);
+                foreach (string output in new[] { game.Output, second.Output })
+                {
+                    Assert.Matches("opened: MultiplayerVSGameOverPanel\\r?\\n[\\s\\S]*rankingText = 1st\\r?\\ntext: playerNameText = Hosty\\r?\\ntext: pointsText = " + points + " Points\\r?\\n[\\s\\S]*rankingText = 2nd\\r?\\ntext: playerNameText = Joey\\r?\\ntext: pointsText = 30 Points", output);
+                }
+            }
+        }
+
+        [Fact]
         public void ALanGameIsHostedAndJoinedByAddressThroughTheKcpTransport()
         {
             using (Start game = new Start())
@@ -233,7 +324,7 @@ namespace TerraScape.Tests
                 Assert.Contains("text: lobbyName = LAN Lobby", game.Type("click inputField", "type Hosty", "click positiveButton", "wait"));
                 Assert.True(NetworkServer.active);
                 Assert.IsType<kcp2k.KcpTransport>(Mirror.Transport.active);
-                second = new Player(steamFolder, port, null, lanPort);
+                second = new Player(game, steamFolder, port, null, lanPort);
                 second.Type("click Multiplayer", "click Join Game", "click Join LAN", "click inputField", "type Joey", "click positiveButton", "click inputField", "type 127.0.0.1", "click positiveButton");
                 Assert.True(Pump(game, () => Players() == 2 && second.Output.Contains("text: nameText = Hosty")), second.Output);
                 Assert.Contains("JOIN SERVER LAN... tcp4://127.0.0.1/", second.Output);
@@ -277,7 +368,7 @@ namespace TerraScape.Tests
             using (Start game = new Start())
             {
                 game.Type("click Multiplayer", "click Host Game", "click Host Online");
-                second = new Player(steamFolder, port, "0.9.0");
+                second = new Player(game, steamFolder, port, "0.9.0");
                 second.Type("click Multiplayer", "click Join Game");
                 Assert.True(second.WaitFor("versionText = 1.0.0"), second.Output);
                 second.Type("click Join");
@@ -291,11 +382,13 @@ namespace TerraScape.Tests
         private sealed class Player : IDisposable
         {
             private readonly Process process;
+            private readonly Start host;
             private readonly StringBuilder output = new StringBuilder();
             private readonly string dataFolder = Path.Combine(Path.GetTempPath(), "terrascape-tests-" + Guid.NewGuid().ToString("N"));
 
-            public Player(string steamFolder, string port, string version = null, string lanPort = "0")
+            public Player(Start host, string steamFolder, string port, string version = null, string lanPort = "0")
             {
+                this.host = host;
                 Directory.CreateDirectory(dataFolder);
                 ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "TerraScape.Host.dll") + "\"")
                 {
@@ -359,7 +452,7 @@ namespace TerraScape.Tests
                 int seen = Count("scene: ");
                 while (Count("scene: ") < seen + shows && clock.Elapsed < TimeSpan.FromSeconds(60) && !process.HasExited)
                 {
-                    Thread.Sleep(50);
+                    Idle();
                 }
             }
 
@@ -383,9 +476,16 @@ namespace TerraScape.Tests
                     {
                         return Output.Contains(text);
                     }
-                    Thread.Sleep(50);
+                    Idle();
                 }
                 return true;
+            }
+
+            /// <summary>While this program works, the hosting game runs on at about the same pace.</summary>
+            private void Idle()
+            {
+                host.Type("wait 0.05");
+                Thread.Sleep(50);
             }
 
             public void Dispose()
