@@ -69,9 +69,15 @@ namespace TerraScape.Tests
         }
 
         /// <summary>Hosts a lobby here and joins it from the second program, both sides running frames until each shows what it waits for.</summary>
-        private void HostAndJoin(Start game)
+        private void HostAndJoin(Start game, string seed = null)
         {
-            string hosted = game.Type("click Multiplayer", "click Host Game", "click Host Online");
+            game.Type("click Multiplayer", "click Host Game");
+            if (seed != null)
+            {
+                // the host settings' seed field
+                UnityEngine.Object.FindObjectsOfType<MultiplayerStartPane>().Single(p => p.name == "MultiplayerStartPane").customSeedInput.text = seed;
+            }
+            string hosted = game.Type("wait", "click Host Online");
             Assert.Contains("lobbyName = Hosty's Lobby", hosted);
             second = new Player(game, steamFolder, port);
             second.Type("click Multiplayer", "click Join Game");
@@ -157,10 +163,13 @@ namespace TerraScape.Tests
                 HostAndJoin(game);
                 game.Type("click Start Game");
                 Assert.True(Pump(game, () => second.Output.Contains("TurnDataChangedHook - hasTurn: True, turn: 1, someoneWon: False [displayName = Hosty")), second.Output);
-                second.Type("show");
-                string shown = second.Output.Substring(second.Output.LastIndexOf("scene: Game", StringComparison.Ordinal));
-                Assert.Contains("text: playerNameText = Hosty", shown);
-                Assert.Contains("text: playerNameText = Joey", shown);
+                // the list comes as the joiner is ready in the game's scene, during the host's first turn
+                Assert.True(Pump(game, () =>
+                {
+                    string shown = second.Output.Substring(Math.Max(0, second.Output.LastIndexOf("scene: Game", StringComparison.Ordinal)));
+                    return shown.Contains("text: playerNameText = Hosty") && shown.Contains("text: playerNameText = Joey");
+                }), second.Output);
+                Assert.DoesNotContain("GAME: StartLocalPlayerNextTurn: ", second.Output);
             }
         }
 
@@ -174,28 +183,16 @@ namespace TerraScape.Tests
             return Enum.GetValues(typeof(HexDirection)).Cast<HexDirection>().Count(d => c.GetNeighbor(d) != null && c.GetNeighbor(d).CurrentFeatureType == HexCellFeature.Forest);
         }
 
-        /// <summary>
-        /// A versus game hosted (after the given host settings), joined and started. The map is random, and on some maps few
-        /// cells or none let a keep stand (all six neighbours free): then the players start again on a new map, at most five times.
-        /// </summary>
+        /// <summary>A versus game hosted (after the given host settings), joined and started, on a map whose seed leaves room for the players' keeps.</summary>
         private Start StartOnAMapWithRoomForKeeps(params string[] hostSettings)
         {
-            for (int tries = 1; ; tries++)
-            {
-                Start game = new Start();
-                game.Type(hostSettings);
-                HostAndJoin(game);
-                game.Type("click Start Game");
-                Assert.True(Pump(game, () => second.Output.Contains("TurnDataChangedHook - hasTurn: True, turn: 1, someoneWon: False [displayName = Hosty")), second.Output);
-                if (tries == 5 || Game.currentGame.hexGrid.cells.Count(c => Game.currentGame.CheckBuildable(Configurations._configs.buildings.GetBuildingByType(BuildingType.Keep), c)) >= 3)
-                {
-                    return game;
-                }
-                second.Dispose();
-                second = null;
-                game.Dispose();
-                NewSteamFolder();
-            }
+            Start game = new Start();
+            game.Type(hostSettings);
+            HostAndJoin(game, "4242");
+            game.Type("click Start Game");
+            Assert.True(Pump(game, () => second.Output.Contains("TurnDataChangedHook - hasTurn: True, turn: 1, someoneWon: False [displayName = Hosty")), second.Output);
+            Assert.Contains("\"seed\":\"4242\"", second.Output);
+            return game;
         }
 
         /// <summary>
@@ -347,7 +344,7 @@ namespace TerraScape.Tests
                 Assert.Contains("\"gameMode\":3,", second.Output);
                 string goal = "text: targetPointsTextfield = " + PointsManager.TargetMapPoints;
                 Assert.Contains(goal, game.Output);
-                Assert.Contains(goal, second.Output);
+                Assert.True(Pump(game, () => second.Output.Contains(goal)), second.Output);
                 game.Type("wait 2", "click Tree");
                 HexCell cell = Game.currentGame.hexGrid.cells.Where(c => !c.IsGhostCell && !c.IsUnderwater && c.CurrentFeatureType == HexCellFeature.None && c.BuildingType == BuildingType.None).OrderByDescending(Forests).ToList().First(c =>
                 {
