@@ -312,6 +312,7 @@ namespace TerraScape.Networking
 	       
 		public void UserCode_AddNotificationEntryData__NotificationEntryData(NotificationEntryData notificationEntryData)
 		{
+			notificationEntryDatas.Add(notificationEntryData);
 		}
 	       
 	       [Client]
