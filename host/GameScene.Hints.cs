@@ -29,7 +29,7 @@ namespace TerraScape.Host
         /// (any of them while it shows; the tooltip's Continue button where it is TooltipContinueHintCondition). A hint whose conditions do not say
         /// where it is made is made in a game only (AnyGameModeStartHintCondition), as the main menu has hints too.
         /// </summary>
-        private static readonly Dictionary<string, (string title, string text, HintConditionData[] conditions)> HintPrefabs = new Dictionary<string, (string, string, HintConditionData[])>
+        private static Dictionary<string, (string title, string text, HintConditionData[] conditions)> HintPrefabs => new Dictionary<string, (string, string, HintConditionData[])>
         {
             ["hint_draw_deck"] = ("hint_draw_deck_title", "hint_draw_deck_text", new[] { Appears(typeof(ScapeModeActiveHintCondition)), Appears(typeof(DrawCountIncreasesHintCondition)), Ends(typeof(DeckSelectionOpenedHintCondition)) }),
             ["hint_choose_deck"] = ("hint_choose_deck_title", "hint_choose_deck_text", new[] { Appears(typeof(DeckSelectionOpenedHintCondition)), Ends(typeof(DeckSelectionCloseHintCondition)), Ends(typeof(DrawNewDeckHintCondition)) }),
@@ -37,7 +37,7 @@ namespace TerraScape.Host
             ["hint_keep"] = ("hint_keep_title", "hint_keep_text", new[] { Appears(typeof(BuildingOnHandHintCondition), "buildingType", BuildingType.Keep), Ends(typeof(BuildingPlacedHintCondition), "buildingType", BuildingType.Keep) }),
             ["hint_keep_upgrade"] = ("glossary_hint_keep_upgrade_title", "glossary_hint_keep_upgrade_text", new[] { Appears(typeof(KeepUpgradeAvailableHintCondition)), Ends(typeof(DeckChoiceOpenedHintCondition)), Ends(typeof(KeepHasBeenUpgradedHintCondition), "keepLevel", 1) }),
             ["hint_deck_tree"] = ("hint_deck_tree_title", "hint_deck_tree_text", new[] { Appears(typeof(DeckChoiceOpenedHintCondition)), Ends(typeof(DeckChoiceClosedHintCondition)), Ends(typeof(KeepHasBeenUpgradedHintCondition), "keepLevel", 1) }),
-            ["hint_special_cards"] = ("glossary_hint_special_cards_title", "glossary_hint_special_cards_text", new[] { Appears(typeof(KeepHasBeenUpgradedHintCondition), "keepLevel", 1), Appears(typeof(DeckSelectionOpenedHintCondition)), Ends(typeof(DeckSelectionCloseHintCondition)) }),
+            ["hint_special_cards"] = ("glossary_hint_special_cards_title", "glossary_hint_special_cards_text", new[] { Appears(typeof(KeepHasBeenUpgradedHintCondition), "keepLevel", 1), Appears(typeof(DeckSelectionOpenedHintCondition), "requiredCompletedCondition", typeof(KeepHasBeenUpgradedHintCondition)), Ends(typeof(DeckSelectionCloseHintCondition)) }),
             ["hint_merged_buildings"] = ("glossary_hint_merged_buildings_title", "glossary_hint_merged_buildings_text", new[] { Appears(typeof(MergedBuildingHintCondition)) }),
             ["hint_history_log"] = ("hint_history_log_title", "hint_history_log_text", new[] { Appears(typeof(AnyGameModeStartHintCondition)), Appears(typeof(OnAddNewLogEntryHintCondition)), Appears(typeof(NotificationHasDisappeared), "notificationType", NotificationHasDisappeared.NotificationType.DeckBuilding), Ends(typeof(HistoryLogOpenHintCondition)) }),
             ["hint_history_log_filters"] = ("hint_history_log_filters_title", "hint_history_log_filters_text", new[] { Appears(typeof(HistoryLogOpenHintCondition)), Ends(typeof(HistoryLogClosedHintCondition)) }),
@@ -59,9 +59,10 @@ namespace TerraScape.Host
             Button continueButton = Ui<Button>(Get<RectTransform>(panel, "content"), "continueButton");
             PersistentCall.Add(continueButton, tooltip, nameof(HintTooltipPanelHelper.OnContinue));
             Set(panel, "continueButton", continueButton.gameObject);
+            Dictionary<string, (string title, string text, HintConditionData[] conditions)> hintPrefabs = HintPrefabs;
             foreach (GameEventSetting setting in hints.GetAllSettings())
             {
-                if (setting.Prefab != null || !HintPrefabs.TryGetValue(setting.ID, out (string title, string text, HintConditionData[] conditions) data))
+                if (setting.Prefab != null || !hintPrefabs.TryGetValue(setting.ID, out (string title, string text, HintConditionData[] conditions) data))
                 {
                     continue;
                 }
@@ -85,7 +86,7 @@ namespace TerraScape.Host
                     Set(component, "hintTrigger", condition.trigger);
                     for (int i = 0; i < condition.fields.Length; i += 2)
                     {
-                        Set(component, (string)condition.fields[i], condition.fields[i + 1]);
+                        Set(component, (string)condition.fields[i], condition.fields[i + 1] is Type required ? prefab.GetComponent(required) : condition.fields[i + 1]);
                     }
                 }
                 setting.Prefab = prefab;
