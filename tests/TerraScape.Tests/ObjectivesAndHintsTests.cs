@@ -39,7 +39,7 @@ namespace TerraScape.Tests
         }
 
         [Fact]
-        public void TheDeckHintsShowAtTheDeckThresholdAndInTheSelectionAndEndWhenADeckIsChosen()
+        public void TheDeckHintsShowAtTheDeckThresholdAndInTheSelectionAndEndWhenADeckIsChosenAndTheHistoryHintOnceTheDeckNotificationIsGone()
         {
             using (Start game = StartGame())
             {
@@ -48,6 +48,8 @@ namespace TerraScape.Tests
                 Assert.True(GlobalHintManager.HasHintBeenCompletedById("hint_draw_deck"));
                 game.Type("click DeckSelectionButton(Clone)", "wait 2");
                 Assert.True(GlobalHintManager.HasHintBeenCompletedById("hint_choose_deck"));
+                UpgradeKeep(game);
+                Assert.Contains("text: titleLoca = Notification History", game.Type("wait 10"));
             }
         }
 
