@@ -28,6 +28,9 @@ namespace Mirror
         public static NetworkIdentity localPlayer { get; internal set; }
         public static bool ready { get; set; }
 
+        public static bool isLoadingScene;
+        private static readonly Queue<byte[]> heldMessages = new Queue<byte[]>();
+
         public static bool active
         {
             get { return connectState == ConnectState.Connecting || connectState == ConnectState.Connected; }
@@ -207,6 +210,17 @@ namespace Mirror
             {
                 return;
             }
+            // as Mirror does, messages that come while a scene loads wait until it is loaded
+            if (isLoadingScene || heldMessages.Count > 0)
+            {
+                heldMessages.Enqueue(data.ToArray());
+                return;
+            }
+            Dispatch(data, channelId);
+        }
+
+        private static void Dispatch(ArraySegment<byte> data, int channelId)
+        {
             NetworkReader reader = new NetworkReader(data);
             ushort messageId;
             if (!NetworkMessages.UnpackId(reader, out messageId))
@@ -253,6 +267,10 @@ namespace Mirror
 
         internal static void NetworkUpdate()
         {
+            while (!isLoadingScene && heldMessages.Count > 0 && connection != null)
+            {
+                Dispatch(new ArraySegment<byte>(heldMessages.Dequeue()), 0);
+            }
             LocalConnectionToServer local = connection as LocalConnectionToServer;
             if (local != null)
             {
@@ -419,6 +437,8 @@ namespace Mirror
 
         public static void Shutdown()
         {
+            heldMessages.Clear();
+            isLoadingScene = false;
             bool remote = connection != null && !activeHost;
             foreach (NetworkIdentity identity in new List<NetworkIdentity>(spawned.Values))
             {

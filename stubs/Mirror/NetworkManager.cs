@@ -243,6 +243,7 @@ namespace Mirror
         protected void FinishLoadScene()
         {
             NetworkServer.isLoadingScene = false;
+            NetworkClient.isLoadingScene = false;
             if (NetworkClient.activeHost)
             {
                 NetworkLoop.Tick();
@@ -272,6 +273,7 @@ namespace Mirror
             }
             if (!customHandling)
             {
+                NetworkClient.isLoadingScene = true;
                 UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(newSceneName).completed += loaded => FinishLoadScene();
             }
         }

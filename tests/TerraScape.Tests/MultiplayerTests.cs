@@ -273,7 +273,7 @@ namespace TerraScape.Tests
         }
 
         [Fact]
-        public void APlayerWhoLeavesAndJoinsAgainIsSentToTheGameScene()
+        public void APlayerWhoLeavesAndJoinsAgainComesBackIntoTheRunningGame()
         {
             using (Start game = new Start())
             {
@@ -287,8 +287,11 @@ namespace TerraScape.Tests
                 second.Type("click Multiplayer", "click Join Game");
                 Assert.True(second.WaitFor("lobbyName = Hosty's Lobby"), second.Output);
                 second.Type("click Join");
-                Assert.True(Pump(game, () => second.Output.Contains("scene: Game")), second.Output);
+                // it comes back into the running game: the same map, both players' points
+                Assert.True(Pump(game, () => second.Output.Contains("text: playerNameText = Hosty") && second.Output.Contains("text: playerNameText = Joey")), second.Output);
                 Assert.Equal(2, Players());
+                string map = System.Text.RegularExpressions.Regex.Match(game.Output, "text: textField = Map: [^\\r\\n]*").Value;
+                Assert.True(map.Length > 0 && second.Output.Contains(map), second.Output);
             }
         }
 

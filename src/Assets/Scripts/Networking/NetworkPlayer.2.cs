@@ -388,6 +388,11 @@ namespace TerraScape.Networking
 			       JsonUtility.ToJson(newPlayerData));
 		      
 		       NetworkManager._networkManager.OnClientPlayerDataChanged(newPlayerData);
+		       // a client joining a running game again: its game, loaded before its player came, starts it once the server has its saved game, id and name
+		       if (isLocalPlayer && !isServer && Game.currentGame != null && Game.currentGame.localPlayer == null && !string.IsNullOrEmpty(newPlayerData.playerId) && !string.IsNullOrEmpty(newPlayerData.playerName))
+		       {
+			       NetworkManager._networkManager.onServerLocalPlayerStarted?.Invoke(this);
+		       }
 
 		       if (oldPlayerData.points != newPlayerData.points)
 		       {
