@@ -74,6 +74,7 @@ namespace TerraScape.Tests
             using (Start game = new Start())
             {
                 string shown = game.Type("click Weekly Challenge");
+                // the start panel's own description shows once it has the challenge (the menu's news has a title too)
                 for (int i = 0; i < 50 && UnityEngine.GameObject.Find("WeeklyChallengePanel") != null; i++)
                 {
                     System.Threading.Thread.Sleep(100);
@@ -94,7 +95,8 @@ namespace TerraScape.Tests
             using (Start game = new Start(connectivityHost: server.Address))
             {
                 string shown = game.Type("click Weekly Challenge");
-                for (int i = 0; i < 50 && !shown.Contains("titleTextField"); i++)
+                // the start panel's own description shows once it has the challenge (the menu's news has a title too)
+                for (int i = 0; i < 50 && !shown.Contains("descriptionLocaField"); i++)
                 {
                     System.Threading.Thread.Sleep(100);
                     shown += game.Type("wait 0.1");
