@@ -71,6 +71,9 @@ namespace TerraScape.Host
             Set(panel, "saveSlotPrefab", SaveSlotPrefab());
             Set(panel, "newSaveNameInput", Child<TMPro.InputFieldExtended>(content.gameObject, "newSaveNameInput"));
             SceneGlue.SteamKeyboard(Get<TMPro.InputFieldExtended>(panel, "newSaveNameInput"));
+            // the field's text shows the save name (its default name is localised)
+            TMPro.InputFieldExtended nameInput = Get<TMPro.InputFieldExtended>(panel, "newSaveNameInput");
+            nameInput.textComponent = Child<TMPro.TextMeshProUGUI>(nameInput.gameObject, "newSaveNameText");
             Button save = Child<Button>(content.gameObject, "newSaveButton");
             Set(panel, "newSaveButton", save);
             PersistentCall.Add(save, panel, nameof(SavePanel.OnSelectSave));

@@ -90,9 +90,13 @@ namespace TerraScape.Tests
                 using (Start game = new Start())
                 {
                     Assert.Equal(LocaLanguage.german, CurrentSettings.currentLanguage);
-                    game.Type("click Settings", "click languagesDropdown", "click 日本語", "click Apply");
-                    Assert.Equal("NotoSansJP SDF", Host.SceneGlue.Font.fallbackFontAssetTable.Single().name);
-                    Assert.Equal("Quit Game", Control<UnityEngine.UI.Text>("label").text);
+                    Assert.Equal("Spiel beenden", Control<UnityEngine.UI.Text>("label").text);
+                    string japanese = game.Type("click Settings", "click languagesDropdown", "click 日本語", "click Apply", "show");
+                    Assert.Contains("font: TerraScape SDF + NotoSansJP SDF", japanese);
+                    Assert.Contains("label = ゲーム終了", japanese);
+                    Assert.Contains("mapDescription = 平らな地形の小さな角丸四角マップ。", japanese);
+                    game.Type("click Cancel", "click Free Game", "click Medium Square", "click saveSandboxModeToggle", "click startButton", "wait 2", "key Escape");
+                    Assert.Contains("newSaveNameText = ゲームをセーブ 20", game.Type("click Save"));
                 }
             }
             finally
