@@ -18,7 +18,7 @@ namespace TerraScape.Host
         /// First Tier (a map's first tier reached), 50 experience each; Champion (once a map has gold: 2 gold maps), Challenger (once a
         /// challenge has a medal: 3 challenges with medals) and Challenge Master (once a challenge has gold: 3 gold challenges), 200 each;
         /// the achievement of the first challenge started; on Medium Full Land its goal told in the objective dialog, the map goal of 5 buildings (5 trees and a Raise Elevation
-        /// card), which then opens the map goal of 10 more buildings that scores 25 points, wins the map and says so in the dialog the requirement of a keep upgrade that the win waits for, and the map goal kept over games of 30 buildings there (100 experience),
+        /// card), which then opens the map goal of 10 more buildings that scores 25 points, wins the map and says so in the dialog, the map goal of building on no more than 2 forests, whose third loses the map and says so; the requirement of a keep upgrade that the win waits for, and the map goal kept over games of 30 buildings there (100 experience),
         /// whose completion is an achievement; the achievements, written to Steam, of the first
         /// keep upgrade, the first game started, the first game finished, the first map goal won, 100 points scored (over all games),
         /// player level 5, the multiplayer screen opened, all of Full Land's map goals met, a gold medal, medals worth 3 in all,
@@ -153,6 +153,20 @@ namespace TerraScape.Host
                         Set(prefab.GetComponent<PlaceBuildingCounter>(), "optionalTerraMapParameter", FullLand());
                         PlaceBuildings(prefab, 10);
                         Set(prefab.GetComponent<SetGameOverStateCompletion>(), "gameOverState", GameOverState.ScenarioJustWon);
+                        break;
+                    case "mapgoal_fullland_forests":
+                        prefab = ObjectivePrefab(setting, typeof(MapGoalObjective), ObjectiveType.MapGoal, typeof(TerraMapCondition), typeof(RemoveFeatureCounter), typeof(SetGameOverStateCompletion), typeof(ShowDialogPanelCompletion));
+                        TerraMapCondition.TerraMapChecker forests = new TerraMapCondition.TerraMapChecker();
+                        Set(forests, "mode", TerraMapCondition.Mode.SpecificMap);
+                        Set(forests, "mapID", "map_medium_fullland");
+                        Set(prefab.GetComponent<TerraMapCondition>(), "activeTerra", forests);
+                        FeatureCounterParameter forest = new FeatureCounterParameter();
+                        Set(forest, "destroyedFeatureType", HexCellFeature.Forest);
+                        Set(prefab.GetComponent<RemoveFeatureCounter>(), "featureCounterParameter", forest);
+                        Set(prefab.GetComponent<RemoveFeatureCounter>(), "failObjectiveOnCompletion", true);
+                        Set(prefab.GetComponent<RemoveFeatureCounter>(), "requiredAmount", 3);
+                        Set(prefab.GetComponent<SetGameOverStateCompletion>(), "gameOverState", GameOverState.SPLost);
+                        Set(prefab.GetComponent<ShowDialogPanelCompletion>(), "locaId", "mapgoal_fullland_forests_lost");
                         break;
                     case "mapgoal_fullland_intro":
                         prefab = ObjectivePrefab(setting, typeof(DescriptiveMapGoalObjective), ObjectiveType.Descriptive, typeof(TerraMapCondition), typeof(ShowDialogPanelCreation));

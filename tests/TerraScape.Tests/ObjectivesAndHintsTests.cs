@@ -136,6 +136,24 @@ namespace TerraScape.Tests
             }
         }
 
+        [Fact]
+        public void BuildingOnAThirdForestOfFullLandLosesTheMap()
+        {
+            using (Start game = new Start())
+            {
+                game.Type("click Free Game", "click Medium Full Land", "click startButton", "wait 2", "click Close Dialog", "click Tree");
+                string shown = string.Empty;
+                foreach (HexCell cell in Game.currentGame.hexGrid.cells.Where(c => !c.IsGhostCell && !c.IsUnderwater && c.CurrentFeatureType == HexCellFeature.Forest).Take(3).ToList())
+                {
+                    Assert.Equal(GameOverState.running, Game.currentGame.localPlayer.GetGameOverState());
+                    shown += game.Type("cell " + Offset(cell));
+                }
+                shown += game.Type("wait 2");
+                Assert.Contains("text: dialogText = Three forests are gone: the map is lost.", shown);
+                Assert.Equal(GameOverState.SPLost, Game.currentGame.localPlayer.GetGameOverState());
+            }
+        }
+
         /// <summary>Places a keep and upgrades it once, choosing the medieval deck.</summary>
         private static void UpgradeKeep(Start game)
         {
