@@ -7,7 +7,7 @@ using static TerraScape.Host.Scenes;
 
 namespace TerraScape.Host
 {
-    /// <summary>The game scene's notices: the notifications of a keep upgrade and of unlocked decks and buildings, the button of the notification history, the tutorial panel.</summary>
+    /// <summary>The game scene's notices: the notifications of a keep upgrade, of unlocked decks and buildings and of a completed quest, the button of the notification history, the tutorial panel.</summary>
     public static partial class GameScene
     {
         /// <summary>
@@ -28,6 +28,7 @@ namespace TerraScape.Host
             int buildings = Configurations().decks.GetAllDecks().Max(d => d.DeckBuildings.Count);
             Set(unlock, "buildingsPreviewContainers", Enumerable.Range(0, buildings).Select(i => (Transform)Ui<RectTransform>(Get<RectTransform>(unlock, "content"), "BuildingPreview" + i)).ToArray());
             Set(gameMenu, "unlockDeckAndBuildigNotification", unlock);
+            Set(HiddenPanel<QuestCompletedNotification>(menu), "hideWithAnimation", false);
 
             MenuButton(menu, "Notifications", gameMenu, nameof(GameMenu.ToggleNotificationPanel));
             NotificationHistoryPanel history = menu.GetComponentInChildren<NotificationHistoryPanel>(true);

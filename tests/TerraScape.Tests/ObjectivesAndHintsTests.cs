@@ -78,6 +78,7 @@ namespace TerraScape.Tests
                 string played = PlaceTrees(game, 5);
                 Assert.Contains("text: progressField = 4/5", played);
                 Assert.Contains("text: questTitleLocafield = Builder I", played);
+                Assert.Contains("closed: QuestCompletedNotification", played + game.Type("wait 3"));
                 Assert.True(MetaProgression.GetPlayerProfileData().GetThemeExperience(TerraScape.PlayerProfile.ThemeType.Default) >= experience + 50);
                 game.Type("key Escape", "click Main Menu", "click positiveButton", "wait 2");
                 log = game.Type("click Quests");
