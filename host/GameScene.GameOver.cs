@@ -48,7 +48,7 @@ namespace TerraScape.Host
 
         /// <summary>
         /// The tutorial hints: their manager with the overlay of the places a hint points at, the tooltip panel that
-        /// shows a hint, and the hint prefabs of the configuration: placing buildings shows while a building card is in
+        /// shows a hint, and the hint prefabs of the configuration: placing buildings shows in a free game (a challenge has its own hand's hint) while a building card is in
         /// the hand and ends when a building stands on the map, with the text of the glossary's hint. The main menu has
         /// them too (its settings read and reset the hints), its tooltip panel with no game menu to hide.
         /// </summary>
@@ -78,11 +78,12 @@ namespace TerraScape.Host
             {
                 if (setting.Prefab == null && setting.ID == "hint_placing_buildings")
                 {
-                    GameObject prefab = EngineLoop.CreatePrefab(setting.GetName, typeof(TooltipHint), typeof(AnyBuildingOnHandHintCondition), typeof(AnyBuildingPlacedHintCondition));
+                    GameObject prefab = EngineLoop.CreatePrefab(setting.GetName, typeof(TooltipHint), typeof(ScapeModeActiveHintCondition), typeof(AnyBuildingOnHandHintCondition), typeof(AnyBuildingPlacedHintCondition));
                     TooltipHint hint = prefab.GetComponent<TooltipHint>();
                     Set(hint, "id", setting.ID);
                     Set(hint, "titleLocaID", "glossary_hint_placing_buildings_title");
                     Set(hint, "textLocaID", "glossary_hint_placing_buildings_text");
+                    Set(prefab.GetComponent<ScapeModeActiveHintCondition>(), "hintTrigger", HintTrigger.Appears);
                     Set(prefab.GetComponent<AnyBuildingOnHandHintCondition>(), "hintTrigger", HintTrigger.Appears);
                     Set(prefab.GetComponent<AnyBuildingPlacedHintCondition>(), "hintTrigger", HintTrigger.Disappears);
                     setting.Prefab = prefab;

@@ -46,7 +46,7 @@ namespace TerraScape.Host
             ["hint_map_rating"] = ("hint_map_rating_title", "hint_map_rating_text", new[] { Appears(typeof(MapRatingPanelOpenedHintCondition)), Ends(typeof(MapRatingPanelClosedHintCondition)) }),
             ["hint_map_goals"] = ("hint_map_goals_title", "hint_map_goals_text", new[] { Appears(typeof(ActiveMapGoalHintCondition)), Ends(typeof(TooltipContinueHintCondition)) }),
             ["hint_challenge_mode"] = ("hint_challenge_mode_title", "hint_challenge_mode_text", new[] { Appears(typeof(ChallengeModeActiveHintCondition)), Ends(typeof(TooltipContinueHintCondition)) }),
-            ["hint_challenge_hand"] = ("hint_challenge_hand_title", "hint_challenge_hand_text", new[] { Appears(typeof(SpecificHintCompletedHintCondition), "hintID", "hint_challenge_mode"), Appears(typeof(SpecificHintNotCompletedHintCondition), "hintID", "hint_placing_buildings"), Ends(typeof(AnyBuildingPlacedHintCondition), "excludeKeep", false) }),
+            ["hint_challenge_hand"] = ("hint_challenge_hand_title", "hint_challenge_hand_text", new[] { Appears(typeof(SpecificHintCompletedHintCondition), "hintID", "hint_challenge_mode"), Appears(typeof(SpecificHintNotCompletedHintCondition), "hintID", "hint_placing_buildings"), Ends(typeof(AnyBuildingPlacedHintCondition)) }),
         };
 
         /// <summary>

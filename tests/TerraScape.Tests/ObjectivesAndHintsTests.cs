@@ -53,6 +53,22 @@ namespace TerraScape.Tests
             }
         }
 
+        [Fact]
+        public void AChallengesHintsShowInTurnAndTheHandsHintEndsWithTheFirstBuildingBesideTheKeep()
+        {
+            using (Start game = new Start())
+            {
+                Assert.Contains("text: titleLoca = Your Keep", game.Type("click Challenges", "click Challenge_challenge_1", "click Start Challenge", "wait 2"));
+                Assert.Null(GlobalHintManager.GetHintByID("hint_placing_buildings"));
+                HexCell keep = Game.currentGame.hexGrid.cells.First(c => IsFree(c) && System.Enum.GetValues(typeof(HexDirection)).Cast<HexDirection>().All(d => c.GetNeighbor(d) != null && !c.GetNeighbor(d).IsGhostCell && !c.GetNeighbor(d).IsUnderwater));
+                Assert.Contains("text: titleLoca = Challenge Mode", game.Type("click Keep", "cell " + Offset(keep), "wait 2"));
+                Assert.Contains("text: titleLoca = Challenge Hand", game.Type("click continueButton", "wait 2"));
+                Assert.False(GlobalHintManager.HasHintBeenCompletedById("hint_challenge_hand"));
+                Assert.Contains("closed: HintTooltipPanel", game.Type("click Tree", "cell " + Offset(Game.currentGame.hexGrid.cells.Where(IsFree).Skip(3).First()), "wait 2"));
+                Assert.True(GlobalHintManager.HasHintBeenCompletedById("hint_challenge_hand"));
+            }
+        }
+
         /// <summary>Places trees on the first free cells.</summary>
         private static string PlaceTrees(Start game, int count)
         {
