@@ -57,7 +57,7 @@ namespace TerraScape.Host
             }
         }
 
-        /// <summary>A reward of the quest log: the experience or the title it grants.</summary>
+        /// <summary>A reward of the quest log: the experience, the title, the card, banner element, feature, special card slot or special card it grants.</summary>
         private static GameObject ExperienceRewardPrefab()
         {
             GameObject prefab = EngineLoop.CreatePrefab("Reward", typeof(RectTransform), typeof(UiMetaReward));
@@ -71,7 +71,17 @@ namespace TerraScape.Host
             Set(title, "type", UiMetaReward.DisplayReward.DisplayRewardType.Title);
             Set(title, "rewardContainer", titleContainer);
             Set(title, "textLoca", Child<TerraScape.Loca.TMPLocalization>(titleContainer, "rewardTitle"));
-            Set(prefab.GetComponent<UiMetaReward>(), "rewardSettings", new System.Collections.Generic.List<UiMetaReward.DisplayReward> { experience, title });
+            System.Collections.Generic.List<UiMetaReward.DisplayReward> rewards = new System.Collections.Generic.List<UiMetaReward.DisplayReward> { experience, title };
+            foreach (UiMetaReward.DisplayReward.DisplayRewardType type in new[] { UiMetaReward.DisplayReward.DisplayRewardType.Card, UiMetaReward.DisplayReward.DisplayRewardType.BannerFrontElements, UiMetaReward.DisplayReward.DisplayRewardType.Feature, UiMetaReward.DisplayReward.DisplayRewardType.SpecialCardSlot, UiMetaReward.DisplayReward.DisplayRewardType.SpecialCard })
+            {
+                UiMetaReward.DisplayReward unlock = new UiMetaReward.DisplayReward();
+                GameObject unlockContainer = Rect(prefab, type.ToString()).gameObject;
+                Set(unlock, "type", type);
+                Set(unlock, "rewardContainer", unlockContainer);
+                Set(unlock, "textLoca", Child<TerraScape.Loca.TMPLocalization>(unlockContainer, "reward" + type));
+                rewards.Add(unlock);
+            }
+            Set(prefab.GetComponent<UiMetaReward>(), "rewardSettings", rewards);
             return prefab;
         }
     }

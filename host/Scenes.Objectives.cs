@@ -17,13 +17,16 @@ namespace TerraScape.Host
         /// 3 Raise Elevation cards); Medieval (its deck unlocked), Forester (every building of the Forest deck placed in a game) and
         /// First Tier (a map's first tier reached), 50 experience each; Champion (once a map has gold: 2 gold maps), Challenger (once a
         /// challenge has a medal: 3 challenges with medals) and Challenge Master (once a challenge has gold: 3 gold challenges), 200 each;
+        /// All-Rounder (Builder I and Keeper completed: 100 experience, a banner pattern, the Raise Elevation card, a special card slot and
+        /// the Tree, Forest and Village variants) and Goldsmith (once Builder II is done: a building placed for gold-quality points unlocks the Lumberjack in that game);
         /// the achievement of the first challenge started; on Medium Full Land its goal told in the objective dialog, the map goal of 5 buildings (5 trees and a Raise Elevation
         /// card), which then opens the map goal of 10 more buildings that scores 25 points, wins the map and says so in the dialog, the map goal of building on no more than 2 forests, whose third loses the map and says so; the requirement of a keep upgrade that the win waits for, and the map goal kept over games of 30 buildings there (100 experience),
         /// whose completion is an achievement; the achievements, written to Steam, of the first
         /// keep upgrade, the first game started, the first game finished, the first map goal won, 100 points scored (over all games),
         /// player level 5, the multiplayer screen opened, all of Full Land's map goals met, a gold medal, medals worth 3 in all,
         /// 20 trees placed (over all games), a building placed for gold-quality points, a demolition by a special card, a feature
-        /// destroyed, 300 points scored in games and a game played at Christmas 2026; the statistics of played special cards (Raise Elevation) and of the gold medals of the maps
+        /// destroyed, 300 points scored in games, a game played at Christmas 2026, the goal dialog closed, an object clicked, a building destroyed, 20
+        /// points in a challenge and a gold flask reached with bronze-quality buildings alone (checked in the main menu until the end of 2027 against the saves since 2026); the statistics of played special cards (Raise Elevation) and of the gold medals of the maps
         /// and of the challenges; the map's highscore line of a single player game and the map's name line of a multiplayer game.
         /// </summary>
         private static void CreateContentObjectivePrefabs()
@@ -153,6 +156,63 @@ namespace TerraScape.Host
                         Set(prefab.GetComponent<PlaceBuildingCounter>(), "optionalTerraMapParameter", FullLand());
                         PlaceBuildings(prefab, 10);
                         Set(prefab.GetComponent<SetGameOverStateCompletion>(), "gameOverState", GameOverState.ScenarioJustWon);
+                        break;
+                    case "quest_all_rounder":
+                        prefab = ObjectivePrefab(setting, typeof(QuestObjective), ObjectiveType.Quest, typeof(CompletedObjectivesCounter), typeof(PlayerExperienceReward), typeof(UnlockPlayerBannerReward), typeof(UnlockSpecialCardReward), typeof(UnlockSpecialCardSlotReward), typeof(UnlockBuildingVariantReward), typeof(UnlockFeatureVariantReward), typeof(UnlockMergedBuildingVariantReward));
+                        CompletedObjectivesCounter completed = prefab.GetComponent<CompletedObjectivesCounter>();
+                        Set(completed, "objectiveIDs", new System.Collections.Generic.List<string> { "quest_builder_1", "quest_keeper" });
+                        Set(completed, "optionalTerraCounterParameter", new TerraCounterParamter());
+                        Set(completed, "optionalChallengeMapCounterParameter", new ChallengeMapCounterParameter());
+                        Set(completed, "requiredAmount", 2);
+                        Set(prefab.GetComponent<PlayerExperienceReward>(), "experience", 100);
+                        prefab.GetComponent<UnlockPlayerBannerReward>().CategoryType = PlayerConfig.PlayerBannerCategoryType.Pattern;
+                        prefab.GetComponent<UnlockPlayerBannerReward>().BannerID = "47ed03e5-7b7b-5760-ae53-5b4251af0479";
+                        prefab.GetComponent<UnlockSpecialCardReward>().ExtraCardType = ExtraCardType.RaiseElevation;
+                        prefab.GetComponent<UnlockBuildingVariantReward>().BuildingType = BuildingType.Tree;
+                        prefab.GetComponent<UnlockFeatureVariantReward>().Feature = HexCellFeature.Forest;
+                        prefab.GetComponent<UnlockMergedBuildingVariantReward>().MergedBuildingType = MergedBuildingType.Village;
+                        Set(prefab.GetComponent<QuestObjective>(), "showInObjectivePanel", true);
+                        break;
+                    case "quest_goldsmith":
+                        prefab = ObjectivePrefab(setting, typeof(QuestObjective), ObjectiveType.Quest, typeof(BuiltBuildingsQualityCounter), typeof(CompleteSpecificQuestCondition), typeof(SessionUnlockBuildingReward), typeof(PlayerExperienceReward));
+                        Set(prefab.GetComponent<BuiltBuildingsQualityCounter>(), "terraCounterParameter", new TerraCounterParamter[0]);
+                        Set(prefab.GetComponent<BuiltBuildingsQualityCounter>(), "requiredAmount", 1);
+                        Set(prefab.GetComponent<CompleteSpecificQuestCondition>(), "questID", "quest_builder_2");
+                        Set(prefab.GetComponent<SessionUnlockBuildingReward>(), "buildingType", BuildingType.Lumberjack);
+                        Set(prefab.GetComponent<PlayerExperienceReward>(), "experience", 50);
+                        Set(prefab.GetComponent<QuestObjective>(), "showInObjectivePanel", true);
+                        break;
+                    case "achievement_read_goal":
+                        prefab = ObjectivePrefab(setting, typeof(AchievementObjective), ObjectiveType.Achievement, typeof(CloseDialogCounter), typeof(UnlockAchievementReward));
+                        Set(prefab.GetComponent<UnlockAchievementReward>(), "achievementID", "ACH_READ_GOAL");
+                        break;
+                    case "achievement_destroy_building":
+                        prefab = ObjectivePrefab(setting, typeof(AchievementObjective), ObjectiveType.Achievement, typeof(DestroyBuildingCounter), typeof(UnlockAchievementReward));
+                        Set(prefab.GetComponent<DestroyBuildingCounter>(), "buildingCounterParameter", new BuildingCounterParameter());
+                        Set(prefab.GetComponent<DestroyBuildingCounter>(), "optionalTerraCounterParameter", new TerraCounterParamter());
+                        Set(prefab.GetComponent<UnlockAchievementReward>(), "achievementID", "ACH_DESTROY_BUILDING");
+                        break;
+                    case "achievement_click_object":
+                        prefab = ObjectivePrefab(setting, typeof(AchievementObjective), ObjectiveType.Achievement, typeof(ClickedObjectCounter), typeof(UnlockAchievementReward));
+                        Set(prefab.GetComponent<ClickedObjectCounter>(), "objectCounterParameter", new ObjectCounterParameter());
+                        Set(prefab.GetComponent<ClickedObjectCounter>(), "optionalTerraCounterParameter", new TerraCounterParamter());
+                        Set(prefab.GetComponent<UnlockAchievementReward>(), "achievementID", "ACH_CLICK_OBJECT");
+                        break;
+                    case "achievement_challenge_score":
+                        prefab = ObjectivePrefab(setting, typeof(AchievementObjective), ObjectiveType.Achievement, typeof(ScoreChallengeMapCounter), typeof(UnlockAchievementReward));
+                        ChallengeMapCounterParameter scoredChallenge = new ChallengeMapCounterParameter { Active = true };
+                        Set(scoredChallenge, "mapCounterType", ChallengeMapCounterParameter.MapCounterType.Any);
+                        Set(prefab.GetComponent<ScoreChallengeMapCounter>(), "challengeMapParameter", scoredChallenge);
+                        Set(prefab.GetComponent<ScoreChallengeMapCounter>(), "optionalDeckCounterParameter", new DeckCounterParameter());
+                        Set(prefab.GetComponent<ScoreChallengeMapCounter>(), "optionalBuildingCounterParameter", new BuildingCounterParameter());
+                        Set(prefab.GetComponent<ScoreChallengeMapCounter>(), "requiredAmount", 20);
+                        Set(prefab.GetComponent<UnlockAchievementReward>(), "achievementID", "ACH_CHALLENGE_SCORE");
+                        break;
+                    case "achievement_bronze_scenario":
+                        prefab = ObjectivePrefab(setting, typeof(AchievementObjective), ObjectiveType.Achievement, typeof(CasualChallengeFixCounter), typeof(UnlockAchievementReward));
+                        Set(prefab.GetComponent<CasualChallengeFixCounter>(), "checkSavesSince", "2026-01-01 00-00-00");
+                        Set(prefab.GetComponent<CasualChallengeFixCounter>(), "endDate", "2027-12-31 23-59-59");
+                        Set(prefab.GetComponent<UnlockAchievementReward>(), "achievementID", "ACH_BRONZE_SCENARIO");
                         break;
                     case "mapgoal_fullland_forests":
                         prefab = ObjectivePrefab(setting, typeof(MapGoalObjective), ObjectiveType.MapGoal, typeof(TerraMapCondition), typeof(RemoveFeatureCounter), typeof(SetGameOverStateCompletion), typeof(ShowDialogPanelCompletion));

@@ -192,6 +192,26 @@ namespace TerraScape.Tests
         }
 
         [Fact]
+        public void ClosingTheGoalDialogClickingAnObjectAndDestroyingABuildingWriteTheirAchievements()
+        {
+            using (Start game = new Start())
+            {
+                string stats = System.IO.Path.Combine(System.Environment.GetEnvironmentVariable("TERRASCAPE_DATA"), "steam", "stats", Steamworks.SteamUser.GetSteamID().m_SteamID + ".json");
+                game.Type("click Free Game", "click Medium Full Land", "click startButton", "wait 2");
+                Assert.DoesNotContain("ACH_READ_GOAL", System.IO.File.ReadAllText(stats));
+                game.Type("click Close Dialog", "wait 2");
+                Assert.Contains("ACH_READ_GOAL", System.IO.File.ReadAllText(stats));
+                string tree = Offset(Game.currentGame.hexGrid.cells.First(IsFree));
+                game.Type("click Tree", "cell " + tree, "wait 2", "action Deselect", "wait", "cell " + tree, "wait 2");
+                Assert.Contains("ACH_CLICK_OBJECT", System.IO.File.ReadAllText(stats));
+                Assert.DoesNotContain("ACH_DESTROY_BUILDING", System.IO.File.ReadAllText(stats));
+                Game.currentGame.AddExtra(ExtraCardType.Mine, 1);
+                game.Type("wait", "click Mine", "cell " + tree, "wait 2");
+                Assert.Contains("ACH_DESTROY_BUILDING", System.IO.File.ReadAllText(stats));
+            }
+        }
+
+        [Fact]
         public void TheProfileShowsTheStatisticsAfterAGame()
         {
             using (Start game = StartGame())
