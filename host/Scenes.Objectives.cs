@@ -25,8 +25,8 @@ namespace TerraScape.Host
         /// keep upgrade, the first game started, the first game finished, the first map goal won, 100 points scored (over all games),
         /// player level 5, the multiplayer screen opened, all of Full Land's map goals met, a gold medal, medals worth 3 in all,
         /// 20 trees placed (over all games), a building placed for gold-quality points, a demolition by a special card, a feature
-        /// destroyed, 300 points scored in games, a game played at Christmas 2026, the goal dialog closed, an object clicked, a building destroyed, 20
-        /// points in a challenge and a gold flask reached with bronze-quality buildings alone (checked in the main menu until the end of 2027 against the saves since 2026); the statistics of played special cards (Raise Elevation) and of the gold medals of the maps
+        /// destroyed, 300 points scored in games, a game played at Christmas 2026, the goal dialog closed, an object clicked, a building destroyed and 20
+        /// points in a challenge; the statistics of played special cards (Raise Elevation) and of the gold medals of the maps
         /// and of the challenges; the map's highscore line of a single player game and the map's name line of a multiplayer game.
         /// </summary>
         private static void CreateContentObjectivePrefabs()
@@ -207,12 +207,6 @@ namespace TerraScape.Host
                         Set(prefab.GetComponent<ScoreChallengeMapCounter>(), "optionalBuildingCounterParameter", new BuildingCounterParameter());
                         Set(prefab.GetComponent<ScoreChallengeMapCounter>(), "requiredAmount", 20);
                         Set(prefab.GetComponent<UnlockAchievementReward>(), "achievementID", "ACH_CHALLENGE_SCORE");
-                        break;
-                    case "achievement_bronze_scenario":
-                        prefab = ObjectivePrefab(setting, typeof(AchievementObjective), ObjectiveType.Achievement, typeof(CasualChallengeFixCounter), typeof(UnlockAchievementReward));
-                        Set(prefab.GetComponent<CasualChallengeFixCounter>(), "checkSavesSince", "2026-01-01 00-00-00");
-                        Set(prefab.GetComponent<CasualChallengeFixCounter>(), "endDate", "2027-12-31 23-59-59");
-                        Set(prefab.GetComponent<UnlockAchievementReward>(), "achievementID", "ACH_BRONZE_SCENARIO");
                         break;
                     case "mapgoal_fullland_forests":
                         prefab = ObjectivePrefab(setting, typeof(MapGoalObjective), ObjectiveType.MapGoal, typeof(TerraMapCondition), typeof(RemoveFeatureCounter), typeof(SetGameOverStateCompletion), typeof(ShowDialogPanelCompletion));
