@@ -53,6 +53,22 @@ namespace TerraScape.Tests
             }
         }
 
+        [Fact]
+        public void AChallengesHintsShowInTurnAndTheHandsHintEndsWithTheFirstBuildingBesideTheKeep()
+        {
+            using (Start game = new Start())
+            {
+                Assert.Contains("text: titleLoca = Your Keep", game.Type("click Challenges", "click Challenge_challenge_1", "click Start Challenge", "wait 2"));
+                Assert.Null(GlobalHintManager.GetHintByID("hint_placing_buildings"));
+                HexCell keep = Game.currentGame.hexGrid.cells.First(c => IsFree(c) && System.Enum.GetValues(typeof(HexDirection)).Cast<HexDirection>().All(d => c.GetNeighbor(d) != null && !c.GetNeighbor(d).IsGhostCell && !c.GetNeighbor(d).IsUnderwater));
+                Assert.Contains("text: titleLoca = Challenge Mode", game.Type("click Keep", "cell " + Offset(keep), "wait 2"));
+                Assert.Contains("text: titleLoca = Challenge Hand", game.Type("click continueButton", "wait 2"));
+                Assert.False(GlobalHintManager.HasHintBeenCompletedById("hint_challenge_hand"));
+                Assert.Contains("closed: HintTooltipPanel", game.Type("click Tree", "cell " + Offset(Game.currentGame.hexGrid.cells.Where(IsFree).Skip(3).First()), "wait 2"));
+                Assert.True(GlobalHintManager.HasHintBeenCompletedById("hint_challenge_hand"));
+            }
+        }
+
         /// <summary>Places trees on the first free cells.</summary>
         private static string PlaceTrees(Start game, int count)
         {
@@ -78,6 +94,7 @@ namespace TerraScape.Tests
                 string played = PlaceTrees(game, 5);
                 Assert.Contains("text: progressField = 4/5", played);
                 Assert.Contains("text: questTitleLocafield = Builder I", played);
+                Assert.Contains("closed: QuestCompletedNotification", played + game.Type("wait 3"));
                 Assert.True(MetaProgression.GetPlayerProfileData().GetThemeExperience(TerraScape.PlayerProfile.ThemeType.Default) >= experience + 50);
                 game.Type("key Escape", "click Main Menu", "click positiveButton", "wait 2");
                 log = game.Type("click Quests");
@@ -136,6 +153,24 @@ namespace TerraScape.Tests
             }
         }
 
+        [Fact]
+        public void BuildingOnAThirdForestOfFullLandLosesTheMap()
+        {
+            using (Start game = new Start())
+            {
+                game.Type("click Free Game", "click Medium Full Land", "click startButton", "wait 2", "click Close Dialog", "click Tree");
+                string shown = string.Empty;
+                foreach (HexCell cell in Game.currentGame.hexGrid.cells.Where(c => !c.IsGhostCell && !c.IsUnderwater && c.CurrentFeatureType == HexCellFeature.Forest).Take(3).ToList())
+                {
+                    Assert.Equal(GameOverState.running, Game.currentGame.localPlayer.GetGameOverState());
+                    shown += game.Type("cell " + Offset(cell));
+                }
+                shown += game.Type("wait 2");
+                Assert.Contains("text: dialogText = Three forests are gone: the map is lost.", shown);
+                Assert.Equal(GameOverState.SPLost, Game.currentGame.localPlayer.GetGameOverState());
+            }
+        }
+
         /// <summary>Places a keep and upgrades it once, choosing the medieval deck.</summary>
         private static void UpgradeKeep(Start game)
         {
@@ -153,6 +188,26 @@ namespace TerraScape.Tests
                 Assert.False(System.IO.File.Exists(stats) && System.IO.File.ReadAllText(stats).Contains("ACH_UPGRADE_KEEP"));
                 UpgradeKeep(game);
                 Assert.Contains("ACH_UPGRADE_KEEP", System.IO.File.ReadAllText(stats));
+            }
+        }
+
+        [Fact]
+        public void ClosingTheGoalDialogClickingAnObjectAndDestroyingABuildingWriteTheirAchievements()
+        {
+            using (Start game = new Start())
+            {
+                string stats = System.IO.Path.Combine(System.Environment.GetEnvironmentVariable("TERRASCAPE_DATA"), "steam", "stats", Steamworks.SteamUser.GetSteamID().m_SteamID + ".json");
+                game.Type("click Free Game", "click Medium Full Land", "click startButton", "wait 2");
+                Assert.DoesNotContain("ACH_READ_GOAL", System.IO.File.ReadAllText(stats));
+                game.Type("click Close Dialog", "wait 2");
+                Assert.Contains("ACH_READ_GOAL", System.IO.File.ReadAllText(stats));
+                string tree = Offset(Game.currentGame.hexGrid.cells.First(IsFree));
+                game.Type("click Tree", "cell " + tree, "wait 2", "action Deselect", "wait", "cell " + tree, "wait 2");
+                Assert.Contains("ACH_CLICK_OBJECT", System.IO.File.ReadAllText(stats));
+                Assert.DoesNotContain("ACH_DESTROY_BUILDING", System.IO.File.ReadAllText(stats));
+                Game.currentGame.AddExtra(ExtraCardType.Mine, 1);
+                game.Type("wait", "click Mine", "cell " + tree, "wait 2");
+                Assert.Contains("ACH_DESTROY_BUILDING", System.IO.File.ReadAllText(stats));
             }
         }
 
