@@ -363,6 +363,26 @@ namespace TerraScape.Tests
         }
 
         [Fact]
+        public void ACoopGameInWhichNoOneCanBuildAnyMoreEndsWithTheGameOverPanelOnBothPrograms()
+        {
+            using (Start game = StartOnAMapWithRoomForKeeps("click Multiplayer", "click Host Game", "click mpModeCoopToggle"))
+            {
+                // the host's keep, upgraded, and its five trees recycled: no card and no deck left to it, and the joiner was dealt none
+                HexCell keep = Game.currentGame.hexGrid.cells.First(c => Game.currentGame.CheckBuildable(Configurations._configs.buildings.GetBuildingByType(BuildingType.Keep), c));
+                game.Type("wait 2", "action Console", "type buildings add Keep", "key Enter", "click Keep", "cell " + Offset(keep), "wait 2", "click KeepButton", "click DeckTreeButton_Medieval", "click Confirm", "wait 2");
+                game.Type("click Tree", "action Recycle", "action Recycle", "action Recycle", "action Recycle", "action Recycle", "wait 2", "click End Turn");
+                Assert.True(Pump(game, () => second.Output.Contains("opened: MultiplayerCoopGameOverPanel")), second.Output);
+                foreach (string output in new[] { game.Output, second.Output })
+                {
+                    Assert.Matches("opened: MultiplayerCoopGameOverPanel\\r?\\n[\\s\\S]*tierLoca = No Tier[\\s\\S]*playerNameText = Hosty[\\s\\S]*playerNameText = Joey", output);
+                }
+                // the shared points: the joiner counts the trees the host recycled (the keep's first upgrade, no new model, stays the host's)
+                Assert.Equal(10, Game.currentGame.localPlayer.GetCurrentPoints());
+                Assert.Contains("playerName Joey points: 5 ", second.Output);
+            }
+        }
+
+        [Fact]
         public void ALobbyOfAnotherGameVersionIsListedWithItsVersionAndNotJoined()
         {
             using (Start game = new Start())

@@ -181,7 +181,10 @@ namespace TerraScape.Networking
 
         public void UserCode_RpcOnPlayerRecycledBuilding__String__BuildingType__LegendaryBuildingType__Int32(string builtPlayerId, BuildingType buildingType, LegendaryBuildingType legendaryBuildingType, int count)
         {
-    
+            if (!isLocalPlayer)
+            {
+                Game.currentGame.RecycleBuilding(buildingType, legendaryBuildingType, count, true);
+            }
         }
 
         [Client]
@@ -201,7 +204,10 @@ namespace TerraScape.Networking
 
         public void UserCode_RpcOnPlayerRecycledExtra__String__ExtraCardType__Int32(string builtPlayerId, ExtraCardType extraType, int count)
         {
-
+            if (!isLocalPlayer)
+            {
+                Game.currentGame.RecycleExtra(extraType, count, true);
+            }
         }
         #endregion
 
