@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using TerraScape.Animations;
 using TerraScape.Audio;
 using TerraScape.Buildings;
@@ -38,10 +39,6 @@ namespace TerraScape.Host
         {
             new GameObject("Batcher").AddComponent<Batcher>();
             new GameObject("BillboardJobManager").AddComponent<BillboardJobManager>();
-            CreateOptimizer();
-            new GameObject("MetaNodeManager").AddComponent<MetaNodeManager>();
-            new GameObject("EntityManager").AddComponent<EntityManager>();
-
             Entities entities = Configurations().entities;
             if (entities.defaultConfigData.prefab == null)
             {
@@ -50,6 +47,10 @@ namespace TerraScape.Host
                 Set(villager.GetComponent<EntityData>(), "meshRenderer", villager.GetComponent<MeshRenderer>());
                 entities.defaultConfigData.prefab = villager;
             }
+            CreateOptimizer();
+            new GameObject("MetaNodeManager").AddComponent<MetaNodeManager>();
+            new GameObject("EntityManager").AddComponent<EntityManager>();
+
             if (entities.randomClickActionPrefabs.Count == 0)
             {
                 entities.randomClickActionPrefabs.Add(EngineLoop.CreatePrefab("EntityClickAction", typeof(ParticleSystem)));
@@ -83,7 +84,7 @@ namespace TerraScape.Host
         }
 
         /// <summary>
-        /// The optimizer with the object pool beside it, merging the props of each cell (one material, no LODs) into one mesh; the props that the
+        /// The optimizer with the object pool beside it (its pool of villager models as large as the most entities the settings allow), merging the props of each cell (one material, no LODs) into one mesh; the props that the
         /// feature spawner places each carry a mesh of their own and the helper that hands it to the optimizer.
         /// </summary>
         private static void CreateOptimizer()
@@ -91,7 +92,9 @@ namespace TerraScape.Host
             GameObject optimizerObject = new GameObject("GameOptimizer");
             optimizerObject.SetActive(false);
             GameOptimizer optimizer = optimizerObject.AddComponent<GameOptimizer>();
-            optimizerObject.AddComponent<ObjectPool>();
+            ObjectPool pool = optimizerObject.AddComponent<ObjectPool>();
+            Entities entities = Configurations().entities;
+            Set(pool, "objectPoolConfigs", new List<ObjectPoolConfig> { new ObjectPoolConfig(entities.defaultConfigData.prefab, new Vector2Int(1, entities.amountSettings.Max(a => a.amount))) });
             OptimizationGroupData props = new OptimizationGroupData();
             Set(props, "isActive", true);
             Set(props, "groupType", OptimizationGroupType.Props);
