@@ -201,7 +201,7 @@ namespace TerraScape.Tests
                 Assert.DoesNotContain("ACH_READ_GOAL", System.IO.File.ReadAllText(stats));
                 game.Type("click Close Dialog", "wait 2");
                 Assert.Contains("ACH_READ_GOAL", System.IO.File.ReadAllText(stats));
-                string tree = Offset(Game.currentGame.hexGrid.cells.First(IsFree));
+                string tree = Offset(Game.currentGame.hexGrid.cells.First(c => Game.currentGame.CheckBuildable(Configurations._configs.buildings.GetBuildingByType(BuildingType.Tree), c)));
                 game.Type("click Tree", "cell " + tree, "wait 2", "action Deselect", "wait", "cell " + tree, "wait 2");
                 Assert.Contains("ACH_CLICK_OBJECT", System.IO.File.ReadAllText(stats));
                 Assert.DoesNotContain("ACH_DESTROY_BUILDING", System.IO.File.ReadAllText(stats));
