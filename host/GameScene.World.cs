@@ -47,7 +47,7 @@ namespace TerraScape.Host
                 Set(villager.GetComponent<EntityData>(), "meshRenderer", villager.GetComponent<MeshRenderer>());
                 entities.defaultConfigData.prefab = villager;
             }
-            CreateOptimizer();
+            CreateOptimizer(entities);
             new GameObject("MetaNodeManager").AddComponent<MetaNodeManager>();
             new GameObject("EntityManager").AddComponent<EntityManager>();
 
@@ -87,13 +87,12 @@ namespace TerraScape.Host
         /// The optimizer with the object pool beside it (its pool of villager models as large as the most entities the settings allow), merging the props of each cell (one material, no LODs) into one mesh; the props that the
         /// feature spawner places each carry a mesh of their own and the helper that hands it to the optimizer.
         /// </summary>
-        private static void CreateOptimizer()
+        private static void CreateOptimizer(Entities entities)
         {
             GameObject optimizerObject = new GameObject("GameOptimizer");
             optimizerObject.SetActive(false);
             GameOptimizer optimizer = optimizerObject.AddComponent<GameOptimizer>();
             ObjectPool pool = optimizerObject.AddComponent<ObjectPool>();
-            Entities entities = Configurations().entities;
             Set(pool, "objectPoolConfigs", new List<ObjectPoolConfig> { new ObjectPoolConfig(entities.defaultConfigData.prefab, new Vector2Int(1, entities.amountSettings.Max(a => a.amount))) });
             OptimizationGroupData props = new OptimizationGroupData();
             Set(props, "isActive", true);

@@ -66,13 +66,8 @@ namespace TerraScape.Host
             Set(experience, "type", UiMetaReward.DisplayReward.DisplayRewardType.Experience);
             Set(experience, "rewardContainer", container);
             Set(experience, "amountField", Child<TextMeshProUGUI>(container, "rewardExperience"));
-            UiMetaReward.DisplayReward title = new UiMetaReward.DisplayReward();
-            GameObject titleContainer = Rect(prefab, "Title").gameObject;
-            Set(title, "type", UiMetaReward.DisplayReward.DisplayRewardType.Title);
-            Set(title, "rewardContainer", titleContainer);
-            Set(title, "textLoca", Child<TerraScape.Loca.TMPLocalization>(titleContainer, "rewardTitle"));
-            System.Collections.Generic.List<UiMetaReward.DisplayReward> rewards = new System.Collections.Generic.List<UiMetaReward.DisplayReward> { experience, title };
-            foreach (UiMetaReward.DisplayReward.DisplayRewardType type in new[] { UiMetaReward.DisplayReward.DisplayRewardType.Card, UiMetaReward.DisplayReward.DisplayRewardType.BannerFrontElements, UiMetaReward.DisplayReward.DisplayRewardType.Feature, UiMetaReward.DisplayReward.DisplayRewardType.SpecialCardSlot, UiMetaReward.DisplayReward.DisplayRewardType.SpecialCard })
+            System.Collections.Generic.List<UiMetaReward.DisplayReward> rewards = new System.Collections.Generic.List<UiMetaReward.DisplayReward> { experience };
+            foreach (UiMetaReward.DisplayReward.DisplayRewardType type in new[] { UiMetaReward.DisplayReward.DisplayRewardType.Title, UiMetaReward.DisplayReward.DisplayRewardType.Card, UiMetaReward.DisplayReward.DisplayRewardType.BannerFrontElements, UiMetaReward.DisplayReward.DisplayRewardType.Feature, UiMetaReward.DisplayReward.DisplayRewardType.SpecialCardSlot, UiMetaReward.DisplayReward.DisplayRewardType.SpecialCard })
             {
                 UiMetaReward.DisplayReward unlock = new UiMetaReward.DisplayReward();
                 GameObject unlockContainer = Rect(prefab, type.ToString()).gameObject;

@@ -70,9 +70,9 @@ namespace TerraScape.Host
             Set(panel, "saveSlotsContainer", Rect(content.gameObject, "saveSlotsContainer"));
             Set(panel, "saveSlotPrefab", SaveSlotPrefab());
             Set(panel, "newSaveNameInput", Child<TMPro.InputFieldExtended>(content.gameObject, "newSaveNameInput"));
-            SceneGlue.SteamKeyboard(Get<TMPro.InputFieldExtended>(panel, "newSaveNameInput"));
-            // the field's text shows the save name (its default name is localised)
             TMPro.InputFieldExtended nameInput = Get<TMPro.InputFieldExtended>(panel, "newSaveNameInput");
+            SceneGlue.SteamKeyboard(nameInput);
+            // the field's text shows the save name (its default name is localised)
             nameInput.textComponent = Child<TMPro.TextMeshProUGUI>(nameInput.gameObject, "newSaveNameText");
             Button save = Child<Button>(content.gameObject, "newSaveButton");
             Set(panel, "newSaveButton", save);
