@@ -171,18 +171,26 @@ namespace TerraScape.Tests
         }
 
         [Fact]
-        public void ASpecialCardPlayedOnACellRaisesItAndIsUsedUpUntilUndone()
+        public void ASpecialCardPlayedOnACellRaisesOrLowersItAndIsUsedUpUntilUndoneWhichRestoresTheCell()
         {
             using (Start game = StartGame())
             {
-                HexCell cell = Game.currentGame.hexGrid.cells.First(c => IsFree(c) && c.Elevation == 1);
+                // a thicket by the water, whose biome the elevation's change adjusts
+                HexCell cell = Game.currentGame.hexGrid.cells.First(c => IsFree(c) && c.Elevation == 1 && c.CurrentBiome == HexCellBiome.THICKET && c.GetNeighborsThatAreUnderwater(true).Count > 0);
                 Game.currentGame.AddExtra(ExtraCardType.RaiseElevation, 1);
                 game.Type("click Raise Elevation", "cell " + Offset(cell), "wait 2");
                 Assert.Equal(2, cell.Elevation);
                 Assert.Equal(0, ExtraCards(ExtraCardType.RaiseElevation));
                 game.Type("action Undo", "wait 2");
                 Assert.Equal(1, cell.Elevation);
+                Assert.Equal(HexCellBiome.THICKET, cell.CurrentBiome);
                 Assert.Equal(1, ExtraCards(ExtraCardType.RaiseElevation));
+                Game.currentGame.AddExtra(ExtraCardType.LowerElevation, 1);
+                game.Type("click Lower Elevation", "cell " + Offset(cell), "wait 2");
+                Assert.Equal(HexCellBiome.Ocean, cell.CurrentBiome);
+                game.Type("action Undo", "wait 2");
+                Assert.Equal(1, cell.Elevation);
+                Assert.Equal(HexCellBiome.THICKET, cell.CurrentBiome);
             }
         }
 

@@ -71,10 +71,11 @@ namespace TerraScape.Gameplay
                     }
                     break;
                 case ExtraCardType.LowerElevation:
-                    HexMapEditor.SetElevationStatic(playerAction.cell, playerAction.prevCellDatas[0].elevation);
-                    break;
                 case ExtraCardType.RaiseElevation:
-                    HexMapEditor.SetElevationStatic(playerAction.cell, playerAction.prevCellDatas[0].elevation);
+                    HexMapEditor.SetElevationStatic(playerAction.cell, playerAction.prevCellDatas[0].elevation, false);
+                    if(playerAction.cell.CurrentBiome != playerAction.prevCellDatas[0].currentBiome){
+                        HexMapEditor.SetCurrentBiomeStatic(playerAction.cell, playerAction.prevCellDatas[0].currentBiome);
+                    }
                     break;
                 case ExtraCardType.LivingWall:
                     AddBuilding(playerAction.cell.BuildingType,LegendaryBuildingType.None,-1);
