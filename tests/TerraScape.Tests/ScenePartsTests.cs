@@ -63,22 +63,27 @@ namespace TerraScape.Tests
         }
 
         [Fact]
-        public void TheMedalRankShowsDuringAChallengeAndANoticeWhenAMedalIsReached()
+        public void TheMedalRankShowsDuringAChallengeAndANoticeAndItsMedalXpWhenEachMedalIsReached()
         {
             using (Start game = new Start())
             {
                 string shown = game.Type("click Challenges", "click Challenge_challenge_1", "click Start Challenge", "wait 2", "click Tree");
                 Assert.DoesNotContain("medalRank", shown);
-                foreach (HexCell cell in Game.currentGame.hexGrid.cells.Where(c => !c.IsGhostCell && !c.IsUnderwater && c.CurrentFeatureType == HexCellFeature.Forest).Take(5).ToArray())
+                // challenge_1: Bronze at 10 points, Silver at 20, Gold at 30; each medal up to the one reached earns its experience once
+                foreach (HexCell cell in Game.currentGame.hexGrid.cells.Where(c => !c.IsGhostCell && !c.IsUnderwater && c.CurrentFeatureType == HexCellFeature.Forest).Take(6).ToArray())
                 {
-                    if (Game.currentGame.localPlayer.playerData.points < 10)
-                    {
-                        shown += game.Type("cell " + Offset(cell));
-                    }
+                    shown += game.Type("cell " + Offset(cell));
+                    int points = Game.currentGame.localPlayer.playerData.points;
+                    MapRanking medal = points >= 30 ? MapRanking.Gold : points >= 20 ? MapRanking.Silver : points >= 10 ? MapRanking.Bronze : MapRanking.None;
+                    Assert.Equal(medal, TerraScape.UI.MapRankingManager.GetCurrentMapRanking());
+                    Assert.Equal(new[] { 0, 50, 150, 350 }[(int)medal], GameOver.receivedMedalXp);
                 }
-                Assert.Equal(MapRanking.Bronze, TerraScape.UI.MapRankingManager.GetCurrentMapRanking());
-                Assert.Contains("text: medalRank = Bronze", shown);
-                Assert.Contains("text: notice = Bronze medal reached", shown);
+                Assert.True(Game.currentGame.localPlayer.playerData.points >= 30);
+                foreach (string medal in new[] { "Bronze", "Silver", "Gold" })
+                {
+                    Assert.Contains("text: medalRank = " + medal, shown);
+                    Assert.Contains("text: notice = " + medal + " medal reached", shown);
+                }
             }
         }
 

@@ -69,9 +69,9 @@ namespace TerraScape.Gameplay
             buildings = new List<BuildingStack>();
             extras = new List<CardStack>();
             rankings = new List<ChallengeRanking>() {
-                new ChallengeRanking(){ mapRanking = MapRanking.Gold, points = 0},
-                new ChallengeRanking(){ mapRanking = MapRanking.Silver, points = 0},
                 new ChallengeRanking(){ mapRanking = MapRanking.Bronze, points = 0},
+                new ChallengeRanking(){ mapRanking = MapRanking.Silver, points = 0},
+                new ChallengeRanking(){ mapRanking = MapRanking.Gold, points = 0},
             };
         }
 
