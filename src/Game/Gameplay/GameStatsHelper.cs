@@ -364,7 +364,7 @@ namespace TerraScape.Gameplay
 
         private static int GetCoverageAmount(GameStats gameStats)
         {
-            return (int)(Game.currentGame.GetCoverage() / 100f);
+            return (int)Game.currentGame.GetCoverage();
         }
 
         private static BuildingQuality GetBuildingQualityByPointsQuality(GameStats gameStats, PointsQuality pointsQuality)
