@@ -113,7 +113,8 @@ namespace TerraScape.Gameplay
                                                                                       currentPoints,
                                                                                       map.GetCurrentReachedTierFromPoints(currentPoints, GameData.defaultGameSpeedPointsMultiplier).tierType);
                         AddTierHighscoreData(highscoreData, saveInstant);
-                        SaveFreeTerraHighscoreToSteamLeaderboards(map, GetTierHighscoreDataForMap(gameData.GetCurrentMapSize(), gameData.GetCurrentMapShape()).highscore);
+                        if (currentPoints >= GetTierHighscoreDataForMap(gameData.GetCurrentMapSize(), gameData.GetCurrentMapShape()).highscore)
+                            SaveFreeTerraHighscoreToSteamLeaderboards(map, currentPoints);
                     }
                 }
                 else if(gameData.GetCurrentGameMode() == GameMode.Challenge)
