@@ -88,18 +88,29 @@ namespace TerraScape.Tests
         }
 
         [Fact]
-        public void TheGlossaryBrowsesItsMergedBuildingsDecksAndHints()
+        public void TheGlossaryBrowsesItsMergedBuildingsDecksAndHintsAfterABuildingIsPlaced()
         {
             using (Start game = new Start())
             {
                 StartGame(game);
+                HexCell tree = Game.currentGame.hexGrid.cells.First(c => !c.IsGhostCell && !c.IsUnderwater && c.CurrentFeatureType == HexCellFeature.None && c.BuildingType == BuildingType.None);
+                game.Type("click Tree", "cell " + (tree.Coordinates.X + tree.Coordinates.Z / 2) + " " + tree.Coordinates.Z);
+                Assert.Equal(BuildingType.Tree, tree.BuildingType);
+                System.Collections.Generic.List<string> exceptions = new System.Collections.Generic.List<string>();
+                Application.LogCallback log = (message, stack, type) => exceptions.AddRange(type == UnityEngine.LogType.Exception ? new[] { message } : new string[0]);
+                Application.logMessageReceived += log;
                 string shown = game.Type("action GlossarySelection -1 0");
+                string decks = game.Type("click Decks");
+                Application.logMessageReceived -= log;
+                Assert.Empty(exceptions);
                 Assert.Contains("opened: GlossaryMergedBuildingsPanel", shown);
                 Assert.Contains("text: buildingNameLoca = Locked Merged Building", shown);
-                shown = game.Type("click Decks");
-                Assert.Contains("closed: GlossaryMergedBuildingsPanel", shown);
-                Assert.Contains("text: deckNameLoca = Forest", shown);
-                Assert.Contains("text: buildingLoca = Tree", shown);
+                Assert.Contains("closed: GlossaryMergedBuildingsPanel", decks);
+                Assert.Contains("text: deckNameLoca = Forest", decks);
+                Assert.Contains("text: buildingLoca = Tree", decks);
+                // a button for each deck
+                Assert.Contains("text: deckNameLoca = Locked Deck", game.Type("click DeckButton_Medieval"));
+                Assert.Contains("text: deckNameLoca = Forest", game.Type("click DeckButton_Forest"));
                 Assert.Contains("text: hintTitleLoca = Placing Buildings", game.Type("click Hints"));
                 Assert.Contains("text: hintTitleLoca = Keep Upgrade", game.Type("click Keep Upgrade"));
                 Assert.Contains("closed: GlossaryPanel", game.Type("action GlossarySelection 1 0"));

@@ -108,7 +108,7 @@ namespace TerraScape.UI
             List<Deck> decks = Configurations._configs.decks.GetAllDecksExceptKeep();
             List<Building> decklessBuildings = Configurations._configs.buildings.GetBuildingsByDeckType(DeckType.None);
 
-            if(decks.Count > 0 && decklessBuildings.Count > 0)
+            if(decks.Count > 0)
             {
                 UnityEngine.UI.Selectable[] listSelectables;
                 if(decklessBuildings.Count > 0)
