@@ -70,19 +70,25 @@ namespace TerraScape.Host
         }
 
         /// <summary>
-        /// The weekly challenge's popup, closed until the menu's "Weekly Challenge" button opens it: it checks the connection
-        /// and the network time (the setting TERRASCAPE_CONNECTIVITY_HOST), shows the challenge active at that UTC date or
-        /// closes again when offline; "Start Weekly Challenge" starts it.
+        /// The weekly challenge's popup, closed until the menu's "Weekly Challenge" button opens it. Its panel wakes with the
+        /// menu and stays hidden, with its "Start Weekly Challenge" button, until its own code has checked the connection and
+        /// the network time (the setting TERRASCAPE_CONNECTIVITY_HOST) and shows the challenge active at that UTC date; offline
+        /// it stays hidden.
         /// </summary>
         private static void BuildPeriodicChallenges(GameObject canvas, GameObject menu)
         {
+            GameObject popup = new GameObject("WeeklyChallengePopup", typeof(RectTransform));
+            popup.transform.SetParent(canvas.transform);
             GameObject panelObject = new GameObject("WeeklyChallengePanel", typeof(RectTransform));
-            panelObject.transform.SetParent(canvas.transform);
+            panelObject.transform.SetParent(popup.transform);
             panelObject.SetActive(false);
             PeriodicChallengeStartPanel panel = panelObject.AddComponent<PeriodicChallengeStartPanel>();
             Set(panel, "type", PeriodicChallengeType.Weekly);
             Child<Button>(panelObject, "Start Weekly Challenge").onClick.AddListener(panel.StartMap);
-            Child<Button>(menu, "Weekly Challenge").onClick.AddListener(() => panelObject.SetActive(true));
+            panelObject.SetActive(true);
+            panelObject.SetActive(false);
+            popup.SetActive(false);
+            Child<Button>(menu, "Weekly Challenge").onClick.AddListener(() => popup.SetActive(true));
         }
 
         private static GameObject MedalObject(GameObject parent, string name)
