@@ -176,6 +176,7 @@ namespace TerraScape.UI
 			mapIcon.sprite = mapConfig.MapIcon;
 			currentCustomGoalDropdownValue = 0;
 			UpdateCustomGoalDropdownValues();
+			customGoalDropdown.onValueChanged.Invoke(currentCustomGoalDropdownValue);
 			UpdateGameSpeedDropdownValues();
 		}
 
