@@ -534,6 +534,8 @@ namespace TerraScape.Gameplay {
                             } else {
                                 localPlayer.AddGameStats(upgradedKeepIsBuiltBuilding.buildingType, upgradedKeepIsBuiltBuilding.points);
                             }
+                        } else {
+                            localPlayer.UpgradeBuilding(keep, new BuiltBuilding(keep) { upgradeLevel = nextKeepStep.keepLevel, points = nextKeepStep.additionalPoints });
                         }
                         
                         // Handle upgrade
