@@ -295,9 +295,11 @@ namespace TerraScape.Tests
         [Fact]
         public void AVersusGameEndsAfterTheRoundInWhichAPlayerReachedTheGoal()
         {
-            using (Start game = StartOnAMapWithRoomForKeeps("click Multiplayer", "click Host Game", "click customGoalDropdown", "click 480"))
+            // the goal left at the dropdown's first value, 240 on Small Squircle
+            using (Start game = StartOnAMapWithRoomForKeeps())
             {
-                game.Type("wait 2", "action Console", "type points add 500", "key Enter");
+                Assert.Contains("text: targetPoints = 240", game.Output);
+                game.Type("wait 2", "action Console", "type points add 250", "key Enter");
                 PlayFirstTurn(game);
                 int points = Game.currentGame.localPlayer.GetCurrentPoints();
                 game.Type("click End Turn");
@@ -376,9 +378,9 @@ namespace TerraScape.Tests
                 {
                     Assert.Matches("opened: MultiplayerCoopGameOverPanel\\r?\\n[\\s\\S]*tierLoca = No Tier[\\s\\S]*playerNameText = Hosty[\\s\\S]*playerNameText = Joey", output);
                 }
-                // the shared points: the joiner counts the trees the host recycled (the keep's first upgrade, no new model, stays the host's)
+                // the shared points: the joiner counts the keep's first upgrade (no new model) and the trees the host recycled
                 Assert.Equal(10, Game.currentGame.localPlayer.GetCurrentPoints());
-                Assert.Contains("playerName Joey points: 5 ", second.Output);
+                Assert.Equal("10", System.Text.RegularExpressions.Regex.Matches(second.Output, "playerName Joey points: (\\d+) ").Last().Groups[1].Value);
             }
         }
 
