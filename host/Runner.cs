@@ -100,9 +100,14 @@ namespace TerraScape.Host
         {
             int frames = Mathf.CeilToInt(seconds / FrameTime);
             int longest = frames + Mathf.CeilToInt(20f / FrameTime);
-            for (int i = 0; !QuitRequested && (i < frames || (i < longest && Busy())); i++)
+            // a quit that the game asks for ends the program at the end of the frame, as the player quits
+            for (int i = 0; i < frames || (i < longest && Busy()); i++)
             {
                 EngineLoop.Step(FrameTime);
+                if (QuitRequested)
+                {
+                    break;
+                }
             }
         }
 
