@@ -256,7 +256,7 @@ namespace TerraScape.Networking
         {
             Debug.LogFormat("NETWORK MANAGER: OnPlayerDisconnectedUnexpectedly ({0})", steamId);
             
-            if (Game.currentGame != null && GameData.loadedData != null && GameData.loadedData.IsCurrentGameModeMultiplayer())
+            if (Game.currentGame != null && GameData.loadedData != null && GameData.loadedData.IsCurrentGameModeMultiplayer() && NetworkClient.active)
             {
                 GameData.loadedData.GetData();
                 Debug.LogFormat("NETWORK MANAGER: OnPlayerDisconnectedUnexpectedly - get data");
