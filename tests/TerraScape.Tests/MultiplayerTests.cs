@@ -328,7 +328,9 @@ namespace TerraScape.Tests
                 Assert.IsType<kcp2k.KcpTransport>(Mirror.Transport.active);
                 second = new Player(game, steamFolder, port, null, lanPort);
                 second.Type("click Multiplayer", "click Join Game", "click Join LAN", "click inputField", "type Joey", "click positiveButton", "click inputField", "type 127.0.0.1", "click positiveButton");
-                Assert.True(Pump(game, () => Players() == 2 && second.Output.Contains("text: nameText = Hosty")), second.Output);
+                // both lobby lists show both players
+                Assert.True(Pump(game, () => Players() == 2 && second.Output.Contains("text: nameText = Hosty") && second.Output.Contains("text: nameText = Joey")), second.Output);
+                Assert.Equal(new[] { "Hosty", "Joey" }, UnityEngine.Object.FindObjectsOfType<LobbyPlayerEntry>().Select(e => e.name.Split(' ')[1]).OrderBy(n => n));
                 Assert.Contains("JOIN SERVER LAN... tcp4://127.0.0.1/", second.Output);
                 game.Type("click Start Game");
                 Assert.True(Pump(game, () => second.Output.Contains("TurnDataChangedHook - hasTurn: True, turn: 1, someoneWon: False [displayName = Hosty")), second.Output);
