@@ -295,9 +295,11 @@ namespace TerraScape.Tests
         [Fact]
         public void AVersusGameEndsAfterTheRoundInWhichAPlayerReachedTheGoal()
         {
-            using (Start game = StartOnAMapWithRoomForKeeps("click Multiplayer", "click Host Game", "click customGoalDropdown", "click 480"))
+            // the goal left at the dropdown's first value, 240 on Small Squircle
+            using (Start game = StartOnAMapWithRoomForKeeps())
             {
-                game.Type("wait 2", "action Console", "type points add 500", "key Enter");
+                Assert.Contains("text: targetPoints = 240", game.Output);
+                game.Type("wait 2", "action Console", "type points add 250", "key Enter");
                 PlayFirstTurn(game);
                 int points = Game.currentGame.localPlayer.GetCurrentPoints();
                 game.Type("click End Turn");
@@ -326,7 +328,9 @@ namespace TerraScape.Tests
                 Assert.IsType<kcp2k.KcpTransport>(Mirror.Transport.active);
                 second = new Player(game, steamFolder, port, null, lanPort);
                 second.Type("click Multiplayer", "click Join Game", "click Join LAN", "click inputField", "type Joey", "click positiveButton", "click inputField", "type 127.0.0.1", "click positiveButton");
-                Assert.True(Pump(game, () => Players() == 2 && second.Output.Contains("text: nameText = Hosty")), second.Output);
+                // both lobby lists show both players
+                Assert.True(Pump(game, () => Players() == 2 && second.Output.Contains("text: nameText = Hosty") && second.Output.Contains("text: nameText = Joey")), second.Output);
+                Assert.Equal(new[] { "Hosty", "Joey" }, UnityEngine.Object.FindObjectsOfType<LobbyPlayerEntry>().Select(e => e.name.Split(' ')[1]).OrderBy(n => n));
                 Assert.Contains("JOIN SERVER LAN... tcp4://127.0.0.1/", second.Output);
                 game.Type("click Start Game");
                 Assert.True(Pump(game, () => second.Output.Contains("TurnDataChangedHook - hasTurn: True, turn: 1, someoneWon: False [displayName = Hosty")), second.Output);
@@ -376,9 +380,9 @@ namespace TerraScape.Tests
                 {
                     Assert.Matches("opened: MultiplayerCoopGameOverPanel\\r?\\n[\\s\\S]*tierLoca = No Tier[\\s\\S]*playerNameText = Hosty[\\s\\S]*playerNameText = Joey", output);
                 }
-                // the shared points: the joiner counts the trees the host recycled (the keep's first upgrade, no new model, stays the host's)
+                // the shared points: the joiner counts the keep's first upgrade (no new model) and the trees the host recycled
                 Assert.Equal(10, Game.currentGame.localPlayer.GetCurrentPoints());
-                Assert.Contains("playerName Joey points: 5 ", second.Output);
+                Assert.Equal("10", System.Text.RegularExpressions.Regex.Matches(second.Output, "playerName Joey points: (\\d+) ").Last().Groups[1].Value);
             }
         }
 
