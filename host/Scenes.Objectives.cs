@@ -20,7 +20,7 @@ namespace TerraScape.Host
         /// All-Rounder (Builder I and Keeper completed: 100 experience, a banner pattern, the Raise Elevation card, a special card slot and
         /// the Tree, Forest and Village variants) and Goldsmith (once Builder II is done: a building placed for gold-quality points unlocks the Lumberjack in that game);
         /// the achievement of the first challenge started; on Medium Full Land its goal told in the objective dialog, the map goal of 5 buildings (5 trees and a Raise Elevation
-        /// card), which then opens the map goal of 10 more buildings that scores 25 points, wins the map and says so in the dialog, the map goal of building on no more than 2 forests, whose third loses the map and says so; the requirement of a keep upgrade that the win waits for, and the map goal kept over games of 30 buildings there (100 experience),
+        /// card), which then opens the map goal of 10 more buildings that scores 25 points, wins the map and says so in the dialog, the map goal of clearing no more than 7 forests (each forest under or, for a keep, beside a building or under a special card), whose eighth loses the map and says so; the requirement of a keep upgrade, which while unmet holds back the map rating's new rating and the points win of challenges and multiplayer games (not the map goals' win or loss), and once met opens the map rating and brings 10 points, and the map goal kept over games of 30 buildings there (100 experience),
         /// whose completion is an achievement; the achievements, written to Steam, of the first
         /// keep upgrade, the first game started, the first game finished, the first map goal won, 100 points scored (over all games),
         /// player level 5, the multiplayer screen opened, all of Full Land's map goals met, a gold medal, medals worth 3 in all,
@@ -218,7 +218,7 @@ namespace TerraScape.Host
                         Set(forest, "destroyedFeatureType", HexCellFeature.Forest);
                         Set(prefab.GetComponent<RemoveFeatureCounter>(), "featureCounterParameter", forest);
                         Set(prefab.GetComponent<RemoveFeatureCounter>(), "failObjectiveOnCompletion", true);
-                        Set(prefab.GetComponent<RemoveFeatureCounter>(), "requiredAmount", 3);
+                        Set(prefab.GetComponent<RemoveFeatureCounter>(), "requiredAmount", 8);
                         Set(prefab.GetComponent<SetGameOverStateCompletion>(), "gameOverState", GameOverState.SPLost);
                         Set(prefab.GetComponent<ShowDialogPanelCompletion>(), "locaId", "mapgoal_fullland_forests_lost");
                         break;
@@ -234,8 +234,10 @@ namespace TerraScape.Host
                         Set(prefab.GetComponent<ShowDialogPanelCreation>(), "locaId", "goal_map_medium_fullland");
                         break;
                     case "mapreq_fullland_keep":
-                        prefab = ObjectivePrefab(setting, typeof(MapGoalRequirementObjective), ObjectiveType.MapRequirement, typeof(KeepLevelCounter));
+                        prefab = ObjectivePrefab(setting, typeof(MapGoalRequirementObjective), ObjectiveType.MapRequirement, typeof(KeepLevelCounter), typeof(SessionScoreReward));
                         Set(prefab.GetComponent<MapGoalRequirementObjective>(), "mapGoalRequirementType", MapGoalRequirementType.Win);
+                        Set(prefab.GetComponent<SessionScoreReward>(), "amount", 10);
+                        Set(prefab.GetComponent<SessionScoreReward>(), "displayType", CompletionDisplayType.Score);
                         Set(prefab.GetComponent<KeepLevelCounter>(), "terraCounterParamter", FullLand());
                         Set(prefab.GetComponent<KeepLevelCounter>(), "exactKeepLevel", true);
                         break;

@@ -154,19 +154,29 @@ namespace TerraScape.Tests
         }
 
         [Fact]
-        public void BuildingOnAThirdForestOfFullLandLosesTheMap()
+        public void AKeepOnFullLandClearsForestsWithoutLosingItsUpgradeMeetsTheRequirementAndTheEighthForestClearedLosesTheMap()
         {
             using (Start game = new Start())
             {
-                game.Type("click Free Game", "click Medium Full Land", "click startButton", "wait 2", "click Close Dialog", "click Tree");
-                string shown = string.Empty;
-                foreach (HexCell cell in Game.currentGame.hexGrid.cells.Where(c => !c.IsGhostCell && !c.IsUnderwater && c.CurrentFeatureType == HexCellFeature.Forest).Take(3).ToList())
+                string started = game.Type("click Free Game", "click Medium Full Land", "click customSeedInput", "type 4242", "click startButton", "wait 2", "click Close Dialog");
+                Assert.Contains("text: textField = Clear 8 forests and the map is lost.", started);
+                Assert.Contains("text: completionText = Score", started);
+                Assert.Contains("text: amountField = 10", started);
+                Game.currentGame.AddBuilding(BuildingType.Keep, LegendaryBuildingType.None, 1);
+                Assert.Contains("text: progressField = 3/8", game.Type("click Keep", "cell 5 9", "wait 2"));
+                Assert.Equal(GameOverState.running, Game.currentGame.localPlayer.GetGameOverState());
+                int points = Game.currentGame.localPlayer.GetCurrentPoints();
+                game.Type("click KeepButton", "click DeckTreeButton_Medieval", "click Confirm", "wait 2");
+                Assert.Equal(points + Game.currentGame.currentMapInfo.KeepUpgrades[1].additionalPoints + 10, Game.currentGame.localPlayer.GetCurrentPoints());
+                Assert.Empty(UnityEngine.Object.FindObjectsOfType<UiMapGoalObjective>());
+                string shown = game.Type("click Tree");
+                foreach (HexCell cell in Game.currentGame.hexGrid.cells.Where(c => !c.IsGhostCell && !c.IsUnderwater && c.CurrentFeatureType == HexCellFeature.Forest).Take(5).ToList())
                 {
                     Assert.Equal(GameOverState.running, Game.currentGame.localPlayer.GetGameOverState());
                     shown += game.Type("cell " + Offset(cell));
                 }
                 shown += game.Type("wait 2");
-                Assert.Contains("text: dialogText = Three forests are gone: the map is lost.", shown);
+                Assert.Contains("text: dialogText = Eight forests are gone: the map is lost.", shown);
                 Assert.Equal(GameOverState.SPLost, Game.currentGame.localPlayer.GetGameOverState());
             }
         }
@@ -222,6 +232,29 @@ namespace TerraScape.Tests
                 Assert.Contains("text: TerraCount = 0", profile);
                 Assert.Contains("text: TotalGoldChallengeMapRanking = 0", profile);
                 Assert.Contains("text: titleField = Keeper", game.Type("click Quests"));
+            }
+        }
+
+        [Fact]
+        public void TheRulerTitleIsLockedInAFreshProfileAndOpensOnceTheKeeperQuestIsCompleted()
+        {
+            using (Start game = new Start())
+            {
+                Assert.DoesNotContain("text: titleLocaField = Ruler", game.Type("click PlayerProfileMenuItem", "click Titles", "click Ruler"));
+                game.Type("click PlayerProfileMenuItem");
+                // a keep upgraded in a game opens the quest Keeper; in the next game the end of the game turns the points into the keep's second upgrade
+                foreach (bool second in new[] { false, true })
+                {
+                    game.Type(NewMediumSquareGame.Split('|'));
+                    UpgradeKeep(game);
+                    if (second)
+                    {
+                        game.Type("action Console", "type points add 300", "key Enter", "wait 2", "click Finish Game", "click positiveButton", "wait 3");
+                    }
+                    game.Type("key Escape", "click Main Menu", "click positiveButton", "wait 2");
+                }
+                Assert.True(MetaProgression.IsObjectiveCompleted("quest_keeper"));
+                Assert.Contains("text: titleLocaField = Ruler", game.Type("click PlayerProfileMenuItem", "click Titles", "click Ruler"));
             }
         }
 
