@@ -388,8 +388,11 @@ namespace TerraScape.Host
                     output.WriteLine("prompt: " + prompt.name + " = " + image.sprite.name);
                 }
             }
-            // the game's font with the fallback fonts that the Localizer set for the language
-            output.WriteLine("font: " + SceneGlue.Font.name + string.Concat(SceneGlue.Font.fallbackFontAssetTable.Select(f => " + " + f.name)));
+            // the game's font with the fallback fonts that the Localizer set for the language (the map editor's scene has none)
+            if (SceneGlue.Font != null)
+            {
+                output.WriteLine("font: " + SceneGlue.Font.name + string.Concat(SceneGlue.Font.fallbackFontAssetTable.Select(f => " + " + f.name)));
+            }
             foreach (string overlay in GameScene.DescribeOverlays())
             {
                 output.WriteLine(overlay);
