@@ -249,20 +249,29 @@ namespace TerraScape.Host
             return element;
         }
 
-        /// <summary>The hand of cards, with the prefabs of its building, legendary building and special cards.</summary>
+        /// <summary>
+        /// The hand of cards, with the prefabs of its building, legendary building and special cards; the cards' drop slots
+        /// stand in an arc along the screen's bottom edge, each card moves to its slot.
+        /// </summary>
         private static BuildingsPanel CreateBuildingsPanel(Transform parent)
         {
             BuildingsPanel buildingsPanel = Ui<BuildingsPanel>(parent);
             Set(buildingsPanel, "defaultBuildingButton", CardPrefab<BuildingCardButton>("BuildingCard"));
             Set(buildingsPanel, "legendaryBuildingButton", CardPrefab<BuildingCardButton>("LegendaryBuildingCard"));
             Set(buildingsPanel, "defaultExtraCardButtonButton", CardPrefab<ExtraCardButton>("ExtraCard"));
+            RadialLayout slots = Ui<RadialLayout>(buildingsPanel.transform, "buildingsDummyContainer");
+            Set(buildingsPanel, "buildingsDummyContainer", slots.transform);
+            Set(slots, "radialDistance", 2000f);
+            Set(slots, "maxAngleOffset", 20f);
+            Set(slots, "maxElementDistanceAngle", 4f);
             return buildingsPanel;
         }
 
-        /// <summary>A card: a button on the card's own object whose click selects the card.</summary>
+        /// <summary>A card: a button on the card's own object whose click selects the card, the pointer resting on it shows its info; it is dragged to another place in the hand.</summary>
         private static T CardPrefab<T>(string name) where T : CardButton
         {
-            GameObject card = EngineLoop.CreatePrefab(name, typeof(RectTransform), typeof(Button), typeof(T));
+            GameObject card = EngineLoop.CreatePrefab(name, typeof(RectTransform), typeof(CanvasGroup), typeof(Button), typeof(CardInfoHoverable), typeof(T), typeof(Draggable));
+            Set(card.GetComponent<Draggable>(), "childPositionLerpSpeed", 10f);
             T cardButton = card.GetComponent<T>();
             Button button = card.GetComponent<Button>();
             Button madeUp = Get<Button>(cardButton, "button");

@@ -24,11 +24,12 @@ namespace TerraScape.Host
     ///   action NAME [X Y]    an input action pressed and released, with an optional value
     ///   hold NAME [X Y]      an input action held down for a second, with an optional value
     ///   pad CONTROL [X Y [S]] a gamepad button pressed and released, or a stick held at X Y for a second (or S seconds)
-    ///   point X Z            the pointer over the map cell at offset coordinates X, Z
+    ///   point X Z|NAME       the pointer over the map cell at offset coordinates X, Z, or resting on a control
     ///   cell X Z             the pointer over that cell and a left click
     ///   drag X1 Z1 X2 Z2     the left button pressed over the first cell, held to the next and released there
+    ///   drag NAME onto NAME  a control dragged onto another
     ///   wait [SECONDS]       time passes
-    ///   show                 the panels and texts on screen
+    ///   show                 the panels and texts on screen, the hand of cards
     ///   map                  the map of the game: biomes, features, buildings, by offset coordinates
     ///   find NAME            the active objects whose name starts with NAME: where they are, and the clip each plays
     ///   quit
@@ -41,6 +42,7 @@ namespace TerraScape.Host
         private readonly TextWriter output;
         private Dictionary<int, string> shownTexts = new Dictionary<int, string>();
         private HashSet<string> shownPanels = new HashSet<string>();
+        private List<GameObject> hovered = new List<GameObject>();
         private string shownScene = string.Empty;
         private bool quit;
 
@@ -281,9 +283,15 @@ namespace TerraScape.Host
             string[] parts = text.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length != 2 || !int.TryParse(parts[0], out int x) || !int.TryParse(parts[1], out int z))
             {
-                throw new HostInputException("point X Z");
+                if (click || parts.Length == 0)
+                {
+                    throw new HostInputException(click ? "cell X Z" : "point X Z or point NAME|LABEL");
+                }
+                Hover(FindControl(text));
+                return;
             }
             Vector2 screen = CellScreenPoint(x, z);
+            Hover(null);
             InputSimulation.SetPointer(screen);
             Input.mousePosition = screen;
             EngineLoop.Step(FrameTime);
@@ -295,19 +303,84 @@ namespace TerraScape.Host
             }
         }
 
+        /// <summary>
+        /// The pointer moved onto the control, or off the controls onto the map (null), as the EventSystem sends it: a pointer-exit to
+        /// each object that it left, a pointer-enter to the control and each parent of it that it entered; the control is under the pointer.
+        /// </summary>
+        private void Hover(GameObject control)
+        {
+            List<GameObject> entered = new List<GameObject>();
+            for (Transform t = control != null ? control.transform : null; t != null; t = t.parent)
+            {
+                entered.Add(t.gameObject);
+            }
+            Vector2 position = control != null ? (Vector2)control.transform.position : Vector2.zero;
+            PointerEventData data = new PointerEventData(EventSystem.current) { position = position, pointerEnter = control };
+            foreach (GameObject left in hovered.Where(g => g != null && !entered.Contains(g)))
+            {
+                ExecuteEvents.Execute(left, data, ExecuteEvents.pointerExitHandler);
+            }
+            foreach (GameObject enters in entered.Where(g => !hovered.Contains(g)))
+            {
+                ExecuteEvents.Execute(enters, data, ExecuteEvents.pointerEnterHandler);
+            }
+            hovered = entered;
+            if (EventSystem.current != null)
+            {
+                EventSystem.current.pointerOverGameObject = control;
+            }
+            if (control != null)
+            {
+                InputSimulation.SetPointer(position);
+                Input.mousePosition = position;
+            }
+        }
+
         /// <summary>The left button pressed over the first cell, the pointer moved to the next with the button held, and released there.</summary>
         private void Drag(string text)
         {
+            string[] cards = text.Split(new[] { " onto " }, StringSplitOptions.RemoveEmptyEntries);
+            if (cards.Length == 2)
+            {
+                DragOnto(FindControl(cards[0].Trim()), FindControl(cards[1].Trim()));
+                return;
+            }
             string[] parts = text.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length != 4)
             {
-                throw new HostInputException("drag X1 Z1 X2 Z2");
+                throw new HostInputException("drag X1 Z1 X2 Z2 or drag NAME onto NAME");
             }
             Point(parts[0] + " " + parts[1], false);
             InputSimulation.PressButton(0);
             EngineLoop.Step(FrameTime);
             Point(parts[2] + " " + parts[3], false);
             InputSimulation.ReleaseButton(0);
+        }
+
+        /// <summary>
+        /// The left button pressed over a control, the pointer moved with it held onto another control and released there, as the
+        /// EventSystem sends a drag: pointer-down, the drag's begin, the drag by the pointer's move, pointer-up, the drop on the
+        /// control under the pointer and the drag's end.
+        /// </summary>
+        private void DragOnto(GameObject dragged, GameObject target)
+        {
+            Hover(dragged);
+            EngineLoop.Step(FrameTime);
+            Vector2 start = dragged.transform.position;
+            PointerEventData data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = start, pressPosition = start };
+            data.pointerPress = ExecuteEvents.ExecuteHierarchy(dragged, data, ExecuteEvents.pointerDownHandler);
+            data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(dragged);
+            ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.initializePotentialDrag);
+            ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.beginDragHandler);
+            data.dragging = true;
+            Hover(target);
+            EngineLoop.Step(FrameTime);
+            data.position = target.transform.position;
+            data.delta = data.position - start;
+            ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.dragHandler);
+            ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.dropHandler);
+            ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.endDragHandler);
         }
 
         /// <summary>Where the cell at offset coordinates X, Z appears on the screen.</summary>
@@ -373,6 +446,12 @@ namespace TerraScape.Host
             foreach (KeyValuePair<int, string> text in VisibleTexts())
             {
                 output.WriteLine("text: " + text.Value);
+            }
+            // the hand's cards in the order they stand, left to right
+            foreach (BuildingsPanel hand in UnityEngine.Object.FindObjectsOfType<BuildingsPanel>().Where(p => p.isActive))
+            {
+                Transform cards = Scenes.Get<RectTransform>(hand, "cardsContainer");
+                output.WriteLine("hand: " + string.Join(", ", Enumerable.Range(0, cards.childCount).Select(cards.GetChild).Where(c => c.gameObject.activeInHierarchy).Select(c => c.name)));
             }
             // the control that the gamepad or the arrow keys have selected, the input prompts on the screen
             if (EventSystem.current != null && EventSystem.current.currentSelectedGameObject != null)
@@ -441,10 +520,22 @@ namespace TerraScape.Host
         private static IEnumerable<string> ActivePanels()
         {
             return UnityEngine.Object.FindObjectsOfType<Panel>()
-                .Where(p => p.gameObject.activeInHierarchy && p.isActive)
+                .Where(p => p.gameObject.activeInHierarchy && (p.isActive || IsOpenHistory(p)))
                 .Select(p => p.gameObject.name)
                 .Distinct()
                 .OrderBy(n => n);
+        }
+
+        /// <summary>The notification history opens by sliding onto the screen: it is open while the game counts it open, its entries are seen only then.</summary>
+        private static bool IsOpenHistory(Panel panel)
+        {
+            return panel is NotificationHistoryPanel history && (history.IsOpen || history.IsFullyOpen);
+        }
+
+        private static bool InClosedHistory(Component text)
+        {
+            NotificationHistoryPanel history = text.GetComponentInParent<NotificationHistoryPanel>();
+            return history != null && !IsOpenHistory(history);
         }
 
         private static Dictionary<int, string> VisibleTexts()
@@ -452,7 +543,7 @@ namespace TerraScape.Host
             Dictionary<int, string> texts = new Dictionary<int, string>();
             foreach (TMP_Text text in UnityEngine.Object.FindObjectsOfType<TMP_Text>())
             {
-                if (text.gameObject.activeInHierarchy && !string.IsNullOrWhiteSpace(text.text))
+                if (text.gameObject.activeInHierarchy && !string.IsNullOrWhiteSpace(text.text) && !InClosedHistory(text))
                 {
                     texts[text.GetInstanceID()] = text.gameObject.name + " = " + text.text.Trim();
                 }

@@ -86,6 +86,12 @@ namespace TerraScape.Tests
                 NotificationType[] listed = Game.currentGame.gameMenu.GetNotificationHistoryPanel().GetEntryData().Select(e => e.notificationType).ToArray();
                 Assert.Contains(NotificationType.UpgradeKeep, listed);
                 Assert.Contains(NotificationType.UnlockDeck, listed);
+                // the history, closed, shows no entry; opened, it lists the notifications' texts
+                Assert.DoesNotContain("textLocalization", game.Type("show"));
+                string history = game.Type("click Notifications", "show");
+                Assert.Contains("panel: NotificationHistoryPanel", history);
+                Assert.Contains("text: textLocalization = Keep Upgrade", history);
+                Assert.DoesNotContain("panel: NotificationHistoryPanel", game.Type("click Notifications", "show"));
             }
         }
 

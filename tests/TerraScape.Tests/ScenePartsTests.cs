@@ -83,6 +83,19 @@ namespace TerraScape.Tests
         }
 
         [Fact]
+        public void ACardDraggedOntoAnotherTakesItsPlaceAndTheSortActionPutsTheHandInDeckOrder()
+        {
+            using (Start game = new Start())
+            {
+                Assert.Contains("hand: Keep, Tree, Lumberjack, Hunter, Recycle", game.Type("click Challenges", "click Challenge_challenge_1", "click Start Challenge", "wait 2", "show"));
+                Assert.Contains("hand: Hunter, Keep, Tree, Lumberjack, Recycle", game.Type("drag Hunter onto Keep", "show"));
+                Assert.Contains("hand: Hunter, Tree, Lumberjack, Keep, Recycle", game.Type("drag Keep onto Lumberjack", "show"));
+                // the keep first, then each deck's buildings in the deck's order, then the special cards
+                Assert.Contains("hand: Keep, Tree, Lumberjack, Hunter, Recycle", game.Type("action SortCards", "show"));
+            }
+        }
+
+        [Fact]
         public void PointingAtACellShowsItsTooltip()
         {
             using (Start game = new Start())
