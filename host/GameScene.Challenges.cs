@@ -1,7 +1,9 @@
 using System;
 using System.Collections;
+using System.Linq;
 using TerraScape.Configs;
 using TerraScape.UI;
+using UnityEngine;
 using static TerraScape.Host.Scenes;
 
 namespace TerraScape.Host
@@ -22,6 +24,44 @@ namespace TerraScape.Host
                 Set(rating, "bannerLocaId", "ui_medal_" + ranking.ToString().ToLowerInvariant());
                 ratings.Add(rating);
             }
+        }
+
+        /// <summary>
+        /// A challenge's medal goals under the game menu: once the game is initialized, the game-mode content of a challenge
+        /// lists an element per medal of the challenge (its name and the points it needs).
+        /// </summary>
+        private static void CreateMedalGoals(GameMenu gameMenu)
+        {
+            GameObject goalsObject = new GameObject("MedalGoals", typeof(RectTransform));
+            goalsObject.transform.SetParent(gameMenu.transform, false);
+            goalsObject.SetActive(false);
+            TerraScape.Objectives.MedalGoalsDisplayer goals = goalsObject.AddComponent<TerraScape.Objectives.MedalGoalsDisplayer>();
+            RectTransform container = Ui<RectTransform>(goalsObject.transform, "medalContainer");
+            container.gameObject.SetActive(false);
+            Set(goals, "medalContainer", container.gameObject);
+            MedalGoalElement element = UiPrefab<MedalGoalElement>("MedalGoalElement");
+            GameObject[] medals = new GameObject[3];
+            for (int i = 0; i < medals.Length; i++)
+            {
+                medals[i] = Ui<RectTransform>(element.transform, (MapRanking)(i + 1) + "Medal").gameObject;
+            }
+            Set(element, "medalContainers", medals);
+            Set(goals, "medalPrefab", element);
+
+            GameModeContentDisplayer modes = goalsObject.AddComponent<GameModeContentDisplayer>();
+            Type contentType = typeof(GameModeContentDisplayer).GetNestedType("Content", System.Reflection.BindingFlags.NonPublic);
+            object content = Activator.CreateInstance(contentType);
+            Set(content, "activeModes", new[] { GameModeContentDisplayer.GameModeWrapper.GameModeWrapped.PuzzleChallenge, GameModeContentDisplayer.GameModeWrapper.GameModeWrapped.PeridicChallenge }
+                .Select(mode => new GameModeContentDisplayer.GameModeWrapper { gameMode = mode }).ToArray());
+            Set(content, "enabledElements", new GameObject[0]);
+            Set(content, "disabledElements", new GameObject[0]);
+            UnityEngine.Events.UnityEvent activated = new UnityEngine.Events.UnityEvent();
+            activated.AddListener(goals.SetMedals);
+            Set(content, "onActivationEvent", activated);
+            Array contents = Array.CreateInstance(contentType, 1);
+            contents.SetValue(content, 0);
+            Set(modes, "contents", contents);
+            goalsObject.SetActive(true);
         }
     }
 }

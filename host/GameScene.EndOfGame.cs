@@ -23,7 +23,9 @@ namespace TerraScape.Host
         {
             CreateStatistics(gameMenu);
             CreateExperienceScreen(gameMenu);
+            CreateUpcomingRewards(gameMenu);
             CreateMapRanking(gameMenu);
+            CreateMedalGoals(gameMenu);
             CreateNoticeManager(gameMenu);
             CreateKeepBanners();
             CreateRadialOverlays(gameMenu);
@@ -120,6 +122,32 @@ namespace TerraScape.Host
             {
                 part.SetParent(shown, false);
             }
+        }
+
+        /// <summary>
+        /// The next player level that unlocks rewards, with those rewards, on the experience screen: set as the game finishes
+        /// loading (its object is active from the start, what it shows is on the rating's content); the rewards unlock when the
+        /// screen counts the player's level up to it.
+        /// </summary>
+        private static void CreateUpcomingRewards(GameMenu gameMenu)
+        {
+            MapRatingPanel mapRating = Get<MapRatingPanel>(gameMenu, "mapRatingPanel");
+            GameOverExperienceScreen screen = mapRating.GetComponentInChildren<GameOverExperienceScreen>(true);
+            GameObject displayerObject = new GameObject("UpcomingRewardsDisplayer", typeof(RectTransform));
+            displayerObject.transform.SetParent(screen.transform, false);
+            displayerObject.SetActive(false);
+            UpcomingRewardsDisplayer displayer = displayerObject.AddComponent<UpcomingRewardsDisplayer>();
+            RectTransform shown = Ui<RectTransform>(Get<RectTransform>(mapRating, "content"), "UpcomingRewards");
+            RectTransform level = Ui<RectTransform>(shown, "nextLevel");
+            level.gameObject.SetActive(false);
+            Set(displayer, "levelContainer", level.gameObject);
+            Set(displayer, "levelField", Ui<TextMeshProUGUI>(level, "nextLevelField"));
+            Set(displayer, "rewardsContainer", Ui<RectTransform>(shown, "nextLevelRewards").gameObject);
+            Set(displayer, "rewardsPrefab", MainMenuScene.ExperienceRewardPrefab().GetComponent<UiMetaReward>());
+            displayerObject.SetActive(true);
+            UnityEngine.Events.UnityEvent<int> levelUp = new UnityEngine.Events.UnityEvent<int>();
+            levelUp.AddListener(displayer.UnlockRewards);
+            Set(screen, "onLevelUpWithValue", levelUp);
         }
 
         /// <summary>

@@ -58,7 +58,7 @@ namespace TerraScape.Host
         }
 
         /// <summary>A reward of the quest log: the experience, the title, the card, banner element, feature, special card slot or special card it grants.</summary>
-        private static GameObject ExperienceRewardPrefab()
+        internal static GameObject ExperienceRewardPrefab()
         {
             GameObject prefab = EngineLoop.CreatePrefab("Reward", typeof(RectTransform), typeof(UiMetaReward));
             UiMetaReward.DisplayReward experience = new UiMetaReward.DisplayReward();
