@@ -26,6 +26,7 @@ namespace TerraScape.Host
             CreateUpcomingRewards(gameMenu);
             CreateMapRanking(gameMenu);
             CreateMedalGoals(gameMenu);
+            CreateCardInfoContent(gameMenu);
             CreateNoticeManager(gameMenu);
             CreateKeepBanners();
             CreateRadialOverlays(gameMenu);

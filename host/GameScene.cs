@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Mirror;
 using TerraScape.Animations;
 using TerraScape.Buildings;
@@ -282,6 +283,17 @@ namespace TerraScape.Host
             Set(cardButton, "button", button);
             PersistentCall.Add(button, cardButton, nameof(CardButton.SelectCard));
             return cardButton;
+        }
+
+        /// <summary>What the card info beside the pointer shows stands in its content, shown and hidden with it.</summary>
+        private static void CreateCardInfoContent(GameMenu gameMenu)
+        {
+            CardInfoDynamicPanel info = gameMenu.GetComponentInChildren<CardInfoDynamicPanel>(true);
+            Transform content = Get<RectTransform>(info, "content");
+            foreach (Transform part in Enumerable.Range(0, info.transform.childCount).Select(info.transform.GetChild).Where(p => p != content).ToArray())
+            {
+                part.SetParent(content, false);
+            }
         }
 
         /// <summary>The map rating, closed, with a text for each way a game can stand or end.</summary>
