@@ -1,4 +1,5 @@
-// Stand-in for the Input System's InputActionRebindingExtensions (Unity Input System): an interactive rebinding that waits for the next pressed control.
+// Stand-in for the Input System's InputActionRebindingExtensions (Unity Input System): an interactive rebinding that waits for the next pressed
+// control, which it takes from the actions.
 using System;
 using UnityEngine.InputSystem.Controls;
 
@@ -69,17 +70,20 @@ namespace UnityEngine.InputSystem
                 }
             }
 
-            /// <summary>A pressed button or key ends the rebinding: the cancel control cancels it, another one becomes the binding's override.</summary>
-            internal void OnControlChanged(InputControl control)
+            /// <summary>
+            /// A pressed button or key ends the rebinding: the cancel control cancels it, another one becomes the binding's override.
+            /// Returns whether it took the control, which then reaches no action (the rebinding suppresses the events it matches).
+            /// </summary>
+            internal bool OnControlChanged(InputControl control)
             {
                 if (!(control is ButtonControl) || control.EvaluateMagnitude() < 0.5f)
                 {
-                    return;
+                    return false;
                 }
                 if (m_CancelPath != null && InputControlPath.Matches(m_CancelPath, control))
                 {
                     Cancel();
-                    return;
+                    return true;
                 }
                 s_Active = null;
                 int index = m_Action.m_ActionMap.BindingIndicesOf(m_Action)[m_BindingIndex];
@@ -87,6 +91,7 @@ namespace UnityEngine.InputSystem
                 binding.overridePath = "<" + (control.device is Gamepad ? "Gamepad" : control.device.layout) + ">/" + control.name;
                 m_Action.m_ActionMap.ApplyBindingOverride(index, binding);
                 m_OnComplete?.Invoke(this);
+                return true;
             }
         }
     }

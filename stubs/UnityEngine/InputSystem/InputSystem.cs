@@ -162,6 +162,10 @@ namespace UnityEngine.InputSystem
                     PlayerInput.OnDeviceActuated(device);
                 }
             }
+            if (InputActionRebindingExtensions.RebindingOperation.s_Active?.OnControlChanged(control) == true)
+            {
+                return;
+            }
             foreach (InputAction action in s_EnabledActions.ToArray())
             {
                 if (action.enabled && action.IsBoundTo(control))
@@ -169,7 +173,6 @@ namespace UnityEngine.InputSystem
                     action.OnControlChanged(control);
                 }
             }
-            InputActionRebindingExtensions.RebindingOperation.s_Active?.OnControlChanged(control);
         }
 
         internal static void RegisterEnabled(InputAction action, bool enabled)
