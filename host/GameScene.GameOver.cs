@@ -64,7 +64,17 @@ namespace TerraScape.Host
                 Set(tooltipPanel, "dontShowToggleContainer", Ui<RectTransform>(tooltipPanel.transform, "dontShowToggleContainer").gameObject);
             }
             Set(tooltip, "tooltipPanel", tooltipPanel);
+            if (inGame)
+            {
+                // the game's menu is the scene's; a hint without a button or toggle shown leaves the gamepad's selection where it is
+                Set(tooltipPanel, "gameMenu", canvas.GetComponentInChildren<GameMenu>(true));
+            }
             tooltipObject.SetActive(true);
+            if (inGame)
+            {
+                Object.DestroyImmediate(Get<Button>(tooltipPanel, "cancelButton").gameObject);
+                Get<Toggle>(tooltipPanel, "dontShowToggle").transform.SetParent(Get<GameObject>(tooltipPanel, "dontShowToggleContainer").transform, false);
+            }
 
             GameObject overlay = EngineLoop.CreatePrefab("HintPositionHelper", typeof(RectTransform), typeof(HintPositionHelper), typeof(UIReferenceHelper));
             UIReferenceHelper center = overlay.GetComponent<UIReferenceHelper>();

@@ -21,6 +21,7 @@ namespace TerraScape.Host
             SelectionManager selection = menu.GetComponentInChildren<SelectionManager>(true);
             Set(selection, "defaultNavigationReference", Reference("UI/Navigate"));
             Set(selection, "defaultSubmitReference", Reference("UI/Submit"));
+            Set(selection, "radialNavigationReference", Reference("Player/RadialNavigation"));
 
             EscMenuPanel escMenu = menu.GetComponentInChildren<EscMenuPanel>(true);
             Set(escMenu, "selectionType", PanelSelectionType.SearchAndSelectFirst);
@@ -33,9 +34,21 @@ namespace TerraScape.Host
             }
             RestrictedAutoNavigation navigation = Unfilled<RestrictedAutoNavigation>(content.gameObject);
             Set(navigation, "staticSelectables", buttons.Cast<UnityEngine.UI.Selectable>().ToArray());
+            BackButton(escMenu, buttons[0]);
             Prompt(content, "BackPrompt", "Player/Back", true).SetActive(true);
 
+            // the hand is the gamepad's first panel: its shoulder buttons cycle its cards, the south button chooses one, whose preview
+            // the building preview panel keeps (the slower camera, a moment before the south button places it, Back cancels it)
             BuildingsPanel hand = menu.GetComponentInChildren<BuildingsPanel>(true);
+            Set(hand, "registerAsActive", true);
+            Set(hand, "firstSelected", hand.gameObject);
+            Set(hand, "previousCardAction", Reference("Player/PreviousCard"));
+            Set(hand, "nextCardAction", Reference("Player/NextCard"));
+            BuildingPreviewPanel preview = HiddenPanel<BuildingPreviewPanel>(menu);
+            Set(preview, "registerAsActive", true);
+            Set(preview, "placeActionReference", Reference("Player/Build"));
+            Set(preview, "selectionType", PanelSelectionType.Manual);
+            Set(preview, "firstSelected", Get<RectTransform>(preview, "content").gameObject);
             GameObject rotatePrompt = Prompt(hand.transform, "RotatePrompt", "Player/PreviewRotate", true);
             InputOverlayCondition gamepad = new InputOverlayCondition();
             Set(gamepad, "condition", InputOverlayCondition.InputOverlayConditionType.SelectionModeGamepad);
@@ -83,6 +96,14 @@ namespace TerraScape.Host
                 Set(element, "inputActionReference", Reference(action));
             }
             return prompt;
+        }
+
+        /// <summary>A panel that the gamepad selects in and that its Back key (Escape, the east button) closes as the button does.</summary>
+        internal static void BackButton(Panel panel, Button button)
+        {
+            Set(panel, "registerAsActive", true);
+            Set(panel, "backActionType", BackActionType.ButtonEvents);
+            Set(panel, "cancelButton", button);
         }
 
         /// <summary>The prompt bar's keys in a selection mode (the keyboard's, the gamepad's).</summary>

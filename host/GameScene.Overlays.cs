@@ -65,8 +65,11 @@ namespace TerraScape.Host
         }
 
         /// <summary>
-        /// The radial menu, closed, opened over a cell by a gamepad: its overlays' content holds a toggle for each overlay
-        /// type that the Toggle* actions toggle (each finds its overlay when the content first opens).
+        /// The radial menu, closed, opened over a cell by the gamepad (its right stick selects a button around it and neither tilts
+        /// nor turns the camera meanwhile, Back closes it): its markers' content (the left stick's button) with a button for each marker,
+        /// a marker's colours, and its overlays' content (the select button) with a toggle for each overlay type that the
+        /// Toggle* actions toggle (each finds its overlay when the content first opens) and the game functions' buttons
+        /// (focus the keep, sort the cards by deck, by value). A content's buttons stand in a circle around it.
         /// </summary>
         private static void CreateRadialOverlays(GameMenu gameMenu)
         {
@@ -75,26 +78,73 @@ namespace TerraScape.Host
             radial.SetActive(false);
             RadialPanel radialPanel = radial.AddComponent<RadialPanel>();
             Set(radialPanel, "content", Ui<RectTransform>(radial.transform, "content"));
-            // beside the panel's content, which opens only after the menu's content has looked for its toggles
-            RectTransform container = Ui<RectTransform>(radial.transform, "Overlays");
-            container.gameObject.SetActive(false);
-            foreach (MapOverlayManager.OverlayType type in new[] { MapOverlayManager.OverlayType.Grid, MapOverlayManager.OverlayType.Cliffs, MapOverlayManager.OverlayType.Resources,
-                MapOverlayManager.OverlayType.Buildings, MapOverlayManager.OverlayType.BuildingSpots, MapOverlayManager.OverlayType.BuildingMode })
+            Set(radialPanel, "selectionType", PanelSelectionType.Manual);
+            Set(radialPanel, "firstSelected", Get<RectTransform>(radialPanel, "content").gameObject);
+            RectTransform markers = RadialContent(radial, "Markers", Enum.GetValues(typeof(MapMarkerType)).Cast<MapMarkerType>().Where(t => t != MapMarkerType.None)
+                .Select(t => RadialButton<MapMarkerButton>("RadialMarker" + t, "markerType", t)));
+            RectTransform colors = RadialContent(radial, "MarkerColors", Enum.GetValues(typeof(MapMarkerColorType)).Cast<MapMarkerColorType>()
+                .Select(t => RadialButton<MapMarkerColorButton>("RadialMarkerColor" + t, "markerColorType", t)));
+            Type functionType = typeof(UiRadialGameFunctionsToggle).GetNestedType("GameFunctionType", System.Reflection.BindingFlags.NonPublic);
+            RectTransform overlays = RadialContent(radial, "Overlays", new[] { MapOverlayManager.OverlayType.Grid, MapOverlayManager.OverlayType.Cliffs, MapOverlayManager.OverlayType.Resources,
+                MapOverlayManager.OverlayType.Buildings, MapOverlayManager.OverlayType.BuildingSpots, MapOverlayManager.OverlayType.BuildingMode }
+                .Select(t => RadialButton<UiRadialOverlayToggle>("Radial" + t, "overlayType", t))
+                .Concat(new[] { "FocusKeep", "SortCardsDecks", "SortCardsValue" }.Select(f => RadialButton<UiRadialGameFunctionsToggle>("Radial" + f, "gameFunctionType", Enum.Parse(functionType, f)))));
+            Type contentType = typeof(RadialPanel).GetNestedType("MenuContent", System.Reflection.BindingFlags.NonPublic);
+            Array contents = Array.CreateInstance(contentType, 3);
+            foreach ((RectTransform container, RadialMenuContentType type, int index) in new[] { (markers, RadialMenuContentType.Marker, 0), (colors, RadialMenuContentType.MarkerColors, 1), (overlays, RadialMenuContentType.Overlays, 2) })
             {
-                UiRadialOverlayToggle toggle = Ui<Button>(container, "Radial" + type).gameObject.AddComponent<UiRadialOverlayToggle>();
-                Set(toggle, "overlayType", type);
-                Set(toggle, "button", toggle.GetComponent<Button>());
-                Set(toggle, "image", toggle.gameObject.AddComponent<Image>());
+                object content = Activator.CreateInstance(contentType);
+                Set(content, "container", container.gameObject);
+                Set(content, "type", type);
+                contents.SetValue(content, index);
             }
-            System.Type contentType = typeof(RadialPanel).GetNestedType("MenuContent", System.Reflection.BindingFlags.NonPublic);
-            Array contents = Array.CreateInstance(contentType, 1);
-            object overlays = Activator.CreateInstance(contentType);
-            Set(overlays, "container", container.gameObject);
-            Set(overlays, "type", RadialMenuContentType.Overlays);
-            contents.SetValue(overlays, 0);
             Set(radialPanel, "menuContents", contents);
+            Set(radialPanel, "cameraLockMask", (CameraLockMask)(2 + 4));
             Set(radialPanel, "deactivateContentAtStart", true);
+            Set(radialPanel, "registerAsActive", true);
+            Set(radialPanel, "backActionType", BackActionType.UnityEvent);
+            UnityEngine.Events.UnityEvent back = new UnityEngine.Events.UnityEvent();
+            back.AddListener(radialPanel.Close);
+            Set(radialPanel, "backEvent", back);
             radial.SetActive(true);
+        }
+
+        /// <summary>
+        /// A content of the radial menu beside the panel's content (which opens only after the menu's content has looked for
+        /// its buttons), its buttons laid out in a circle.
+        /// </summary>
+        private static RectTransform RadialContent(GameObject radial, string name, IEnumerable<Component> buttons)
+        {
+            RectTransform container = Ui<RectTransform>(radial.transform, name);
+            container.gameObject.SetActive(false);
+            List<Component> list = buttons.ToList();
+            foreach (Component button in list)
+            {
+                button.transform.SetParent(container, false);
+            }
+            RadialLayout layout = Unfilled<RadialLayout>(container.gameObject);
+            Set(layout, "radialDistance", 100f);
+            Set(layout, "maxAngleOffset", 180f);
+            Set(layout, "maxElementDistanceAngle", 360f / list.Count);
+            return container;
+        }
+
+        /// <summary>A button of the radial menu: the part of its kind, set to its marker, colour, overlay or game function, on the button and icon that it reads.</summary>
+        private static Component RadialButton<T>(string name, string field, object value) where T : Component
+        {
+            GameObject button = new GameObject(name, typeof(RectTransform), typeof(Button), typeof(Image));
+            T part = button.AddComponent<T>();
+            Set(part, field, value);
+            foreach (string own in new[] { "button", "image" })
+            {
+                Component madeUp = Get<Component>(part, own);
+                if (madeUp != null)
+                {
+                    UnityEngine.Object.DestroyImmediate(madeUp.gameObject);
+                    Set(part, own, own == "button" ? (Component)button.GetComponent<Button>() : button.GetComponent<Image>());
+                }
+            }
+            return part;
         }
 
         /// <summary>An overlay of a cell element each, with its canvas and element prefabs.</summary>

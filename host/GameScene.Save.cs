@@ -23,7 +23,10 @@ namespace TerraScape.Host
             Set(settings, "entitiesSettings", new TerraScape.Configs.Entities { amountSettings = Configurations().entities.amountSettings });
             RectTransform content = Get<RectTransform>(settings, "content");
             PersistentCall.Add(Ui<Button>(content, "Apply"), settings, nameof(SettingsPanel.Apply));
-            PersistentCall.Add(Ui<Button>(content, "Cancel"), settings, nameof(SettingsPanel.CancelAndClose));
+            Button cancel = Ui<Button>(content, "Cancel");
+            PersistentCall.Add(cancel, settings, nameof(SettingsPanel.CancelAndClose));
+            BackButton(settings, cancel);
+            Set(settings, "selectionType", PanelSelectionType.SearchAndSelectFirst);
             MainMenuScene.BuildSettingsLists(settings);
             Set(menu.GetComponentInChildren<EscMenuPanel>(true), "settingsPanel", settings);
         }

@@ -67,6 +67,8 @@ namespace TerraScape.Host
             CreateGlossaryButton(menu.transform, gameMenu);
             CreateObjectivePanel(menu.transform, gameMenu);
             menu.SetActive(true);
+            // the selection manager's record of the selection starts empty
+            Set(menu.GetComponentInChildren<SelectionManager>(), "currentSelectedObject", null);
 
             GameObject gameObject = new GameObject("Game");
             gameObject.SetActive(false);
@@ -400,7 +402,13 @@ namespace TerraScape.Host
             Set(hexMapCamera, "moveSpeedMaxZoom", 100f);
             Set(hexMapCamera, "rotationSpeed", 180f);
             Set(hexMapCamera, "tiltSpeed", 90f);
-            Set(hexMapCamera, "radialNavigationReference", Reference("Player/RadialNavigation"));
+            // the stick whose direction steps the gamepad's building preview from cell to cell: the one that moves the camera
+            Set(hexMapCamera, "radialNavigationReference", Reference("Player/CameraMove"));
+            // the flat plane at the terrain's height that the gamepad's ray from the view's centre hits (the camera puts it over the map)
+            GameObject plane = new GameObject("RaycastHelperPlane");
+            plane.layer = LayerMask.NameToLayer(LayerSettings.raycastHelperLayerName);
+            plane.AddComponent<BoxCollider>().size = new Vector3(100000f, 0f, 100000f);
+            Set(hexMapCamera, "raycastHelperPlane", plane.transform);
             rig.SetActive(true);
         }
 
@@ -434,7 +442,7 @@ namespace TerraScape.Host
         }
 
         /// <summary>A component whose serialized references the scene leaves empty: the builder sets those it needs.</summary>
-        private static T Unfilled<T>(GameObject owner) where T : Component
+        internal static T Unfilled<T>(GameObject owner) where T : Component
         {
             return Unfilled(() => owner.AddComponent<T>());
         }

@@ -34,7 +34,10 @@ namespace TerraScape.Host
             Child<Button>(menu, "Settings").onClick.AddListener(() => settings.DoTweenActivateContent(true));
             RectTransform content = Get<RectTransform>(settings, "content");
             Child<Button>(content.gameObject, "Apply").onClick.AddListener(mainMenu.SelectApply);
-            Child<Button>(content.gameObject, "Cancel").onClick.AddListener(settings.CancelAndClose);
+            Button cancel = Child<Button>(content.gameObject, "Cancel");
+            cancel.onClick.AddListener(settings.CancelAndClose);
+            GameScene.BackButton(settings, cancel);
+            Set(settings, "selectionType", PanelSelectionType.SearchAndSelectFirst);
             BuildSettingsLists(settings);
         }
 
@@ -53,6 +56,8 @@ namespace TerraScape.Host
             Button close = Child<Button>(content.gameObject, "closeButton");
             Set(panel, "closeButton", close);
             PersistentCall.Add(close, panel, nameof(LoadPanel.Hide));
+            GameScene.BackButton(panel, close);
+            Set(panel, "selectionType", PanelSelectionType.SearchAndSelectFirst);
             panelObject.SetActive(true);
             return panel;
         }
@@ -84,6 +89,8 @@ namespace TerraScape.Host
             Button close = Child<Button>(content.gameObject, "closeButton");
             Set(panel, "closeButton", close);
             PersistentCall.Add(close, panel, nameof(SavePanel.Hide));
+            GameScene.BackButton(panel, close);
+            Set(panel, "selectionType", PanelSelectionType.SearchAndSelectFirst);
             panelObject.SetActive(true);
             return panel;
         }
