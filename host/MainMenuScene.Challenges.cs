@@ -55,6 +55,8 @@ namespace TerraScape.Host
             Button close = Child<Button>(content.gameObject, "closeButton");
             close.onClick.AddListener(panel.SelectCancel);
             Set(panel, "closeButton", close);
+            GameScene.BackButton(panel, close);
+            Set(panel, "selectionType", PanelSelectionType.SearchAndSelectFirst);
             Set(panel, "toggleGroup", toggleGroup);
             panelObject.SetActive(true);
             Set(mainMenu, "challengePathPanel", panel);

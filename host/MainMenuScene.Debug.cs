@@ -23,7 +23,10 @@ namespace TerraScape.Host
             Child<TextMeshProUGUI>(wfcToggle.gameObject, "label").text = "WFC";
             wfcToggle.onValueChanged.AddListener((UnityAction<bool>)Delegate.CreateDelegate(typeof(UnityAction<bool>), panel, "ToggleWFC"));
             Set(panel, "wfcToggle", wfcToggle);
-            Child<Button>(content.gameObject, "closeButton").onClick.AddListener(() => panel.DoTweenActivateContent(false));
+            Button close = Child<Button>(content.gameObject, "closeButton");
+            close.onClick.AddListener(() => panel.DoTweenActivateContent(false));
+            GameScene.BackButton(panel, close);
+            Set(panel, "selectionType", PanelSelectionType.SearchAndSelectFirst);
             panelObject.SetActive(true);
             Child<Button>(menu, "Debug Options").onClick.AddListener(() => panel.DoTweenActivateContent(true));
         }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using TerraScape.Gameplay;
 using TerraScape.UI;
 using UnityEngine;
@@ -26,6 +27,16 @@ namespace TerraScape.Host
             Set(helper, "scroll", InputActionReference.Create(InputSystem.actions.FindAction("Player/CameraZoom", true)));
             Set(helper, "cameraMove", InputActionReference.Create(InputSystem.actions.FindAction("Player/CameraMove", true)));
             menu.AddComponent<SimplePlayerInput>();
+            // the game's input (the Back key closes the panel on top) with the gamepad's selection, which the menu's panels register with
+            PlayerInput playerInput = menu.AddComponent<PlayerInput>();
+            Set(playerInput, "previousTabActionReference", InputActionReference.Create(InputSystem.actions.FindAction("UI/PreviousTab", true)));
+            Set(playerInput, "nextTabActionReference", InputActionReference.Create(InputSystem.actions.FindAction("UI/NextTab", true)));
+            Child<UiManager>(menu, "UiManager");
+            SelectionManager selection = GameScene.Unfilled<SelectionManager>(Rect(menu, "SelectionManager").gameObject);
+            Set(selection, "unityPlayerInput", unityInput);
+            Set(selection, "playerInput", playerInput);
+            Set(selection, "defaultNavigationReference", InputActionReference.Create(InputSystem.actions.FindAction("UI/Navigate", true)));
+            Set(selection, "defaultSubmitReference", InputActionReference.Create(InputSystem.actions.FindAction("UI/Submit", true)));
             if (GamepadCursor.Instance == null)
             {
                 GameObject cursorCanvas = new GameObject("GamepadCursor", typeof(RectTransform));
@@ -41,6 +52,27 @@ namespace TerraScape.Host
                 Set(cursor, "cursorImage", image);
                 cursorCanvas.SetActive(true);
             }
+        }
+
+        /// <summary>
+        /// The menu's buttons one under the other, which the d-pad and the arrow keys move through; the menu is the gamepad's first panel,
+        /// which selects its first button.
+        /// </summary>
+        private static void BuildMenuSelection(GameObject menu)
+        {
+            string[] column = { "Continue", "Free Game", "Challenges", "Weekly Challenge", "Multiplayer", "Quests", "Settings", "Debug Options", "Quit" };
+            UnityEngine.UI.Selectable[] buttons = column.Select(name => menu.transform.Find(name).GetComponent<UnityEngine.UI.Selectable>()).ToArray();
+            for (int i = 0; i < buttons.Length; i++)
+            {
+                buttons[i].transform.localPosition = new Vector3(-400f, -50f * i, 0f);
+            }
+            // the player's profile above them
+            menu.transform.Find("PlayerProfileMenuItem").localPosition = new Vector3(-400f, 100f, 0f);
+            Panel panel = GameScene.Unfilled<Panel>(menu);
+            Set(panel, "content", menu.transform);
+            Set(panel, "registerAsActive", true);
+            Set(panel, "selectionType", PanelSelectionType.SelectFirstActiveAndInteractable);
+            Set(panel, "firstSelectables", buttons);
         }
 
         /// <summary>

@@ -35,8 +35,29 @@ namespace TerraScape.Host
             Set(panel, "titlePrefab", ButtonPrefab("PlayerTitle", typeof(UiPlayerTitleElement)));
             PersistentCall.Add(Child<Button>(content.gameObject, "Titles"), panel, nameof(PlayerProfilePanel.ToggleTitleContainer));
 
-            Set(panel, "playerLevelContainer", Rect(content.gameObject, "playerLevelContainer"));
-            Set(panel, "playerLevelPrefab", EngineLoop.CreatePrefab("PlayerLevel", typeof(RectTransform), typeof(UiPlayerProfileLevel)));
+            // the rewards tab, the profile's first: the player's levels in a scroll view, scrolled to the current level when the profile
+            // opens; the gamepad selects the current level's reward first, and Back closes the profile
+            PlayerRewardPanel rewards = GameScene.Unfilled<PlayerRewardPanel>(Rect(content.gameObject, "RewardsPanel").gameObject);
+            Set(rewards, "content", Rect(rewards.gameObject, "content"));
+            ScrollRect levels = Child<ScrollRect>(Get<RectTransform>(rewards, "content").gameObject, "PlayerLevels");
+            levels.content = Rect(levels.gameObject, "playerLevelContainer");
+            levels.vertical = false;
+            GameScene.Unfilled<AutoScrollView>(levels.gameObject).HasMultiSelectables = true;
+            Set(panel, "playerLevelScrollRect", levels);
+            Set(panel, "autoScrollView", levels.GetComponent<AutoScrollView>());
+            Set(panel, "playerLevelContainer", levels.content);
+            Set(panel, "playerLevelPrefab", EngineLoop.CreatePrefab("PlayerLevel", typeof(RectTransform), typeof(Button), typeof(MultiSelectable), typeof(UiPlayerProfileLevel)));
+            TabButton rewardsTab = GameScene.Unfilled<TabButton>(Child<Button>(content.gameObject, "Rewards").gameObject);
+            Set(rewardsTab, "tabPanel", rewards);
+            TabBar tabs = Rect(content.gameObject, "Tabs").gameObject.AddComponent<TabBar>();
+            Set(tabs, "tabButtons", new System.Collections.Generic.List<TabButton> { rewardsTab });
+            Set(panel, "tabbar", tabs);
+            Set(panel, "selectionType", PanelSelectionType.TabBarContent);
+            Set(panel, "registerAsActive", true);
+            Set(panel, "backActionType", BackActionType.SetContentInactive);
+            UnityEngine.Events.UnityEvent opened = new UnityEngine.Events.UnityEvent();
+            opened.AddListener(panel.FocusCurrentReward);
+            Set(panel, "onContentActivatedEvent", opened);
 
             Panel banners = SubPanel(content, "BannerPanel");
             RectTransform bannerContent = Get<RectTransform>(banners, "content");

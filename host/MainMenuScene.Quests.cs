@@ -24,6 +24,9 @@ namespace TerraScape.Host
             QuestPanel panel = panelObject.AddComponent<QuestPanel>();
             RectTransform content = Rect(panelObject, "content");
             Set(panel, "content", content);
+            Set(panel, "registerAsActive", true);
+            Set(panel, "selectionType", PanelSelectionType.SearchAndSelectFirst);
+            Set(panel, "backActionType", BackActionType.SetContentInactive);
             Set(panel, "questContainer", Rect(content.gameObject, "questContainer"));
             GameObject quest = ButtonPrefab("Quest", typeof(UiQuestObjective));
             TerraScape.Loca.TMPLocalization completed = Child<TerraScape.Loca.TMPLocalization>(quest, "questCompleted");

@@ -30,6 +30,9 @@ namespace TerraScape.Host
             Set(panel, "unlockableDeckIcons", Enumerable.Range(0, unlockableDecks).Select(i => Child<UnlockableDeckIcon>(panelObject, "DeckIcon" + i)).ToArray());
             Set(panel, "mapRankingTransforms", Enumerable.Range(1, 3).Select(i => Child<UnityEngine.UI.Image>(panelObject, "Ranking" + i).transform).ToArray());
             panelObject.SetActive(true);
+            GameScene.BackButton(panel, Get<Button>(panel, "cancelButton"));
+            Set(panel, "selectionType", PanelSelectionType.Manual);
+            Set(panel, "firstSelected", Get<Button>(panel, "startButton").gameObject);
             return panel;
         }
 
@@ -64,12 +67,13 @@ namespace TerraScape.Host
             CreateSaveAndSettings(canvas, menu, mainMenu);
             CreateDebugOptions(canvas, menu);
             GameScene.CreateHints(canvas.transform, false);
+            BuildMenuSelection(menu);
             SceneGlue.Localizer(canvas);
             GameManager.onInitializationComplete += InitializeMainMenu;
             // the menu's panels are closed until a button opens them; what they hold is open with them
             foreach (Panel panel in canvas.GetComponentsInChildren<Panel>(true))
             {
-                if (!(panel is OverlayPanel) && panel.transform.parent == canvas.transform)
+                if (!(panel is OverlayPanel) && panel.transform.parent == canvas.transform && panel.gameObject != menu)
                 {
                     Set(panel, "deactivateContentAtStart", true);
                 }
