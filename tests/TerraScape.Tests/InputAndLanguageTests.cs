@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using TerraScape.Gameplay;
+using TerraScape.Map;
+using TerraScape.PlayerProfile;
 using TerraScape.Settings;
 using UnityEngine;
 using UnityEngine.InputSystem;
@@ -157,6 +160,69 @@ namespace TerraScape.Tests
                 game.Type("click Cancel");
                 game.Type(NewGame.Split('|'));
                 Assert.Contains("selected: Save", game.Type("key Escape", "pad dpad 0 -1 0.1", "show"));
+            }
+        }
+
+        [Fact]
+        public void TheGamepadsSouthButtonPressesTheSelectionAndItsEastButtonClosesThePanel()
+        {
+            using (Start game = new Start())
+            {
+                MetaPlayerData profile = MetaProgression.GetPlayerProfileData();
+                profile.AddThemeExperience(300, ThemeType.Default);
+                profile.SetThemeLastShownExperience(profile.GetThemeExperience(ThemeType.Default), ThemeType.Default);
+                Assert.Contains("selected: PlayerProfileMenuItem", game.Type("pad dpad 0 1 0.1", "show"));
+                // the profile opens on its rewards, scrolled to the current level, whose reward is selected
+                Assert.Contains("selected: Profile Level #" + profile.OverallLevel, game.Type("pad buttonSouth", "show"));
+                Assert.True(Control<UnityEngine.UI.ScrollRect>("PlayerLevels").horizontalNormalizedPosition > 0f);
+                Assert.Contains("closed: PlayerProfilePanel", game.Type("pad buttonEast"));
+                Assert.Contains("selected: Free Game", game.Type("pad dpad 0 -1 0.1", "pad dpad 0 -1 0.1", "show"));
+                Assert.Contains("scene: Game", game.Type("pad buttonSouth", "pad buttonSouth", "wait 2"));
+                Assert.Contains("selected: Settings", game.Type("pad startButton", "pad dpad 0 -1 0.1", "pad dpad 0 -1 0.1", "pad dpad 0 -1 0.1", "show"));
+                Assert.Contains("opened: SettingsPanel", game.Type("pad buttonSouth"));
+                string back = game.Type("pad buttonEast", "show");
+                Assert.Contains("closed: SettingsPanel", back);
+                Assert.Contains("selected: Settings", back);
+                Assert.Contains("closed: EscMenuPanel", game.Type("pad buttonEast"));
+            }
+        }
+
+        [Fact]
+        public void AGamepadChoosesACardMovesItsPreviewWithTheStickAndPlacesIt()
+        {
+            using (Start game = new Start())
+            {
+                game.Type("click Free Game", "click Medium Square", "click customSeedInput", "type 4242", "click startButton", "wait 2");
+                Assert.Contains("selected: Tree", game.Type("pad buttonSouth", "show"));
+                Assert.Contains("opened: BuildingPreviewPanel", game.Type("pad buttonSouth"));
+                // the stick steps the view, and the preview in its middle, to the next cell
+                Transform view = HexMapCamera._hexMapCamera.transform;
+                Vector3 start = view.position;
+                game.Type("pad leftStick 1 0 0.3");
+                HexCell cell = Gameplay.Game.currentGame.hexGrid.GetCell(view.position);
+                Assert.NotEqual(start, view.position);
+                Assert.Equal(cell.Position.x, view.position.x, 2);
+                string placed = game.Type("pad buttonSouth");
+                Assert.Contains("cardCount = 4", placed);
+                Assert.Matches("currentPoints = [1-9]", placed);
+                Assert.NotNull(cell.builtObject);
+            }
+        }
+
+        [Fact]
+        public void TheGamepadsRadialMenuOpensOnTheCellInTheMiddleOfTheView()
+        {
+            using (Start game = new Start())
+            {
+                game.Type(NewGame.Split('|'));
+                Assert.Contains("opened: RadialPanel", game.Type("pad selectButton"));
+                Assert.NotNull(TerraScape.UI.RadialPanel.Instance.HexCell);
+                // the right stick points at a button around it, the south button presses it
+                Assert.Contains("selected: RadialBuildingSpots", game.Type("pad rightStick 0 1 0.1", "show"));
+                Assert.Contains("overlay: BuildingSpots", game.Type("pad buttonSouth", "show"));
+                Assert.Contains("closed: RadialPanel", game.Type("pad buttonEast"));
+                Assert.Contains("opened: RadialPanel", game.Type("pad leftStickButton"));
+                Assert.Equal(TerraScape.UI.RadialMenuContentType.Marker, TerraScape.UI.RadialPanel.Instance.contentType);
             }
         }
     }
