@@ -43,6 +43,8 @@ namespace TerraScape.Tests
                 }
             }
             TerraScape.UI.SelectionManager.Mode = TerraScape.UI.SelectionMode.None;
+            // and nothing of an earlier start listens for the device in use (a camera lock of a panel left open would lock the new camera)
+            TerraScape.Gameplay.PlayerInput.onControlsChanged = null;
             // and no leaderboard request of an earlier start is under way (one started as the program quit never ends)
             typeof(TerraScape.Leaderboards.SteamLeaderboard).GetProperty(nameof(TerraScape.Leaderboards.SteamLeaderboard.IsRequesting)).SetValue(null, false);
             ((System.Collections.IList)typeof(TerraScape.Leaderboards.SteamLeaderboard).GetField("requests", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
