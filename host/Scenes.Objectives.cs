@@ -19,6 +19,7 @@ namespace TerraScape.Host
         /// challenge has a medal: 3 challenges with medals) and Challenge Master (once a challenge has gold: 3 gold challenges), 200 each;
         /// All-Rounder (Builder I and Keeper completed: 100 experience, a banner pattern, the Raise Elevation card, a special card slot and
         /// the Tree, Forest and Village variants) and Goldsmith (once Builder II is done: a building placed for gold-quality points unlocks the Lumberjack in that game);
+        /// the unlocks of player levels 2, 3 and 5 (once the level is reached: the titles and banner elements whose UnlockID names them);
         /// the achievement of the first challenge started; on Medium Full Land its goal told in the objective dialog, the map goal of 5 buildings (5 trees and a Raise Elevation
         /// card), which then opens the map goal of 10 more buildings that scores 25 points, wins the map and says so in the dialog, the map goal of clearing no more than 7 forests (each forest under or, for a keep, beside a building or under a special card), whose eighth loses the map and says so; the requirement of a keep upgrade, which while unmet holds back the map rating's new rating and the points win of challenges and multiplayer games (not the map goals' win or loss), and once met opens the map rating and brings 10 points, and the map goal kept over games of 30 buildings there (100 experience),
         /// whose completion is an achievement; the achievements, written to Steam, of the first
@@ -246,6 +247,26 @@ namespace TerraScape.Host
                         Set(prefab.GetComponent<PlaceBuildingCounter>(), "optionalTerraMapParameter", FullLand());
                         PlaceBuildings(prefab, 30);
                         Set(prefab.GetComponent<PlayerExperienceReward>(), "experience", 100);
+                        break;
+                    case "unlock_level_2":
+                    case "unlock_level_3":
+                    case "unlock_level_5":
+                        prefab = ObjectivePrefab(setting, typeof(UnlockObjective), ObjectiveType.Unlock, typeof(PlayerLevelCounter));
+                        PlayerConfig player = configurations.playerConfig;
+                        Set(prefab.GetComponent<PlayerLevelCounter>(), "requiredAmount", player.levels.Find(l => l.UnlockID == setting.ID).Level);
+                        foreach (PlayerConfig.PlayerTitleConfig title in player.titles.FindAll(t => t.UnlockID == setting.ID))
+                        {
+                            prefab.AddComponent<UnlockPlayerTitleReward>().TitleID = title.ID;
+                        }
+                        foreach (PlayerConfig.PlayerBannerCategory category in player.bannerCategories)
+                        {
+                            foreach (PlayerConfig.PlayerBannerConfig banner in category.PlayerBannerConfigs.FindAll(b => b.UnlockID == setting.ID))
+                            {
+                                UnlockPlayerBannerReward reward = prefab.AddComponent<UnlockPlayerBannerReward>();
+                                reward.CategoryType = category.Type;
+                                reward.BannerID = banner.ID;
+                            }
+                        }
                         break;
                     case "achievement_fullland":
                         prefab = ObjectivePrefab(setting, typeof(AchievementObjective), ObjectiveType.Achievement, typeof(UnlockTerraMapGoalCounter), typeof(UnlockAchievementReward));
