@@ -46,7 +46,20 @@ namespace TerraScape.Host
             Set(panel, "playerLevelScrollRect", levels);
             Set(panel, "autoScrollView", levels.GetComponent<AutoScrollView>());
             Set(panel, "playerLevelContainer", levels.content);
-            Set(panel, "playerLevelPrefab", EngineLoop.CreatePrefab("PlayerLevel", typeof(RectTransform), typeof(Button), typeof(MultiSelectable), typeof(UiPlayerProfileLevel)));
+            // a level holds its rewards (the rewards of the objective that its UnlockID names), each a selectable of the level, and
+            // until it is reached the lock over it with its number
+            GameObject level = EngineLoop.CreatePrefab("PlayerLevel", typeof(RectTransform), typeof(MultiSelectable), typeof(UiPlayerProfileLevel));
+            UiPlayerProfileLevel levelParts = level.GetComponent<UiPlayerProfileLevel>();
+            RectTransform locked = Rect(level, "lockedContainer");
+            Get<TMPro.TextMeshProUGUI>(levelParts, "lockedLevelField").transform.SetParent(locked, false);
+            Set(levelParts, "lockedContainer", locked.gameObject);
+            GameObject reward = ExperienceRewardPrefab();
+            foreach (Transform shown in reward.transform)
+            {
+                shown.gameObject.AddComponent<UnityEngine.UI.Selectable>();
+            }
+            Set(levelParts, "rewardPrefab", reward);
+            Set(panel, "playerLevelPrefab", level);
             TabButton rewardsTab = GameScene.Unfilled<TabButton>(Child<Button>(content.gameObject, "Rewards").gameObject);
             Set(rewardsTab, "tabPanel", rewards);
             TabBar tabs = Rect(content.gameObject, "Tabs").gameObject.AddComponent<TabBar>();
@@ -79,7 +92,8 @@ namespace TerraScape.Host
             item.transform.SetParent(menu.transform, false);
             item.SetActive(false);
             item.AddComponent<PlayerProfileMenuItem>();
-            PersistentCall.Add(item.GetComponent<Button>(), panel, nameof(PlayerProfilePanel.Toggle));
+            // the profile opens through its ActivateContent, which shows the experience gained since it last opened and unlocks the levels reached
+            item.GetComponent<Button>().onClick.AddListener(() => panel.ActivateContent(!panel.isActive));
             item.SetActive(true);
             CreateSeasonalEvents(canvas);
         }

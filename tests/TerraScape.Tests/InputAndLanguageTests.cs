@@ -173,7 +173,8 @@ namespace TerraScape.Tests
                 profile.SetThemeLastShownExperience(profile.GetThemeExperience(ThemeType.Default), ThemeType.Default);
                 Assert.Contains("selected: PlayerProfileMenuItem", game.Type("pad dpad 0 1 0.1", "show"));
                 // the profile opens on its rewards, scrolled to the current level, whose reward is selected
-                Assert.Contains("selected: Profile Level #" + profile.OverallLevel, game.Type("pad buttonSouth", "show"));
+                Assert.Contains("selected: BannerFrontElements", game.Type("pad buttonSouth", "show"));
+                Assert.Equal("Profile Level #" + profile.OverallLevel, UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject.GetComponentInParent<UiPlayerProfileLevel>().name);
                 Assert.True(Control<UnityEngine.UI.ScrollRect>("PlayerLevels").horizontalNormalizedPosition > 0f);
                 Assert.Contains("closed: PlayerProfilePanel", game.Type("pad buttonEast"));
                 Assert.Contains("selected: Free Game", game.Type("pad dpad 0 -1 0.1", "pad dpad 0 -1 0.1", "show"));
