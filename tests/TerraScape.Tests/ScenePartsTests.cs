@@ -55,6 +55,7 @@ namespace TerraScape.Tests
                 Assert.Contains("text: mergedBuildingsLoca = Buildings Built", shown);
                 Assert.Contains("text: mergedBuildingsCountField = 2", shown);
                 Assert.Contains("text: mergedBuildingsExpField = " + 2 * Configurations._configs.rewardXPs.GetRewardByType(GameStatType.BuildingsBuiltTotal).xp, shown);
+                Assert.Contains("text: nextLevelField = 2\ntext: rewardTitle = Builder\n", shown);
                 Assert.DoesNotContain("statName", shown);
                 string statistics = game.Type("click Toggle Statistics");
                 Assert.Contains("text: statName = Buildings Built\ntext: statValue = 2\n", statistics);
