@@ -215,11 +215,15 @@ namespace TerraScape.Tests
             using (Start game = new Start())
             {
                 game.Type(NewGame.Split('|'));
+                // cards the console adds, out of their buildings' value order (Tree bronze, Hunter gold, House bronze)
+                Assert.Contains("hand: Tree, Hunter, House", game.Type("action Console", "type buildings add Hunter", "key Enter", "action Console", "type buildings add House", "key Enter", "show"));
                 Assert.Contains("opened: RadialPanel", game.Type("pad selectButton"));
                 Assert.NotNull(TerraScape.UI.RadialPanel.Instance.HexCell);
                 // the right stick points at a button around it, the south button presses it
                 Assert.Contains("selected: RadialBuildingSpots", game.Type("pad rightStick 0 1 0.1", "show"));
                 Assert.Contains("overlay: BuildingSpots", game.Type("pad buttonSouth", "show"));
+                // the last game function sorts the cards by their buildings' values, bronze first
+                Assert.Contains("hand: Tree, House, Hunter", game.Type("pad rightStick 0.34 -0.94 0.1", "pad buttonSouth", "show"));
                 Assert.Contains("closed: RadialPanel", game.Type("pad buttonEast"));
                 Assert.Contains("opened: RadialPanel", game.Type("pad leftStickButton"));
                 Assert.Equal(TerraScape.UI.RadialMenuContentType.Marker, TerraScape.UI.RadialPanel.Instance.contentType);
