@@ -91,6 +91,7 @@ namespace TerraScape.Tests
                 string history = game.Type("click Notifications", "show");
                 Assert.Contains("panel: NotificationHistoryPanel", history);
                 Assert.Contains("text: textLocalization = Keep Upgrade", history);
+                Assert.Contains("text: textLocalization = New deck unlocked: Medieval", history);
                 Assert.DoesNotContain("panel: NotificationHistoryPanel", game.Type("click Notifications", "show"));
             }
         }
