@@ -129,6 +129,7 @@ namespace TerraScape.Leaderboards
         
         public static async Task SetValidatedScore(string leaderboardName, int score, int scoreLimit, DateTimeOffset start, DateTimeOffset end)
         {            
+            IsRequesting = true;
             if (!await Connection.Connectivity.IsWithinTimeRangeUTC(start, end) ||
                 !IsScoreWithinLimit(score, scoreLimit))
             {
@@ -137,6 +138,7 @@ namespace TerraScape.Leaderboards
                 return;
             }
             
+            IsRequesting = false;
             SetScore(leaderboardName, score, null);
         }
 
