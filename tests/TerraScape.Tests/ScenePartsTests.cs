@@ -214,7 +214,7 @@ namespace TerraScape.Tests
             using (ChallengeTests.TimeServer server = new ChallengeTests.TimeServer("Wed, 14 Jan 2026 12:00:00 GMT"))
             using (Start game = new Start(connectivityHost: server.Address))
             {
-                string menu = WaitFor(game, "titleTextField", "wait 0.1") + game.Output;
+                string menu = WaitFor(game, "newsTopPlayerName", "wait 0.1") + game.Output;
                 Assert.Contains("text: newsLabel = News", menu);
                 Assert.Contains("text: versionNumber = " + UnityEngine.Application.version, menu);
                 Assert.Contains("text: titleTextField = ", menu);
