@@ -250,8 +250,7 @@ namespace Mirror
             {
                 return;
             }
-            connectState = ConnectState.Disconnected;
-            ready = false;
+            // as Mirror does, the event comes before the state changes: a lost connection is still connected in it, a left one disconnecting
             if (OnDisconnectedEvent != null)
             {
                 try
@@ -263,6 +262,8 @@ namespace Mirror
                     Debug.LogException(e);
                 }
             }
+            connectState = ConnectState.Disconnected;
+            ready = false;
         }
 
         internal static void NetworkUpdate()

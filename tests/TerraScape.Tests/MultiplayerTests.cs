@@ -293,6 +293,21 @@ namespace TerraScape.Tests
         }
 
         [Fact]
+        public void WhenTheHostQuitsTheJoinerGoesBackToTheMainMenu()
+        {
+            using (Start game = new Start())
+            {
+                HostAndJoin(game);
+                game.Type("click Start Game");
+                Assert.True(Pump(game, () => second.Output.Contains("TurnDataChangedHook - hasTurn: True, turn: 1, someoneWon: False [displayName = Hosty")), second.Output);
+                game.Type("key Escape", "click Quit", "click Yes");
+                Assert.True(game.Runner.QuitRequested);
+                // the joiner's program, left in the game, opens the main menu
+                Assert.True(Pump(game, () => second.Output.IndexOf("opened: MainMenu", second.Output.LastIndexOf("scene: Game", StringComparison.Ordinal), StringComparison.Ordinal) > 0), second.Output);
+            }
+        }
+
+        [Fact]
         public void AVersusGameEndsAfterTheRoundInWhichAPlayerReachedTheGoal()
         {
             // the goal left at the dropdown's first value, 240 on Small Squircle
