@@ -63,7 +63,10 @@ namespace TerraScape.Host
             MultiplayerStartPane startPane = Child<MultiplayerStartPane>(content.gameObject, "MultiplayerStartPane");
             Set(panel, "multiplayerStartPane", startPane);
             Set(panel, "lobbyManager", Child<LobbyManager>(content.gameObject, "LobbyManager"));
-            Set(panel, "saveLoadManager", Child<SaveLoadManager>(content.gameObject, "MultiplayerSaveLoadManager"));
+            SaveLoadManager saveLoadManager = Child<SaveLoadManager>(content.gameObject, "MultiplayerSaveLoadManager");
+            Set(saveLoadManager, "loadPanel", CreateLoadPanel(saveLoadManager.transform));
+            Set(saveLoadManager, "savePanel", CreateSavePanel(saveLoadManager.transform));
+            Set(panel, "saveLoadManager", saveLoadManager);
             Set(panel, "hostPanel", Child<Panel>(content.gameObject, "HostSettingsPanel"));
             Set(panel, "lobbyPanel", Child<Panel>(content.gameObject, "HostLobbyPanel"));
             Button hostOnline = Child<Button>(startPane.gameObject, "Host Online");

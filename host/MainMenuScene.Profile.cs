@@ -69,6 +69,14 @@ namespace TerraScape.Host
             Set(panel, "registerAsActive", true);
             Set(panel, "backActionType", BackActionType.SetContentInactive);
             UnityEngine.Events.UnityEvent opened = new UnityEngine.Events.UnityEvent();
+            // the levels stand in a row in the scroll view, as its layout places them, so that the d-pad moves from one to the next
+            opened.AddListener(() =>
+            {
+                for (int i = 0; i < levels.content.childCount; i++)
+                {
+                    levels.content.GetChild(i).localPosition = new Vector3(100f * i, 0f, 0f);
+                }
+            });
             opened.AddListener(panel.FocusCurrentReward);
             Set(panel, "onContentActivatedEvent", opened);
 

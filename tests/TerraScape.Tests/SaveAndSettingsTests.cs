@@ -77,6 +77,23 @@ namespace TerraScape.Tests
         }
 
         [Fact]
+        public void DeletingASaveFromTheMainMenuAsksFirstNoKeepsItAndYesRemovesIt()
+        {
+            using (Start game = new Start())
+            {
+                game.Type(NewMediumSquareGame.Split('|'));
+                game.Type("key Escape", "click Main Menu", "click positiveButton", "wait 2", "click Continue");
+                string save = Path.Combine(UnityEngine.Application.persistentDataPath, "saves", "Medium Square.save");
+                Assert.True(File.Exists(save));
+                Assert.Contains("text: text = Do you really want to delete this?", game.Type("click deleteButton"));
+                game.Type("click negativeButton");
+                Assert.True(File.Exists(save));
+                game.Type("click deleteButton", "click positiveButton");
+                Assert.False(File.Exists(save));
+            }
+        }
+
+        [Fact]
         public void ACreativeGameIsSavedUnderTheTypedName()
         {
             using (Start game = new Start())
