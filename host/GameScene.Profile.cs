@@ -25,7 +25,8 @@ namespace TerraScape.Host
             UnlockDeckAndBuildingNotification unlock = HiddenPanel<UnlockDeckAndBuildingNotification>(menu);
             Set(unlock, "hideWithAnimation", false);
             Set(unlock, "deckNotificationLocaId", "ui_notification_newDeck");
-            Set(unlock, "buildingNotificationLocaId", "ui_notification_newBuilding");
+            Set(unlock, "buildingNotificationLocaId", "ui_notification_newBuildingName");
+            Set(unlock, "buildingUnlockedLocaId", "ui_notification_newBuildingName");
             int buildings = Configurations().decks.GetAllDecks().Max(d => d.DeckBuildings.Count);
             Set(unlock, "buildingsPreviewContainers", Enumerable.Range(0, buildings).Select(i => (Transform)Ui<RectTransform>(Get<RectTransform>(unlock, "content"), "BuildingPreview" + i)).ToArray());
             Set(gameMenu, "unlockDeckAndBuildigNotification", unlock);

@@ -154,12 +154,12 @@ namespace TerraScape.Tests
         }
 
         [Fact]
-        public void AKeepOnFullLandClearsForestsWithoutLosingItsUpgradeMeetsTheRequirementAndTheEighthForestClearedLosesTheMap()
+        public void AKeepOnFullLandClearsForestsWithoutLosingItsUpgradeMeetsTheRequirementAndACardOnTheEighthForestLosesTheMap()
         {
             using (Start game = new Start())
             {
                 string started = game.Type("click Free Game", "click Medium Full Land", "click customSeedInput", "type 4242", "click startButton", "wait 2", "click Close Dialog");
-                Assert.Contains("text: textField = Clear 8 forests and the map is lost.", started);
+                Assert.Contains("text: textField = Play cards on 8 forests and the map is lost.", started);
                 Assert.Contains("text: completionText = Score", started);
                 Assert.Contains("text: amountField = 10", started);
                 Game.currentGame.AddBuilding(BuildingType.Keep, LegendaryBuildingType.None, 1);
@@ -176,7 +176,7 @@ namespace TerraScape.Tests
                     shown += game.Type("cell " + Offset(cell));
                 }
                 shown += game.Type("wait 2");
-                Assert.Contains("text: dialogText = Eight forests are gone: the map is lost.", shown);
+                Assert.Contains("text: dialogText = Cards were played on eight forests: the map is lost.", shown);
                 Assert.Equal(GameOverState.SPLost, Game.currentGame.localPlayer.GetGameOverState());
             }
         }

@@ -81,7 +81,7 @@ namespace TerraScape.Tests
                 game.Type("click KeepButton", "click DeckTreeButton_Medieval");
                 string confirmed = game.Type("click Confirm", "wait 2");
                 Assert.Contains("opened: UnlockDeckAndBuildingNotification", confirmed);
-                Assert.Contains("text: unlockLoca = Watchtower", confirmed);
+                Assert.Contains("text: unlockLoca = New building unlocked: Watchtower", confirmed);
                 Assert.Contains("closed: UnlockDeckAndBuildingNotification", game.Type("wait 5"));
                 NotificationType[] listed = Game.currentGame.gameMenu.GetNotificationHistoryPanel().GetEntryData().Select(e => e.notificationType).ToArray();
                 Assert.Contains(NotificationType.UpgradeKeep, listed);
@@ -93,6 +93,30 @@ namespace TerraScape.Tests
                 Assert.Contains("text: textLocalization = Keep Upgrade", history);
                 Assert.Contains("text: textLocalization = New deck unlocked: Medieval", history);
                 Assert.DoesNotContain("panel: NotificationHistoryPanel", game.Type("click Notifications", "show"));
+            }
+        }
+
+        [Fact]
+        public void ABuildingUnlockedByItsDecksLevelIsNamedInTheNoticeAndInTheHistory()
+        {
+            using (Start game = new Start())
+            {
+                game.Type("click Multiplayer", "click Host Game", "click Host Online", "click Start Game", "wait 3");
+                // in a versus game each building raises its deck's level: the Forest deck's 20th level unlocks the Lumberjack
+                game.Type("action Console", "type buildings add Tree 10", "key Enter", "click Tree");
+                string shown = "";
+                for (int i = 0; i < 20 && !shown.Contains("opened: UnlockDeckAndBuildingNotification"); i++)
+                {
+                    if (Game.currentGame.localPlayer.GetNumberOfLeftDeckSelections() > 0)
+                    {
+                        game.Type("wait 2", "click DeckButton", "click DeckSelectionButton(Clone)", "wait 2", "click Tree");
+                    }
+                    HexCell cell = Game.currentGame.hexGrid.cells.First(c => Game.currentGame.CheckBuildable(Configurations._configs.buildings.GetBuildingByType(BuildingType.Tree), c));
+                    shown += game.Type("cell " + (cell.Coordinates.X + cell.Coordinates.Z / 2) + " " + cell.Coordinates.Z);
+                }
+                Assert.Contains("text: unlockLoca = New building unlocked: Lumberjack", shown);
+                Assert.Contains("closed: UnlockDeckAndBuildingNotification", game.Type("wait 5"));
+                Assert.Contains("text: textLocalization = New building unlocked: Lumberjack", game.Type("click Notifications", "show"));
             }
         }
 
