@@ -20,6 +20,7 @@ namespace TerraScape.Host
             Set(points, "pointsPrefab", UiPrefab<PlayerPoints>("PlayerPoints").gameObject);
             Set(panel, "playersPointsPanel", points);
             Button nextTurn = Ui<Button>(content, "End Turn");
+            nextTurn.gameObject.SetActive(false); // turned on by a multiplayer game's turns
             Set(panel, "nextTurnButton", nextTurn);
             PersistentCall.Add(nextTurn, panel, nameof(IngameMultiplayerPanel.OnEndTurnButtonClicked));
             foreach (string overlay in new[] { "waitingForOtherPlayersPanel", "otherPlayersTurnOverlay", "ownTurnOverlay", "lastTurnOverlay" })

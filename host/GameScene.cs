@@ -287,14 +287,16 @@ namespace TerraScape.Host
             return cardButton;
         }
 
-        /// <summary>What the card info beside the pointer shows stands in its content, shown and hidden with it.</summary>
+        /// <summary>What the card info beside the pointer and the notifications show stands in their content, shown and hidden with it.</summary>
         private static void CreateCardInfoContent(GameMenu gameMenu)
         {
-            CardInfoDynamicPanel info = gameMenu.GetComponentInChildren<CardInfoDynamicPanel>(true);
-            Transform content = Get<RectTransform>(info, "content");
-            foreach (Transform part in Enumerable.Range(0, info.transform.childCount).Select(info.transform.GetChild).Where(p => p != content).ToArray())
+            foreach (Panel info in gameMenu.GetComponentsInChildren<Notification>(true).Prepend<Panel>(gameMenu.GetComponentInChildren<CardInfoDynamicPanel>(true)))
             {
-                part.SetParent(content, false);
+                Transform content = Get<RectTransform>(info, "content");
+                foreach (Transform part in Enumerable.Range(0, info.transform.childCount).Select(info.transform.GetChild).Where(p => p != content).ToArray())
+                {
+                    part.SetParent(content, false);
+                }
             }
         }
 

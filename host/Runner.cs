@@ -364,8 +364,8 @@ namespace TerraScape.Host
 
         /// <summary>
         /// The left button pressed over a control, the pointer moved with it held onto another control and released there, as the
-        /// EventSystem sends a drag: pointer-down, the drag's begin, the drag by the pointer's move, pointer-up, the drop on the
-        /// control under the pointer and the drag's end.
+        /// EventSystem sends a drag: pointer-down, the drag's begin and the drag by the pointer's move (once it moved past the drag
+        /// threshold), pointer-up, the drop on the control under the pointer and the drag's end; or, if the drag never began, the click.
         /// </summary>
         private void DragOnto(GameObject dragged, GameObject target)
         {
@@ -376,16 +376,29 @@ namespace TerraScape.Host
             data.pointerPress = ExecuteEvents.ExecuteHierarchy(dragged, data, ExecuteEvents.pointerDownHandler);
             data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(dragged);
             ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.initializePotentialDrag);
-            ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.beginDragHandler);
-            data.dragging = true;
+            if (((Vector2)target.transform.position - start).magnitude >= EventSystem.current.pixelDragThreshold)
+            {
+                ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.beginDragHandler);
+                data.dragging = true;
+            }
             Hover(target);
             EngineLoop.Step(FrameTime);
             data.position = target.transform.position;
             data.delta = data.position - start;
-            ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.dragHandler);
+            if (data.dragging)
+            {
+                ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.dragHandler);
+            }
             ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
-            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.dropHandler);
-            ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.endDragHandler);
+            if (data.dragging)
+            {
+                ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.dropHandler);
+                ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.endDragHandler);
+            }
+            else if (ExecuteEvents.GetEventHandler<IPointerClickHandler>(dragged) == ExecuteEvents.GetEventHandler<IPointerClickHandler>(target))
+            {
+                ExecuteEvents.Execute(ExecuteEvents.GetEventHandler<IPointerClickHandler>(target), data, ExecuteEvents.pointerClickHandler);
+            }
         }
 
         /// <summary>Where the cell at offset coordinates X, Z appears on the screen.</summary>

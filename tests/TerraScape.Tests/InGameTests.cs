@@ -84,6 +84,16 @@ namespace TerraScape.Tests
         }
 
         [Fact]
+        public void SpaceAtTheDeckThresholdOpensTheDeckSelection()
+        {
+            using (Start game = StartGame())
+            {
+                BuildTreesUntil(game, 20);
+                Assert.Contains("opened: DeckSelectionPanel", game.Type("key Space"));
+            }
+        }
+
+        [Fact]
         public void RecyclingTheSelectedCardScoresItsRecyclePointsUntilUndone()
         {
             using (Start game = StartGame())

@@ -179,7 +179,7 @@ namespace TerraScape.Tests
                 Assert.Contains("closed: PlayerProfilePanel", game.Type("pad buttonEast"));
                 Assert.Contains("selected: Free Game", game.Type("pad dpad 0 -1 0.1", "pad dpad 0 -1 0.1", "show"));
                 Assert.Contains("scene: Game", game.Type("pad buttonSouth", "pad buttonSouth", "wait 2"));
-                Assert.Contains("selected: Settings", game.Type("pad startButton", "pad dpad 0 -1 0.1", "pad dpad 0 -1 0.1", "pad dpad 0 -1 0.1", "show"));
+                Assert.Contains("selected: Settings", game.Type("pad startButton", "pad dpad 0 -1 0.1", "wait 0.25", "pad dpad 0 -1 0.1", "show"));
                 Assert.Contains("opened: SettingsPanel", game.Type("pad buttonSouth"));
                 string back = game.Type("pad buttonEast", "show");
                 Assert.Contains("closed: SettingsPanel", back);
