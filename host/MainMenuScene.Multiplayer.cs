@@ -7,11 +7,11 @@ using static TerraScape.Host.Scenes;
 
 namespace TerraScape.Host
 {
-    /// <summary>The main menu's multiplayer panel: its host tab (map presets, game settings, the Steam lobby) and its join tab (the lobby list).</summary>
+    /// <summary>The main menu's multiplayer panel: its host tab (map presets, game settings, a saved game to load, the Steam lobby) and its join tab (the lobby list).</summary>
     public static partial class MainMenuScene
     {
         /// <summary>The multiplayer panel and its tabs, set on the main menu before it wakes; the "Multiplayer" button opens it.</summary>
-        private static void BuildMultiplayer(GameObject canvas, MainMenu mainMenu, GameObject menu)
+        private static void BuildMultiplayer(GameObject canvas, MainMenu mainMenu, GameObject menu, SaveLoadManager saveLoadManager)
         {
             // the player prefab's data as the asset holds it: Unity stores its strings empty, never null
             TerraScape.Networking.NetworkPlayer player = TerraScape.Networking.NetworkManager._networkManager.playerPrefab.GetComponent<TerraScape.Networking.NetworkPlayer>();
@@ -26,7 +26,7 @@ namespace TerraScape.Host
             TabPanel multiplayerPanel = panelObject.AddComponent<TabPanel>();
             RectTransform content = Child<Image>(panelObject, "content").rectTransform;
             Set(multiplayerPanel, "content", content);
-            MultiplayerHostPanel hostPanel = HostPanel(content.gameObject);
+            MultiplayerHostPanel hostPanel = HostPanel(content.gameObject, saveLoadManager);
             MultiplayerJoinPanel joinPanel = JoinPanel(content.gameObject);
             Set(mainMenu, "multiplayerPanel", multiplayerPanel);
             Set(mainMenu, "multiplayerHostPanel", hostPanel);
@@ -49,7 +49,7 @@ namespace TerraScape.Host
             Child<Button>(menu, "Multiplayer").onClick.AddListener(() => multiplayerPanel.SetContentActive(true));
         }
 
-        private static MultiplayerHostPanel HostPanel(GameObject parent)
+        private static MultiplayerHostPanel HostPanel(GameObject parent, SaveLoadManager saveLoadManager)
         {
             GameObject panelObject = new GameObject("MultiplayerHostPanel", typeof(RectTransform));
             panelObject.transform.SetParent(parent.transform);
@@ -63,10 +63,10 @@ namespace TerraScape.Host
             MultiplayerStartPane startPane = Child<MultiplayerStartPane>(content.gameObject, "MultiplayerStartPane");
             Set(panel, "multiplayerStartPane", startPane);
             Set(panel, "lobbyManager", Child<LobbyManager>(content.gameObject, "LobbyManager"));
-            SaveLoadManager saveLoadManager = Child<SaveLoadManager>(content.gameObject, "MultiplayerSaveLoadManager");
-            Set(saveLoadManager, "loadPanel", CreateLoadPanel(saveLoadManager.transform));
-            Set(saveLoadManager, "savePanel", CreateSavePanel(saveLoadManager.transform));
             Set(panel, "saveLoadManager", saveLoadManager);
+            Button load = Child<Button>(content.gameObject, "Load Game");
+            SceneGlue.Label(load.gameObject, "ui_load");
+            PersistentCall.Add(load, Get<LoadPanel>(saveLoadManager, "loadPanel"), nameof(LoadPanel.ShowForMultiplayer));
             Set(panel, "hostPanel", Child<Panel>(content.gameObject, "HostSettingsPanel"));
             Set(panel, "lobbyPanel", Child<Panel>(content.gameObject, "HostLobbyPanel"));
             Button hostOnline = Child<Button>(startPane.gameObject, "Host Online");

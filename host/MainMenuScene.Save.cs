@@ -18,14 +18,6 @@ namespace TerraScape.Host
         /// </summary>
         private static void CreateSaveAndSettings(GameObject canvas, GameObject menu, MainMenu mainMenu)
         {
-            GameObject managerObject = new GameObject("SaveLoadManager", typeof(RectTransform));
-            managerObject.transform.SetParent(canvas.transform);
-            managerObject.SetActive(false);
-            SaveLoadManager manager = managerObject.AddComponent<SaveLoadManager>();
-            Set(manager, "deactivateContentAtStart", true);
-            Set(manager, "loadPanel", CreateLoadPanel(canvas.transform));
-            Set(manager, "savePanel", CreateSavePanel(canvas.transform));
-            managerObject.SetActive(true);
             Child<Button>(menu, "Continue").onClick.AddListener(mainMenu.SelectContinue);
 
             Object.FindObjectOfType<EventSystem>().gameObject.AddComponent<InputSystemUIInputModule>();
@@ -39,6 +31,20 @@ namespace TerraScape.Host
             GameScene.BackButton(settings, cancel);
             Set(settings, "selectionType", PanelSelectionType.SearchAndSelectFirst);
             BuildSettingsLists(settings);
+        }
+
+        /// <summary>The main menu's one save manager, with its load and save panels; the multiplayer host panel loads its saved games through it.</summary>
+        private static SaveLoadManager CreateSaveLoadManager(GameObject canvas)
+        {
+            GameObject managerObject = new GameObject("SaveLoadManager", typeof(RectTransform));
+            managerObject.transform.SetParent(canvas.transform);
+            managerObject.SetActive(false);
+            SaveLoadManager manager = managerObject.AddComponent<SaveLoadManager>();
+            Set(manager, "deactivateContentAtStart", true);
+            Set(manager, "loadPanel", CreateLoadPanel(canvas.transform));
+            Set(manager, "savePanel", CreateSavePanel(canvas.transform));
+            managerObject.SetActive(true);
+            return manager;
         }
 
         /// <summary>The load panel: its slots stand in a container in its content, each slot's button loads its game, the close button hides the panel.</summary>
@@ -56,6 +62,8 @@ namespace TerraScape.Host
             Button close = Child<Button>(content.gameObject, "closeButton");
             Set(panel, "closeButton", close);
             PersistentCall.Add(close, panel, nameof(LoadPanel.Hide));
+            // a chosen save closes the panel (a multiplayer save goes on to the host panel)
+            PersistentCall.Add(panel, "onLoad", panel, nameof(LoadPanel.Hide));
             GameScene.BackButton(panel, close);
             Set(panel, "selectionType", PanelSelectionType.SearchAndSelectFirst);
             panelObject.SetActive(true);

@@ -50,7 +50,7 @@ namespace TerraScape.Host
             Set(mainMenu, "freeGamePanel", freeGamePanel);
             Set(mainMenu, "scenariosPanel", scenariosPanel);
             BuildChallenges(canvas, mainMenu, menu);
-            BuildMultiplayer(canvas, mainMenu, menu);
+            BuildMultiplayer(canvas, mainMenu, menu, CreateSaveLoadManager(canvas));
             BuildNewsAndLeaderboards(canvas, menu);
             menu.SetActive(true);
             Button freeGame = Child<Button>(menu, "Free Game");

@@ -93,7 +93,7 @@ namespace TerraScape.Tests
                 using (Start game = new Start())
                 {
                     Assert.Equal(LocaLanguage.german, CurrentSettings.currentLanguage);
-                    Assert.Equal("Spiel beenden", Control<UnityEngine.UI.Text>("label").text);
+                    Assert.Equal("Spiel beenden", Control<UnityEngine.UI.Button>("Quit").GetComponentInChildren<UnityEngine.UI.Text>().text);
                     string japanese = game.Type("click Settings", "click languagesDropdown", "click 日本語", "click Apply", "show");
                     Assert.Contains("font: TerraScape SDF + NotoSansJP SDF", japanese);
                     Assert.Contains("label = ゲーム終了", japanese);

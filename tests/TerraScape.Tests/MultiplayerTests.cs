@@ -402,6 +402,26 @@ namespace TerraScape.Tests
         }
 
         [Fact]
+        public void AHostedGameSavedFromThePauseMenuIsHostedAgainFromTheHostPanelWithItsBuilding()
+        {
+            using (Start game = new Start())
+            {
+                game.Type("click Multiplayer", "click Host Game", "wait", "click Host Online", "click Start Game", "wait 2");
+                HexCell cell = Game.currentGame.hexGrid.cells.First(c => Game.currentGame.CheckBuildable(Configurations._configs.buildings.GetBuildingByType(BuildingType.Tree), c));
+                game.Type("click Tree", "cell " + Offset(cell));
+                Assert.Equal(BuildingType.Tree, cell.BuildingType);
+                HexCoordinates tree = cell.Coordinates;
+                Assert.Contains("text = The game has been saved.", game.Type("key Escape", "click Save", "click newSaveNameInput", "type Our Game", "click newSaveButton"));
+                game.Type("click okayButton", "click Main Menu", "click positiveButton", "wait 2");
+                string loaded = game.Type("click Multiplayer", "click Host Game", "click Load Game", "click Our Game");
+                Assert.Contains("closed: LoadPanel", loaded);
+                Assert.Contains("text: lobbyName = Multiplayer", loaded);
+                Assert.Contains("scene: Game", game.Type("click Host Online", "click Start Game", "wait 2"));
+                Assert.Equal(BuildingType.Tree, Game.currentGame.hexGrid.GetCell(tree).BuildingType);
+            }
+        }
+
+        [Fact]
         public void ALobbyOfAnotherGameVersionIsListedWithItsVersionAndNotJoined()
         {
             using (Start game = new Start())
