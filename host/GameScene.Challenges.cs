@@ -26,6 +26,16 @@ namespace TerraScape.Host
             }
         }
 
+        /// <summary>The challenge's name and description in the panel's hidden content, which a challenge game sets and shows.</summary>
+        private static void CreateChallengeInfo(GameMenu gameMenu)
+        {
+            ChallengeInfoPanel panel = Get<ChallengeInfoPanel>(gameMenu, "challengeInfoPanel");
+            RectTransform content = Get<RectTransform>(panel, "content");
+            content.gameObject.SetActive(false);
+            Get<Component>(panel, "challengeNameLocaText").transform.SetParent(content, false);
+            Get<Component>(panel, "challengeDescriptionLoca").transform.SetParent(content, false);
+        }
+
         /// <summary>
         /// A challenge's medal goals under the game menu: once the game is initialized, the game-mode content of a challenge
         /// lists an element per medal of the challenge (its name and the points it needs).

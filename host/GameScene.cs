@@ -84,6 +84,7 @@ namespace TerraScape.Host
             gameObject.SetActive(true);
             CreateGameOver(gameMenu);
             CreateChallengeRatings(gameMenu);
+            CreateChallengeInfo(gameMenu);
             CreateSceneParts(gameMenu);
             CreateWorld();
 
@@ -328,10 +329,10 @@ namespace TerraScape.Host
             return panel;
         }
 
-        /// <summary>The panels on the screen when a game starts: the overlay that fades in the scene, the hand of cards, the deck and keep buttons with their progress, the map markers.</summary>
+        /// <summary>The panels on the screen when a game starts: the overlay that fades in the scene, the hand of cards, the deck and keep buttons with their progress, the map markers, a challenge's name.</summary>
         private static bool IsShownAtStart(Panel panel)
         {
-            return panel is OverlayPanel || panel is BuildingsPanel || panel is DeckButtonPanel || panel is KeepButtonPanel || panel is DeckProgressPanel || panel is MapMarkerPanelVertical;
+            return panel is OverlayPanel || panel is BuildingsPanel || panel is DeckButtonPanel || panel is KeepButtonPanel || panel is DeckProgressPanel || panel is MapMarkerPanelVertical || panel is ChallengeInfoPanel;
         }
 
         /// <summary>The pause menu, closed, with its buttons; a button's label is its name.</summary>

@@ -10,7 +10,7 @@ namespace TerraScape.Tests
         private const string StartFirstChallenge = "click Challenges|click Challenge_challenge_1|click Start Challenge|wait 2";
 
         [Fact]
-        public void TheFirstChallengeStartsWithItsDeckExtrasAndMap()
+        public void TheFirstChallengeStartsWithItsNameDeckExtrasAndMap()
         {
             using (Start game = new Start())
             {
@@ -22,6 +22,7 @@ namespace TerraScape.Tests
                 Assert.Contains("text: targetPoints = 30", shown);
                 Assert.Contains("text: cardName = Hunter", shown);
                 Assert.Contains("text: cardName = Recycle", shown);
+                Assert.Contains("text: challengeNameLocaText = Into the Woods", shown);
             }
         }
 

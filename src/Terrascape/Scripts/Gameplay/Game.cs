@@ -353,6 +353,7 @@ namespace TerraScape.Gameplay {
                 }
 
                 gameMenu.Initialize();
+                gameMenu.SetChallengeInfo(challengeSO);
 
                 localPlayer.SetCurrentSelectableBuildings(buildingStacks);
                 localPlayer.SetCurrentSelectableExtraCards(extraStacks);
