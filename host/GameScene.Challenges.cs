@@ -30,10 +30,8 @@ namespace TerraScape.Host
         private static void CreateChallengeInfo(GameMenu gameMenu)
         {
             ChallengeInfoPanel panel = Get<ChallengeInfoPanel>(gameMenu, "challengeInfoPanel");
-            RectTransform content = Get<RectTransform>(panel, "content");
-            content.gameObject.SetActive(false);
-            Get<Component>(panel, "challengeNameLocaText").transform.SetParent(content, false);
-            Get<Component>(panel, "challengeDescriptionLoca").transform.SetParent(content, false);
+            Get<RectTransform>(panel, "content").gameObject.SetActive(false);
+            PartsIntoContent(panel);
         }
 
         /// <summary>

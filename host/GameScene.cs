@@ -293,11 +293,7 @@ namespace TerraScape.Host
         {
             foreach (Panel info in gameMenu.GetComponentsInChildren<Notification>(true).Prepend<Panel>(gameMenu.GetComponentInChildren<CardInfoDynamicPanel>(true)))
             {
-                Transform content = Get<RectTransform>(info, "content");
-                foreach (Transform part in Enumerable.Range(0, info.transform.childCount).Select(info.transform.GetChild).Where(p => p != content).ToArray())
-                {
-                    part.SetParent(content, false);
-                }
+                PartsIntoContent(info);
             }
         }
 
