@@ -12,7 +12,7 @@ namespace TerraScape.Host
     public static partial class GameScene
     {
         /// <summary>
-        /// The selection manager's navigation on the UI's actions; the pause menu's buttons one under the other, navigated by the
+        /// The selection manager's navigation on the UI's actions; the pause menu's buttons one under the other, each smaller than the step between them, navigated by the
         /// gamepad, with the prompt of its Back key; the hand's prompt of the rotation's button while the gamepad is in use;
         /// the prompt bar of the keys for the keyboard and for the gamepad.
         /// </summary>
@@ -31,6 +31,7 @@ namespace TerraScape.Host
             for (int i = 0; i < buttons.Length; i++)
             {
                 buttons[i].transform.localPosition = new Vector3(0f, -50f * i, 0f);
+                ((RectTransform)buttons[i].transform).sizeDelta = new Vector2(200f, 40f);
             }
             RestrictedAutoNavigation navigation = Unfilled<RestrictedAutoNavigation>(content.gameObject);
             Set(navigation, "staticSelectables", buttons.Cast<UnityEngine.UI.Selectable>().ToArray());

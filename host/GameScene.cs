@@ -40,6 +40,8 @@ namespace TerraScape.Host
             CreateInput();
 
             GameObject canvas = CreateCanvas();
+            // the console's input and output, hidden until the console's panel shows them
+            Ui<TerraScape.UI.Console>(canvas.transform, "Console").gameObject.SetActive(false);
             GameObject menu = new GameObject("GameMenu", typeof(RectTransform));
             menu.transform.SetParent(canvas.transform, false);
             menu.SetActive(false);
@@ -288,10 +290,10 @@ namespace TerraScape.Host
             return cardButton;
         }
 
-        /// <summary>What the card info beside the pointer and the notifications show stands in their content, shown and hidden with it.</summary>
+        /// <summary>What the card info beside the pointer, the pinned card info and the notifications show stands in their content, shown and hidden with it.</summary>
         private static void CreateCardInfoContent(GameMenu gameMenu)
         {
-            foreach (Panel info in gameMenu.GetComponentsInChildren<Notification>(true).Prepend<Panel>(gameMenu.GetComponentInChildren<CardInfoDynamicPanel>(true)))
+            foreach (Panel info in gameMenu.GetComponentsInChildren<Notification>(true).Prepend<Panel>(gameMenu.GetComponentInChildren<CardInfoDynamicPanel>(true)).Prepend(gameMenu.GetComponentInChildren<CardInfoStaticPanel>(true)))
             {
                 PartsIntoContent(info);
             }

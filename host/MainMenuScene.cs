@@ -16,7 +16,7 @@ namespace TerraScape.Host
     /// <summary>The main menu scene: the menu, its new-game panels, the map preview's grid.</summary>
     public static partial class MainMenuScene
     {
-        /// <summary>A new-game panel with one deck icon for each deck that a map can unlock, and its three ranking medals.</summary>
+        /// <summary>A new-game panel with one deck icon for each deck that a map can unlock, its three ranking medals and the player's leaderboard rank.</summary>
         private static NewGamePanel NewGamePanel(GameObject canvas, string name)
         {
             GameObject panelObject = new GameObject(name, typeof(RectTransform));
@@ -26,6 +26,7 @@ namespace TerraScape.Host
             RectTransform content = Child<UnityEngine.UI.Image>(panelObject, "content").rectTransform;
             Set(panel, "content", content);
             Set(panel, "presetPanel", Child<MapPresetPanel>(content.gameObject, "MapPresetPanel"));
+            Set(panel, "leaderboardRank", Child<TerraScape.Leaderboards.UiLeaderboardEntry>(content.gameObject, "LeaderboardRank"));
             int unlockableDecks = Configurations().decks.GetAllDecks().Count(d => d.DeckType != DeckType.Forest && d.DeckType != DeckType.SmallDecks);
             Set(panel, "unlockableDeckIcons", Enumerable.Range(0, unlockableDecks).Select(i => Child<UnlockableDeckIcon>(panelObject, "DeckIcon" + i)).ToArray());
             Set(panel, "mapRankingTransforms", Enumerable.Range(1, 3).Select(i => Child<UnityEngine.UI.Image>(panelObject, "Ranking" + i).transform).ToArray());

@@ -556,24 +556,27 @@ namespace TerraScape.Host
             return history != null && !IsOpenHistory(history);
         }
 
+        /// <summary>The texts on the screen in the order the scene's hierarchy holds them.</summary>
         private static Dictionary<int, string> VisibleTexts()
         {
             Dictionary<int, string> texts = new Dictionary<int, string>();
-            foreach (TMP_Text text in UnityEngine.Object.FindObjectsOfType<TMP_Text>())
+            IEnumerable<KeyValuePair<Component, string>> all = UnityEngine.Object.FindObjectsOfType<TMP_Text>().Where(text => !InClosedHistory(text)).Select(text => new KeyValuePair<Component, string>(text, text.text))
+                .Concat(UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().Select(text => new KeyValuePair<Component, string>(text, text.text)));
+            foreach (KeyValuePair<Component, string> text in all.OrderBy(text => HierarchyOrder(text.Key.transform), StringComparer.Ordinal))
             {
-                if (text.gameObject.activeInHierarchy && !string.IsNullOrWhiteSpace(text.text) && !InClosedHistory(text))
+                if (text.Key.gameObject.activeInHierarchy && !string.IsNullOrWhiteSpace(text.Value))
                 {
-                    texts[text.GetInstanceID()] = text.gameObject.name + " = " + text.text.Trim();
-                }
-            }
-            foreach (UnityEngine.UI.Text text in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>())
-            {
-                if (text.gameObject.activeInHierarchy && !string.IsNullOrWhiteSpace(text.text))
-                {
-                    texts[text.GetInstanceID()] = text.gameObject.name + " = " + text.text.Trim();
+                    texts[text.Key.GetInstanceID()] = text.Key.gameObject.name + " = " + text.Value.Trim();
                 }
             }
             return texts;
+        }
+
+        /// <summary>Where an object stands in the hierarchy: the sibling indices from its root down.</summary>
+        private static string HierarchyOrder(Transform transform)
+        {
+            string order = transform.GetSiblingIndex().ToString("D6");
+            return transform.parent == null ? order : HierarchyOrder(transform.parent) + "." + order;
         }
     }
 

@@ -94,6 +94,19 @@ namespace TerraScape.Tests
         }
 
         [Fact]
+        public void TheChosenCardsPinnedInfoShowsItsPointsUntilItCloses()
+        {
+            using (Start game = StartGame())
+            {
+                string chosen = game.Type("click Tree");
+                Assert.Contains("opened: CardInfoStaticPanel", chosen);
+                Assert.Contains("text: basePointsText = +2", chosen);
+                Assert.Contains("closed: CardInfoStaticPanel", game.Type("action Deselect"));
+                Assert.DoesNotContain("basePointsText", game.Type("show"));
+            }
+        }
+
+        [Fact]
         public void RecyclingTheSelectedCardScoresItsRecyclePointsUntilUndone()
         {
             using (Start game = StartGame())

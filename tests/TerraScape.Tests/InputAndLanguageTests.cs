@@ -97,8 +97,8 @@ namespace TerraScape.Tests
                     string japanese = game.Type("click Settings", "click languagesDropdown", "click 日本語", "click Apply", "show");
                     Assert.Contains("font: TerraScape SDF + NotoSansJP SDF", japanese);
                     Assert.Contains("label = ゲーム終了", japanese);
-                    Assert.Contains("mapDescription = 平らな地形の小さな角丸四角マップ。", japanese);
-                    game.Type("click Cancel", "click Free Game", "click Medium Square", "click saveSandboxModeToggle", "click startButton", "wait 2", "key Escape");
+                    Assert.Contains("mapDescription = 平らな地形の小さな角丸四角マップ。", game.Type("click Cancel", "click Free Game", "show"));
+                    game.Type("click Medium Square", "click saveSandboxModeToggle", "click startButton", "wait 2", "key Escape");
                     Assert.Contains("newSaveNameText = ゲームをセーブ 20", game.Type("click Save"));
                 }
             }
@@ -159,7 +159,25 @@ namespace TerraScape.Tests
                 Assert.True(Gameplay.PlayerInput.CurrentMouse.position.ReadValue().x > x + 100f);
                 game.Type("click Cancel");
                 game.Type(NewGame.Split('|'));
-                Assert.Contains("selected: Save", game.Type("key Escape", "pad dpad 0 -1 0.1", "show"));
+                Assert.Contains("selected: Retry", game.Type("key Escape", "pad dpad 0 -1 0.1", "show"));
+            }
+        }
+
+        [Fact]
+        public void ThePauseMenusDpadStepsThroughEachButtonToQuitWhoseYesEndsTheProgram()
+        {
+            using (Start game = new Start())
+            {
+                game.Type(NewGame.Split('|'));
+                Assert.Contains("selected: Continue", game.Type("pad startButton", "show"));
+                foreach (string button in new[] { "Retry", "Save", "Load", "Settings", "Save & Quit", "Main Menu", "Quit" })
+                {
+                    Assert.Contains("selected: " + button, game.Type("wait 0.25", "pad dpad 0 -1 0.1", "show"));
+                }
+                Assert.Contains("selected: positiveButton", game.Type("pad buttonSouth", "pad dpad 1 0 0.1", "show"));
+                Assert.False(game.Runner.QuitRequested);
+                game.Type("pad buttonSouth");
+                Assert.True(game.Runner.QuitRequested);
             }
         }
 
@@ -176,10 +194,13 @@ namespace TerraScape.Tests
                 Assert.Contains("selected: BannerFrontElements", game.Type("pad buttonSouth", "show"));
                 Assert.Equal("Profile Level #" + profile.OverallLevel, UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject.GetComponentInParent<UiPlayerProfileLevel>().name);
                 Assert.True(Control<UnityEngine.UI.ScrollRect>("PlayerLevels").horizontalNormalizedPosition > 0f);
+                // left of the rewards the profile's Titles button, no control of a closed panel
+                Assert.Contains("selected: Titles", game.Type("pad dpad -1 0 0.1", "wait 0.25", "pad dpad -1 0 0.1", "show"));
                 Assert.Contains("closed: PlayerProfilePanel", game.Type("pad buttonEast"));
                 Assert.Contains("selected: Free Game", game.Type("pad dpad 0 -1 0.1", "pad dpad 0 -1 0.1", "show"));
                 Assert.Contains("scene: Game", game.Type("pad buttonSouth", "pad buttonSouth", "wait 2"));
-                Assert.Contains("selected: Settings", game.Type("pad startButton", "pad dpad 0 -1 0.1", "wait 0.25", "pad dpad 0 -1 0.1", "show"));
+                Assert.Contains("selected: Save", game.Type("pad startButton", "pad dpad 0 -1 0.1", "wait 0.25", "pad dpad 0 -1 0.1", "show"));
+                Assert.Contains("selected: Settings", game.Type("wait 0.25", "pad dpad 0 -1 0.1", "wait 0.25", "pad dpad 0 -1 0.1", "show"));
                 Assert.Contains("opened: SettingsPanel", game.Type("pad buttonSouth"));
                 string back = game.Type("pad buttonEast", "show");
                 Assert.Contains("closed: SettingsPanel", back);

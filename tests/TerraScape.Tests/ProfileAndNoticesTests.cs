@@ -169,6 +169,25 @@ namespace TerraScape.Tests
         }
 
         [Fact]
+        public void TheLogShowsItsNewestEntryFirstOnceItReusesItsEntries()
+        {
+            using (Start game = new Start())
+            {
+                game.Type("click Multiplayer", "click Host Game", "click Host Online", "click Start Game", "wait 3");
+                Game.currentGame.AddBuilding(BuildingType.Tree, LegendaryBuildingType.None, 7);
+                game.Type("click Tree");
+                foreach (HexCell cell in Game.currentGame.hexGrid.cells.Where(c => Game.currentGame.CheckBuildable(Configurations._configs.buildings.GetBuildingByType(BuildingType.Tree), c)).Take(12).ToList())
+                {
+                    game.Type("cell " + (cell.Coordinates.X + cell.Coordinates.Z / 2) + " " + cell.Coordinates.Z);
+                }
+                string[] newestFirst = GameData.loadedData.logs.Where(l => l.logType == TerraScape.Gameplay.LogType.BuiltBuilding).Reverse().Take(10).Select(l => l.points.ToString()).ToArray();
+                Assert.True(newestFirst.Distinct().Count() > 1);
+                string shown = System.Text.RegularExpressions.Regex.Replace(game.Type("show"), "<[^>]*>", "");
+                Assert.Equal(newestFirst, System.Text.RegularExpressions.Regex.Matches(shown, " built Building Tree for (\\d+) points").Select(m => m.Groups[1].Value));
+            }
+        }
+
+        [Fact]
         public void TheTutorialPanelOpensAndCloses()
         {
             using (Start game = new Start())
