@@ -560,14 +560,12 @@ namespace TerraScape.Host
         private static Dictionary<int, string> VisibleTexts()
         {
             Dictionary<int, string> texts = new Dictionary<int, string>();
-            IEnumerable<KeyValuePair<Component, string>> all = UnityEngine.Object.FindObjectsOfType<TMP_Text>().Where(text => !InClosedHistory(text)).Select(text => new KeyValuePair<Component, string>(text, text.text))
-                .Concat(UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().Select(text => new KeyValuePair<Component, string>(text, text.text)));
-            foreach (KeyValuePair<Component, string> text in all.OrderBy(text => HierarchyOrder(text.Key.transform), StringComparer.Ordinal))
+            IEnumerable<KeyValuePair<Component, string>> shown = UnityEngine.Object.FindObjectsOfType<TMP_Text>().Where(text => !InClosedHistory(text)).Select(text => new KeyValuePair<Component, string>(text, text.text))
+                .Concat(UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().Select(text => new KeyValuePair<Component, string>(text, text.text)))
+                .Where(text => text.Key.gameObject.activeInHierarchy && !string.IsNullOrWhiteSpace(text.Value));
+            foreach (KeyValuePair<Component, string> text in shown.OrderBy(text => HierarchyOrder(text.Key.transform), StringComparer.Ordinal))
             {
-                if (text.Key.gameObject.activeInHierarchy && !string.IsNullOrWhiteSpace(text.Value))
-                {
-                    texts[text.Key.GetInstanceID()] = text.Key.gameObject.name + " = " + text.Value.Trim();
-                }
+                texts[text.Key.GetInstanceID()] = text.Key.gameObject.name + " = " + text.Value.Trim();
             }
             return texts;
         }

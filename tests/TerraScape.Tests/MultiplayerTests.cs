@@ -295,11 +295,8 @@ namespace TerraScape.Tests
         [Fact]
         public void WhenTheHostQuitsTheJoinerGoesBackToTheMainMenu()
         {
-            using (Start game = new Start())
+            using (Start game = StartOnAMapWithRoomForKeeps())
             {
-                HostAndJoin(game);
-                game.Type("click Start Game");
-                Assert.True(Pump(game, () => second.Output.Contains("TurnDataChangedHook - hasTurn: True, turn: 1, someoneWon: False [displayName = Hosty")), second.Output);
                 game.Type("key Escape", "click Quit", "click Yes");
                 Assert.True(game.Runner.QuitRequested);
                 // the joiner's program, left in the game, opens the main menu
