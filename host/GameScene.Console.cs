@@ -37,6 +37,7 @@ namespace TerraScape.Host
             }
             Set(tabBar, "tabButtons", tabButtons);
             Set(glossary, "tabBar", tabBar);
+            Set(glossary, "glossaryHeading", Ui<TerraScape.Loca.TMPLocalization>(content, "glossaryHeading"));
         }
 
         /// <summary>A tab's texts, icons and lists, laid out in its content: hidden with it.</summary>

@@ -72,7 +72,6 @@ namespace TerraScape.Host
             tooltipObject.SetActive(true);
             if (inGame)
             {
-                Object.DestroyImmediate(Get<Button>(tooltipPanel, "cancelButton").gameObject);
                 Get<Toggle>(tooltipPanel, "dontShowToggle").transform.SetParent(Get<GameObject>(tooltipPanel, "dontShowToggleContainer").transform, false);
             }
 

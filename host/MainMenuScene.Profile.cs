@@ -25,7 +25,8 @@ namespace TerraScape.Host
             panelObject.transform.SetParent(canvas.transform);
             panelObject.SetActive(false);
             PlayerProfilePanel panel = panelObject.AddComponent<PlayerProfilePanel>();
-            RectTransform content = Rect(panelObject, "content");
+            // the profile's content is its own object: its OnDisable closes the titles and the banner editor when it closes
+            RectTransform content = (RectTransform)panelObject.transform;
             Set(panel, "content", content);
             Set(panel, "deactivateContentAtStart", true);
 

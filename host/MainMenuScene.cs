@@ -31,7 +31,8 @@ namespace TerraScape.Host
             Set(panel, "unlockableDeckIcons", Enumerable.Range(0, unlockableDecks).Select(i => Child<UnlockableDeckIcon>(panelObject, "DeckIcon" + i)).ToArray());
             Set(panel, "mapRankingTransforms", Enumerable.Range(1, 3).Select(i => Child<UnityEngine.UI.Image>(panelObject, "Ranking" + i).transform).ToArray());
             panelObject.SetActive(true);
-            GameScene.BackButton(panel, Get<Button>(panel, "cancelButton"));
+            PartsIntoContent(panel);
+            GameScene.BackButton(panel, Child<Button>(content.gameObject, "Cancel"));
             Set(panel, "selectionType", PanelSelectionType.Manual);
             Set(panel, "firstSelected", Get<Button>(panel, "startButton").gameObject);
             return panel;
@@ -60,7 +61,7 @@ namespace TerraScape.Host
             quit.onClick.AddListener(mainMenu.SelectQuit);
             SceneGlue.Label(quit.gameObject, "ui_quit_game_heading");
             Get<Button>(freeGamePanel, "startButton").onClick.AddListener(freeGamePanel.SelectStart);
-            Get<Button>(freeGamePanel, "cancelButton")?.onClick.AddListener(freeGamePanel.SelectCancel);
+            Get<Button>(freeGamePanel, "cancelButton").onClick.AddListener(freeGamePanel.SelectCancel);
             CreateProfile(canvas, menu);
             BuildInput(menu);
             CreateQuests(canvas, menu);

@@ -167,8 +167,8 @@ namespace TerraScape.Host
         private void Click(string target)
         {
             GameObject clicked = FindControl(target);
+            Hover(clicked);
             PointerEventData data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
-            ExecuteEvents.Execute(clicked, data, ExecuteEvents.pointerEnterHandler);
             ExecuteEvents.Execute(clicked, data, ExecuteEvents.pointerDownHandler);
             ExecuteEvents.Execute(clicked, data, ExecuteEvents.pointerUpHandler);
             ExecuteEvents.Execute(clicked, data, ExecuteEvents.pointerClickHandler);

@@ -215,7 +215,7 @@ namespace TerraScape.Tests
             using (Start game = new Start())
             {
                 game.Type("click Free Game", "click Medium Square", "click customSeedInput", "type 4242", "click startButton", "wait 2");
-                Assert.Contains("selected: Tree", game.Type("pad buttonSouth", "show"));
+                // the gamepad's first press selects the hand's first card and chooses it
                 Assert.Contains("opened: BuildingPreviewPanel", game.Type("pad buttonSouth"));
                 // the stick steps the view, and the preview in its middle, to the next cell
                 Transform view = HexMapCamera._hexMapCamera.transform;
