@@ -114,6 +114,7 @@ namespace TerraScape.Tests
                 Assert.Contains("text: hintTitleLoca = Placing Buildings", game.Type("click Hints"));
                 Assert.Contains("text: hintTitleLoca = Keep Upgrade", game.Type("click Keep Upgrade"));
                 Assert.Contains("closed: GlossaryPanel", game.Type("action GlossarySelection 1 0"));
+                Assert.DoesNotContain("glossaryHeading", game.Type("show"));
             }
         }
 

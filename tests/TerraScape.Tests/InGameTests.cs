@@ -102,7 +102,8 @@ namespace TerraScape.Tests
                 Assert.Contains("opened: CardInfoStaticPanel", chosen);
                 Assert.Contains("text: basePointsText = +2", chosen);
                 Assert.Contains("closed: CardInfoStaticPanel", game.Type("action Deselect"));
-                Assert.DoesNotContain("basePointsText", game.Type("show"));
+                // the card info beside the pointer closes as the pointer leaves the clicked card
+                Assert.DoesNotContain("basePointsText", game.Type("point 5 6", "show"));
             }
         }
 

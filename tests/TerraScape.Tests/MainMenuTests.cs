@@ -11,6 +11,8 @@ namespace TerraScape.Tests
             using (Start game = new Start())
             {
                 Assert.Contains("scene: MainMenu", game.Output);
+                // the closed new-game panels' map texts are hidden with them
+                Assert.DoesNotContain("mapLoca", game.Type("show"));
                 string shown = game.Type("click Free Game");
                 Assert.Contains("opened: FreeGamePanel", shown);
                 Assert.Contains("nameLoca = ", shown);

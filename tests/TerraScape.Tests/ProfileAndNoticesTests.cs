@@ -37,9 +37,12 @@ namespace TerraScape.Tests
                 }
                 using (Start game = new Start(folder))
                 {
-                    Assert.Contains("text: titleLocaField = Architect", game.Output);
+                    Assert.Contains("text: titleLocaField = Architect", game.Type("click PlayerProfileMenuItem"));
                     // back to the first title, which the other tests' players show
-                    game.Type("click PlayerProfileMenuItem", "click Titles", "click Settler");
+                    game.Type("click Titles", "click Settler");
+                    // the titles close with the profile
+                    game.Type("pad buttonEast");
+                    Assert.DoesNotContain("TitlesPanel", game.Type("show"));
                 }
             }
             finally
