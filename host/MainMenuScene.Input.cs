@@ -96,12 +96,23 @@ namespace TerraScape.Host
             scroll.content.sizeDelta = new Vector2(0f, 40f * keybinds.GetComponentsInChildren<RebindActionUI>(true).Length);
             scroll.horizontal = false;
             Set(scroll.gameObject.AddComponent<GamepadScrollHelper>(), "scrollRect", scroll);
+            // a row for each setting (its toggle, slider or field and its reset button side by side), the rows one under the other, then Apply and Cancel; the keybinds at the right
+            scroll.transform.localPosition = new Vector3(400f, 0f, 0f);
+            Vector3 place = new Vector3(0f, 50f, 0f);
+            string row = null;
+            foreach (UnityEngine.UI.Selectable control in content.GetComponentsInChildren<UnityEngine.UI.Selectable>(true).Where(c => c.transform.parent == content))
+            {
+                string setting = System.Text.RegularExpressions.Regex.Replace(control.name, "(Toggle|Slider|Input|Dropdown|ResetButton)$", string.Empty);
+                place = setting == row ? place + new Vector3(150f, 0f, 0f) : new Vector3(-300f, place.y - 50f, 0f);
+                control.transform.localPosition = place;
+                row = setting;
+            }
         }
 
         /// <summary>A container with a row for each binding on the device: the row "Rebind ACTION[ PART]" holds its key in the text "ACTION[ PART]".</summary>
         private static GameObject KeybindRows(GameObject parent, string name, string device)
         {
-            GameObject container = new GameObject(name, typeof(RectTransform));
+            GameObject container = new GameObject(name, typeof(RectTransform), typeof(VerticalLayoutGroup));
             container.transform.SetParent(parent.transform, false);
             container.SetActive(false);
             HashSet<string> names = new HashSet<string>();

@@ -45,6 +45,13 @@ namespace TerraScape.Host
                 joinPanel.RefeshSteamComponents();
                 joinPanel.SetContentActive(true);
             });
+            // the host and join tabs side by side above their content; the panel takes the gamepad's selection on the first, the Back key closes it
+            host.transform.localPosition = new Vector3(-100f, 300f, 0f);
+            join.transform.localPosition = new Vector3(100f, 300f, 0f);
+            Set(multiplayerPanel, "registerAsActive", true);
+            Set(multiplayerPanel, "selectionType", PanelSelectionType.Manual);
+            Set(multiplayerPanel, "firstSelected", host.gameObject);
+            Set(multiplayerPanel, "backActionType", BackActionType.SetContentInactive);
             panelObject.SetActive(true);
             Child<Button>(menu, "Multiplayer").onClick.AddListener(() => multiplayerPanel.SetContentActive(true));
         }

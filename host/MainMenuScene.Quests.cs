@@ -27,7 +27,8 @@ namespace TerraScape.Host
             Set(panel, "registerAsActive", true);
             Set(panel, "selectionType", PanelSelectionType.SearchAndSelectFirst);
             Set(panel, "backActionType", BackActionType.SetContentInactive);
-            Set(panel, "questContainer", Rect(content.gameObject, "questContainer"));
+            // the quests one under the other, their details at the right
+            Set(panel, "questContainer", Rect(content.gameObject, "questContainer").gameObject.AddComponent<VerticalLayoutGroup>().transform);
             GameObject quest = ButtonPrefab("Quest", typeof(UiQuestObjective));
             TerraScape.Loca.TMPLocalization completed = Child<TerraScape.Loca.TMPLocalization>(quest, "questCompleted");
             Set(completed, "locaId", "ui_quest_completed");
@@ -35,6 +36,7 @@ namespace TerraScape.Host
             Set(quest.GetComponent<UiQuestObjective>(), "completedElements", new[] { completed.gameObject });
             Set(panel, "questPrefab", quest);
             RectTransform details = Rect(content.gameObject, "details");
+            details.localPosition = new Vector3(300f, 0f, 0f);
             Set(panel, "detailsContainer", details.gameObject);
             foreach (string field in new[] { "titleField", "descriptionField", "progressField" })
             {

@@ -25,7 +25,11 @@ namespace TerraScape.Host
             NewGamePanel panel = panelObject.AddComponent<NewGamePanel>();
             RectTransform content = Child<UnityEngine.UI.Image>(panelObject, "content").rectTransform;
             Set(panel, "content", content);
-            Set(panel, "presetPanel", Child<MapPresetPanel>(content.gameObject, "MapPresetPanel"));
+            MapPresetPanel presets = Child<MapPresetPanel>(content.gameObject, "MapPresetPanel");
+            // the presets side by side in rows, the rows one under the other, as the scene's layout groups place them
+            Set(presets, "toggleGroup", Child<VerticalLayoutGroup>(presets.gameObject, "toggleGroup").gameObject.AddComponent<ToggleGroup>());
+            Set(presets, "rowDummy", Child<HorizontalLayoutGroup>(presets.gameObject, "rowDummy").transform);
+            Set(panel, "presetPanel", presets);
             Set(panel, "leaderboardRank", Child<TerraScape.Leaderboards.UiLeaderboardEntry>(content.gameObject, "LeaderboardRank"));
             int unlockableDecks = Configurations().decks.GetAllDecks().Count(d => d.DeckType != DeckType.Forest && d.DeckType != DeckType.SmallDecks);
             Set(panel, "unlockableDeckIcons", Enumerable.Range(0, unlockableDecks).Select(i => Child<UnlockableDeckIcon>(panelObject, "DeckIcon" + i)).ToArray());
@@ -33,6 +37,13 @@ namespace TerraScape.Host
             panelObject.SetActive(true);
             PartsIntoContent(panel);
             GameScene.BackButton(panel, Child<Button>(content.gameObject, "Cancel"));
+            // the presets at the left; the seed, the sandbox toggle, the start and cancel buttons and the leaderboard rank one under the other at the right
+            presets.transform.localPosition = new Vector3(-400f, 150f, 0f);
+            string[] column = { "customSeedInput", "saveSandboxModeToggle", "startButton", "Cancel", "LeaderboardRank" };
+            for (int i = 0; i < column.Length; i++)
+            {
+                content.Find(column[i]).localPosition = new Vector3(200f, 100f - 50f * i, 0f);
+            }
             Set(panel, "selectionType", PanelSelectionType.Manual);
             Set(panel, "firstSelected", Get<Button>(panel, "startButton").gameObject);
             return panel;

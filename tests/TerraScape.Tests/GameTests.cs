@@ -118,8 +118,8 @@ namespace TerraScape.Tests
                     MetaPlayerData profile = MetaProgression.GetPlayerProfileData();
                     Assert.True(experience > 0);
                     Assert.Equal((experience, level, banner), (profile.GetThemeExperience(ThemeType.Default), profile.OverallLevel, profile.GetBannerToString()));
-                    Assert.Contains("text: levelField = " + level, game.Output);
-                    Assert.Contains("text: titleLocaField = Architect", game.Output);
+                    Assert.Contains("text: playerTitleLoca = Architect", game.Output);
+                    Assert.Contains("text: levelField = " + level, game.Type("click PlayerProfileMenuItem"));
                     Assert.False(CurrentSettings.ReadCloudsToggledAsBoolean());
                     Assert.False(GlobalHintManager.GetHintTypeState(HintType.Tutorial));
                 }

@@ -198,7 +198,10 @@ namespace TerraScape.Tests
                 Assert.Contains("selected: Titles", game.Type("pad dpad -1 0 0.1", "wait 0.25", "pad dpad -1 0 0.1", "show"));
                 Assert.Contains("closed: PlayerProfilePanel", game.Type("pad buttonEast"));
                 Assert.Contains("selected: Free Game", game.Type("pad dpad 0 -1 0.1", "pad dpad 0 -1 0.1", "show"));
-                Assert.Contains("scene: Game", game.Type("pad buttonSouth", "pad buttonSouth", "wait 2"));
+                // the Free Game panel opens on its start button, left of it the presets' first row: the second preset picked, right and down the start button starts it
+                Assert.Contains("text: mapLoca = Medium Square", game.Type("pad buttonSouth", "pad dpad -1 0 0.1", "pad dpad -1 0 0.1", "pad buttonSouth"));
+                Assert.Contains("selected: startButton", game.Type("pad dpad 1 0 0.1", "pad dpad 1 0 0.1", "pad dpad 0 -1 0.1", "show"));
+                Assert.Contains("text: textField = Highscore: Medium Square", game.Type("pad buttonSouth", "wait 2"));
                 Assert.Contains("selected: Save", game.Type("pad startButton", "pad dpad 0 -1 0.1", "wait 0.25", "pad dpad 0 -1 0.1", "show"));
                 Assert.Contains("selected: Settings", game.Type("wait 0.25", "pad dpad 0 -1 0.1", "wait 0.25", "pad dpad 0 -1 0.1", "show"));
                 Assert.Contains("opened: SettingsPanel", game.Type("pad buttonSouth"));

@@ -37,7 +37,7 @@ namespace TerraScape.Tests
                 }
                 using (Start game = new Start(folder))
                 {
-                    Assert.Contains("text: titleLocaField = Architect", game.Output);
+                    Assert.Contains("text: playerTitleLoca = Architect", game.Output);
                     // back to the first title, which the other tests' players show
                     game.Type("click PlayerProfileMenuItem", "click Titles", "click Settler");
                 }

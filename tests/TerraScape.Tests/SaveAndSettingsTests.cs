@@ -135,6 +135,21 @@ namespace TerraScape.Tests
         }
 
         [Fact]
+        public void TheGamepadPicksALanguageInTheSettingsAndStepsDownTheRowsToApply()
+        {
+            using (Start game = new Start())
+            {
+                Assert.Contains("selected: languagesDropdown", game.Type(Enumerable.Repeat("pad dpad 0 -1 0.1", 6).Append("pad buttonSouth").Append("show").ToArray()));
+                // the list opens on the chosen language, the d-pad steps to the next, the south button picks it and closes the list
+                Assert.Contains("selected: Item 1: Deutsch", game.Type("pad buttonSouth", "pad dpad 0 -1 0.1", "show"));
+                Assert.Contains("selected: uiScaleSlider", game.Type("pad buttonSouth", "pad dpad 0 -1 0.1", "show"));
+                Assert.Contains("selected: Apply", game.Type(Enumerable.Repeat("pad dpad 0 -1 0.1", 26).Append("show").ToArray()));
+                Assert.Contains("text: label = Spiel beenden", game.Type("pad buttonSouth"));
+                Assert.Equal(LocaLanguage.german, CurrentSettings.ReadCurrentLanguage());
+            }
+        }
+
+        [Fact]
         public void CancelledSettingsAreDropped()
         {
             using (Start game = new Start())

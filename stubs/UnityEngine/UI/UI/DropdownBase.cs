@@ -163,7 +163,10 @@ namespace UnityEngine.UI
             RefreshShownValue();
         }
 
-        /// <summary>Opens the list: an item toggle for each option, labelled with its text; choosing one sets the value and closes the list.</summary>
+        /// <summary>
+        /// Opens the list: an item toggle for each option, labelled with its text, the chosen one selected, each navigating up and down to its
+        /// neighbours; choosing one sets the value and closes the list, which selects the dropdown again.
+        /// </summary>
         public void Show()
         {
             if (!IsActive() || !IsInteractable() || expanded)
@@ -173,6 +176,7 @@ namespace UnityEngine.UI
             expanded = true;
             m_List = new GameObject("Dropdown List", typeof(RectTransform));
             m_List.transform.SetParent(transform, false);
+            Toggle previous = null;
             for (int i = 0; i < m_Options.Count; i++)
             {
                 int index = i;
@@ -184,6 +188,19 @@ namespace UnityEngine.UI
                 label.transform.SetParent(item.transform, false);
                 ShowText(AddItemText(label), m_Options[i].text ?? string.Empty);
                 toggle.onValueChanged.AddListener(on => OnSelectItem(index));
+                if (previous != null)
+                {
+                    Navigation above = previous.navigation;
+                    above.mode = Navigation.Mode.Explicit;
+                    above.selectOnDown = toggle;
+                    previous.navigation = above;
+                    toggle.navigation = new Navigation { mode = Navigation.Mode.Explicit, selectOnUp = previous };
+                }
+                previous = toggle;
+                if (i == m_Value)
+                {
+                    toggle.Select();
+                }
             }
         }
 
@@ -194,6 +211,7 @@ namespace UnityEngine.UI
             {
                 Destroy(m_List);
                 m_List = null;
+                Select();
             }
         }
 

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.UI's layout groups (Unity UI): LayoutGroup and its horizontal, vertical and grid forms; values kept, no layout computed.
+// Stand-in for UnityEngine.UI's layout groups (Unity UI): LayoutGroup and its horizontal, vertical and grid forms; the horizontal and vertical
+// groups place their children in a row or a column at each frame's layout pass (the children keep their sizes), the grid keeps its values.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -64,6 +65,22 @@ namespace UnityEngine.UI
             SetDirty();
         }
 
+        /// <summary>The canvas's layout pass before the frame is drawn.</summary>
+        private void LateUpdate()
+        {
+            SetLayoutHorizontal();
+            SetLayoutVertical();
+        }
+
+        /// <summary>The child anchored to the group's top left corner, placed at the distance along the axis from it.</summary>
+        protected void SetChildAlongAxis(RectTransform rect, int axis, float pos)
+        {
+            rect.anchorMin = rect.anchorMax = new Vector2(0f, 1f);
+            Vector2 position = rect.anchoredPosition;
+            position[axis] = axis == 0 ? pos + rect.sizeDelta.x * rect.pivot.x : -pos - rect.sizeDelta.y * (1f - rect.pivot.y);
+            rect.anchoredPosition = position;
+        }
+
         protected override void OnDisable()
         {
             m_Tracker.Clear();
@@ -110,21 +127,42 @@ namespace UnityEngine.UI
         {
         }
 
-        public override void SetLayoutHorizontal()
+        /// <summary>Along the group's axis the children one after the other with the spacing between them, across it at the group's edge.</summary>
+        protected void SetChildrenAlongAxis(int axis, bool isVertical)
         {
-        }
-
-        public override void SetLayoutVertical()
-        {
+            float pos = 0f;
+            foreach (RectTransform child in rectChildren)
+            {
+                SetChildAlongAxis(child, axis, (axis == 1) == isVertical ? pos : 0f);
+                pos += child.sizeDelta[axis] + m_Spacing;
+            }
         }
     }
 
     public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
     {
+        public override void SetLayoutHorizontal()
+        {
+            SetChildrenAlongAxis(0, false);
+        }
+
+        public override void SetLayoutVertical()
+        {
+            SetChildrenAlongAxis(1, false);
+        }
     }
 
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
     {
+        public override void SetLayoutHorizontal()
+        {
+            SetChildrenAlongAxis(0, true);
+        }
+
+        public override void SetLayoutVertical()
+        {
+            SetChildrenAlongAxis(1, true);
+        }
     }
 
     public class GridLayoutGroup : LayoutGroup
