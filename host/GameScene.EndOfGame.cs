@@ -65,7 +65,9 @@ namespace TerraScape.Host
             RectTransform statistics = Ui<RectTransform>(content, "Statistics");
             statistics.gameObject.SetActive(false);
             Set(mapRating, "statisticsPanel", statistics.gameObject);
-            MenuButton(content, "Toggle Statistics", mapRating, nameof(MapRatingPanel.ToggleStatistics));
+            // the rating's button that the gamepad selects first
+            Set(mapRating, "selectionType", PanelSelectionType.Manual);
+            Set(mapRating, "firstSelected", MenuButton(content, "Toggle Statistics", mapRating, nameof(MapRatingPanel.ToggleStatistics)).gameObject);
 
             GameObject entry = EngineLoop.CreatePrefab("StatisticEntry", typeof(RectTransform), typeof(StatisticEntry));
             Set(entry.GetComponent<StatisticEntry>(), "statsLoca", Ui<TMPLocalization>(entry.transform, "statName"));

@@ -23,6 +23,8 @@ namespace TerraScape.Host
             Set(keepButtonPanel, "deckTreeButton", PanelButton(keepButtonPanel.transform, "DeckTreeButton", keepButtonPanel, nameof(KeepButtonPanel.ToggleDeckTree)));
 
             DeckTreePanel deckTree = menu.GetComponentInChildren<DeckTreePanel>(true);
+            BackEvent(deckTree, deckTree.ToggleDeckTree);
+            Set(deckTree, "uiNavigationReference", Reference("UI/Navigate"));
             Set(deckTree, "confirmButton", PanelButton(Get<RectTransform>(deckTree, "content"), "Confirm", deckTree, nameof(DeckTreePanel.ConfirmDeck)));
             foreach (DeckTreeButton treeButton in Get<List<DeckTreeButton>>(deckTree, "deckTreeButtons"))
             {
@@ -45,6 +47,8 @@ namespace TerraScape.Host
             Set(notifications, "listEntryPrefab", entry);
 
             DeckSelectionPanel deckSelection = HiddenPanel<DeckSelectionPanel>(menu);
+            CardCycling(deckSelection);
+            BackEvent(deckSelection, deckSelection.ToggleSelectionPanel);
             Set(deckSelection, "decksContainer", Get<RectTransform>(deckSelection, "content"));
             Set(deckSelection, "defaultDeckButton", SelectionPrefab<DeckSelectionButton>("DeckSelectionButton", nameof(DeckSelectionButton.SelectDeck)));
             ExtraSelectionButton extraButton = SelectionPrefab<ExtraSelectionButton>("ExtraSelectionButton", nameof(ExtraSelectionButton.SelectExtra));

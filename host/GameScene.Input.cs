@@ -41,10 +41,8 @@ namespace TerraScape.Host
             // the hand is the gamepad's first panel: its shoulder buttons cycle its cards, the south button chooses one, whose preview
             // the building preview panel keeps (the slower camera, a moment before the south button places it, Back cancels it)
             BuildingsPanel hand = menu.GetComponentInChildren<BuildingsPanel>(true);
-            Set(hand, "registerAsActive", true);
+            CardCycling(hand);
             Set(hand, "firstSelected", hand.gameObject);
-            Set(hand, "previousCardAction", Reference("Player/PreviousCard"));
-            Set(hand, "nextCardAction", Reference("Player/NextCard"));
             BuildingPreviewPanel preview = HiddenPanel<BuildingPreviewPanel>(menu);
             Set(preview, "registerAsActive", true);
             Set(preview, "placeActionReference", Reference("Player/Build"));
@@ -105,6 +103,24 @@ namespace TerraScape.Host
             Set(panel, "registerAsActive", true);
             Set(panel, "backActionType", BackActionType.ButtonEvents);
             Set(panel, "cancelButton", button);
+        }
+
+        /// <summary>A panel that the gamepad selects in and that its Back key (Escape, the east button), and a panel that closes it as it opens, close through the method.</summary>
+        private static void BackEvent(Panel panel, UnityEngine.Events.UnityAction close)
+        {
+            Set(panel, "registerAsActive", true);
+            Set(panel, "backActionType", BackActionType.UnityEvent);
+            UnityEngine.Events.UnityEvent back = new UnityEngine.Events.UnityEvent();
+            back.AddListener(close);
+            Set(panel, "backEvent", back);
+        }
+
+        /// <summary>A panel of cards that the gamepad selects in, its shoulder buttons cycling the cards.</summary>
+        private static void CardCycling(Panel panel)
+        {
+            Set(panel, "registerAsActive", true);
+            Set(panel, "previousCardAction", Reference("Player/PreviousCard"));
+            Set(panel, "nextCardAction", Reference("Player/NextCard"));
         }
 
         /// <summary>The prompt bar's keys in a selection mode (the keyboard's, the gamepad's).</summary>

@@ -101,11 +101,7 @@ namespace TerraScape.Host
             Set(radialPanel, "menuContents", contents);
             Set(radialPanel, "cameraLockMask", (CameraLockMask)(2 + 4));
             Set(radialPanel, "deactivateContentAtStart", true);
-            Set(radialPanel, "registerAsActive", true);
-            Set(radialPanel, "backActionType", BackActionType.UnityEvent);
-            UnityEngine.Events.UnityEvent back = new UnityEngine.Events.UnityEvent();
-            back.AddListener(radialPanel.Close);
-            Set(radialPanel, "backEvent", back);
+            BackEvent(radialPanel, radialPanel.Close);
             radial.SetActive(true);
         }
 

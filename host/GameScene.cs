@@ -70,6 +70,16 @@ namespace TerraScape.Host
             CreateGlossaryButton(menu.transform, gameMenu);
             CreateObjectivePanel(menu.transform, gameMenu);
             menu.SetActive(true);
+            // the deck choice and the multiplayer game-over panels that the game menu woke with hold the gamepad's selection, a game-over panel on its content with the camera locked
+            CardCycling(Get<DeckChoicePanel>(gameMenu, "deckChoicePanel"));
+            IngameMultiplayerPanel multiplayer = Get<IngameMultiplayerPanel>(gameMenu, "ingameMultiplayerPanel");
+            foreach (Panel gameOver in new[] { Get<Panel>(multiplayer, "multiplayerVSGameOverPanel"), Get<Panel>(multiplayer, "multiplayerCoopGameOverPanel") })
+            {
+                Set(gameOver, "registerAsActive", true);
+                Set(gameOver, "selectionType", PanelSelectionType.Manual);
+                Set(gameOver, "firstSelected", Get<RectTransform>(gameOver, "content").gameObject);
+                Set(gameOver, "cameraLockMask", (CameraLockMask)(1 + 2 + 4 + 8));
+            }
             // the selection manager's record of the selection starts empty
             Set(menu.GetComponentInChildren<SelectionManager>(), "currentSelectedObject", null);
 
@@ -314,6 +324,9 @@ namespace TerraScape.Host
             Button nextChallenge = Ui<Button>(Get<RectTransform>(mapRating, "content"), "Next Challenge");
             PersistentCall.Add(nextChallenge, mapRating, nameof(MapRatingPanel.NextChallenge));
             Set(mapRating, "nextChallengeButton", nextChallenge);
+            // closed by its Back key and by the panels that close it; with the gamepad the camera stays still while it shows
+            BackEvent(mapRating, mapRating.ClosePanel);
+            Set(mapRating, "cameraLockMask", (CameraLockMask)(1 + 2 + 4 + 8));
             return mapRating;
         }
 

@@ -230,14 +230,20 @@ namespace TerraScape.Tests
             }
         }
 
+        /// <summary>A keep (granted as the console grants it) placed on a cell with land all around.</summary>
+        private static void PlaceKeep(Start game)
+        {
+            HexCell keep = Game.currentGame.hexGrid.cells.First(c => IsFree(c) && System.Enum.GetValues(typeof(HexDirection)).Cast<HexDirection>().All(d => c.GetNeighbor(d) != null && !c.GetNeighbor(d).IsGhostCell && !c.GetNeighbor(d).IsUnderwater));
+            Game.currentGame.AddBuilding(BuildingType.Keep, LegendaryBuildingType.None, 1);
+            game.Type("click Keep", "cell " + Offset(keep), "wait 2");
+        }
+
         [Fact]
         public void UpgradingTheKeepScoresItsBonusAndLetsTheDeckSelectionOfferSpecialCards()
         {
             using (Start game = StartGame())
             {
-                HexCell keep = Game.currentGame.hexGrid.cells.First(c => IsFree(c) && System.Enum.GetValues(typeof(HexDirection)).Cast<HexDirection>().All(d => c.GetNeighbor(d) != null && !c.GetNeighbor(d).IsGhostCell && !c.GetNeighbor(d).IsUnderwater));
-                Game.currentGame.AddBuilding(BuildingType.Keep, LegendaryBuildingType.None, 1);
-                game.Type("click Keep", "cell " + Offset(keep), "wait 2");
+                PlaceKeep(game);
                 int before = Points;
                 Assert.Contains("opened: DeckTreePanel", game.Type("click KeepButton"));
                 game.Type("click DeckTreeButton_Medieval");
@@ -253,6 +259,27 @@ namespace TerraScape.Tests
                 Assert.True(extra.count > 0);
                 Assert.Contains("closed: DeckSelectionPanel", chosen);
                 Assert.Contains("text: cardCount = " + extra.count, chosen);
+            }
+        }
+
+        [Fact]
+        public void TheGamepadOpensTheDeckSelectionOnItsFirstDeckAndTakesTheNextOne()
+        {
+            using (Start game = StartGame())
+            {
+                PlaceKeep(game);
+                game.Type("click KeepButton", "click DeckTreeButton_Medieval", "click Confirm", "wait 2");
+                BuildTreesUntil(game, 20);
+                int trees = TreeCards;
+                string opened = game.Type("pad buttonNorth", "show");
+                Assert.Contains("opened: DeckSelectionPanel", opened);
+                Assert.Contains("text: cardName = Medieval", opened);
+                Assert.Contains("selected: DeckSelectionButton(Clone)", opened);
+                Assert.Contains("text: cardName = Forest", game.Type("pad rightShoulder"));
+                string chosen = game.Type("pad buttonSouth", "wait 2");
+                Assert.Contains("closed: DeckSelectionPanel", chosen);
+                Assert.True(TreeCards > trees);
+                Assert.Contains("text: cardCount = " + TreeCards, chosen);
             }
         }
     }

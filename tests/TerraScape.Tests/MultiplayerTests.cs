@@ -311,7 +311,9 @@ namespace TerraScape.Tests
             using (Start game = StartOnAMapWithRoomForKeeps())
             {
                 Assert.Contains("text: targetPoints = 240", game.Output);
-                game.Type("wait 2", "action Console", "type points add 250", "key Enter");
+                // the goal's points open the map rating, which the deck selection waits behind until it is closed
+                Assert.Contains("opened: MapRatingPanel", game.Type("wait 2", "action Console", "type points add 250", "key Enter"));
+                Assert.Contains("closed: MapRatingPanel", game.Type("action RatingPanel"));
                 PlayFirstTurn(game);
                 int points = Game.currentGame.localPlayer.GetCurrentPoints();
                 game.Type("click End Turn");
