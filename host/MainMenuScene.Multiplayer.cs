@@ -64,7 +64,7 @@ namespace TerraScape.Host
             MultiplayerHostPanel panel = panelObject.AddComponent<MultiplayerHostPanel>();
             RectTransform content = Child<Image>(panelObject, "content").rectTransform;
             Set(panel, "content", content);
-            MapPresetPanel presets = Child<MapPresetPanel>(content.gameObject, "MultiplayerMapPresetPanel");
+            MapPresetPanel presets = PresetRows(content.gameObject, "MultiplayerMapPresetPanel");
             presets.gameObject.AddComponent<CanvasGroup>();
             Set(panel, "presetPanel", presets);
             MultiplayerStartPane startPane = Child<MultiplayerStartPane>(content.gameObject, "MultiplayerStartPane");
@@ -84,6 +84,13 @@ namespace TerraScape.Host
             PersistentCall.Add(Child<Button>(content.gameObject, "Leave Lobby"), panel, nameof(MultiplayerHostPanel.SelectCancel));
             Set(panel, "deactivateContentAtStart", true);
             panelObject.SetActive(true);
+            // the game's settings and the host buttons one under the other at the right of the presets, the load, start and leave buttons at their right
+            startPane.gameObject.AddComponent<VerticalLayoutGroup>().transform.localPosition = new Vector3(0f, 150f, 0f);
+            string[] column = { "Load Game", "Start Game", "Leave Lobby" };
+            for (int i = 0; i < column.Length; i++)
+            {
+                content.Find(column[i]).localPosition = new Vector3(300f, 100f - 50f * i, 0f);
+            }
             return panel;
         }
 

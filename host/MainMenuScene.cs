@@ -25,10 +25,7 @@ namespace TerraScape.Host
             NewGamePanel panel = panelObject.AddComponent<NewGamePanel>();
             RectTransform content = Child<UnityEngine.UI.Image>(panelObject, "content").rectTransform;
             Set(panel, "content", content);
-            MapPresetPanel presets = Child<MapPresetPanel>(content.gameObject, "MapPresetPanel");
-            // the presets side by side in rows, the rows one under the other, as the scene's layout groups place them
-            Set(presets, "toggleGroup", Child<VerticalLayoutGroup>(presets.gameObject, "toggleGroup").gameObject.AddComponent<ToggleGroup>());
-            Set(presets, "rowDummy", Child<HorizontalLayoutGroup>(presets.gameObject, "rowDummy").transform);
+            MapPresetPanel presets = PresetRows(content.gameObject, "MapPresetPanel");
             Set(panel, "presetPanel", presets);
             Set(panel, "leaderboardRank", Child<TerraScape.Leaderboards.UiLeaderboardEntry>(content.gameObject, "LeaderboardRank"));
             int unlockableDecks = Configurations().decks.GetAllDecks().Count(d => d.DeckType != DeckType.Forest && d.DeckType != DeckType.SmallDecks);
@@ -37,8 +34,7 @@ namespace TerraScape.Host
             panelObject.SetActive(true);
             PartsIntoContent(panel);
             GameScene.BackButton(panel, Child<Button>(content.gameObject, "Cancel"));
-            // the presets at the left; the seed, the sandbox toggle, the start and cancel buttons and the leaderboard rank one under the other at the right
-            presets.transform.localPosition = new Vector3(-400f, 150f, 0f);
+            // the seed, the sandbox toggle, the start and cancel buttons and the leaderboard rank one under the other at the right of the presets
             string[] column = { "customSeedInput", "saveSandboxModeToggle", "startButton", "Cancel", "LeaderboardRank" };
             for (int i = 0; i < column.Length; i++)
             {
@@ -47,6 +43,16 @@ namespace TerraScape.Host
             Set(panel, "selectionType", PanelSelectionType.Manual);
             Set(panel, "firstSelected", Get<Button>(panel, "startButton").gameObject);
             return panel;
+        }
+
+        /// <summary>A panel's map presets at its left, side by side in rows, the rows one under the other, as the scene's layout groups place them.</summary>
+        private static MapPresetPanel PresetRows(GameObject content, string name)
+        {
+            MapPresetPanel presets = Child<MapPresetPanel>(content, name);
+            Set(presets, "toggleGroup", Child<VerticalLayoutGroup>(presets.gameObject, "toggleGroup").gameObject.AddComponent<ToggleGroup>());
+            Set(presets, "rowDummy", Child<HorizontalLayoutGroup>(presets.gameObject, "rowDummy").transform);
+            presets.transform.localPosition = new Vector3(-400f, 150f, 0f);
+            return presets;
         }
 
         public static void Build()
