@@ -25,7 +25,12 @@ namespace TerraScape.Host
             DeckTreePanel deckTree = menu.GetComponentInChildren<DeckTreePanel>(true);
             BackEvent(deckTree, deckTree.ToggleDeckTree);
             Set(deckTree, "uiNavigationReference", Reference("UI/Navigate"));
-            Set(deckTree, "confirmButton", PanelButton(Get<RectTransform>(deckTree, "content"), "Confirm", deckTree, nameof(DeckTreePanel.ConfirmDeck)));
+            // Confirm under the tree, reached by the d-pad once a deck is picked
+            Button confirm = PanelButton(Get<RectTransform>(deckTree, "content"), "Confirm", deckTree, nameof(DeckTreePanel.ConfirmDeck));
+            confirm.interactable = false;
+            Ui<TMPro.TextMeshProUGUI>(confirm.transform, "confirmLabel").text = "Confirm";
+            Set(deckTree, "confirmButton", confirm);
+            Set(deckTree, "additionalSelectables", new UnityEngine.UI.Selectable[] { confirm });
             foreach (DeckTreeButton treeButton in Get<List<DeckTreeButton>>(deckTree, "deckTreeButtons"))
             {
                 Button button = treeButton.GetComponent<Button>() ?? treeButton.gameObject.AddComponent<Button>();

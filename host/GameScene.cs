@@ -139,11 +139,13 @@ namespace TerraScape.Host
             return glossary;
         }
 
-        /// <summary>The deck tree, closed: a level for each keep upgrade after the first, a button for each deck that can be drawn.</summary>
+        /// <summary>The deck tree, closed: a level for each keep upgrade after the first, a button for each deck that can be drawn; the decks of a tier (the decks they depend on a tier above) in a row, the rows one under the other.</summary>
         private static DeckTreePanel CreateDeckTree(Transform parent)
         {
             DeckTreePanel deckTree = HiddenPanel<DeckTreePanel>(parent);
             Transform content = Get<RectTransform>(deckTree, "content");
+            content.gameObject.AddComponent<VerticalLayoutGroup>();
+            int Tier(Deck d) => d.HasDeckDependency ? 1 + d.DeckDependenciesAnd.Concat(d.DeckDependenciesOr).Max(t => Tier(Configurations().decks.GetDeckByType(t))) : 0;
             int levels = 0;
             foreach (TerraScape.Configs.Map map in Configurations().mapInfos.maps)
             {
@@ -156,11 +158,12 @@ namespace TerraScape.Host
             }
             Set(deckTree, "treeLevels", treeLevels);
             System.Collections.Generic.List<DeckTreeButton> buttons = new System.Collections.Generic.List<DeckTreeButton>();
-            foreach (Deck deck in Configurations().decks.decks)
+            foreach (Deck deck in Configurations().decks.decks.OrderBy(Tier))
             {
                 if (deck.RandomSelectable)
                 {
-                    DeckTreeButton button = Ui<DeckTreeButton>(content, "DeckTreeButton_" + deck.DeckType);
+                    Transform row = content.Find("DeckTreeTier" + Tier(deck)) ?? Ui<HorizontalLayoutGroup>(content, "DeckTreeTier" + Tier(deck)).transform;
+                    DeckTreeButton button = Ui<DeckTreeButton>(row, "DeckTreeButton_" + deck.DeckType);
                     Set(button, "deckType", deck.DeckType);
                     buttons.Add(button);
                 }

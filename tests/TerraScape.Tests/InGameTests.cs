@@ -247,8 +247,10 @@ namespace TerraScape.Tests
                 PlaceKeep(game);
                 int before = Points;
                 Assert.Contains("opened: DeckTreePanel", game.Type("click KeepButton"));
-                game.Type("click DeckTreeButton_Medieval");
-                Assert.Contains("closed: DeckTreePanel", game.Type("click Confirm", "wait 2"));
+                // with the gamepad the tree opens on its unlockable deck; Confirm, under the tree, is reached once the deck is picked
+                Assert.Contains("selected: DeckTreeButton_Medieval", game.Type("pad dpad 0 -1 0.1", "show"));
+                Assert.Contains("selected: Confirm", game.Type("pad buttonSouth", "pad dpad 0 -1 0.1", "show"));
+                Assert.Contains("closed: DeckTreePanel", game.Type("pad buttonSouth", "wait 2"));
                 Assert.Equal(1, Game.currentGame.localPlayer.GetCurrentKeepLevel());
                 Assert.Equal(before + Game.currentGame.currentMapInfo.KeepUpgrades[1].additionalPoints, Points);
                 Assert.Contains(DeckType.Medieval, Game.currentGame.localPlayer.GetUnlockedDecks());
