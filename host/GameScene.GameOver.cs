@@ -73,6 +73,7 @@ namespace TerraScape.Host
             if (inGame)
             {
                 Get<Toggle>(tooltipPanel, "dontShowToggle").transform.SetParent(Get<GameObject>(tooltipPanel, "dontShowToggleContainer").transform, false);
+                PartsIntoContent(tooltipPanel, "titleLoca", "textLoca", "optionalImage");
             }
 
             GameObject overlay = EngineLoop.CreatePrefab("HintPositionHelper", typeof(RectTransform), typeof(HintPositionHelper), typeof(UIReferenceHelper));

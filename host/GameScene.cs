@@ -80,6 +80,8 @@ namespace TerraScape.Host
                 Set(gameOver, "firstSelected", Get<RectTransform>(gameOver, "content").gameObject);
                 Set(gameOver, "cameraLockMask", (CameraLockMask)(1 + 2 + 4 + 8));
             }
+            // the rating's points, tier and progress stand in its content, shown and hidden with it
+            PartsIntoContent(Get<MapRatingPanel>(gameMenu, "mapRatingPanel"), "currentPointsTextfield", "targetPointsTextfield", "bannerTextfield", "bannerLoca", "descriptionLoca", "tierImage", "tierBackground", "markerContainer", "mapPointsContainer", "progressbarContainer");
             // the selection manager's record of the selection starts empty
             Set(menu.GetComponentInChildren<SelectionManager>(), "currentSelectedObject", null);
 
@@ -124,6 +126,8 @@ namespace TerraScape.Host
         private static GlossaryPanel CreateGlossary(Transform parent)
         {
             GlossaryPanel glossary = HiddenPanel<GlossaryPanel>(parent);
+            // a registered panel: its Back closes it
+            Set(glossary, "registerAsActive", true);
             Transform content = Get<RectTransform>(glossary, "content");
             GlossaryMergedBuildingsPanel mergedBuildings = Ui<GlossaryMergedBuildingsPanel>(content);
             Set(mergedBuildings, "centerBuildingIcon", Ui<BuildingIcon>(mergedBuildings.transform, "CenterBuildingIcon"));

@@ -115,6 +115,11 @@ namespace TerraScape.Tests
                 Assert.Contains("text: hintTitleLoca = Keep Upgrade", game.Type("click Keep Upgrade"));
                 Assert.Contains("closed: GlossaryPanel", game.Type("action GlossarySelection 1 0"));
                 Assert.DoesNotContain("glossaryHeading", game.Type("show"));
+                // the gamepad's Back closes the glossary that its d-pad opened, and opens no pause menu
+                Assert.Contains("opened: GlossaryPanel", game.Type("pad dpad -1 0 0.1"));
+                string back = game.Type("pad buttonEast");
+                Assert.Contains("closed: GlossaryPanel", back);
+                Assert.DoesNotContain("EscMenuPanel", back);
             }
         }
 

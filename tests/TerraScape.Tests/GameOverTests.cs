@@ -154,6 +154,7 @@ namespace TerraScape.Tests
                 Assert.Contains("text: titleLoca = Placing Buildings", started);
                 string placed = Output(game, () => PlaceTree(game));
                 Assert.Contains("closed: HintTooltipPanel", placed);
+                Assert.DoesNotContain("titleLoca", game.Type("show"));
                 Assert.True(GlobalHintManager.HasHintBeenCompletedById("hint_placing_buildings"));
             }
         }

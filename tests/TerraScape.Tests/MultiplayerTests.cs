@@ -363,7 +363,7 @@ namespace TerraScape.Tests
                 Assert.True(Pump(game, () => second.Output.Contains("TurnDataChangedHook - hasTurn: True, turn: 1, someoneWon: False [displayName = Hosty")), second.Output);
                 Assert.Equal(GameMode.MultiplayerCoop, GameData.loadedData.GetCurrentGameMode());
                 Assert.Contains("\"gameMode\":3,", second.Output);
-                string goal = "text: targetPointsTextfield = " + PointsManager.TargetMapPoints;
+                string goal = "text: targetPoints = " + PointsManager.TargetMapPoints;
                 Assert.Contains(goal, game.Output);
                 Assert.True(Pump(game, () => second.Output.Contains(goal)), second.Output);
                 game.Type("wait 2", "click Tree");

@@ -223,6 +223,8 @@ namespace TerraScape.Tests
                 string scenario = game.Type("click Free Game", "click Medium Full Land");
                 Assert.Contains("text: goalDescriptionLoca = Cover the whole land with buildings.", scenario);
                 Assert.Contains("text: scenarioText = Cover the whole land with buildings.", game.Type("click startButton", "wait 2", "action RatingPanel"));
+                // the closed rating's points are no longer on the screen
+                Assert.DoesNotContain("currentPointsTextfield", game.Type("action RatingPanel", "show"));
             }
         }
     }
