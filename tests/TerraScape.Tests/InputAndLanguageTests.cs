@@ -235,6 +235,19 @@ namespace TerraScape.Tests
         }
 
         [Fact]
+        public void TheMousePlacesCardsInAGameStartedWithTheGamepad()
+        {
+            using (Start game = new Start())
+            {
+                // Medium Square, seed 4242, started with the gamepad: the presets left of the start button, the seed field above it
+                game.Type("pad dpad 0 -1 0.1", "pad buttonSouth", "pad dpad -1 0 0.1", "pad dpad -1 0 0.1", "pad buttonSouth", "pad dpad 1 0 0.1", "pad dpad 1 0 0.1", "pad dpad 0 1 0.1", "pad buttonSouth", "type 4242", "pad dpad 0 -1 0.1", "pad dpad 0 -1 0.1", "pad buttonSouth", "wait 2");
+                string placed = game.Type("click Tree", "cell 5 6", "cell 9 7");
+                Assert.Contains("cardCount = 3", placed);
+                Assert.Contains("currentPoints = 13", placed);
+            }
+        }
+
+        [Fact]
         public void TheGamepadsRadialMenuOpensOnTheCellInTheMiddleOfTheView()
         {
             using (Start game = new Start())

@@ -10,6 +10,7 @@ namespace UnityEngine.InputSystem
     public class PlayerInput : MonoBehaviour
     {
         private static readonly List<PlayerInput> s_All = new List<PlayerInput>();
+        private static InputDevice s_LastUsedDevice;
 
         [SerializeField] private InputActionAsset m_Actions;
         [SerializeField] private string m_DefaultControlScheme;
@@ -154,13 +155,24 @@ namespace UnityEngine.InputSystem
             }
         }
 
+        /// <summary>A single player takes the scheme of the device last used, while it is connected; else the default scheme, else the first that a device supports.</summary>
         private string ChooseInitialScheme()
         {
+            InputActionAsset asset = actions;
+            if (asset != null && s_LastUsedDevice != null && s_LastUsedDevice.added)
+            {
+                foreach (InputControlScheme scheme in asset.controlSchemes)
+                {
+                    if (scheme.SupportsDevice(s_LastUsedDevice))
+                    {
+                        return scheme.name;
+                    }
+                }
+            }
             if (!string.IsNullOrEmpty(m_DefaultControlScheme))
             {
                 return m_DefaultControlScheme;
             }
-            InputActionAsset asset = actions;
             if (asset == null)
             {
                 return null;
@@ -180,6 +192,7 @@ namespace UnityEngine.InputSystem
 
         internal static void OnDeviceActuated(InputDevice device)
         {
+            s_LastUsedDevice = device;
             foreach (PlayerInput player in s_All.ToArray())
             {
                 InputActionAsset asset = player.actions;
