@@ -106,7 +106,7 @@ namespace TerraScape.Host
         }
 
         /// <summary>A panel that the gamepad selects in and that its Back key (Escape, the east button), and a panel that closes it as it opens, close through the method.</summary>
-        private static void BackEvent(Panel panel, UnityEngine.Events.UnityAction close)
+        internal static void BackEvent(Panel panel, UnityEngine.Events.UnityAction close)
         {
             Set(panel, "registerAsActive", true);
             Set(panel, "backActionType", BackActionType.UnityEvent);

@@ -52,6 +52,18 @@ namespace TerraScape.Host
             Set(multiplayerPanel, "selectionType", PanelSelectionType.Manual);
             Set(multiplayerPanel, "firstSelected", host.gameObject);
             Set(multiplayerPanel, "backActionType", BackActionType.SetContentInactive);
+            // each tab, open, is the panel on top: the gamepad selects in it, and Back leaves its lobby as its Leave Lobby does and closes the panel
+            GameScene.BackEvent(hostPanel, () =>
+            {
+                hostPanel.SelectCancel();
+                multiplayerPanel.ActivateContent(false);
+            });
+            GameScene.BackEvent(joinPanel, () =>
+            {
+                joinPanel.SelectCancel();
+                joinPanel.ActivateContent(false);
+                multiplayerPanel.ActivateContent(false);
+            });
             panelObject.SetActive(true);
             Child<Button>(menu, "Multiplayer").onClick.AddListener(() => multiplayerPanel.SetContentActive(true));
         }
@@ -66,6 +78,8 @@ namespace TerraScape.Host
             Set(panel, "content", content);
             MapPresetPanel presets = PresetRows(content.gameObject, "MultiplayerMapPresetPanel");
             presets.gameObject.AddComponent<CanvasGroup>();
+            // the presets are the tab's own controls, not a panel registered on its own: a dialog over the tab blocks their navigation with the tab's
+            Set(presets, "isSubPanel", false);
             Set(panel, "presetPanel", presets);
             MultiplayerStartPane startPane = Child<MultiplayerStartPane>(content.gameObject, "MultiplayerStartPane");
             Set(panel, "multiplayerStartPane", startPane);
@@ -83,6 +97,8 @@ namespace TerraScape.Host
             PersistentCall.Add(Child<Button>(content.gameObject, "Start Game"), panel, nameof(MultiplayerHostPanel.SelectStartGame));
             PersistentCall.Add(Child<Button>(content.gameObject, "Leave Lobby"), panel, nameof(MultiplayerHostPanel.SelectCancel));
             Set(panel, "deactivateContentAtStart", true);
+            Set(panel, "selectionType", PanelSelectionType.Manual);
+            Set(panel, "firstSelected", hostOnline.gameObject);
             panelObject.SetActive(true);
             // the game's settings and the host buttons one under the other at the right of the presets, the load, start and leave buttons at their right
             startPane.gameObject.AddComponent<VerticalLayoutGroup>().transform.localPosition = new Vector3(0f, 150f, 0f);
@@ -115,9 +131,12 @@ namespace TerraScape.Host
             PersistentCall.Add(joinButton, entry, nameof(LobbyEntry.OnJoinLobbyClicked));
             Set(lobbyList, "lobbyServerEntryPrefab", entry);
             PersistentCall.Add(Child<Button>(content.gameObject, "Join LAN"), panel, nameof(MultiplayerJoinPanel.SelectConnectLAN));
-            PersistentCall.Add(Child<Button>(content.gameObject, "Refresh"), lobbyList, nameof(LobbyList.OnSelectRefresh));
+            Button refresh = Child<Button>(content.gameObject, "Refresh");
+            PersistentCall.Add(refresh, lobbyList, nameof(LobbyList.OnSelectRefresh));
             PersistentCall.Add(Child<Button>(content.gameObject, "Leave Server"), panel, nameof(MultiplayerJoinPanel.LeaveServer));
             Set(panel, "deactivateContentAtStart", true);
+            Set(panel, "selectionType", PanelSelectionType.Manual);
+            Set(panel, "firstSelected", refresh.gameObject);
             panelObject.SetActive(true);
             return panel;
         }

@@ -353,6 +353,24 @@ namespace TerraScape.Tests
         }
 
         [Fact]
+        public void BackOnAHostedLanLobbyLeavesItAndClosesTheMultiplayerPanel()
+        {
+            using (Start game = new Start())
+            {
+                string lanPort = FreePort().ToString();
+                Environment.SetEnvironmentVariable("TERRASCAPE_KCP_PORT", lanPort);
+                Assert.Contains("text: lobbyName = LAN Lobby", game.Type("click Multiplayer", "click Host Game", "click Host LAN", "click inputField", "type Hosty", "click positiveButton", "wait"));
+                Assert.Contains("closed: MultiplayerPanel", game.Type("key Escape"));
+                Assert.False(NetworkServer.active);
+                Assert.DoesNotContain("lobbyName", game.Type("click Multiplayer"));
+                second = new Player(game, steamFolder, port, null, lanPort);
+                second.Type("click Multiplayer", "click Join Game", "click Join LAN", "click inputField", "type Joey", "click positiveButton", "click inputField", "type 127.0.0.1", "click positiveButton", "wait 3");
+                Assert.Contains("JOIN SERVER LAN... tcp4://127.0.0.1/", second.Output);
+                Assert.DoesNotContain("OnClientConnect", second.Output);
+            }
+        }
+
+        [Fact]
         public void InACoopGameBothPlayersShareTheMapThePointsAndTheGoal()
         {
             using (Start game = new Start())
