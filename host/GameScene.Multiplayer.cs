@@ -35,6 +35,19 @@ namespace TerraScape.Host
             buildings.OtherPlayerBuildVfx = buildings.OtherPlayerBuildVfx ?? EngineLoop.CreatePrefab("OtherPlayerBuildVfx");
         }
 
+        /// <summary>A multiplayer game-over panel's button, in its content, that takes the program back to the main menu.</summary>
+        private static Button GameOverMainMenuButton(Panel gameOver)
+        {
+            GameObject mainMenu = new GameObject("Main Menu", typeof(RectTransform));
+            mainMenu.transform.SetParent(Get<RectTransform>(gameOver, "content"), false);
+            mainMenu.SetActive(false);
+            Button button = mainMenu.AddComponent<Button>();
+            PersistentCall.Add(button, gameOver, nameof(MultiplayerCoopGameOverPanel.MainMenu));
+            SceneGlue.Label(mainMenu, "ui_back_to_mainmenu_heading");
+            mainMenu.SetActive(true);
+            return button;
+        }
+
         /// <summary>What shows while the game waits for a player who lost the connection: the countdown, the host's button that stops waiting, and who is reconnecting.</summary>
         private static void CreateWaitingForReconnectPanel(Transform parent, IngameMultiplayerPanel panel)
         {

@@ -70,14 +70,14 @@ namespace TerraScape.Host
             CreateGlossaryButton(menu.transform, gameMenu);
             CreateObjectivePanel(menu.transform, gameMenu);
             menu.SetActive(true);
-            // the deck choice and the multiplayer game-over panels that the game menu woke with hold the gamepad's selection, a game-over panel on its content with the camera locked
+            // the deck choice and the multiplayer game-over panels that the game menu woke with hold the gamepad's selection, a game-over panel on its Main Menu button with the camera locked
             CardCycling(Get<DeckChoicePanel>(gameMenu, "deckChoicePanel"));
             IngameMultiplayerPanel multiplayer = Get<IngameMultiplayerPanel>(gameMenu, "ingameMultiplayerPanel");
             foreach (Panel gameOver in new[] { Get<Panel>(multiplayer, "multiplayerVSGameOverPanel"), Get<Panel>(multiplayer, "multiplayerCoopGameOverPanel") })
             {
                 Set(gameOver, "registerAsActive", true);
                 Set(gameOver, "selectionType", PanelSelectionType.Manual);
-                Set(gameOver, "firstSelected", Get<RectTransform>(gameOver, "content").gameObject);
+                Set(gameOver, "firstSelected", GameOverMainMenuButton(gameOver).gameObject);
                 Set(gameOver, "cameraLockMask", (CameraLockMask)(1 + 2 + 4 + 8));
             }
             // the selection manager's record of the selection starts empty

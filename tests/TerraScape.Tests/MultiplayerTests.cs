@@ -397,6 +397,11 @@ namespace TerraScape.Tests
                 // the shared points: the joiner counts the keep's first upgrade (no new model) and the trees the host recycled
                 Assert.Equal(10, Game.currentGame.localPlayer.GetCurrentPoints());
                 Assert.Equal("10", System.Text.RegularExpressions.Regex.Matches(second.Output, "playerName Joey points: (\\d+) ").Last().Groups[1].Value);
+                // each panel's Main Menu, selected first: the joiner's gamepad presses it, the host clicks it, and both are back in the main menu
+                int seen = second.Output.Length;
+                second.Type("pad buttonSouth");
+                Assert.Contains("opened: MainMenu", second.Output.Substring(seen));
+                Assert.Contains("opened: MainMenu", game.Type("click Main Menu"));
             }
         }
 
