@@ -22,13 +22,7 @@ namespace TerraScape.Host
             {
                 Object.DestroyImmediate(madeUp.gameObject);
             }
-            GameObject finish = new GameObject("Finish Game", typeof(RectTransform));
-            finish.transform.SetParent(gameMenu.transform, false);
-            finish.SetActive(false);
-            Button finishButton = finish.AddComponent<Button>();
-            PersistentCall.Add(finishButton, gameMenu, nameof(GameMenu.SelectFinishGame));
-            Set(gameMenu, "finishGameButton", finishButton);
-            finish.SetActive(true);
+            Set(gameMenu, "finishGameButton", MenuButton(gameMenu.transform, "Finish Game", gameMenu, nameof(GameMenu.SelectFinishGame)));
 
             MapRatingPanel mapRating = Get<MapRatingPanel>(gameMenu, "mapRatingPanel");
             GameObject displayerObject = new GameObject("LeaderboardDisplayer", typeof(RectTransform));

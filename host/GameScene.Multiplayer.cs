@@ -38,13 +38,8 @@ namespace TerraScape.Host
         /// <summary>A multiplayer game-over panel's button, in its content, that takes the program back to the main menu.</summary>
         private static Button GameOverMainMenuButton(Panel gameOver)
         {
-            GameObject mainMenu = new GameObject("Main Menu", typeof(RectTransform));
-            mainMenu.transform.SetParent(Get<RectTransform>(gameOver, "content"), false);
-            mainMenu.SetActive(false);
-            Button button = mainMenu.AddComponent<Button>();
-            PersistentCall.Add(button, gameOver, nameof(MultiplayerCoopGameOverPanel.MainMenu));
-            SceneGlue.Label(mainMenu, "ui_back_to_mainmenu_heading");
-            mainMenu.SetActive(true);
+            Button button = MenuButton(Get<RectTransform>(gameOver, "content"), "Main Menu", gameOver, nameof(MultiplayerCoopGameOverPanel.MainMenu));
+            SceneGlue.Label(button.gameObject, "ui_back_to_mainmenu_heading");
             return button;
         }
 

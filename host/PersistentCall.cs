@@ -20,6 +20,15 @@ namespace TerraScape.Host
 
         private void Awake()
         {
+            // added to an object already awake, it wakes before its fields are set: Add joins it then
+            if (source != null)
+            {
+                Join();
+            }
+        }
+
+        private void Join()
+        {
             const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
             PropertyInfo property = source.GetType().GetProperty(eventName, Members);
             UnityEvent unityEvent = (UnityEvent)(property != null ? property.GetValue(source) : source.GetType().GetField(eventName, Members).GetValue(source));
@@ -42,6 +51,10 @@ namespace TerraScape.Host
             persistentCall.eventName = eventName;
             persistentCall.target = target;
             persistentCall.method = method;
+            if (source.gameObject.activeInHierarchy)
+            {
+                persistentCall.Join();
+            }
         }
     }
 }
