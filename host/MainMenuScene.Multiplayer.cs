@@ -102,11 +102,7 @@ namespace TerraScape.Host
             panelObject.SetActive(true);
             // the game's settings and the host buttons one under the other at the right of the presets, the load, start and leave buttons at their right
             startPane.gameObject.AddComponent<VerticalLayoutGroup>().transform.localPosition = new Vector3(0f, 150f, 0f);
-            string[] column = { "Load Game", "Start Game", "Leave Lobby" };
-            for (int i = 0; i < column.Length; i++)
-            {
-                content.Find(column[i]).localPosition = new Vector3(300f, 100f - 50f * i, 0f);
-            }
+            Column(content, 300f, "Load Game", "Start Game", "Leave Lobby");
             return panel;
         }
 

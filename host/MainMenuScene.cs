@@ -35,14 +35,19 @@ namespace TerraScape.Host
             PartsIntoContent(panel);
             GameScene.BackButton(panel, Child<Button>(content.gameObject, "Cancel"));
             // the seed, the sandbox toggle, the start and cancel buttons and the leaderboard rank one under the other at the right of the presets
-            string[] column = { "customSeedInput", "saveSandboxModeToggle", "startButton", "Cancel", "LeaderboardRank" };
-            for (int i = 0; i < column.Length; i++)
-            {
-                content.Find(column[i]).localPosition = new Vector3(200f, 100f - 50f * i, 0f);
-            }
+            Column(content, 200f, "customSeedInput", "saveSandboxModeToggle", "startButton", "Cancel", "LeaderboardRank");
             Set(panel, "selectionType", PanelSelectionType.Manual);
             Set(panel, "firstSelected", Get<Button>(panel, "startButton").gameObject);
             return panel;
+        }
+
+        /// <summary>The named parts of a content one under the other, at the given distance right of its centre.</summary>
+        private static void Column(Transform content, float x, params string[] parts)
+        {
+            for (int i = 0; i < parts.Length; i++)
+            {
+                content.Find(parts[i]).localPosition = new Vector3(x, 100f - 50f * i, 0f);
+            }
         }
 
         /// <summary>A panel's map presets at its left, side by side in rows, the rows one under the other, as the scene's layout groups place them.</summary>
