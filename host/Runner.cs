@@ -471,8 +471,8 @@ namespace TerraScape.Host
                 Transform cards = Scenes.Get<RectTransform>(hand, "cardsContainer");
                 output.WriteLine("hand: " + string.Join(", ", Enumerable.Range(0, cards.childCount).Select(cards.GetChild).Where(c => c.gameObject.activeInHierarchy).Select(c => c.name)));
             }
-            // the control that the gamepad or the arrow keys have selected, the input prompts on the screen
-            if (EventSystem.current != null && EventSystem.current.currentSelectedGameObject != null)
+            // the control that the gamepad or the arrow keys have selected while it is on the screen, the input prompts on the screen
+            if (EventSystem.current != null && EventSystem.current.currentSelectedGameObject != null && EventSystem.current.currentSelectedGameObject.activeInHierarchy)
             {
                 output.WriteLine("selected: " + EventSystem.current.currentSelectedGameObject.name);
             }

@@ -31,6 +31,7 @@ namespace TerraScape.Tests
                 Assert.Equal(50, Game.currentGame.localPlayer.GetCurrentPoints());
                 Assert.Contains("text: currentPoints = 50", shown);
                 Assert.Contains("closed: ConsolePanel", shown);
+                Assert.DoesNotContain("selected: input", game.Type("show"));
             }
         }
 
