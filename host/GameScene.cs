@@ -166,7 +166,8 @@ namespace TerraScape.Host
             {
                 if (deck.RandomSelectable)
                 {
-                    Transform row = content.Find("DeckTreeTier" + Tier(deck)) ?? Ui<HorizontalLayoutGroup>(content, "DeckTreeTier" + Tier(deck)).transform;
+                    string tier = "DeckTreeTier" + Tier(deck);
+                    Transform row = content.Find(tier) ?? Ui<HorizontalLayoutGroup>(content, tier).transform;
                     DeckTreeButton button = Ui<DeckTreeButton>(row, "DeckTreeButton_" + deck.DeckType);
                     Set(button, "deckType", deck.DeckType);
                     buttons.Add(button);

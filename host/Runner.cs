@@ -472,9 +472,10 @@ namespace TerraScape.Host
                 output.WriteLine("hand: " + string.Join(", ", Enumerable.Range(0, cards.childCount).Select(cards.GetChild).Where(c => c.gameObject.activeInHierarchy).Select(c => c.name)));
             }
             // the control that the gamepad or the arrow keys have selected while it is on the screen, the input prompts on the screen
-            if (EventSystem.current != null && EventSystem.current.currentSelectedGameObject != null && EventSystem.current.currentSelectedGameObject.activeInHierarchy)
+            GameObject selected = EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null;
+            if (selected != null && selected.activeInHierarchy)
             {
-                output.WriteLine("selected: " + EventSystem.current.currentSelectedGameObject.name);
+                output.WriteLine("selected: " + selected.name);
             }
             foreach (InputOverlayElement prompt in UnityEngine.Object.FindObjectsOfType<InputOverlayElement>())
             {
