@@ -66,8 +66,7 @@ namespace TerraScape.Host
             statistics.gameObject.SetActive(false);
             Set(mapRating, "statisticsPanel", statistics.gameObject);
             // the rating's button that the gamepad selects first
-            Set(mapRating, "selectionType", PanelSelectionType.Manual);
-            Set(mapRating, "firstSelected", MenuButton(content, "Toggle Statistics", mapRating, nameof(MapRatingPanel.ToggleStatistics)).gameObject);
+            FirstSelected(mapRating, MenuButton(content, "Toggle Statistics", mapRating, nameof(MapRatingPanel.ToggleStatistics)).gameObject);
 
             GameObject entry = EngineLoop.CreatePrefab("StatisticEntry", typeof(RectTransform), typeof(StatisticEntry));
             Set(entry.GetComponent<StatisticEntry>(), "statsLoca", Ui<TMPLocalization>(entry.transform, "statName"));

@@ -46,8 +46,7 @@ namespace TerraScape.Host
             BuildingPreviewPanel preview = HiddenPanel<BuildingPreviewPanel>(menu);
             Set(preview, "registerAsActive", true);
             Set(preview, "placeActionReference", Reference("Player/Build"));
-            Set(preview, "selectionType", PanelSelectionType.Manual);
-            Set(preview, "firstSelected", Get<RectTransform>(preview, "content").gameObject);
+            FirstSelected(preview, Get<RectTransform>(preview, "content").gameObject);
             GameObject rotatePrompt = Prompt(hand.transform, "RotatePrompt", "Player/PreviewRotate", true);
             InputOverlayCondition gamepad = new InputOverlayCondition();
             Set(gamepad, "condition", InputOverlayCondition.InputOverlayConditionType.SelectionModeGamepad);

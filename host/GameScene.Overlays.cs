@@ -78,8 +78,7 @@ namespace TerraScape.Host
             radial.SetActive(false);
             RadialPanel radialPanel = radial.AddComponent<RadialPanel>();
             Set(radialPanel, "content", Ui<RectTransform>(radial.transform, "content"));
-            Set(radialPanel, "selectionType", PanelSelectionType.Manual);
-            Set(radialPanel, "firstSelected", Get<RectTransform>(radialPanel, "content").gameObject);
+            FirstSelected(radialPanel, Get<RectTransform>(radialPanel, "content").gameObject);
             RectTransform markers = RadialContent(radial, "Markers", Enum.GetValues(typeof(MapMarkerType)).Cast<MapMarkerType>().Where(t => t != MapMarkerType.None)
                 .Select(t => RadialButton<MapMarkerButton>("RadialMarker" + t, "markerType", t)));
             RectTransform colors = RadialContent(radial, "MarkerColors", Enum.GetValues(typeof(MapMarkerColorType)).Cast<MapMarkerColorType>()

@@ -76,9 +76,8 @@ namespace TerraScape.Host
             foreach (Panel gameOver in new[] { Get<Panel>(multiplayer, "multiplayerVSGameOverPanel"), Get<Panel>(multiplayer, "multiplayerCoopGameOverPanel") })
             {
                 Set(gameOver, "registerAsActive", true);
-                Set(gameOver, "selectionType", PanelSelectionType.Manual);
-                Set(gameOver, "firstSelected", GameOverMainMenuButton(gameOver).gameObject);
-                Set(gameOver, "cameraLockMask", (CameraLockMask)(1 + 2 + 4 + 8));
+                FirstSelected(gameOver, GameOverMainMenuButton(gameOver).gameObject);
+                Set(gameOver, "cameraLockMask", FullLock());
             }
             // the rating's points, tier and progress stand in its content, shown and hidden with it
             PartsIntoContent(Get<MapRatingPanel>(gameMenu, "mapRatingPanel"), "currentPointsTextfield", "targetPointsTextfield", "bannerTextfield", "bannerLoca", "descriptionLoca", "tierImage", "tierBackground", "markerContainer", "mapPointsContainer", "progressbarContainer");
@@ -141,6 +140,14 @@ namespace TerraScape.Host
             Set(glossary, "decksPanel", Ui<GlossaryDecksPanel>(content));
             Set(glossary, "hintsPanel", Ui<GlossaryHintsPanel>(content));
             return glossary;
+        }
+
+        /// <summary>The camera held still in each way (move, angle, rotation, zoom), as the game's own full lock.</summary>
+        private static CameraLockMask FullLock()
+        {
+            CameraLockMask mask = new CameraLockMask();
+            mask.Lock();
+            return mask;
         }
 
         /// <summary>The deck tree, closed: a level for each keep upgrade after the first, a button for each deck that can be drawn; the decks of a tier (the decks they depend on a tier above) in a row, the rows one under the other.</summary>
@@ -334,7 +341,7 @@ namespace TerraScape.Host
             Set(mapRating, "nextChallengeButton", nextChallenge);
             // closed by its Back key and by the panels that close it; with the gamepad the camera stays still while it shows
             BackEvent(mapRating, mapRating.ClosePanel);
-            Set(mapRating, "cameraLockMask", (CameraLockMask)(1 + 2 + 4 + 8));
+            Set(mapRating, "cameraLockMask", FullLock());
             return mapRating;
         }
 

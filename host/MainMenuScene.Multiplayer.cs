@@ -49,8 +49,7 @@ namespace TerraScape.Host
             host.transform.localPosition = new Vector3(-100f, 300f, 0f);
             join.transform.localPosition = new Vector3(100f, 300f, 0f);
             Set(multiplayerPanel, "registerAsActive", true);
-            Set(multiplayerPanel, "selectionType", PanelSelectionType.Manual);
-            Set(multiplayerPanel, "firstSelected", host.gameObject);
+            FirstSelected(multiplayerPanel, host.gameObject);
             Set(multiplayerPanel, "backActionType", BackActionType.SetContentInactive);
             // each tab, open, is the panel on top: the gamepad selects in it, and Back leaves its lobby as its Leave Lobby does and closes the panel
             GameScene.BackEvent(hostPanel, () =>
@@ -97,8 +96,7 @@ namespace TerraScape.Host
             PersistentCall.Add(Child<Button>(content.gameObject, "Start Game"), panel, nameof(MultiplayerHostPanel.SelectStartGame));
             PersistentCall.Add(Child<Button>(content.gameObject, "Leave Lobby"), panel, nameof(MultiplayerHostPanel.SelectCancel));
             Set(panel, "deactivateContentAtStart", true);
-            Set(panel, "selectionType", PanelSelectionType.Manual);
-            Set(panel, "firstSelected", hostOnline.gameObject);
+            FirstSelected(panel, hostOnline.gameObject);
             panelObject.SetActive(true);
             // the game's settings and the host buttons one under the other at the right of the presets, the load, start and leave buttons at their right
             startPane.gameObject.AddComponent<VerticalLayoutGroup>().transform.localPosition = new Vector3(0f, 150f, 0f);
@@ -131,8 +129,7 @@ namespace TerraScape.Host
             PersistentCall.Add(refresh, lobbyList, nameof(LobbyList.OnSelectRefresh));
             PersistentCall.Add(Child<Button>(content.gameObject, "Leave Server"), panel, nameof(MultiplayerJoinPanel.LeaveServer));
             Set(panel, "deactivateContentAtStart", true);
-            Set(panel, "selectionType", PanelSelectionType.Manual);
-            Set(panel, "firstSelected", refresh.gameObject);
+            FirstSelected(panel, refresh.gameObject);
             panelObject.SetActive(true);
             return panel;
         }

@@ -36,8 +36,7 @@ namespace TerraScape.Host
             GameScene.BackButton(panel, Child<Button>(content.gameObject, "Cancel"));
             // the seed, the sandbox toggle, the start and cancel buttons and the leaderboard rank one under the other at the right of the presets
             Column(content, 200f, "customSeedInput", "saveSandboxModeToggle", "startButton", "Cancel", "LeaderboardRank");
-            Set(panel, "selectionType", PanelSelectionType.Manual);
-            Set(panel, "firstSelected", Get<Button>(panel, "startButton").gameObject);
+            FirstSelected(panel, Get<Button>(panel, "startButton").gameObject);
             return panel;
         }
 
