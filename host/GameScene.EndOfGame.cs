@@ -65,8 +65,10 @@ namespace TerraScape.Host
             RectTransform statistics = Ui<RectTransform>(content, "Statistics");
             statistics.gameObject.SetActive(false);
             Set(mapRating, "statisticsPanel", statistics.gameObject);
-            // the rating's button that the gamepad selects first
-            FirstSelected(mapRating, MenuButton(content, "Toggle Statistics", mapRating, nameof(MapRatingPanel.ToggleStatistics)).gameObject);
+            // the gamepad selects the first of the rating's buttons of a game's end that is shown, else its Statistics button
+            Button toggle = MenuButton(content, "Toggle Statistics", mapRating, nameof(MapRatingPanel.ToggleStatistics));
+            Set(mapRating, "selectionType", PanelSelectionType.SelectFirstActiveAndInteractable);
+            Set(mapRating, "firstSelectables", Get<List<GameObject>>(mapRating, "allGameOverButtons").Select(button => button.GetComponent<UnityEngine.UI.Selectable>()).Append(toggle).ToArray());
 
             GameObject entry = EngineLoop.CreatePrefab("StatisticEntry", typeof(RectTransform), typeof(StatisticEntry));
             Set(entry.GetComponent<StatisticEntry>(), "statsLoca", Ui<TMPLocalization>(entry.transform, "statName"));

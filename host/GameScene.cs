@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Mirror;
 using TerraScape.Animations;
@@ -324,21 +325,30 @@ namespace TerraScape.Host
             }
         }
 
-        /// <summary>The map rating, closed, with a text for each way a game can stand or end.</summary>
+        /// <summary>
+        /// The map rating, closed, with a text for each way a game can stand or end, and the buttons of a game's end, each shown by
+        /// the endings that offer it: Main Menu and View Map by every one, Retry by those of a game played alone (a multiplayer game is not retried).
+        /// </summary>
         private static MapRatingPanel CreateMapRating(Transform parent)
         {
             MapRatingPanel mapRating = HiddenPanel<MapRatingPanel>(parent);
+            RectTransform content = Get<RectTransform>(mapRating, "content");
+            Button nextChallenge = MenuButton(content, "Next Challenge", mapRating, nameof(MapRatingPanel.NextChallenge));
+            Set(mapRating, "nextChallengeButton", nextChallenge);
+            GameObject mainMenu = MenuButton(content, "Main Menu", mapRating, nameof(MapRatingPanel.MainMenu)).gameObject;
+            GameObject retry = MenuButton(content, "Retry", mapRating, nameof(MapRatingPanel.Retry)).gameObject;
+            GameObject viewMap = MenuButton(content, "View Map", mapRating, nameof(MapRatingPanel.ViewMap)).gameObject;
+            Set(mapRating, "allGameOverButtons", new List<GameObject> { nextChallenge.gameObject, mainMenu, retry, viewMap });
             Array states = Enum.GetValues(typeof(GameOverState));
             MapRatingPanel.GameOverCondition[] conditions = new MapRatingPanel.GameOverCondition[states.Length];
             for (int i = 0; i < conditions.Length; i++)
             {
                 GameOverState state = (GameOverState)states.GetValue(i);
                 conditions[i] = new MapRatingPanel.GameOverCondition { name = state.ToString(), gameOverState = state, locaID = "ui_game_over_" + state.ToString().ToLowerInvariant() };
+                conditions[i].activatedElements = state == GameOverState.running ? new List<GameObject>()
+                    : state.ToString().StartsWith("MP") ? new List<GameObject> { mainMenu, viewMap } : new List<GameObject> { mainMenu, retry, viewMap };
             }
             Set(mapRating, "gameOverConditions", conditions);
-            Button nextChallenge = Ui<Button>(Get<RectTransform>(mapRating, "content"), "Next Challenge");
-            PersistentCall.Add(nextChallenge, mapRating, nameof(MapRatingPanel.NextChallenge));
-            Set(mapRating, "nextChallengeButton", nextChallenge);
             // closed by its Back key and by the panels that close it; with the gamepad the camera stays still while it shows
             BackEvent(mapRating, mapRating.ClosePanel);
             Set(mapRating, "cameraLockMask", FullLock());

@@ -86,11 +86,25 @@ namespace TerraScape.Host
             panelObject.SetActive(false);
             PeriodicChallengeStartPanel panel = panelObject.AddComponent<PeriodicChallengeStartPanel>();
             Set(panel, "type", PeriodicChallengeType.Weekly);
-            Child<Button>(panelObject, "Start Weekly Challenge").onClick.AddListener(panel.StartMap);
+            // the popup's panel, on top while it shows, the gamepad on its Start button, closed by Back
+            Panel popupPanel = panelObject.AddComponent<Panel>();
+            Set(popupPanel, "content", Child<Image>(panelObject, "content").rectTransform);
+            PartsIntoContent(popupPanel);
+            Button start = Child<Button>(Get<RectTransform>(popupPanel, "content").gameObject, "Start Weekly Challenge");
+            start.onClick.AddListener(panel.StartMap);
+            FirstSelected(popupPanel, start.gameObject);
+            GameScene.BackEvent(popupPanel, () => popupPanel.ActivateContent(false));
+            Set(popupPanel, "unregisterAsActiveOnDisable", true);
             panelObject.SetActive(true);
             panelObject.SetActive(false);
             popup.SetActive(false);
-            Child<Button>(menu, "Weekly Challenge").onClick.AddListener(() => popup.SetActive(true));
+            // the popup opens with its panel, which checks again and hides itself offline
+            Child<Button>(menu, "Weekly Challenge").onClick.AddListener(() =>
+            {
+                popup.SetActive(true);
+                panelObject.SetActive(true);
+                popupPanel.SetContentActive(true);
+            });
         }
 
         private static GameObject MedalObject(GameObject parent, string name)

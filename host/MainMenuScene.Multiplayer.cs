@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using TerraScape.Gameplay;
 using TerraScape.Save;
 using TerraScape.UI;
@@ -51,12 +52,15 @@ namespace TerraScape.Host
             Set(multiplayerPanel, "registerAsActive", true);
             FirstSelected(multiplayerPanel, host.gameObject);
             Set(multiplayerPanel, "backActionType", BackActionType.SetContentInactive);
-            // each tab, open, is the panel on top: the gamepad selects in it, and Back leaves its lobby as its Leave Lobby does and closes the panel
-            GameScene.BackEvent(hostPanel, () =>
+            // each tab, open, and the host's lobby are the panel on top: the gamepad selects in it, and Back leaves its lobby as its Leave Lobby does and closes the panel
+            foreach (Panel tab in new[] { hostPanel, Get<Panel>(hostPanel, "lobbyPanel") })
             {
-                hostPanel.SelectCancel();
-                multiplayerPanel.ActivateContent(false);
-            });
+                GameScene.BackEvent(tab, () =>
+                {
+                    hostPanel.SelectCancel();
+                    multiplayerPanel.ActivateContent(false);
+                });
+            }
             GameScene.BackEvent(joinPanel, () =>
             {
                 joinPanel.SelectCancel();
@@ -82,25 +86,38 @@ namespace TerraScape.Host
             Set(panel, "presetPanel", presets);
             MultiplayerStartPane startPane = Child<MultiplayerStartPane>(content.gameObject, "MultiplayerStartPane");
             Set(panel, "multiplayerStartPane", startPane);
-            Set(panel, "lobbyManager", Child<LobbyManager>(content.gameObject, "LobbyManager"));
             Set(panel, "saveLoadManager", saveLoadManager);
             Button load = Child<Button>(content.gameObject, "Load Game");
             SceneGlue.Label(load.gameObject, "ui_load");
             PersistentCall.Add(load, Get<LoadPanel>(saveLoadManager, "loadPanel"), nameof(LoadPanel.ShowForMultiplayer));
             Set(panel, "hostPanel", Child<Panel>(content.gameObject, "HostSettingsPanel"));
-            Set(panel, "lobbyPanel", Child<Panel>(content.gameObject, "HostLobbyPanel"));
+            // the lobby, hidden until a lobby is hosted: its players and its buttons, the panel on top with the gamepad on Start Game
+            Panel lobbyPanel = Child<Panel>(content.gameObject, "HostLobbyPanel");
+            RectTransform lobby = Child<Image>(lobbyPanel.gameObject, "content").rectTransform;
+            Set(lobbyPanel, "content", lobby);
+            Set(panel, "lobbyPanel", lobbyPanel);
+            Set(panel, "lobbyManager", Child<LobbyManager>(lobby.gameObject, "LobbyManager"));
+            Button startGame = Child<Button>(lobby.gameObject, "Start Game");
+            PersistentCall.Add(startGame, panel, nameof(MultiplayerHostPanel.SelectStartGame));
+            PersistentCall.Add(Child<Button>(lobby.gameObject, "Leave Lobby"), panel, nameof(MultiplayerHostPanel.SelectCancel));
+            FirstSelected(lobbyPanel, startGame.gameObject);
+            Set(lobbyPanel, "deactivateContentAtStart", true);
+            Set(panel, "lobbyContent", new List<RectTransform> { lobby });
             Button hostOnline = Child<Button>(startPane.gameObject, "Host Online");
             Set(startPane, "hostOnlineButton", hostOnline);
             PersistentCall.Add(hostOnline, panel, nameof(MultiplayerHostPanel.SelectHostServerOnline));
-            PersistentCall.Add(Child<Button>(startPane.gameObject, "Host LAN"), panel, nameof(MultiplayerHostPanel.SelectHostServerLAN));
-            PersistentCall.Add(Child<Button>(content.gameObject, "Start Game"), panel, nameof(MultiplayerHostPanel.SelectStartGame));
-            PersistentCall.Add(Child<Button>(content.gameObject, "Leave Lobby"), panel, nameof(MultiplayerHostPanel.SelectCancel));
+            Button hostLan = Child<Button>(startPane.gameObject, "Host LAN");
+            PersistentCall.Add(hostLan, panel, nameof(MultiplayerHostPanel.SelectHostServerLAN));
+            // the host buttons until then
+            Set(panel, "hostContent", new List<RectTransform> { (RectTransform)hostOnline.transform, (RectTransform)hostLan.transform });
             Set(panel, "deactivateContentAtStart", true);
             FirstSelected(panel, hostOnline.gameObject);
             panelObject.SetActive(true);
             // the game's settings and the host buttons one under the other at the right of the presets, the load, start and leave buttons at their right
             startPane.gameObject.AddComponent<VerticalLayoutGroup>().transform.localPosition = new Vector3(0f, 150f, 0f);
-            Column(content, 300f, "Load Game", "Start Game", "Leave Lobby");
+            Column(content, 300f, "Load Game");
+            lobbyPanel.transform.localPosition = new Vector3(0f, -50f, 0f);
+            Column(lobby, 300f, "Start Game", "Leave Lobby");
             return panel;
         }
 
@@ -112,9 +129,15 @@ namespace TerraScape.Host
             MultiplayerJoinPanel panel = panelObject.AddComponent<MultiplayerJoinPanel>();
             RectTransform content = Child<Image>(panelObject, "content").rectTransform;
             Set(panel, "content", content);
-            Set(panel, "multiplayerStartPane", Child<MultiplayerStartPane>(content.gameObject, "JoinStartPane"));
-            Set(panel, "lobbyManager", Child<LobbyManager>(content.gameObject, "JoinLobbyManager"));
-            Set(panel, "lobbyInteractionPanel", Child<Panel>(content.gameObject, "LobbyInteractionPanel"));
+            // the joined lobby, hidden until a lobby is joined and once it is left: its map, its players, the button that leaves it
+            Panel lobbyPanel = Child<Panel>(content.gameObject, "LobbyInteractionPanel");
+            RectTransform lobby = Child<Image>(lobbyPanel.gameObject, "content").rectTransform;
+            Set(lobbyPanel, "content", lobby);
+            Set(lobbyPanel, "deactivateContentAtStart", true);
+            Set(panel, "lobbyPanel", lobbyPanel.transform);
+            Set(panel, "lobbyInteractionPanel", lobbyPanel);
+            Set(panel, "multiplayerStartPane", Child<MultiplayerStartPane>(lobby.gameObject, "JoinStartPane"));
+            Set(panel, "lobbyManager", Child<LobbyManager>(lobby.gameObject, "JoinLobbyManager"));
             LobbyList lobbyList = Child<LobbyList>(content.gameObject, "LobbyList");
             Set(panel, "lobbyList", lobbyList);
             GameObject entryPrefab = EngineLoop.CreatePrefab("LobbyEntry", typeof(RectTransform), typeof(LobbyEntry));
@@ -127,7 +150,7 @@ namespace TerraScape.Host
             PersistentCall.Add(Child<Button>(content.gameObject, "Join LAN"), panel, nameof(MultiplayerJoinPanel.SelectConnectLAN));
             Button refresh = Child<Button>(content.gameObject, "Refresh");
             PersistentCall.Add(refresh, lobbyList, nameof(LobbyList.OnSelectRefresh));
-            PersistentCall.Add(Child<Button>(content.gameObject, "Leave Server"), panel, nameof(MultiplayerJoinPanel.LeaveServer));
+            PersistentCall.Add(Child<Button>(lobby.gameObject, "Leave Server"), panel, nameof(MultiplayerJoinPanel.LeaveServer));
             Set(panel, "deactivateContentAtStart", true);
             FirstSelected(panel, refresh.gameObject);
             panelObject.SetActive(true);

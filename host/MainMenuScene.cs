@@ -75,6 +75,12 @@ namespace TerraScape.Host
             BuildChallenges(canvas, mainMenu, menu);
             BuildMultiplayer(canvas, mainMenu, menu, CreateSaveLoadManager(canvas));
             BuildNewsAndLeaderboards(canvas, menu);
+            // the credits, opened and closed by their key: their names are no part of the code, so their content is empty
+            GameObject credits = new GameObject("CreditsPanel", typeof(RectTransform));
+            credits.transform.SetParent(canvas.transform);
+            credits.SetActive(false);
+            Set(credits.AddComponent<CreditsPanel>(), "content", Child<Image>(credits, "content").rectTransform);
+            credits.SetActive(true);
             menu.SetActive(true);
             Button freeGame = Child<Button>(menu, "Free Game");
             freeGame.onClick.AddListener(() => freeGamePanel.SetContentActiveAndSelectFirstEntry(true));

@@ -53,6 +53,17 @@ namespace TerraScape.Tests
         }
 
         [Fact]
+        public void TheRatingsMainMenuReturnsToTheMainMenu()
+        {
+            using (Start game = StartGame())
+            {
+                game.Type(Finish.Split('|'));
+                Assert.Contains("text: heading = Main Menu", game.Type("click Main Menu"));
+                Assert.Contains("scene: MainMenu", game.Type("click positiveButton", "wait 2"));
+            }
+        }
+
+        [Fact]
         public void TheNewGamePanelShowsTheMapsHighscoreAndLeaderboardRankAfterwards()
         {
             using (Start game = StartGame())

@@ -84,6 +84,23 @@ namespace TerraScape.Tests
         }
 
         [Fact]
+        public void ATreeUndoneAndPlacedAgainPastTheDeckThresholdLeavesTheChosenDeckItsCards()
+        {
+            using (Start game = StartGame())
+            {
+                BuildTreesUntil(game, 20);
+                game.Type("action Undo", "wait 2");
+                BuildTreesUntil(game, 20);
+                int trees = TreeCards;
+                game.Type("click DeckButton");
+                string chosen = game.Type("click DeckSelectionButton(Clone)");
+                Assert.Contains("closed: DeckSelectionPanel", chosen);
+                Assert.True(TreeCards > trees);
+                Assert.Contains("text: cardCount = " + TreeCards, chosen);
+            }
+        }
+
+        [Fact]
         public void SpaceAtTheDeckThresholdOpensTheDeckSelection()
         {
             using (Start game = StartGame())

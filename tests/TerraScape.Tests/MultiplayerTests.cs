@@ -353,6 +353,19 @@ namespace TerraScape.Tests
         }
 
         [Fact]
+        public void AHostedLobbyShowsNoHostButtonAndTheTabLeftShowsNoLobby()
+        {
+            using (Start game = new Start())
+            {
+                Environment.SetEnvironmentVariable("TERRASCAPE_KCP_PORT", FreePort().ToString());
+                Assert.Contains("text: lobbyName = LAN Lobby", game.Type("click Multiplayer", "click Host Game", "click Host LAN", "click inputField", "type Hosty", "click positiveButton", "wait"));
+                Assert.Contains("nothing on screen is named or labelled \"Host Online\"", game.Type("click Host Online"));
+                Assert.DoesNotContain("lobbyName", game.Type("click Leave Lobby", "click Host Game", "show"));
+                Assert.Contains("text: heading = Host LAN Game", game.Type("click Host LAN"));
+            }
+        }
+
+        [Fact]
         public void BackOnAHostedLanLobbyLeavesItAndClosesTheMultiplayerPanel()
         {
             using (Start game = new Start())
@@ -437,7 +450,6 @@ namespace TerraScape.Tests
                 game.Type("click okayButton", "click Main Menu", "click positiveButton", "wait 2");
                 string loaded = game.Type("click Multiplayer", "click Host Game", "click Load Game", "click Our Game");
                 Assert.Contains("closed: LoadPanel", loaded);
-                Assert.Contains("text: lobbyName = Multiplayer", loaded);
                 Assert.Contains("scene: Game", game.Type("click Host Online", "click Start Game", "wait 2"));
                 Assert.Equal(BuildingType.Tree, Game.currentGame.hexGrid.GetCell(tree).BuildingType);
             }

@@ -554,7 +554,7 @@ namespace TerraScape.Gameplay {
 			onPlayerUndoBuilding?.Invoke(Configurations._configs.buildings.GetBuildingByType(buildingType), playerAction.points);
 
 			// check new deck selections
-			if (GameData.loadedData.GetCurrentGameMode() == GameMode.Free) {
+			if (GameData.loadedData.GetCurrentGameMode() is GameMode.Challenge or GameMode.MultiplayerVS or GameMode.MultiplayerCoop) {
 				var building = Configurations._configs.buildings.GetBuildingByType(buildingType);
 				CheckNewlyUnlockedBuildings(building, -1 * playerAction.points);
 			}

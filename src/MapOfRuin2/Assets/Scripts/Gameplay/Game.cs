@@ -138,7 +138,7 @@ namespace TerraScape.Gameplay
             AddPoints(-1 * playerAction.points);
             AddBuilding(type,(LegendaryBuildingType)playerAction.enumIndex2,1);
 
-            if(GameData.loadedData.GetCurrentGameMode() == GameMode.Free){
+            if(GameData.loadedData.GetCurrentGameMode() is GameMode.Challenge or GameMode.MultiplayerVS or GameMode.MultiplayerCoop){
                 Building building = Configurations._configs.buildings.GetBuildingByType(type);
                 CheckNewlyUnlockedBuildings(building,  -1 * playerAction.points);
             }
