@@ -346,7 +346,7 @@ namespace TerraScape.Host
                 GameOverState state = (GameOverState)states.GetValue(i);
                 conditions[i] = new MapRatingPanel.GameOverCondition { name = state.ToString(), gameOverState = state, locaID = "ui_game_over_" + state.ToString().ToLowerInvariant() };
                 conditions[i].activatedElements = state == GameOverState.running ? new List<GameObject>()
-                    : state.ToString().StartsWith("MP") ? new List<GameObject> { mainMenu, viewMap } : new List<GameObject> { mainMenu, retry, viewMap };
+                    : state is GameOverState.MPMapFull or GameOverState.MPCannotBuild or GameOverState.MPGameOver or GameOverState.MPWon ? new List<GameObject> { mainMenu, viewMap } : new List<GameObject> { mainMenu, retry, viewMap };
             }
             Set(mapRating, "gameOverConditions", conditions);
             // closed by its Back key and by the panels that close it; with the gamepad the camera stays still while it shows

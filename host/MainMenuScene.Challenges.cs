@@ -88,9 +88,10 @@ namespace TerraScape.Host
             Set(panel, "type", PeriodicChallengeType.Weekly);
             // the popup's panel, on top while it shows, the gamepad on its Start button, closed by Back
             Panel popupPanel = panelObject.AddComponent<Panel>();
-            Set(popupPanel, "content", Child<Image>(panelObject, "content").rectTransform);
+            RectTransform content = Child<Image>(panelObject, "content").rectTransform;
+            Set(popupPanel, "content", content);
             PartsIntoContent(popupPanel);
-            Button start = Child<Button>(Get<RectTransform>(popupPanel, "content").gameObject, "Start Weekly Challenge");
+            Button start = Child<Button>(content.gameObject, "Start Weekly Challenge");
             start.onClick.AddListener(panel.StartMap);
             FirstSelected(popupPanel, start.gameObject);
             GameScene.BackEvent(popupPanel, () => popupPanel.ActivateContent(false));
