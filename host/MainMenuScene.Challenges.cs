@@ -90,7 +90,6 @@ namespace TerraScape.Host
             Panel popupPanel = panelObject.AddComponent<Panel>();
             RectTransform content = Child<Image>(panelObject, "content").rectTransform;
             Set(popupPanel, "content", content);
-            PartsIntoContent(popupPanel);
             Button start = Child<Button>(content.gameObject, "Start Weekly Challenge");
             start.onClick.AddListener(panel.StartMap);
             FirstSelected(popupPanel, start.gameObject);

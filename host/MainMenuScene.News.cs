@@ -64,6 +64,8 @@ namespace TerraScape.Host
             PeriodicChallengeStartPanel weekly = canvas.GetComponentInChildren<PeriodicChallengeStartPanel>(true);
             Set(weekly, "topPlayersConfigs", TopPlayers(weekly.transform, "topPlayer"));
             Set(weekly, "steamLeaderboardReader", LeaderboardReader(weekly, weekly.gameObject, false));
+            // the popup's texts, its top players and leaderboard in its content, which Back hides
+            PartsIntoContent(weekly.GetComponent<Panel>());
         }
 
         /// <summary>The three top players of a periodic challenge's leaderboard: each one's name with its rank, score and banner.</summary>

@@ -87,11 +87,14 @@ namespace Steamworks
                     }
                 }
             }
+            SteamAPICall_t call = SteamDispatcher.PostCallResult(new LobbyEnter_t { m_ulSteamIDLobby = steamIDLobby.m_SteamID, m_EChatRoomEnterResponse = (uint)response });
             if (response == EChatRoomEnterResponse.k_EChatRoomEnterResponseSuccess)
             {
                 Entered(lobby);
+                // the member that enters is told the lobby's data
+                SteamDispatcher.Post(new LobbyDataUpdate_t { m_ulSteamIDLobby = lobby.id, m_bSuccess = 1 });
             }
-            return SteamDispatcher.PostCallResult(new LobbyEnter_t { m_ulSteamIDLobby = steamIDLobby.m_SteamID, m_EChatRoomEnterResponse = (uint)response });
+            return call;
         }
 
         public static void LeaveLobby(CSteamID steamIDLobby)

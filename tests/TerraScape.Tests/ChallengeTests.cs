@@ -103,6 +103,12 @@ namespace TerraScape.Tests
                     shown += game.Type("wait 0.1");
                 }
                 Assert.Contains("text: titleTextField = Weekly Challenge #2", shown);
+                // closed, the popup leaves none of its texts on the menu; reopened, it shows them again
+                string closed = game.Type("key Escape", "show");
+                Assert.DoesNotContain("remainingTimeLocaField", closed);
+                Assert.DoesNotContain("topPlayerName", closed);
+                Assert.DoesNotContain("leaderboardPlayerRank", closed);
+                Assert.Contains("remainingTimeLocaField", game.Type("click Weekly Challenge", "show"));
                 Assert.Contains("scene: Game", game.Type("click Start Weekly Challenge", "wait 2"));
                 Assert.Equal("weekly_2", GameData.loadedData.PeriodicChallenge.ID);
                 Assert.Equal("weekly_2", GameData.loadedData.challengeData.challengeId);

@@ -114,6 +114,9 @@ namespace TerraScape.Tests
             {
                 HostAndJoin(game);
                 Assert.Contains("STEAM: OnLobbyEntered: Hosty's Lobby", second.Output);
+                // the joiner's lobby shows the lobby's name as it is entered
+                second.Type("wait");
+                Assert.Contains("text: lobbyName = Hosty's Lobby", second.Output.Substring(second.Output.LastIndexOf("scene: ")));
                 Assert.Contains("NETWORK PLAYER: RpcUpdateGameData", second.Output);
                 Assert.Contains("PlayerDataChangedHook displayName = Hosty, steamId = 76561198000000101", second.Output);
             }
