@@ -33,7 +33,7 @@ namespace TerraScape.Host
             Set(deckTree, "additionalSelectables", new UnityEngine.UI.Selectable[] { confirm });
             foreach (DeckTreeButton treeButton in Get<List<DeckTreeButton>>(deckTree, "deckTreeButtons"))
             {
-                Button button = treeButton.GetComponent<Button>() ?? treeButton.gameObject.AddComponent<Button>();
+                Button button = treeButton.TryGetComponent(out Button found) ? found : treeButton.gameObject.AddComponent<Button>();
                 Button madeUp = Get<Button>(treeButton, "button");
                 if (madeUp != null && madeUp != button)
                 {
