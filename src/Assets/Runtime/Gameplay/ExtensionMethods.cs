@@ -1100,14 +1100,15 @@ namespace TerraScape.Gameplay
                                     MergedBuildingFormationElement otherElementInFormation = rotatedFormation.outerElements[i];
                                     HexCell neighborCell = formationCell.GetNeighbor((HexDirection) i);
                                     centerCellFound |= neighborCell == hexCell;
-                                    if (otherElementInFormation.isEmpty || 
-                                        otherElementInFormation.IsBuilding(neighborCell.BuildingType) || otherElementInFormation.IsBlocker(neighborCell.BlockerType))
+                                    if (otherElementInFormation.isEmpty || (neighborCell != null &&
+                                        (otherElementInFormation.IsBuilding(neighborCell.BuildingType) || otherElementInFormation.IsBlocker(neighborCell.BlockerType))))
                                     {
                                         if (!otherElementInFormation.isEmpty)
                                         {
                                             HexEdgeType edgeType = formationCell.GetEdgeType(neighborCell);
                                             validNeighborEdges &= edgeType != HexEdgeType.Cliff && edgeType != HexEdgeType.River;
-                                            if (Configurations._configs.mergedBuildings.ValidBlockersForMBFormations.IsValidElement(rotatedFormation.outerElements[prevElementIndex]))
+                                            if (formationCell.GetNeighbor((HexDirection) prevElementIndex) != null &&
+                                                Configurations._configs.mergedBuildings.ValidBlockersForMBFormations.IsValidElement(rotatedFormation.outerElements[prevElementIndex]))
                                             {
                                                 HexEdgeType secondEdgeType = formationCell.GetNeighbor((HexDirection) prevElementIndex).GetEdgeType(neighborCell);
                                                 validNeighborEdges &= secondEdgeType != HexEdgeType.Cliff && secondEdgeType != HexEdgeType.River;
