@@ -183,7 +183,7 @@ namespace TerraScape.Objectives
 
         private void UpdateLeaderboard()
         {
-            if (Game.currentGame.localPlayer.GetGameOverState() == GameOverState.running) return;
+            if (Game.currentGame == null || Game.currentGame.localPlayer.GetGameOverState() == GameOverState.running) return;
 
             if(isPeriodicChallenge)
             {
