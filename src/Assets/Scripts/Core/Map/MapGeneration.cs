@@ -434,15 +434,15 @@ namespace TerraScape.Map
                         {
                             int totalBlocker = 0;
                             int entireCell = 0;
-                            for (int j = 0; j < GetCellData(cellDatas, candidateCell.neighbors[(int)direction]).neighbors.Length; j++)
+                            for (int j = 0; j < candidateCell.neighbors.Length; j++)
                             {
-                                if (GetCellData(cellDatas, candidateCell.neighbors[(int)direction]).neighbors[j] != null)
+                                if (candidateCell.neighbors[j] != null)
                                 {
-                                    if (GetCellData(cellDatas, GetCellData(cellDatas, candidateCell.neighbors[(int)direction]).neighbors[j]).blockerType != HexCellFeature.None)
+                                    if (GetCellData(cellDatas, candidateCell.neighbors[j]).blockerType != HexCellFeature.None)
                                     {
                                         totalBlocker++;
                                     }
-                                    if (!GetCellData(cellDatas, candidateCell.neighbors[(int)direction]).isGhostCell)
+                                    if (!candidateCell.isGhostCell)
                                     {
                                         entireCell++;
                                     }
@@ -508,9 +508,9 @@ namespace TerraScape.Map
                                     if (!GetCellData(cellDatas, lastCell.neighbors[i]).hasOutgoingRiver && !GetCellData(cellDatas, lastCell.neighbors[i]).hasIncomingRiver && GetCellData(cellDatas, lastCell.neighbors[i]).elevation == prevElevation)
                                     {
                                         int junctionCheck = 0;
-                                        for (int j = 0; j < lastCell.neighbors.Length; j++)
+                                        for (int j = 0; j < GetCellData(cellDatas, lastCell.neighbors[i]).neighbors.Length; j++)
                                         {
-                                            if (lastCell.neighbors[j] != null && GetCellData(cellDatas, lastCell.neighbors[j]).IsUnderwater)
+                                            if (GetCellData(cellDatas, lastCell.neighbors[i]).neighbors[j] != null && GetCellData(cellDatas, GetCellData(cellDatas, lastCell.neighbors[i]).neighbors[j]).IsUnderwater)
                                             {
                                                 junctionCheck++;
                                             }
