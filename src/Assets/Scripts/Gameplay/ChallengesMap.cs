@@ -192,8 +192,11 @@ namespace TerraScape.Gameplay
             {
                 firstUncompletedChallenge = 0;
             }
-            lastUnlockedToggle = challengeToggles[firstUncompletedChallenge];
-            lastUnlockedToggle.isOn = true;
+            if (challengeToggles.Count > 0)
+            {
+                lastUnlockedToggle = challengeToggles[firstUncompletedChallenge];
+                lastUnlockedToggle.isOn = true;
+            }
 
             for (int i = 0; i < challengeToggles.Count; i++)
             {
