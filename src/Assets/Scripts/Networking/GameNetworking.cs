@@ -420,7 +420,7 @@ namespace TerraScape.Networking
                 if (NetworkManager._networkManager.connectedPlayers[i].hasWonMultiplayer || GameData.loadedData.GetMultiplayerMapGoal() > 0 && NetworkManager._networkManager.connectedPlayers[i].playerData.points >= GameData.loadedData.GetMultiplayerMapGoal())
                 {
                     wonPlayers++;
-                    wonPlayersMaxTurn = Mathf.Max(connectedPlayersMaxTurn, NetworkManager._networkManager.connectedPlayers[i].Turn);
+                    wonPlayersMaxTurn = Mathf.Max(wonPlayersMaxTurn, NetworkManager._networkManager.connectedPlayers[i].Turn);
                 }
                 connectedPlayersMaxTurn = Mathf.Max(connectedPlayersMaxTurn, NetworkManager._networkManager.connectedPlayers[i].Turn);
             }
