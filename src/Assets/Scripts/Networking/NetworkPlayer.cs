@@ -236,7 +236,7 @@ namespace TerraScape.Networking
             {
                 if (next.Value.playerLevel > current.playerLevel)
                 {
-                    if(currentPoints >= GameHelper.GetDeckThreshholdForLevel(next.Value.playerLevel, GameData.defaultGameSpeedPointsMultiplier))
+                    if(currentPoints >= GameHelper.GetDeckThreshholdForLevel(next.Value.playerLevel, GameData.loadedData.gameSpeedPointsMultiplier))
                     {
                         return true;
                     }
