@@ -103,7 +103,7 @@ namespace TerraScape.Objectives
             }
             else if (countingType == CountingType.Rating)
             {
-                if (Configurations._configs.buildings.GetPointsQuality(playerAction.points, GetBuilding().QualityPoints) >= rating)
+                if (Configurations._configs.buildings.GetPointsQuality(playerAction.points, Configurations._configs.buildings.GetBuildingByType(GetBuildingType(playerAction.enumIndex)).QualityPoints) >= rating)
                 {
                     LastValue += 1 * amount;
                     Progress += 1 * amount;
