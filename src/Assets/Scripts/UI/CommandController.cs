@@ -381,7 +381,7 @@ namespace TerraScape
                 Building checkBuilding = TryGetBuilding(args);
                 if (checkBuilding != null)
                 {
-                    var allByName = GameData.loadedData.GetBuiltBuildings().GetAllByName(buildingName);
+                    var allByName = GameData.loadedData.GetBuiltBuildings().GetAllByName(checkBuilding.BuildingName);
                     for (int i = 0; i < allByName.Count; i++)
                     {
                         returnString += allByName[i].ToConsoleString();
@@ -553,7 +553,7 @@ namespace TerraScape
                 ExtraCard checkExtraCard = TryGetExtra(args);
                 if (checkExtraCard != null)
                 {
-                    var allByName = GameData.loadedData.GetBuiltExtras().GetAllByName(extraName);
+                    var allByName = GameData.loadedData.GetBuiltExtras().GetAllByName(checkExtraCard.CardName);
                     for (int i = 0; i < allByName.Count; i++)
                     {
                         returnString += allByName[i].ToConsoleString();
