@@ -11,7 +11,7 @@ namespace TerraScape.UI
         [SerializeField] private Image image;
         [SerializeField] private TMPLocalization nameLoca;
         [SerializeField] private TooltipTrigger tooltipTrigger;
-        [SerializeReference] private Sprite hiddenImage;
+        [SerializeField] private Sprite hiddenImage;
 
         private DeckType deckType;
         public DeckType DeckType => deckType;
