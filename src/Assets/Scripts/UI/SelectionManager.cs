@@ -391,7 +391,7 @@ namespace TerraScape.UI
 
         private bool IsCardSelection()
         {
-            return !IsInGameMenu() && !IsBuilding();
+            return !playerInput.IsMainMenu && !IsInGameMenu() && !IsBuilding();
         }
 
         private bool IsInGameMenu()
