@@ -116,12 +116,13 @@ namespace TerraScape.Tests
             {
                 using (Start game = new Start(dataFolder))
                 {
-                    game.Type("click Settings", "click languagesDropdown", "click Deutsch", "click cloudsToggle", "click masterVolumeSlider", "key RightArrow", "click Apply");
+                    game.Type("click Settings", "click languagesDropdown", "click Deutsch", "click cloudsToggle", "click masterVolumeSlider", "key RightArrow", "click targetFpsInput", "type \b", "click Apply");
                 }
                 using (Start game = new Start(dataFolder))
                 {
                     Assert.Equal(LocaLanguage.german, CurrentSettings.currentLanguage);
                     game.Type("click Settings");
+                    // a cleared frame-rate field keeps the last rate and the volumes after it are applied too
                     Assert.Equal(0.6f, Control<Slider>("masterVolumeSlider").value, 3);
                     Assert.Equal(0.5f, Control<Slider>("musicVolumeSlider").value, 3);
                     Assert.False(Control<Toggle>("cloudsToggle").isOn);

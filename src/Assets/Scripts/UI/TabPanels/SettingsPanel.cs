@@ -540,11 +540,13 @@ namespace TerraScape.UI
             
             prevTargetFpsToggled = targetFpsToggle.isOn;
             CurrentSettings.SetTargetFpsToggled(prevTargetFpsToggled);
-            prevTargetFps = int.Parse(targetFpsInput.text);
+            if (int.TryParse(targetFpsInput.text, out int targetFps))
+                prevTargetFps = targetFps;
             CurrentSettings.SetTargetFpsValue(prevTargetFps);
             prevBackgroundFpsToggled = backgroundFpsToggle.isOn;
             CurrentSettings.SetBackgroundFpsToggled(prevBackgroundFpsToggled);
-            prevBackgroundFps = int.Parse(backgroundFpsInput.text);
+            if (int.TryParse(backgroundFpsInput.text, out int backgroundFps))
+                prevBackgroundFps = backgroundFps;
             CurrentSettings.SetBackgroundFpsValue(prevBackgroundFps);
             prevVSyncToggled = vSyncToggle.isOn;
             CurrentSettings.SetVSyncToggled(prevVSyncToggled);
