@@ -86,7 +86,7 @@ namespace TerraScape.UI {
 			ShowTooltip(show, tooltipLocaId, position, locaParams, points);
 		}
 		public void ShowTooltip(bool show, string locaId, Vector2 position, LocaTag[] locaParams = null, int points = 0) {
-			if (!tooltipEnabled)
+			if (!tooltipEnabled && show)
 				return;
 
 			OverrideLocaId(locaId);
