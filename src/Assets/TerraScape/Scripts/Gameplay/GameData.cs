@@ -778,6 +778,7 @@ namespace TerraScape.Gameplay
                         gameOverState = gameData.gameOverState;
                         playerCount = gameData.playerCount;
                         customMPMapGoal = gameData.customMPMapGoal;
+                        gameSpeedPointsMultiplier = gameData.gameSpeedPointsMultiplier;
                         players = new List<PlayerData>(gameData.players);
                         mapData = new MapData(gameData.mapData);
                         builtBuildings = new List<BuiltBuilding>(gameData.builtBuildings);
