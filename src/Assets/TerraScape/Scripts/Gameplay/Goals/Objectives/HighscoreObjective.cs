@@ -55,7 +55,7 @@ namespace TerraScape.Objectives
             var tierData = Gameplay.GameManager.highscores.GetTierHighscoreDataForMap(Gameplay.GameData.loadedData.mapData.mapSize, Gameplay.GameData.loadedData.mapData.mapShape);
             var rankingData = Gameplay.GameManager.highscores.GetHighscoreDataForMap(Gameplay.GameData.loadedData.mapData.mapSize, Gameplay.GameData.loadedData.mapData.mapShape);
 
-            if(tierData == null && rankingData == null && Gameplay.Game.currentGame.currentMapInfo == null)
+            if(Gameplay.Game.currentGame.currentMapInfo == null)
                 return false;
 
             return true;
