@@ -88,7 +88,7 @@ namespace TerraScape.Objectives
 
         public List<Gameplay.ChallengeEntryData> GetFilteredChallengeDatas(List<Gameplay.ChallengeEntryData> highscores)
         {
-            if(mapCounterType == MapCounterType.AnyPuzzleChallenge)
+            if(mapCounterType == MapCounterType.AnyPuzzleChallenge || mapCounterType == MapCounterType.Any)
             {
                 return highscores;
             }
