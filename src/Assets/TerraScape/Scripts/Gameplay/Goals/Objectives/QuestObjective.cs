@@ -105,8 +105,8 @@ namespace TerraScape.Objectives
 
             if(GlobalObjectiveManager.IsMainMenu && validateInMainMenu)
             {
+                return (previousQuestID == string.Empty || GlobalObjectiveManager.IsObjectiveCompleted(previousQuestID, objectiveType)) &&
                 CheckQuestConditions();
-                return true;
             }
 
             return (previousQuestID == string.Empty || GlobalObjectiveManager.IsObjectiveCompleted(previousQuestID, objectiveType)) &&
