@@ -485,7 +485,7 @@ namespace TerraScape.Networking
             if (!NetworkClient.active) { Debug.LogWarning("[Client] function 'System.Int32 TerraScape.Networking.NetworkPlayer::GetCurrentDeckLevel(TerraScape.Configs.DeckType)' called when client was not active"); return default; }
 
             DeckLevel deckLevel = GetCurrentDeckDeckLevel(deckType);
-            if (deckLevel is not null) return deckLevel.level;
+            if (deckLevels.Exists(d => d.deckType == deckType)) return deckLevel.level;
 
             return Configurations._configs.decks.GetDeckByType(deckType).StartDeckLevel;
         }
