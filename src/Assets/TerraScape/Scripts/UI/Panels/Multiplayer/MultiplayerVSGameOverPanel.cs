@@ -44,7 +44,7 @@ namespace TerraScape.UI
                 {
                     targetPoints.text = GameData.loadedData.GetMultiplayerMapGoal().ToString();
                 }
-                else
+                else if (targetPoints != null)
                 {
                     targetPoints.text = endlessSign;
                 }
