@@ -31,6 +31,7 @@ namespace TerraScape.Optimizations
         private int index;
         private int targetCount;
         private Coroutine coroutine;
+        private int runId;
 
         private BatchTaskType type = BatchTaskType.WaitForUpdate;
         public BatchTaskType Type => type;
@@ -59,6 +60,7 @@ namespace TerraScape.Optimizations
         public void InsertNewAtCurrentIndex(BatchTask batchTask)
         {
             batchTasks.Insert(index, batchTask);
+            targetCount++;
         }
         
         public void Start()
@@ -89,6 +91,7 @@ namespace TerraScape.Optimizations
             
             index = 0;
             Progress = 0f;
+            runId++;
             
             // if previous batch is still waiting or progressing.
             if (coroutine != null)
@@ -106,8 +109,19 @@ namespace TerraScape.Optimizations
         
         private async Task OptimizeAsync()
         {
+            int run = runId;
+            if (index >= targetCount)
+            {
+                Progress = 1f;
+                onComplete?.Invoke();
+                return;
+            }
+
             if (batchTasks[index].GetBatchTaskType() != BatchTaskType.Immediate)
                 await TaskHelper.WaitOrCancel(TaskHelper.DelayTask(0.033f));
+            
+            if (run != runId)
+                return;
             
             batchTasks[index].Invoke();
 
@@ -133,7 +147,7 @@ namespace TerraScape.Optimizations
         // StopCoroutine by default stops the coroutine even if it is still waiting.
         private IEnumerator BatchRoutine()
         {
-            while (Progress < 1f)
+            while (Progress < 1f && index < targetCount)
             {
                 switch (batchTasks[index].GetBatchTaskType())
                 {
@@ -152,6 +166,7 @@ namespace TerraScape.Optimizations
                 Progress = (float)index / targetCount;
             }
             
+            Progress = 1f;
             onComplete?.Invoke();
         }
     }
