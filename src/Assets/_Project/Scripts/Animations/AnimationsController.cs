@@ -41,7 +41,7 @@ namespace TerraScape.Animations
             animation.playAutomatically = false;
             for (int i = 0; i < animations.Length; i++)
             {
-                animations[i].clip.wrapMode = WrapMode.Loop;
+                animations[i].clip.wrapMode = WrapMode.Once;
                 animation.AddClip(animations[i].clip, animations[i].name);
                 if (animations[i].type == HexAnimationType.idle)
                 {
