@@ -140,7 +140,11 @@ namespace TerraScape.Gameplay
 
             selectionTimer = 0;
 
-            var sel = FindSelectable(GetCurrentSelection(), selectables, GetNavigationDirection());
+            var current = GetCurrentSelection();
+            if (current == null)
+                return;
+
+            var sel = FindSelectable(current, selectables, GetNavigationDirection());
             if (sel == null)
                 return;
 
@@ -162,7 +166,8 @@ namespace TerraScape.Gameplay
 
         Selectable GetCurrentSelection()
         {
-            return SelectionManager.Selection.GetComponent<Selectable>();
+            GameObject current = SelectionManager.Selection;
+            return current != null ? current.GetComponent<Selectable>() : null;
         }
 
         void DisableDefaultNavigation(Selectable selectable)
