@@ -48,6 +48,12 @@ namespace TerraScape.UI
             Application.logMessageReceived += AppendLogToConsoleOutput; 
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            Application.logMessageReceived -= AppendLogToConsoleOutput;
+        }
+
         public void ToggleNextView()
         {
             int viewsCount = System.Enum.GetValues(typeof(ConsoleView)).Length;
