@@ -119,6 +119,7 @@ namespace TerraScape.UI
 
         private void SetSelectedDeck(DeckType deckType)
         {
+            currentSelectedDeck = deckType;
             SetDecksToNotInteractable();
             Game.currentGame.OnDeckChosen(deckType);
         }
