@@ -177,7 +177,14 @@ namespace TerraScape.Save
                         {
                             onLoad?.Invoke();
                             CurrentSettings.keyboardActionsDisabled = false;
-                            SaveLoadManager.Instance.LoadFromAndStart(path);
+                            if (this.saveGameType == SaveGameType.Multiplayer)
+                            {
+                                SaveLoadManager.Instance.SetSelectedSaveGame(path);
+                            }
+                            else
+                            {
+                                SaveLoadManager.Instance.LoadFromAndStart(path);
+                            }
                         });
                     }
                 });
