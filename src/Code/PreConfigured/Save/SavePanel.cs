@@ -251,7 +251,9 @@ namespace TerraScape.Save
         {
             if (UiManager.IsLastPanel(gameObject))
             {
-                GameObject firstSelected = newSaveSlot.SelectButton.gameObject;
+                GameObject firstSelected = newSaveSlot.SelectButton.gameObject.activeInHierarchy
+                    ? newSaveSlot.SelectButton.gameObject
+                    : (saveSlots.Count > 0 ? saveSlots[0].SelectButton.gameObject : closeButton.gameObject);
 
                 SelectionManager.Selection = firstSelected;
                 UiManager.SetLastPanelSelection(firstSelected);
