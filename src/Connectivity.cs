@@ -129,13 +129,20 @@ namespace TerraScape.Connection
             // Using the ip is the standard here not as a website.
             // No dns test needed!
             const string ip = "208.69.34.231"; // Google.
-            PingReply reply = myPing.Send(IPAddress.Parse(ip), 1000);
-
-            if (reply != null && reply.Status == IPStatus.Success)
+            try
             {
-                return true;
+                PingReply reply = myPing.Send(IPAddress.Parse(ip), 1000);
+
+                if (reply != null && reply.Status == IPStatus.Success)
+                {
+                    return true;
+                }
+                return false;
             }
-            return false;
+            catch (PingException)
+            {
+                return false;
+            }
         }
 
         /// <summary>
@@ -158,6 +165,10 @@ namespace TerraScape.Connection
                     Debug.Log($"Time to live: {reply.Options?.Ttl}");
                     return true;
                 }
+                return false;
+            }
+            catch (PingException)
+            {
                 return false;
             }
             finally
