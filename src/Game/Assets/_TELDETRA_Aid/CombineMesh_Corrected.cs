@@ -16,7 +16,7 @@ public class CombineMesh_Corrected : MonoBehaviour {
 		while (i < meshFilter.Length) {
 			// find the difference in rotation
 			// so you can set the object's rotation back to zero, while maintaining visual orientation after mesh combination
-			Quaternion rotDif = Quaternion.FromToRotation(transform.eulerAngles, meshFilter[i].transform.eulerAngles);
+			Quaternion rotDif = Quaternion.Inverse(meshFilter[i].transform.rotation) * transform.rotation * meshFilter[i].transform.rotation;
 			// deal with parent position and set our mesh relative to parent position instead of in an absolute world location
 			meshFilter[i].transform.position -= position;
 			// remove rotation of this object from meshes so it rotates as we rotate this object
