@@ -216,6 +216,11 @@ namespace TerraScape.Buildings
 
                     for (int i = 0; i < coloredMeshes.Count; i++)
                     {
+                        if (coloredMeshes[i] == null)
+                        {
+                            continue;
+                        }
+
                         for (int j = 0; j < coloredMeshes[i].sharedMaterials.Length; j++)
                         {
                             ChangeMaterialColor(coloredMeshes[i], j, originalColors[colorIdx], reset);
@@ -227,6 +232,11 @@ namespace TerraScape.Buildings
 
                     for (int i = 0; i < coloredSkinnedMeshes.Count; i++)
                     {
+                        if (coloredSkinnedMeshes[i] == null)
+                        {
+                            continue;
+                        }
+
                         for (int j = 0; j < coloredSkinnedMeshes[i].sharedMaterials.Length; j++)
                         {
                             ChangeMaterialColor(coloredSkinnedMeshes[i], j, originalSkinnedColors[colorIdx], reset);
