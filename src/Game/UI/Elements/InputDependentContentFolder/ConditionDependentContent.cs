@@ -33,6 +33,11 @@ namespace TerraScape.UI
             PlayerInput.onControlsChanged += OnControlsChanged;
         }
 
+        private void OnDestroy()
+        {
+            PlayerInput.onControlsChanged -= OnControlsChanged;
+        }
+
         private void HideContent(bool hide = true)
         {
             if (content != null)
