@@ -7,6 +7,8 @@ namespace TerraScape.UI
         [SerializeField, Tooltip("yes this inverts stuff - if you check both variables, it should be the same like when nothing is checken *facepalm*")]
         private bool invert;
 
+        private bool started;
+
         protected override void Awake()
         {
             base.Awake();
@@ -15,10 +17,14 @@ namespace TerraScape.UI
         protected override void Start()
         {
             base.Start();
+            this.started = true;
+            ShowAndEnableContent();
         }
 
         private void OnEnable()
         {
+            if (!this.started)
+                return;
             ShowAndEnableContent();
         }
 
