@@ -12,7 +12,7 @@ namespace TerraScape.UI
         {
             if (this.inputField != null)
             {
-                if (string.IsNullOrEmpty(this.inputField.text) || int.Parse(this.inputField.text) < this.limit)
+                if (string.IsNullOrEmpty(this.inputField.text) || !int.TryParse(this.inputField.text, out int value) || value < this.limit)
                 {
                     this.inputField.text = this.limit.ToString();
                 }
