@@ -535,14 +535,12 @@ namespace TerraScape.Gameplay
 
 							if (selectableLandBuildings)
 							{
-								Game.currentGame.hexGrid.HasDemolishableLandBuildings();
-								canBuild = true;
+								canBuild = Game.currentGame.hexGrid.HasDemolishableLandBuildings();
 							}
 
 							if (!canBuild && selectableWaterBuildings)
 							{
-								Game.currentGame.hexGrid.HasDemolishableWaterBuildings();
-								canBuild = true;
+								canBuild = Game.currentGame.hexGrid.HasDemolishableWaterBuildings();
 							}
 						}
 
@@ -814,7 +812,7 @@ namespace TerraScape.Gameplay
 		{
 			int maxReward = Game.currentGame.currentMapInfo.MultiplayerVSBaseReward;
 			int mapGoal = GameData.loadedData.GetMultiplayerMapGoal();
-			AddReward((int)(((float)points / (mapGoal > 0 ? mapGoal : Game.currentGame.localPlayer.GetPlayerPoints())) * maxReward), themeType);
+			AddReward((int)(((float)points / (mapGoal > 0 ? mapGoal : Mathf.Max(1, Game.currentGame.localPlayer.GetPlayerPoints()))) * maxReward), themeType);
 		}
 
 		public static int GetRewardForMultiplayerVS(int points, ThemeType themeType = ThemeType.Default)
@@ -826,7 +824,7 @@ namespace TerraScape.Gameplay
 
 			int maxReward = Game.currentGame.currentMapInfo.MultiplayerVSBaseReward;
 			int mapGoal = GameData.loadedData.GetMultiplayerMapGoal();
-			return (int)(((float)points / (mapGoal > 0 ? mapGoal : Game.currentGame.localPlayer.GetPlayerPoints())) * maxReward);
+			return (int)(((float)points / (mapGoal > 0 ? mapGoal : Mathf.Max(1, Game.currentGame.localPlayer.GetPlayerPoints()))) * maxReward);
 		}
 
 		public static void AddRewardForStats(ThemeType themeType = ThemeType.Default)
