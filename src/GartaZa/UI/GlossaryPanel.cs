@@ -259,7 +259,7 @@ namespace TerraScape.UI
                     SelectionManager.Selection = GetSelection(Vector2.zero, GetButtonByPanel(subPanel).gameObject);
                     tabBar.DeselectAllTabButtons();
                 }
-                else if (dir.x < 0 && !IsContentActive())
+                else if (dir.x < 0 && !IsContentActive() && SelectionManager.Selection != null)
                 {
                     tabBar.SelectTabButton(SelectionManager.Selection.GetComponent<TabButton>());
                 }             
