@@ -171,7 +171,7 @@ namespace TerraScape.UI
             if (isLastTurn)
             {
                 ownTurnOverlay.ActivateContent(false);
-                lastTurnOverlay.ActivateContent(show == false);
+                lastTurnOverlay.ActivateContent(show);
             }
             else
             {
