@@ -40,6 +40,7 @@ namespace TerraScape.Gameplay
 
         private string currentControlScheme = string.Empty;
         private bool initialized;
+        private bool cursorShown = true;
 
         #endregion
         #region Property
@@ -74,9 +75,11 @@ namespace TerraScape.Gameplay
 
         public static void ShowCursor(bool state)
         {
-            if (instance != null && instance.currentControlScheme == PlayerInput.GamepadScheme)
+            if (instance != null)
             {
-                instance.cursorTransform.gameObject.SetActive(state);
+                instance.cursorShown = state;
+                if (instance.currentControlScheme == PlayerInput.GamepadScheme)
+                    instance.cursorTransform.gameObject.SetActive(state);
             }
         }
 
@@ -189,6 +192,7 @@ namespace TerraScape.Gameplay
 
         private void SetCursorState(bool state)
         {
+            state &= cursorShown;
             if (CursorGameObject.activeSelf != state)
             {
                 CursorGameObject.SetActive(state);
