@@ -57,13 +57,13 @@ namespace TerraScape.Gameplay
 
                 if (scrollAxis == ScrollAxis.Both || scrollAxis == ScrollAxis.Vertical)
                 {
-                    float heightItemScale = scrollRect.content.rect.height / 100f;
+                    float heightItemScale = 100f / Mathf.Max(scrollRect.content.rect.height, 1f);
                     scrollRect.verticalNormalizedPosition += verticalInput * Time.deltaTime * scrollSpeed * heightItemScale;
                 }
 
                 if (scrollAxis == ScrollAxis.Both || scrollAxis == ScrollAxis.Horizontal)
                 {
-                    float widthItemScale = scrollRect.content.rect.width / 100f;
+                    float widthItemScale = 100f / Mathf.Max(scrollRect.content.rect.width, 1f);
                     scrollRect.horizontalNormalizedPosition += horizontalInput * Time.deltaTime * scrollSpeed * widthItemScale;
                 }
             }
