@@ -48,10 +48,11 @@ namespace TerraScape.Leaderboards
             if (!IsRequesting && requests.Count > 0)
             {
                 //Trigger request
-                requests[0]?.Invoke();
+                Action request = requests[0];
                 
                 //Remove already triggered request
                 requests.RemoveAt(0);
+                request?.Invoke();
             }
         }
         
@@ -631,13 +632,30 @@ namespace TerraScape.Leaderboards
         private static CallResult<LeaderboardFindResult_t>.APIDispatchDelegate CreateLeaderboardRequest(CallResult<LeaderboardFindResult_t>.APIDispatchDelegate requestCallback, CallResult<LeaderboardFindResult_t>.APIDispatchDelegate callback)
         {
             IsRequesting = true;
-            return requestCallback += callback;
+            return (result, failure) =>
+            {
+                requestCallback(result, failure);
+                if (failure || result.m_bLeaderboardFound == 0)
+                {
+                    onGetPlayerRank = null;
+                    onGetPlayerScore = null;
+                    onGetPlayerRankAndScore = null;
+                    onGetLeaderboardPlayerEntry = null;
+                    onGetEntries = null;
+                    TriggerNextRequest();
+                    return;
+                }
+                callback(result, failure);
+            };
         }
 
         private static void OnLeaderboardFindResult(LeaderboardFindResult_t callback, bool failure)
         {
             IsRequesting = false;
-            leaderboards.TryAdd(toAddLeaderboardName, callback.m_hSteamLeaderboard);
+            if (!failure && callback.m_bLeaderboardFound != 0)
+            {
+                leaderboards.TryAdd(toAddLeaderboardName, callback.m_hSteamLeaderboard);
+            }
         }
         
         private static void OnLeaderboardFindResultSetScore(LeaderboardFindResult_t callback, bool failure)
@@ -763,8 +781,8 @@ namespace TerraScape.Leaderboards
             }
             catch (Exception e)
             {
-                UnityEngine.Debug.LogErrorFormat("Error while trying to add info int[]\n{0}",e.StackTrace);
-                return null;
+                UnityEngine.Debug.LogErrorFormat("Error while trying to add info int[]\n{0}",e);
+                return new int[0];
             }
         }
 
