@@ -275,7 +275,7 @@ namespace TerraScape.Leaderboards
                 if (userDatas[i].score != -1)
                 {
                     uiEntries.Add(CreateLeaderboardEntry(userDatas[i]));
-                    uiEntries[i].Initialize(userDatas[i], userDatas[i].username == userName);
+                    uiEntries[uiEntries.Count - 1].Initialize(userDatas[i], userDatas[i].username == userName);
                 }
             }
         }
