@@ -125,7 +125,7 @@ namespace TerraScape.Gameplay
 
         public static void Load(Action<MetaProgressionData> callbackSuccess = null, Action callbackFailure = null)
         {
-            FileAccess.Instance.Read(FileAccess.FilenameToPath(FileAccess.Instance.GetDefaultSavePath(), saveName, saveAppendix),
+            Read(saveName,
                 (MetaProgressionData loadedData) =>
                 {
                     loadedData = ApplyLoadedData(loadedData);
@@ -145,7 +145,7 @@ namespace TerraScape.Gameplay
         {
             Load(callbackSuccess, () =>
             {
-                FileAccess.Instance.Read(FileAccess.FilenameToPath(FileAccess.Instance.GetDefaultSavePath(), backupName, saveAppendix),
+                Read(backupName,
                     (MetaProgressionData loadedData) =>
                     {
                         Debug.LogFormat("META PROGRESSION - Loaded backup");
@@ -157,7 +157,7 @@ namespace TerraScape.Gameplay
                     },
                     () =>
                     {
-                        FileAccess.Instance.Read(FileAccess.FilenameToPath(FileAccess.Instance.GetDefaultSavePath(), backupPrevName, saveAppendix),
+                        Read(backupPrevName,
                         (MetaProgressionData loadedData) =>
                         {
                             Debug.LogFormat("META PROGRESSION - Loaded prev backup");
@@ -172,7 +172,7 @@ namespace TerraScape.Gameplay
                         },
                         () =>
                         {
-                            FileAccess.Instance.Read(FileAccess.FilenameToPath(FileAccess.Instance.GetDefaultSavePath(), backupPrevPrevName, saveAppendix),
+                            Read(backupPrevPrevName,
                             (MetaProgressionData loadedData) =>
                             {
                                 Debug.LogFormat("META PROGRESSION - Loaded prev prev backup");
@@ -200,6 +200,21 @@ namespace TerraScape.Gameplay
             });
         }
         
+        private static void Read(string name, Action<MetaProgressionData> callbackSuccess, Action callbackFailure)
+        {
+            FileAccess.Instance.Read(FileAccess.FilenameToPath(FileAccess.Instance.GetDefaultSavePath(), name, saveAppendix),
+                (MetaProgressionData loadedData) =>
+                {
+                    if (loadedData == null || (loadedData.version != "v0001" && loadedData.version != "v0002"))
+                    {
+                        callbackFailure?.Invoke();
+                        return;
+                    }
+                    callbackSuccess?.Invoke(loadedData);
+                },
+                callbackFailure);
+        }
+
         private static MetaProgressionData ApplyLoadedData(MetaProgressionData metaProgressionData)
         {
             if (metaProgressionData == null || string.IsNullOrEmpty(metaProgressionData.version))
