@@ -28,6 +28,9 @@ namespace TerraScape.SeasonalEvents
             {
                 Instance = this;
             }
+
+            currentDateTimeUTC = DateTime.Now.ToUniversalTime();
+            currentSeasonalEventType = GetCurrentSeasonalEventType(currentDateTimeUTC);
         }
 
         private void OnDestroy()
