@@ -561,7 +561,7 @@ namespace TerraScape.Networking
         protected void UserCode_RpcLoadScene__Scene(SceneLoader.Scene scene)
         {
             Scene activeScene = SceneManager.GetActiveScene();
-            if (scene == SceneLoader.Scene.Game && !activeScene.name.Equals(SceneLoader.GetSceneName(SceneLoader.Scene.Game)))
+            if (scene != SceneLoader.Scene.Game || !activeScene.name.Equals(SceneLoader.GetSceneName(SceneLoader.Scene.Game)))
             {
                 Action action = delegate
                 {
