@@ -70,13 +70,15 @@ namespace TerraScape.Optimizations
         public void RemoveFromCluster(ref List<IOptimizationCluster> clusters, BatchEntityHelper batchEntityHelper)
         {
             MeshCombineObject meshCombineObject = batchEntityHelper.MeshCombineObjects[0];
+            cellBiome = batchEntityHelper.CellBiome;
+            neighborBiome = batchEntityHelper.NeighborBiome;
 
             for (int i = 0; i < clusters.Count; i++)
             {
-                if (IsCluster(clusters[i], meshCombineObject))
+                OptimizationPropertyBlocksCluster clusterPropertyBlock = clusters[i] as OptimizationPropertyBlocksCluster;
+                if (clusterPropertyBlock.HasTexturesByType(cellBiome, neighborBiome) && clusterPropertyBlock.HasSameMaterial(meshCombineObject.GetSharedMaterialHashCode))
                 {
                     clusters[i].RemoveMeshCombineObejcts(batchEntityHelper.MeshCombineObjects);
-                    return;
                 }
             }
         }
