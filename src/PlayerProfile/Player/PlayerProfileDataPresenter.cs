@@ -21,6 +21,7 @@ namespace TerraScape.PlayerProfile
         protected MetaBannerData bannerData = null;
 
         protected bool isInitialized = false;
+        private bool listensForChanges = false;
 
         public abstract void ApplyBannerData();
 
@@ -38,6 +39,15 @@ namespace TerraScape.PlayerProfile
                 }
             }
         }
+        private void OnEnable()
+        {
+            if (updateOnChange && listensForChanges && PlayerInfo.MetaPlayerData != null)
+            {
+                PlayerInfo.MetaPlayerData.OnBannerChanged -= OnBannerChanged;
+                PlayerInfo.MetaPlayerData.OnBannerChanged += OnBannerChanged;
+            }
+        }
+
         private void OnDisable()
         {
             if(updateOnChange && PlayerInfo.MetaPlayerData != null)
@@ -60,9 +70,11 @@ namespace TerraScape.PlayerProfile
 
         public void Initialize()
         {
-            if (updateOnChange && !isInitialized)
+            if (updateOnChange)
             {
+                PlayerInfo.MetaPlayerData.OnBannerChanged -= OnBannerChanged;
                 PlayerInfo.MetaPlayerData.OnBannerChanged += OnBannerChanged;
+                listensForChanges = true;
             }
             Initialize(playerID);
         }
