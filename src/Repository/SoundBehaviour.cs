@@ -37,6 +37,7 @@ namespace TerraScape.Animations
                     audioSource.loop = loop;
                     if (loop)
                     {
+                        audioSource.clip = clip;
                         audioSource.Play();
                     }
                     else
