@@ -160,7 +160,7 @@ namespace TerraScape.Animations
         public void DeactivateRandomPotentialEffect()
         {
             PotentialVfxElement potVfxEl = potentialVisualEffectElements.GetRandomObjectFromList();
-            if (Helper.ChanceNormalizedToBool(potVfxEl.startChance))
+            if (Helper.ChanceNormalizedToBool(potVfxEl.stopChance))
             {
                 if (potVfxEl.useParticleSystemsInstead && potVfxEl.objectWithParticleSystems != null)
                 {
