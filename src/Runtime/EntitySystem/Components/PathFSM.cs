@@ -56,6 +56,7 @@ namespace TerraScape.EntitySystem
             {
                 if (((PathNode)entity.InitialNode).GetChild(pathIndex) == null)
                 {
+                    if (((PathNode)entity.InitialNode).GetChild(pathIndex - 1) == null) pathIndex--;
                     return ((PathNode)entity.InitialNode).GetChild(pathIndex - 1).WorldPosition;
                 }
             }
