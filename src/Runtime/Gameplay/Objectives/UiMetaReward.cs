@@ -272,7 +272,7 @@ namespace TerraScape.Objectives
             {
                 if (vfx)
                 {
-                    if (playSfx)
+                    if (playSfx && rewardSettings[i].IsActive())
                     {
                         var clip = Configurations._configs.playerConfig.GetPlayerRewardEarnedClip(out float volume);
                         AudioSystem.Spawn2DSourceOneShot(clip, volume, AudioChannel.UI, true);
