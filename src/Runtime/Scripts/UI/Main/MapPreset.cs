@@ -50,7 +50,7 @@ namespace TerraScape.UI
             if(tintBackground) backgroundImage.color = mapConfig.Color;
 
             RebuildLayout();
-            RebuildLayoutAtEndOfFrame();
+            if(gameObject.activeInHierarchy) StartCoroutine(RebuildLayoutAtEndOfFrame());
         }
 
         public void Initialize(Map mapConfig, TierHighscoreEntryData tierHighscoreData, bool showScore, Action<Map> onPresetSelected)
@@ -87,7 +87,7 @@ namespace TerraScape.UI
             if(tintBackground) backgroundImage.color = mapConfig.Color;
 
             RebuildLayout();
-            RebuildLayoutAtEndOfFrame();
+            if(gameObject.activeInHierarchy) StartCoroutine(RebuildLayoutAtEndOfFrame());
         }
 
         private void InitializeMapConfig(Map mapConfig, Action<Map> onPresetSelected)
@@ -113,7 +113,7 @@ namespace TerraScape.UI
             isUnlocked = unlocked;
 
             RebuildLayout();
-            RebuildLayoutAtEndOfFrame();
+            if(gameObject.activeInHierarchy) StartCoroutine(RebuildLayoutAtEndOfFrame());
 
             mapIcon.gameObject.SetActive(unlocked);
             lockedRect.gameObject.SetActive(!unlocked);

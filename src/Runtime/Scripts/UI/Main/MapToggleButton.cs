@@ -65,7 +65,7 @@ namespace TerraScape.UI
             defaultBackgroundColor = backgroundImage.color;
 
             RebuildLayout();
-            RebuildLayoutAtEndOfFrame();
+            if (gameObject.activeInHierarchy) StartCoroutine(RebuildLayoutAtEndOfFrame());
         }
 
         public virtual void SetUnlocked(bool unlocked, string unlockId)
@@ -73,9 +73,10 @@ namespace TerraScape.UI
             toggle.interactable = unlocked;
 
             isUnlocked = unlocked;
+            this.unlockId = unlockId;
 
             RebuildLayout();
-            RebuildLayoutAtEndOfFrame();
+            if (gameObject.activeInHierarchy) StartCoroutine(RebuildLayoutAtEndOfFrame());
         }
 
         public void SetRanking(MapRanking mapRanking)
@@ -88,7 +89,7 @@ namespace TerraScape.UI
             tierImage.gameObject.SetActive(false);
 
             RebuildLayout();
-            RebuildLayoutAtEndOfFrame();
+            if (gameObject.activeInHierarchy) StartCoroutine(RebuildLayoutAtEndOfFrame());
         }
 
         public void SetTier(TierType reachedTier)
@@ -118,7 +119,7 @@ namespace TerraScape.UI
             }
 
             RebuildLayout();
-            RebuildLayoutAtEndOfFrame();
+            if (gameObject.activeInHierarchy) StartCoroutine(RebuildLayoutAtEndOfFrame());
         }
 
         public void SetHighscore(int highscore)
@@ -134,7 +135,7 @@ namespace TerraScape.UI
             }
 
             RebuildLayout();
-            RebuildLayoutAtEndOfFrame();
+            if (gameObject.activeInHierarchy) StartCoroutine(RebuildLayoutAtEndOfFrame());
         }
 
         protected virtual void OnToggleValueChange(bool toggled) { }
