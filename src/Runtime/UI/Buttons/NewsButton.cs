@@ -195,6 +195,7 @@ namespace TerraScape.UI
                         rawImage.texture = texture;
                         content.SetActive(true);
                         url = newsUrl;
+                        useLocalizedUrl = false;
                         dynamicSteamNewsButton.onClick.AddListener(OnClickUrl);
                         dynamicSteamNewsButton.gameObject.SetActive(true);
                     }
