@@ -207,6 +207,7 @@ namespace TerraScape.Audio
             despawnTimers[source] = length / Mathf.Max(Mathf.Abs(pitch), 0.01f);
             if (ignoreListenerPause)
             {
+                source.ignoreListenerPause = true;
                 ignoringListenerPause.Add(source);
             }
             return source;
@@ -242,6 +243,7 @@ namespace TerraScape.Audio
             activeSources.Remove(source);
             despawnTimers.Remove(source);
             ignoringListenerPause.Remove(source);
+            source.ignoreListenerPause = false;
             fades.RemoveAll(x => x.source == source);
             source.Stop();
             source.clip = null;
