@@ -53,8 +53,8 @@ namespace TerraScape.Challenges.Editor
 		}
         public void LoadChallenge(string fileName, Action<bool, ChallengeData> onloaded = null)
 		{
-            challengeData = new();
-            challengeData.Load(
+            ChallengeData loadingData = new();
+            loadingData.Load(
             fileName,
             (challengeData) =>
             {
