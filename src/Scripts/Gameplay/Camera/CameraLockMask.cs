@@ -39,18 +39,18 @@ namespace TerraScape.Map
         public void PartialLock(bool move, bool angle, bool rotation, bool zoom)
         {
             if (move)
-                mask = 1;
+                mask |= 1;
             if (angle)
-                mask = 2;
+                mask |= 2;
             if (rotation)
-                mask = 4;
+                mask |= 4;
             if (zoom)
-                mask = 8;
+                mask |= 8;
         }
 
         public bool IsFullyLocked()
         {
-            return mask == -1;
+            return (mask & 15) == 15;
         }
         
         public bool IsMoveLocked()
