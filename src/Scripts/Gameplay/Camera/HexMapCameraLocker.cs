@@ -9,10 +9,15 @@ namespace TerraScape.Map
     /// </summary>
     public sealed class HexMapCameraLocker
     {
+        private bool _hasMask;
+        private CameraLockMask _mask;
+
         public void Lock()
         {
             if (HexMapCamera._hexMapCamera == null)
                 return;
+
+            _hasMask = false;
 
             if (PlayerInput.IsGamepad)
             {
@@ -28,6 +33,9 @@ namespace TerraScape.Map
             if (HexMapCamera._hexMapCamera == null)
                 return;
 
+            _hasMask = true;
+            _mask = mask;
+
             if (PlayerInput.IsGamepad)
             {
                 HexMapCamera._hexMapCamera.LockCamera(mask);
@@ -39,6 +47,8 @@ namespace TerraScape.Map
 
         public void Unlock()
         {
+            PlayerInput.onControlsChanged -= OnControlsChangedWhileActive;
+
             if (HexMapCamera._hexMapCamera == null)
                 return;
 
@@ -46,15 +56,16 @@ namespace TerraScape.Map
             {
                 HexMapCamera._hexMapCamera.UnlockCamera();
             }
-            
-            PlayerInput.onControlsChanged -= OnControlsChangedWhileActive;
         }
 
         private void OnControlsChangedWhileActive(string device)
         {
             if (PlayerInput.IsGamepad)
             {
-                HexMapCamera._hexMapCamera.LockCamera();
+                if (_hasMask)
+                    HexMapCamera._hexMapCamera.LockCamera(_mask);
+                else
+                    HexMapCamera._hexMapCamera.LockCamera();
             }
             else
             {
