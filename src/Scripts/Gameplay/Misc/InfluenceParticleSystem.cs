@@ -81,7 +81,7 @@ namespace TerraScape.Gameplay
             timer += Time.deltaTime;
             if (timer >= startDelay)
             {
-                float t = (timer - startDelay) / duration;
+                float t = Mathf.Clamp01((timer - startDelay) / duration);
                 Vector3 bendPoint = speedCurve.Evaluate(t) * dir;
                 var position = Vector3.Lerp(startPosition, targetPosition, t);
                 //Add height to position
