@@ -8,20 +8,23 @@ namespace TerraScape.Gameplay
     {
         private static bool activeTickSystem = false;
         private static List<Transform> billboards = new List<Transform>();
+        private static int instanceCount;
 
         private void Awake()
         {
             cameraTransform = Camera.main.transform;
+            instanceCount++;
             AddToTickSystem();
         }
 
         private void OnDestroy()
         {
-            RemoveFromTickSystem();
-            billboards.Clear();
+            if (--instanceCount == 0)
+                RemoveFromTickSystem();
+            billboards.Remove(transform);
         }
-        Transform cameraTransform;
-        private void OnUpdate()
+        static Transform cameraTransform;
+        private static void OnUpdate()
         {
             for (int i = 0; i < billboards.Count; i++)
             {
