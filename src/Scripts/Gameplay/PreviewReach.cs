@@ -99,7 +99,7 @@ namespace TerraScape.Gameplay
             {
                 if (currentBuilding.BuildingType == BuildingType.Keep)
                 {
-                    return Configurations._configs.buildings.KeepBuildingRange > Configurations._configs.buildings.KeepBuildingRange;
+                    return Mathf.Max(currentBuilding.GetRange(currenLegendaryBuildingType), Configurations._configs.buildings.KeepBuildingRange) > 0;
                 }
                 else
                 {
