@@ -12,8 +12,8 @@ namespace TerraScape.Gameplay
 		protected override bool IsValidCell(HexCell hexCell)
 		{
 			if (hexCell.IsGhostCell || hexCell.IsHalfOrThirdCell) { return false; }
-			if (hexCell.BuildingType != BuildingType.None || hexCell.MergedBuildingType != MergedBuildingType.None) { return true; }
-			if (hexCell.BlockerType == HexCellFeature.None) { return false; }
+			if (hexCell.BuildingType != BuildingType.None || hexCell.MergedBuildingType != MergedBuildingType.None) { return false; }
+			if (hexCell.BlockerType != HexCellFeature.None) { return false; }
 			return true;
 		}
 
