@@ -26,6 +26,10 @@ namespace TerraScape.HintSystem
             }
 
             Debug.LogError("UI Reference Helper does not exist - using default position as fallback");
+            if (type == UIReferenceHelper.UiElementType.DefaultCenter)
+            {
+                return null;
+            }
             return GetUIReferenceHelperByType(UIReferenceHelper.UiElementType.DefaultCenter); //Fallback
         }
     }
