@@ -20,8 +20,8 @@ namespace TerraScape.Optimizations
         {
             MaterialPropertyBlock materialPropertyBlock = new MaterialPropertyBlock();
             renderer.GetPropertyBlock(materialPropertyBlock);
-            nameA = materialPropertyBlock.GetTexture(baseMapAPropertyName).name;
-            nameB = materialPropertyBlock.GetTexture(baseMapBPropertyName).name;
+            nameA = materialPropertyBlock.GetTexture(baseMapAPropertyName)?.name;
+            nameB = materialPropertyBlock.GetTexture(baseMapBPropertyName)?.name;
             alphaA = materialPropertyBlock.GetFloat(alphaAPropertyName);
             alphaB = materialPropertyBlock.GetFloat(alphaBPropertyName);
             if (string.IsNullOrEmpty(nameA) && string.IsNullOrEmpty(nameB))

@@ -22,8 +22,8 @@ namespace TerraScape.Optimizations
             var renderer = GetComponent<MeshRenderer>();
 
             renderer.GetPropertyBlock(block);
-            nameA = block.GetTexture(nameAProperty).name;
-            nameB = block.GetTexture(nameBProperty).name;
+            nameA = block.GetTexture(nameAProperty)?.name;
+            nameB = block.GetTexture(nameBProperty)?.name;
         }
     }
 }
