@@ -211,7 +211,10 @@ namespace TerraScape.Optimizations
         public override void Optimize()
         {
             if (IsEmpty)
+            {
+                IsOptimizing = false;
                 return;
+            }
 
             CreateOptimizedCluster();
 
