@@ -102,11 +102,15 @@ namespace TerraScape.Map.Editor
         public void ExecuteAction(HexMapEditorAction newAction)
         {
             if (newAction.cell == null)
+            {
+                TryExecuteNextAction();
                 return;
+            }
             
             switch (newAction.mode)
             {
                 case MapEditorMode.NONE:
+                    TryExecuteNextAction();
                     break;
                 case MapEditorMode.Elevation:
                     SetElevation(newAction.cell, newAction.elevation, newAction.boolParam, TryExecuteNextAction);
@@ -148,7 +152,11 @@ namespace TerraScape.Map.Editor
                     SetGhostCell(newAction.cell, false, TryExecuteNextAction);
                     break;
                 case MapEditorMode.RiverPlacement:
-                    if (newAction.direction == null) break;
+                    if (newAction.direction == null)
+                    {
+                        TryExecuteNextAction();
+                        break;
+                    }
                     HexCell otherCell = newAction.cell.GetNeighbor(((HexDirection) newAction.direction).Opposite());
                     SetRiver(otherCell, ((HexDirection) newAction.direction), TryExecuteNextAction);
                     break;
@@ -1495,6 +1503,7 @@ namespace TerraScape.Map.Editor
                         hexGrid.SpawnMountainRidge(cell, otherCell);
                     }
                 }
+                cell.SetBlocker(feature);
 
                 if (feature != HexCellFeature.None)
                 {
@@ -1827,7 +1836,7 @@ namespace TerraScape.Map.Editor
         {
             HexMapEditorAction action = new HexMapEditorAction()
             {
-                mode = MapEditorMode.Ghost,
+                mode = setGhost ? MapEditorMode.Ghost : MapEditorMode.UnGhost,
                 cell = cell,
                 boolParam = setGhost,
                 callback = callback
