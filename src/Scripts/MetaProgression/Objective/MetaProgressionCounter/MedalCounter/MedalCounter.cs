@@ -113,7 +113,7 @@ namespace TerraScape.Objectives
 
             int current = Game.currentGame.localPlayer.GetGameStats().highestMedalValue;
 
-            if (!reachedMedal && current == (int)mapRanking)
+            if (!reachedMedal && current >= (int)mapRanking)
             {
                 reachedMedal = true;
                 return LastValue + 1;
