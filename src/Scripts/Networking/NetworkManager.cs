@@ -467,6 +467,8 @@ namespace TerraScape.Networking
                 {
                     // Remove playerObj if steamId was not found
                     RemovePlayerById(playerId);
+                    NetworkServer.RemovePlayerForConnection(conn, true);
+                    return;
                 }
             }
             else if (joiningLoadedGame)
