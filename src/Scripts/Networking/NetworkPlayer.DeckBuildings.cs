@@ -43,7 +43,7 @@ namespace TerraScape.Networking
 
             // the budget of the level plus what is left over from the last draw of this deck
             deckBudgetDeterministics.TryAddWithCount((int)deckType, 0);
-            int remainingBudget = GameHelper.GetDeckBudgetForLevel(GetCurrentLevel(), GameData.defaultGameSpeedPointsMultiplier) + deckBudgetDeterministics.GetCount((int)deckType);
+            int remainingBudget = GameHelper.GetDeckBudgetForLevel(GetCurrentLevel(), GameData.loadedData.gameSpeedPointsMultiplier) + deckBudgetDeterministics.GetCount((int)deckType);
 
             while (true)
             {
