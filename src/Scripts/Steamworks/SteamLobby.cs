@@ -485,9 +485,13 @@ namespace Terrascape.Steamworks
         }
 
 
+        private CSteamID requestedLobbyId = CSteamID.Nil;
+
         private void OnLobbyJoinRequested(GameLobbyJoinRequested_t result)
         {
             CSteamID lobbyId = result.m_steamIDLobby;
+            requestedLobbyId = lobbyId;
+            onLobbyDataUpdated -= JoinLobbyOnRequest;
             onLobbyDataUpdated += JoinLobbyOnRequest;
             SteamMatchmaking.RequestLobbyData(lobbyId);
             Debug.LogFormat("STEAM: OnLobbyJoinRequested {0}", SteamMatchmaking.GetLobbyData(lobbyId, nameKey));
@@ -495,6 +499,7 @@ namespace Terrascape.Steamworks
 
         private void JoinLobbyOnRequest(CSteamID joinLobbyId)
         {
+            if (joinLobbyId != requestedLobbyId) return;
             onLobbyDataUpdated -= JoinLobbyOnRequest;
             JoinLobby(joinLobbyId);
             OnJoinLobbyFromOutside(joinLobbyId);
@@ -634,9 +639,9 @@ namespace Terrascape.Steamworks
                 string currentUserIds = $"{steamId}";
                 string oldUserIds = SteamMatchmaking.GetLobbyData(steamLobbyId, disconnectedUsersKey);
 
-                if (!string.IsNullOrEmpty(oldUserIds) && oldUserIds.IndexOf(currentUserIds) < 0)
+                if (!string.IsNullOrEmpty(oldUserIds))
                 {
-                    currentUserIds = $"{oldUserIds} {currentUserIds}";
+                    currentUserIds = oldUserIds.IndexOf(currentUserIds) < 0 ? $"{oldUserIds} {currentUserIds}" : oldUserIds;
                 }
 
                 SteamMatchmaking.SetLobbyData(steamLobbyId, disconnectedUsersKey, currentUserIds);
