@@ -68,6 +68,7 @@ namespace TerraScape.SeasonalEvents
                     ResetMaterialAdjustments();
                     return;
                 }
+                ResetMaterialAdjustments();
                 InitializeShaderAdjustments();
             }
         }
@@ -171,6 +172,8 @@ namespace TerraScape.SeasonalEvents
                         }
                     }
                 }
+                prevMaterialAdjustments.Clear();
+                savedPrevValues = false;
 
             }
         }
