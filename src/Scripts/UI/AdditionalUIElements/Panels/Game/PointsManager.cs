@@ -128,7 +128,7 @@ namespace TerraScape.UI
                 _currentDeckThreshhold = GameHelper.GetDeckThreshholdForLevel(playerLevel, GameData.loadedData.gameSpeedPointsMultiplier);
                 _previousDeckThreshhold = GameHelper.GetDeckThreshholdForLevel(playerLevel - 1, GameData.loadedData.gameSpeedPointsMultiplier);
                 _finalTargetDeckPoints = _currentDeckThreshhold - _previousDeckThreshhold;
-                _finalCountingDeckPoints = _currentDeckThreshhold - _previousDeckThreshhold;
+                _finalCountingDeckPoints = points - _previousDeckThreshhold;
 
                 _currentKeepThreshhold = GameHelper.GetDeckThreshholdForLevel(Game.currentGame.localPlayer.GetCurrentKeepUpgradeStep().playerLevel, GameData.loadedData.gameSpeedPointsMultiplier);
                 _previousKeepThreshhold = GameHelper.GetDeckThreshholdForLevel(Game.currentGame.localPlayer.GetNextKeepUpgradeStep().playerLevel, GameData.loadedData.gameSpeedPointsMultiplier);
