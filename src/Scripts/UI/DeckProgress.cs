@@ -209,7 +209,7 @@ namespace TerraScape.UI
                 int totalProgress = targetDeckPoints - prevTargetDeckPoints;
                 float progress = totalProgress > 0 ? (float)currentProgress / (float)totalProgress : 0f;
                 SetProgressValue(progress);
-                OnScoreChanged(currentProgress, currentDeckPoints, targetDeckPoints);
+                OnScoreChanged(currentDeckPoints, currentDeckPoints, targetDeckPoints);
                 UpdateVisibility();
                 movable.SetPositionDropSlotPosition();
                 onProgressChanged?.Invoke(progress);
