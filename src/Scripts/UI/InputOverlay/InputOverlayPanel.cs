@@ -75,6 +75,8 @@ namespace TerraScape.UI
             GameObject go = Instantiate(elementPrefab, container);
             InputOverlayElement element = go.GetComponent<InputOverlayElement>();
             element.Initialize(inputActionReference, false);
+            go.SetActive(true);
+            element.UpdateElement(inputActionReference);
             return element;
         }
 
