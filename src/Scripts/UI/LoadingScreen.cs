@@ -40,6 +40,7 @@ namespace TerraScape.UI
             if (instance != null)
             {
                 Destroy(gameObject);
+                return;
             }
 
             if (initialized) return;
