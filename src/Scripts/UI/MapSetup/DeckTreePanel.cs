@@ -224,7 +224,7 @@ namespace TerraScape.UI
 
         public void OnStateUpdate()
         {
-            restrictedNavigation.OnUpdate();
+            restrictedNavigation?.OnUpdate();
         }
 
         public void OnstateExit()
