@@ -147,7 +147,7 @@ namespace TerraScape.UI
                 hideAfterAnimation = !hideAfterAnimation;
             }
 
-            if (isHideable && keepShowingOnHover && !isHovering)
+            if (isHideable && (!keepShowingOnHover || !isHovering))
             {
                 if (hideWithAnimation && animationTrigger != null)
                 {
@@ -171,7 +171,7 @@ namespace TerraScape.UI
 
         protected void TriggerHide()
         {
-            if (isHideable && keepShowingOnHover && !isHovering)
+            if (isHideable && (!keepShowingOnHover || !isHovering))
             {
                 isHideable = false;
                 beforeHideCallback?.Invoke();
