@@ -49,9 +49,13 @@ namespace TerraScape.UI
 
         public void StartFadeOut(Action onComplete = null)
         {
-            if (IsFading)
+            if (isFadeOut)
             {
                 onFadeOutComplete += onComplete;
+            }
+            else if (isFadeIn)
+            {
+                onFadeInComplete += () => StartFadeOut(onComplete);
             }
             else
             {
@@ -103,7 +107,7 @@ namespace TerraScape.UI
             fadeOutImage.gameObject.SetActive(true);
             fadeInImage.gameObject.SetActive(false);
             Show();
-            fadeInImage.canvasRenderer.SetAlpha(1);
+            fadeOutImage.canvasRenderer.SetAlpha(1);
             fadeOutImage.CrossFadeAlpha(0, fadeOutTime, false);
             StartCoroutine(FadeWaitRoutine(fadeOutTime + 0.05f, false));
         }
