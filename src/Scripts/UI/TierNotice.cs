@@ -57,7 +57,7 @@ namespace TerraScape.UI
 
         public void DestroySelf()
         {
-            Destroy(this);
+            Destroy(gameObject);
         }
     }
 }
