@@ -615,6 +615,11 @@ namespace TerraScape.UI
         #region Input
         private bool TryExitInputWithGamepad(ActivePanel activePanel)
         {
+            if (activePanel.selection == null)
+            {
+                return false;
+            }
+
             InputField inputField = activePanel.selection.GetComponent<InputField>();
             if (inputField != null && inputField.isFocused)
             {
