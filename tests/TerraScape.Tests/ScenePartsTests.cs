@@ -112,6 +112,9 @@ namespace TerraScape.Tests
                 Assert.Contains("opened: WorldTooltipPanel", shown);
                 Assert.Matches("(?i)text: tooltipBiomeName = Biome: " + forest.CurrentBiome + "\n", shown);
                 Assert.Contains("text: tooltipFeatureName = Feature: Forest", shown);
+                // the pointer on a control hides the tooltip; back on the cell, the tooltip shows again
+                Assert.Contains("closed: WorldTooltipPanel", game.Type("point BuildingsPanel"));
+                Assert.Contains("opened: WorldTooltipPanel", game.Type("point " + Offset(forest), "wait 2"));
             }
         }
 

@@ -169,6 +169,7 @@ namespace TerraScape.UI
 
                         HideHighlight(hoveredCell);
                         HideTooltip();
+                        showingTooltip = false;
                     }
 
                     return true;
@@ -281,7 +282,7 @@ namespace TerraScape.UI
 
         private bool ResetEmpty(HexCell hexcell)
         {
-            if(hexcell == null && showingTooltip)
+            if(hexcell == null)
             {
                 ResetValues();
                 return true;
@@ -351,11 +352,13 @@ namespace TerraScape.UI
 
             HideTooltip();
             HideHighlight(hexCell);
+            showingTooltip = false;
         }
 
         public void ShowTooltip(HexCell hexCell)
         {
             ShowWorldToolTip(hexCell);
+            showingTooltip = true;
         }
 
         public void HideTooltip()
@@ -369,10 +372,13 @@ namespace TerraScape.UI
         private void ShowWorldToolTip(HexCell hexCell)
         {
             tooltips.Clear();
+            HexCell previousHoveredCell = hoveredCell;
+            hoveredCell = hexCell;
 
             if (hexCell.BuildingType != BuildingType.None)
             {
                 tooltips.Add(new TooltipInstance(TooltipType.Building, GetBuildingLocaID(), GetBuildingSprite()));
+                hoveredCell = previousHoveredCell;
                 worldTooltipPanel.ShowTooltip(tooltips, GetPosition(hexCell));
 
                 return;
@@ -381,6 +387,7 @@ namespace TerraScape.UI
             if (hexCell.MergedBuildingType != MergedBuildingType.None)
             {
                 tooltips.Add(new TooltipInstance(TooltipType.MergedBuilding, GetMergedBuildingLocaID(), GetMergedBuildingSprite()));
+                hoveredCell = previousHoveredCell;
                 worldTooltipPanel.ShowTooltip(tooltips, GetPosition(hexCell));
 
                 return;
@@ -389,6 +396,7 @@ namespace TerraScape.UI
             tooltips.Add(new TooltipInstance(TooltipType.Biome, GetBiomeLocaID(), GetBiomeSprite()));
             tooltips.Add(new TooltipInstance(TooltipType.Feature, GetFeatureLocaID(), GetFeatureSprite()));
             tooltips.Add(new TooltipInstance(TooltipType.Blocker, GetBlockerLocaID(), GetBlockerSprite()));
+            hoveredCell = previousHoveredCell;
 
             worldTooltipPanel.ShowTooltip(tooltips, GetPosition(hexCell));
         }
