@@ -179,7 +179,7 @@ namespace TerraScape.HintSystem
                 {
                     if (!inputAction.bindings[bindingIndex].isComposite)
                     {
-                        iconName = InputIconsManager.GetInputActionSpriteData(inputAction, i);
+                        iconName = InputIconsManager.GetInputActionSpriteData(inputAction.bindings[bindingIndex].effectivePath);
 
                         if (string.IsNullOrEmpty(iconName))
                         {
