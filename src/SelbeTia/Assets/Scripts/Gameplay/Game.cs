@@ -700,9 +700,9 @@ namespace TerraScape.Gameplay
                                         }
                                     });
                                 }
-                                else if (hexCell.CurrentBiome == HexCellBiome.Plantation)
+                                else if (hexCell.neighbors[i].CurrentBiome == HexCellBiome.Plantation)
                                 {
-                                    HexMapEditor.SetCurrentBiomeStatic(hexCell, hexCell.OriginalBiome, false);
+                                    HexMapEditor.SetCurrentBiomeStatic(hexCell.neighbors[i], hexCell.neighbors[i].OriginalBiome, false);
                                 }
                             }
                         }
