@@ -244,9 +244,9 @@ namespace TerraScape.UI
                     }
                 });
 
-                if (CurrentTabButton != null)
+                if (tabButton != null)
                 {
-                    CurrentTabButton.Select(!toggle);
+                    tabButton.Select(!toggle);
                 }
 
                 CurrentTabButton = tabButton;
@@ -272,7 +272,7 @@ namespace TerraScape.UI
             }
 
             tabButton.SelectAndShow(false);
-            onCurrentTabButtonChanged?.Invoke(tabButton);
+            onCurrentTabButtonChanged?.Invoke(CurrentTabButton);
         }
 
         public void DeselectAllTabButtons()
