@@ -230,6 +230,10 @@ namespace TerraScape.Audio
                 currentAmbientLayer = ambientLayer;
                 StartLayerSound();
             }
+            else if (!currentAmbientLayer.IsPlayingAmbient)
+            {
+                StartLayerSound();
+            }
         }
 
         private void UpdateAmbientFeatures()
