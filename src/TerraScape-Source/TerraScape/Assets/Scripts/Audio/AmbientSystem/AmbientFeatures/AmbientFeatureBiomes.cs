@@ -139,7 +139,7 @@ namespace TerraScape.Audio
 
         public override void StopAllSounds()
         {
-            if (IsPlaying && ambientSource != null)
+            if (ambientSource != null)
             {
                 AudioSystem.FadeOut(ambientSource, biomeFadeOutTime, true);
                 ambientSource = null;
