@@ -158,6 +158,8 @@ namespace TerraScape.PlayerProfile
 
         private void OnDisable()
         {
+            SetAllProgress();
+
             if (titlesPanel != null && titlesPanel.isActive)
             {
                 titlesPanel.SetContentActive(false);
