@@ -241,6 +241,8 @@ namespace TerraScape.UI
             influenceBiomeContainer.gameObject.SetActive(false);
             influenceFeatureContainer.gameObject.SetActive(false);
             legendaryTextContainer.gameObject.SetActive(false);
+            lockedContainer.gameObject.SetActive(false);
+            textContainer.gameObject.SetActive(true);
 
             if (influence.isUnlocked)
             {
@@ -256,6 +258,7 @@ namespace TerraScape.UI
 
         private void ShowUnlockedInfluence(InfluenceInfo influence)
         {
+            bool showPoints = this.showPoints;
             UnityColor textColor = Color.white;
             UnityColor iconBorderColor = Color.black;
             UnityColor iconColor = Color.black;
@@ -480,7 +483,7 @@ namespace TerraScape.UI
                 }
                 else if (influence.type == InfluenceType.MergedBuilding)
                 {
-                    string text = $"{LocaTagType.InfluenceText.ToStringTag()} [{mergedBuildingLocaId}] ({LocaTagType.InfluencePointsText.ToStringTag()}){(influence.isMarked ? markSign : "")}";
+                    string text = $"{LocaTagType.InfluenceText.ToStringTag()} [{LocaTagType.DeckBuildingText.ToStringTag()}] ({LocaTagType.InfluencePointsText.ToStringTag()}){(influence.isMarked ? markSign : "")}";
                     string points = influence.points.ToString();
 
                     LocaTagStyle[] locaParams =
@@ -489,6 +492,11 @@ namespace TerraScape.UI
                         {
                             locaID = lockedLocaId,
                             locaTagType = LocaTagType.InfluenceText
+                        },
+                        new LocaTagStyle
+                        {
+                            locaID = mergedBuildingLocaId,
+                            locaTagType = LocaTagType.DeckBuildingText
                         },
                         new LocaTagStyle
                         {
