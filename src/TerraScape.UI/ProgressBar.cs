@@ -55,6 +55,10 @@ namespace TerraScape.UI
             if (isProgressBarUpdating)
             {
                 StopAllCoroutines();
+                if (animationType == AnimationType.Linear)
+                {
+                    isProgressBarUpdating = false;
+                }
             }
         }
 
@@ -62,9 +66,9 @@ namespace TerraScape.UI
         public void SetValue(float progress)
         {
             progress = Mathf.Clamp(progress, 0.0f, 1.0f);
-            progress = TryRemapProgress(progress);
+            float remappedProgress = TryRemapProgress(progress);
 
-            progressBarValue = progress;
+            progressBarValue = remappedProgress;
             SetFillValue(progress);
         }
 
@@ -122,7 +126,7 @@ namespace TerraScape.UI
                 {
                     try //using try, since cancel might occur
                     {
-                        TaskHelper.LogExceptions(TaskHelper.WaitOrCancel(UpdateProgressBarTask()));
+                        TaskHelper.LogExceptions(RunUpdateProgressBarTask(progress));
                     }
                     catch (Exception)
                     {
@@ -130,6 +134,20 @@ namespace TerraScape.UI
                         Gameplay.Game.currentGame.CheckDeckSelectionsChange();
                     }
                 }
+            }
+        }
+
+        private async Task RunUpdateProgressBarTask(float progress)
+        {
+            try
+            {
+                await TaskHelper.WaitOrCancel(UpdateProgressBarTask());
+            }
+            catch (Exception)
+            {
+                isProgressBarUpdating = false;
+                SetFillValue(progress);
+                Gameplay.Game.currentGame.CheckDeckSelectionsChange();
             }
         }
 
