@@ -442,6 +442,7 @@ namespace TerraScape.Gameplay
         {
             if (multithreadingInitialized)
             {
+                jobHandle.Complete();
                 worldPositions[overlayElement.GetJobIndex()] = overlayElement.GetWorldPosition();
             }
 
@@ -483,13 +484,14 @@ namespace TerraScape.Gameplay
             count--;
 
             overlayElement.SetJobIndex(-1);
-            if (count > 0)
+            if (index < count)
             {
                 screenSpaceElements[index] = screenSpaceElements[count];
                 screenSpaceElements[index].SetJobIndex(index);
 
                 if (multithreadingInitialized)
                 {
+                    jobHandle.Complete();
                     worldPositions[index] = worldPositions[count];
                     results[index] = results[count];
                 }
@@ -678,6 +680,7 @@ namespace TerraScape.Gameplay
         /// </summary>
         protected virtual void CreateAndScheduleJob()
         {
+            jobHandle.Complete();
             ScreenSpaceJob job = new ScreenSpaceJob()
             {
                 mat = mainCamera.projectionMatrix * mainCamera.worldToCameraMatrix,
