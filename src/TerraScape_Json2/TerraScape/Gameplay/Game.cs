@@ -251,11 +251,10 @@ namespace TerraScape.Gameplay
             {
                 if (unlockedData[i].extraType != ExtraCardType.None && unlockedData[i].unlockByKeep && unlockedData[i].keepUnlockLevel <= keepLevel && unlockedData[i].keepLockedAgainLevel > keepLevel)
                 {
-                    if (checkDeckDependencies)
                     {
                         bool metaAndDeckDependenciesUnlocked = true;
                         var extraCard = Configurations._configs.extraCards.GetExtraByType(unlockedData[i].extraType);
-                        if (extraCard != null)
+                        if (checkDeckDependencies && extraCard != null)
                         {
                             if (extraCard.HasDeckDependencyAnd) // All deck dependencies must be unlocked
                             {
