@@ -371,11 +371,11 @@ namespace TerraScape.Saving
             string[] savegames;
             if (saveGameType == SaveGameType.Multiplayer)
             {
-                savegames = Directory.GetFiles(FileAccess.Instance.GetMPSaveGamePath());
+                savegames = Directory.Exists(FileAccess.Instance.GetMPSaveGamePath()) ? Directory.GetFiles(FileAccess.Instance.GetMPSaveGamePath()) : new string[0];
             }
             else
             {
-                savegames = Directory.GetFiles(FileAccess.Instance.GetSaveGamePath());
+                savegames = Directory.Exists(FileAccess.Instance.GetSaveGamePath()) ? Directory.GetFiles(FileAccess.Instance.GetSaveGamePath()) : new string[0];
             }
             List<string> saveGameList = new List<string>();
 
@@ -400,11 +400,11 @@ namespace TerraScape.Saving
             string[] savegames;
             if (saveGameType == SaveGameType.Multiplayer)
             {
-                savegames = Directory.GetFiles(FileAccess.Instance.GetMPSaveGamePath());
+                savegames = Directory.Exists(FileAccess.Instance.GetMPSaveGamePath()) ? Directory.GetFiles(FileAccess.Instance.GetMPSaveGamePath()) : new string[0];
             }
             else
             {
-                savegames = Directory.GetFiles(FileAccess.Instance.GetSaveGamePath());
+                savegames = Directory.Exists(FileAccess.Instance.GetSaveGamePath()) ? Directory.GetFiles(FileAccess.Instance.GetSaveGamePath()) : new string[0];
             }
             List<string> saveGameList = new List<string>();
 
