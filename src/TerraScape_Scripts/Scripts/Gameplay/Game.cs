@@ -142,6 +142,11 @@ namespace TerraScape.Gameplay
                         int prev = (i + 6 - 1) % 6;
                         HexCell neighbourCell = hexCell.GetNeighbor((HexDirection)i);
                         buildable &= CheckBuildableGround(building.GroundType, neighbourCell);
+                        if (!buildable || hexCell.GetNeighbor((HexDirection)prev) == null)
+                        {
+                            buildable = false;
+                            break;
+                        }
 
                         //since a road may only be at the edge once, the opposite neighbor only has to be checked for all sides except one here
                         HexEdgeType edgeType = hexCell.GetEdgeType(neighbourCell);
@@ -231,7 +236,7 @@ namespace TerraScape.Gameplay
                     case GroundType.Blocked:
                         return !noBlocker;
                     case GroundType.WaterNoRiverOrObject:
-                        return !noBlocker && !hexCell.HasRiver;
+                        return noBlocker && !hexCell.HasRiver;
 
                     case GroundType.Underwater:
                         specialPolicy = hexCell.IsUnderwater;
