@@ -206,6 +206,10 @@ namespace TerraScape.Save
                             callback?.Invoke(success);
                         });
                     }
+                    else
+                    {
+                        callback?.Invoke(success);
+                    }
                     autosavePanel.ActivateContent();
                 }
                 else
