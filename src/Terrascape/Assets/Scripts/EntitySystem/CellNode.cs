@@ -40,7 +40,7 @@ namespace TerraScape.EntitySystem
             if (metaNodeLink != null)
             {
                 List<NodeLinkData> nodeLinks = metaNodeLink.GetLinks();
-                for (int j = NodeLinks.Count - 1; j >= 0; j--)
+                for (int j = NodeLinks.Count - 1; nodeLinks != null && j >= 0; j--)
                 {
                     for (int i = 0; i < nodeLinks.Count; i++)
                     {
