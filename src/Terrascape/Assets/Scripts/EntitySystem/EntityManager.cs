@@ -170,8 +170,9 @@ namespace TerraScape.EntitySystem
 
             for (int i = 0; i < tempEntities.Count; i++)
             {
+                RemoveEntityFromCell(tempEntities[i].InitialNode.HashCode, tempEntities[i]);
                 tempEntities[i].Destroy();
-                spawnerQueue.Add(tempEntities[i].InitialNode);
+                spawnerQueue.Add(tempEntities[i] is EntityFSM fsm ? fsm.SpawnNode : tempEntities[i].InitialNode);
             }
 
             tempEntities = new List<IEntity>(MaxEntities);
