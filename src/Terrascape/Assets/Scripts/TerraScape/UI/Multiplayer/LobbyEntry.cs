@@ -36,6 +36,7 @@ namespace TerraScape.UI
         private void OnDestroy()
         {
             onJoinLobby = null;
+            SteamLobby.onLobbyDataUpdated -= JoinAfterLobbyUpdate;
         }
 
         public void SetData(CSteamID lobbyId, Action<CSteamID> onJoinLobby)
