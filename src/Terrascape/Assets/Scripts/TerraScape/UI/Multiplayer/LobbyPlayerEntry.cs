@@ -53,6 +53,8 @@ namespace TerraScape.UI
 
             foreach (var go in hideIfDummy) go.SetActive(true);
             foreach (var go in showIfDummy) go.SetActive(false);
+            foreach (GameObject go in hideIfClient) go.SetActive(true);
+            foreach (GameObject go in hideIfSelf) go.SetActive(true);
 
             if (!isHost)
             {
