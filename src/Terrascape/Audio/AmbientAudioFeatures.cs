@@ -805,7 +805,7 @@ namespace TerraScape.Audio
 
         public override void OnUpdate()
         {
-            if (!IsPlaying)
+            if (!Enabled || !IsPlaying)
             {
                 StopAllSounds();
                 return;
