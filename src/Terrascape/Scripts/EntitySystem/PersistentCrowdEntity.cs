@@ -195,7 +195,8 @@ namespace TerraScape.EntitySystem
                     break;
                 case State.Animate:
                     IMetaNode currentNode = GetCurrentChildNode();
-                    animationDuration = EntityConfigData.GetEntityAnimationData(currentNode.BehaviorType).Duration;
+                    EntityAnimationData animationData = EntityConfigData.GetEntityAnimationData(currentNode.BehaviorType);
+                    animationDuration = animationData != null ? animationData.Duration : 0f;
 
                     TryTriggerAnimation(currentNode.BehaviorType);
                     break;
