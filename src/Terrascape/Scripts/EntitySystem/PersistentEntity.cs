@@ -145,7 +145,7 @@ namespace TerraScape.EntitySystem
                     break;
                 case State.Animate:
                     IMetaNode currentNode = GetCurrentChildNode();
-                    animationDuration = EntityConfigData.GetEntityAnimationData(currentNode.BehaviorType).Duration;
+                    animationDuration = EntityConfigData.GetEntityAnimationData(currentNode.BehaviorType)?.Duration ?? 0f;
 
                     TryTriggerAnimation(currentNode.BehaviorType);
                     break;
