@@ -177,7 +177,8 @@ namespace TerraScape.EntitySystem
                     break;
                 case State.Animate:
                     IMetaNode currentNode = GetCurrentChildNode();
-                    animationDuration = EntityConfigData.GetEntityAnimationData(currentNode.BehaviorType).Duration;
+                    EntityAnimationData currentAnimationData = EntityConfigData.GetEntityAnimationData(currentNode.BehaviorType);
+                    animationDuration = currentAnimationData != null ? currentAnimationData.Duration : 0;
 
                     TryTriggerAnimation(currentNode.BehaviorType);
                     break;

@@ -125,8 +125,8 @@ namespace TerraScape.EntitySystem
         public IEntity OnEnter(IEntity entity)
         {
             EntityAnimationData entityAnimationData = entity.EntityConfigData.GetEntityAnimationData(behaviorType);
-            duration = entityAnimationData.Duration;
-            trigger = entityAnimationData.Trigger;
+            duration = entityAnimationData?.Duration ?? 0f;
+            trigger = entityAnimationData?.Trigger ?? string.Empty;
             entity.TryTriggerAnimation(behaviorType, 1f);
 
             return entity;
