@@ -76,7 +76,8 @@ namespace TerraScape.Objectives
             {
                 for (int i = 0; i < highscores.Count; i++)
                 {
-                    if (Configurations._configs.mapInfos.GetMapBySizeAndShape(highscores[i].mapSize, highscores[i].mapShape) != null)
+                    if (highscores[i].mapSize == mapSize && highscores[i].mapShape == mapShape
+                        && Configurations._configs.mapInfos.GetMapBySizeAndShape(highscores[i].mapSize, highscores[i].mapShape) != null)
                     {
                         filteredHighscore.Add(highscores[i]);
                     }
