@@ -65,7 +65,7 @@ namespace TerraScape.Objectives
         {
             Objective = baseObjective;
             rootRectTransform = gameObject.GetComponent<RectTransform>();
-            textField = textLocaField.GetComponent<TextMeshProUGUI>();
+            textField = textLocaField != null ? textLocaField.GetComponent<TextMeshProUGUI>() : null;
 
             sortingIndex = baseObjective.SortingIndex;
 
@@ -218,8 +218,14 @@ namespace TerraScape.Objectives
             {
                 if (states[i].IsGameState(gameEventState))
                 {
-                    textField.color = states[i].Color;
-                    progressField.color = states[i].Color;
+                    if (textField != null)
+                    {
+                        textField.color = states[i].Color;
+                    }
+                    if (progressField != null)
+                    {
+                        progressField.color = states[i].Color;
+                    }
                     states[i].Activate(gameObject);
                     break;
                 }
