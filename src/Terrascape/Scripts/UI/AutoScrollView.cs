@@ -273,9 +273,9 @@ namespace TerraScape.UI
             if (find != null && find is GridLayoutGroup)
             {
                 GridLayoutGroup grid = (GridLayoutGroup)find;
-                float width = find.GetComponent<RectTransform>().sizeDelta.x;
-                verticalElementCount = (int)(find.GetComponent<RectTransform>().sizeDelta.y / (grid.cellSize.y + grid.spacing.y));
-                horizontalElementCount = (int)(width / (grid.cellSize.x + grid.spacing.x));
+                float width = find.GetComponent<RectTransform>().rect.width;
+                verticalElementCount = Mathf.Max(1, (int)(find.GetComponent<RectTransform>().rect.height / (grid.cellSize.y + grid.spacing.y)));
+                horizontalElementCount = Mathf.Max(1, (int)(width / (grid.cellSize.x + grid.spacing.x)));
 
                 if (vertical)
                 {
@@ -296,12 +296,12 @@ namespace TerraScape.UI
                     }
                     else
                     {
-                        horizontalElementCount = verticalElementCount = multiSelectables.Length - 1;
+                        horizontalElementCount = verticalElementCount = multiSelectables.Length;
                     }
                 }
                 else
                 {
-                    horizontalElementCount = verticalElementCount = selectables.Length - 1;
+                    horizontalElementCount = verticalElementCount = selectables.Length;
                 }
             }
 
