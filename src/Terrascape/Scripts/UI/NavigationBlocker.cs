@@ -34,6 +34,20 @@ namespace TerraScape.UI
             }
         }
 
+        private void OnEnable()
+        {
+            var blockedNavigation = Navigation.defaultNavigation;
+            blockedNavigation.mode = Navigation.Mode.None;
+            for (int i = 0; i < selectables.Length; i++)
+            {
+                if (selectables[i] != null && selectables[i].navigation.mode != Navigation.Mode.None)
+                {
+                    navigations[i] = selectables[i].navigation;
+                    selectables[i].navigation = blockedNavigation;
+                }
+            }
+        }
+
         private void OnDisable()
         {
             for (int i = 0; i < selectables.Length; i++)
