@@ -94,6 +94,7 @@ namespace TerraScape.UI
         #region PROPERTIES
         
         private List<NotificationEntry> listEntries ;
+        private HashSet<NotificationEntry> filledEntries = new HashSet<NotificationEntry>() ;
         
         private bool onPanel = false ;
 
@@ -220,6 +221,9 @@ namespace TerraScape.UI
         {
             if(onPanel && canCancelDrag)
             {
+                if(panelState == State.Drag)
+                    SetToNone() ;
+
                 OnHandleClick();
                 return;
             }
@@ -465,6 +469,7 @@ namespace TerraScape.UI
             scrollbar.value = 0 ;
             
             entryToShow.Set(notificationType, notificationLocaID, locaParams) ;
+            filledEntries.Add(entryToShow) ;
 
             Game.currentGame.AddNotificationEntryData(entryToShow.NotificationEntryData);
 
@@ -479,6 +484,10 @@ namespace TerraScape.UI
                     onAddAndClosedNotification?.Invoke();
                 }
             }
+            else
+            {
+                entryToShow.Deactivate();
+            }
         }
         public void AddNotificationEntry(NotificationEntryData notificationEntryData)
         {
@@ -490,21 +499,28 @@ namespace TerraScape.UI
             
             notificationEntryData.UpdateToColorStyle();
             entryToShow.Set(notificationEntryData) ;
+            filledEntries.Add(entryToShow) ;
             
             NotificationFilterToggle toggleToUpdate = notificationFilterToggles.FirstOrDefault(x => x.NotificationType.Equals(notificationEntryData.notificationType)) ;
             if(toggleToUpdate && toggleToUpdate.State)
             {
                 entryToShow.Activate();
             }
+            else
+            {
+                entryToShow.Deactivate();
+            }
         }
         
         public void RemoveNotification(int index)
         {
+            filledEntries.Remove(listEntries[index]) ;
             listEntries[index].gameObject.SetActive(false) ;
         }
         
         public void ClearNotifications()
         {
+            filledEntries.Clear() ;
             var activeList = listEntries.Where(x => x.gameObject.activeSelf) ;
 
             foreach(var element in activeList)
@@ -538,7 +554,7 @@ namespace TerraScape.UI
                 bool active = false;
                 foreach (var filterToggle in notificationFilterToggles)
                 {
-                    if(listEntries[i].NotificationEntryData.notificationType.Equals(filterToggle.NotificationType) && filterToggle.State)
+                    if(filledEntries.Contains(listEntries[i]) && listEntries[i].NotificationEntryData.notificationType.Equals(filterToggle.NotificationType) && filterToggle.State)
                     {
                         active = true;
                         listEntries[i].Activate();
