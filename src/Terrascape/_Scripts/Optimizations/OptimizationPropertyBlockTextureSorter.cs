@@ -30,8 +30,8 @@ namespace TerraScape.Optimizations
             MaterialPropertyBlock block = new MaterialPropertyBlock();
             renderer.GetPropertyBlock(block);
 
-            nameA = block.GetTexture(baseMapAPropertyName).name;
-            nameB = block.GetTexture(baseMapBPropertyName).name;
+            nameA = block.GetTexture(baseMapAPropertyName) != null ? block.GetTexture(baseMapAPropertyName).name : string.Empty;
+            nameB = block.GetTexture(baseMapBPropertyName) != null ? block.GetTexture(baseMapBPropertyName).name : string.Empty;
 
             if (string.IsNullOrEmpty(nameA) && string.IsNullOrEmpty(nameB)) return false; else return true;
         }
@@ -106,13 +106,14 @@ namespace TerraScape.Optimizations
         public void RemoveFromCluster(ref System.Collections.Generic.List<IOptimizationCluster> clusters, BatchEntityHelper batchEntityHelper)
         {
             var firstMeshCombineObjects = batchEntityHelper.MeshCombineObjects[0];
+            if (!GetTextureNames(firstMeshCombineObjects.MeshRenderer, out textureNameA, out textureNameB)) return;
 
             for (int i = 0; i < clusters.Count; i++)
             {
-                if (IsCluster(clusters[i], firstMeshCombineObjects))
+                var propertyBlockCluster = clusters[i] as OptimizationPropertyBlocksCluster;
+                if (propertyBlockCluster.HasTexturesByName(textureNameA, textureNameB) && propertyBlockCluster.HasSameMaterial(firstMeshCombineObjects.GetSharedMaterialHashCode))
                 {
                     clusters[i].RemoveMeshCombineObejcts(batchEntityHelper.MeshCombineObjects);
-                    return;
                 }
             }
         }
