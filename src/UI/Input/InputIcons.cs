@@ -126,7 +126,7 @@ namespace TerraScape.UI
                 return xboxLayoutName;
             else if (Gamepad.current is DualShockGamepad)
                 return playstationLayoutName;
-            else if (Keyboard.current != null)
+            else if (Keyboard.current != null && !Gameplay.PlayerInput.IsGamepad)
                 return keyboardMouseName;
 
             return genericLayoutName;
