@@ -311,7 +311,7 @@ namespace TerraScape.UI
         {
             RectTransform rectToShow = defaultQualityRect;
             PointsQuality quality = Configurations._configs.buildings.GetPointsQuality(points, currentPointsBudget);
-            QualityRect? foundRect = qualityRects.FirstOrDefault(rect => rect.quality == quality);
+            QualityRect? foundRect = qualityRects.Where(rect => rect.quality == quality).Cast<QualityRect?>().FirstOrDefault();
             rectToShow = foundRect.HasValue ? foundRect.Value.qualityRect : defaultQualityRect;
 
             if (rectToShow != currentQualityRect)
@@ -326,7 +326,7 @@ namespace TerraScape.UI
                     {
                         if (useBuildingSoundSource)
                         {
-                            hexCell.placedBuilding?.PlayOneShotUi(rect.audioClip, buildingQualityVolumeScale, rect.pitch);
+                            hexCell?.placedBuilding?.PlayOneShotUi(rect.audioClip, buildingQualityVolumeScale, rect.pitch);
                         }
                         else
                         {
