@@ -56,7 +56,7 @@ namespace TerraScape.Optimizations
 
             for (int i = 0; i < clusters.Count; i++)
             {
-                if (IsCluster(clusters[i], firstMeshCombineObjects))
+                if (clusters[i].HasSameMaterial(firstMeshCombineObjects.GetSharedMaterialHashCode) && clusters[i].LodCount == firstMeshCombineObjects.LodCount)
                 {
                     clusters[i].RemoveMeshCombineObejcts(batchEntityHelper.MeshCombineObjects);
                 }
