@@ -31,7 +31,7 @@ namespace TerraScape.PlayerProfile
 
         public MetaBannerData(MetaBannerData metaBannerData)
         {
-            this.metaBannerElementDatas = new(metaBannerData.metaBannerElementDatas);
+            this.metaBannerElementDatas = metaBannerData.metaBannerElementDatas.Select(e => new MetaBannerElementData(e.Type, e.ID, e.Color)).ToList();
             this.newlyUnlockedBanners = new(metaBannerData.newlyUnlockedBanners);
         }
 
