@@ -173,37 +173,37 @@ namespace TerraScape.UI
 
             foreach (var item in activateOnStateNormal)
             {
-                bool temp1 = state == SelectionState.Normal;
-                temp1 = invertOnStateNormal ? !temp1 : temp1;
-                item.SetActive(temp1);
+                bool showItem = state == SelectionState.Normal;
+                showItem = invertOnStateNormal ? !showItem : showItem;
+                item.SetActive(showItem);
             }
 
             foreach (var item in activateOnStateHighlighted)
             {
-                bool temp1 = state == SelectionState.Highlighted;
-                temp1 = invertOnStateHighlighted ? !temp1 : temp1;
-                item.SetActive(temp1);
+                bool showItem = state == SelectionState.Highlighted;
+                showItem = invertOnStateHighlighted ? !showItem : showItem;
+                item.SetActive(showItem);
             }
 
             foreach (var item in activateOnStatePressed)
             {
-                bool temp1 = state == SelectionState.Pressed;
-                temp1 = invertOnStatePressed ? !temp1 : temp1;
-                item.SetActive(temp1);
+                bool showItem = state == SelectionState.Pressed;
+                showItem = invertOnStatePressed ? !showItem : showItem;
+                item.SetActive(showItem);
             }
 
             foreach (var item in activateOnStateSelected)
             {
-                bool temp1 = state == SelectionState.Selected;
-                temp1 = invertOnStateSelected ? !temp1 : temp1;
-                item.SetActive(temp1);
+                bool showItem = state == SelectionState.Selected;
+                showItem = invertOnStateSelected ? !showItem : showItem;
+                item.SetActive(showItem);
             }
 
             foreach (var item in activateOnStateDisabled)
             {
-                bool temp1 = state == SelectionState.Disabled;
-                temp1 = invertOnStateDisabled ? !temp1 : temp1;
-                item.SetActive(temp1);
+                bool showItem = state == SelectionState.Disabled;
+                showItem = invertOnStateDisabled ? !showItem : showItem;
+                item.SetActive(showItem);
             }
         }
 

@@ -133,7 +133,7 @@ namespace TerraScape.Gameplay
             {
                 bool buildable = CheckBuildableGround(building.GroundType, hexCell);
 
-                bool test2 = true;
+                bool noRoadAtEdges = true;
 
                 if (buildable)
                 {
@@ -152,12 +152,12 @@ namespace TerraScape.Gameplay
                         HexEdgeType edgeType = hexCell.GetEdgeType(neighbourCell);
                         HexEdgeType prevType = hexCell.GetNeighbor((HexDirection)prev).GetEdgeType(neighbourCell);
 
-                        test2 = test2 && (edgeType != HexEdgeType.Road && edgeType != HexEdgeType.TerraScape
+                        noRoadAtEdges = noRoadAtEdges && (edgeType != HexEdgeType.Road && edgeType != HexEdgeType.TerraScape
                                                 && prevType != HexEdgeType.Road && prevType != HexEdgeType.TerraScape);
                     }
                 }
 
-                return buildable && test2;
+                return buildable && noRoadAtEdges;
             }
 
             return building.BuildingType != BuildingType.None && CheckBuildableGround(building.GroundType, hexCell);
