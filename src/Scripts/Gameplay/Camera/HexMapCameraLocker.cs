@@ -9,7 +9,6 @@ namespace TerraScape.Map
     /// </summary>
     public sealed class HexMapCameraLocker
     {
-        private bool _hasMask;
         private CameraLockMask _mask;
 
         public void Lock()
@@ -17,7 +16,8 @@ namespace TerraScape.Map
             if (HexMapCamera._hexMapCamera == null)
                 return;
 
-            _hasMask = false;
+            _mask = new CameraLockMask();
+            _mask.Lock();
 
             if (PlayerInput.IsGamepad)
             {
@@ -33,7 +33,6 @@ namespace TerraScape.Map
             if (HexMapCamera._hexMapCamera == null)
                 return;
 
-            _hasMask = true;
             _mask = mask;
 
             if (PlayerInput.IsGamepad)
@@ -62,10 +61,7 @@ namespace TerraScape.Map
         {
             if (PlayerInput.IsGamepad)
             {
-                if (_hasMask)
-                    HexMapCamera._hexMapCamera.LockCamera(_mask);
-                else
-                    HexMapCamera._hexMapCamera.LockCamera();
+                HexMapCamera._hexMapCamera.LockCamera(_mask);
             }
             else
             {
