@@ -201,7 +201,7 @@ namespace TerraScape.Optimizations
                     //Checks Our List for matching properties
                     for (int j = 0; j < materials.Count; j++)
                     {
-                        if (materials[j] == material && (materialPropertyBlocks[j] == propertyBlock || TextureName(materialPropertyBlocks[j], baseMapAPropertyName) == TextureName(propertyBlock, baseMapAPropertyName) && TextureName(materialPropertyBlocks[j], baseMapBPropertyName) == TextureName(propertyBlock, baseMapBPropertyName)))
+                        if (materials[j] == material && (materialPropertyBlocks[j] == propertyBlock || materialPropertyBlocks[j].GetTexture(baseMapAPropertyName)?.name == propertyBlock.GetTexture(baseMapAPropertyName)?.name && materialPropertyBlocks[j].GetTexture(baseMapBPropertyName)?.name == propertyBlock.GetTexture(baseMapBPropertyName)?.name))
                         {
                             isListed = true;
                             combineInstancesLists[j].Add(combineInstance);
@@ -428,12 +428,6 @@ namespace TerraScape.Optimizations
         #endregion
 
         #region MiscHelper
-        private static string TextureName(MaterialPropertyBlock block, string propertyName)
-        {
-            Texture texture = block.GetTexture(propertyName);
-            return texture == null ? null : texture.name;
-        }
-
         private static int ContainsMaterial(ArrayList materialList, Material material)
         {
             for (int i = 0; i < materialList.Count; i++)
