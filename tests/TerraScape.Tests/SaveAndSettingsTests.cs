@@ -62,6 +62,21 @@ namespace TerraScape.Tests
         }
 
         [Fact]
+        public void ASaveGoneFromTheDiskWhenPickedLeavesTheMainMenuUncovered()
+        {
+            using (Start game = new Start())
+            {
+                game.Type(NewMediumSquareGame.Split('|'));
+                game.Type("key Escape", "click Main Menu", "click positiveButton", "wait 2", "click Continue");
+                File.Delete(Path.Combine(UnityEngine.Application.persistentDataPath, "saves", "Medium Square.save"));
+                string shown = game.Type("click Medium Square", "wait 2", "show");
+                Assert.Contains("scene: MainMenu", shown);
+                Assert.DoesNotContain("panel: OverlayPanel", shown);
+                Assert.DoesNotContain("progressLoca = Loading...", shown);
+            }
+        }
+
+        [Fact]
         public void SavingOverAnExistingSaveAsksFirstAndNoKeepsIt()
         {
             using (Start game = new Start())

@@ -391,6 +391,11 @@ namespace TerraScape.Save
                 },
                 () => {
                     // Failed
+                    LoadingScreen.DestroyScreen();
+                    if (OverlayPanel.Instance != null)
+                    {
+                        OverlayPanel.Instance.Show(false);
+                    }
                 });
 
             };
