@@ -182,7 +182,7 @@ namespace TerraScape.Gameplay
             StringBuilder result = new StringBuilder();
             result.Append(bronzeCount);
             result.Append(" ");
-            result.Append(gold);
+            result.Append(bronze);
             result.Append(" / ");
             result.Append(silverCount);
             result.Append(" ");
@@ -190,7 +190,7 @@ namespace TerraScape.Gameplay
             result.Append(" / ");
             result.Append(goldCount);
             result.Append(" ");
-            result.Append(bronze);
+            result.Append(gold);
 
             return result.ToString();
         }
