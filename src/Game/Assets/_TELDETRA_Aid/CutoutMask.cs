@@ -3,13 +3,33 @@ using UnityEngine.UI;
 
 public class CutoutMask : Image
 {
+    private Material baseMaterial;
+    private Material cutoutMaterial;
+
     public override Material materialForRendering
     {
         get
         {
-            Material mat = new Material(base.materialForRendering);
-            mat.SetInt("_StencilComp", (int)UnityEngine.Rendering.CompareFunction.NotEqual);
-            return mat;
+            if (cutoutMaterial == null || baseMaterial != base.materialForRendering)
+            {
+                if (cutoutMaterial != null)
+                {
+                    Destroy(cutoutMaterial);
+                }
+                baseMaterial = base.materialForRendering;
+                cutoutMaterial = new Material(baseMaterial);
+                cutoutMaterial.SetInt("_StencilComp", (int)UnityEngine.Rendering.CompareFunction.NotEqual);
+            }
+            return cutoutMaterial;
+        }
+    }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        if (cutoutMaterial != null)
+        {
+            Destroy(cutoutMaterial);
         }
     }
 }
