@@ -508,7 +508,7 @@ namespace TerraScape.EntitySystem
 
         private bool IsAnimalNode(IMetaNode node)
         {
-            if(node.BehaviorType == NodeBehaviorType.Bunny)
+            if(node.BehaviorType == NodeBehaviorType.Bunny || node.BehaviorType == NodeBehaviorType.Sheep)
             {
                 return true;
             }
