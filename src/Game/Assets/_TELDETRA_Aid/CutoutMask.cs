@@ -10,13 +10,14 @@ public class CutoutMask : Image
     {
         get
         {
-            if (cutoutMaterial == null || baseMaterial != base.materialForRendering)
+            Material currentBaseMaterial = base.materialForRendering;
+            if (cutoutMaterial == null || baseMaterial != currentBaseMaterial)
             {
                 if (cutoutMaterial != null)
                 {
                     Destroy(cutoutMaterial);
                 }
-                baseMaterial = base.materialForRendering;
+                baseMaterial = currentBaseMaterial;
                 cutoutMaterial = new Material(baseMaterial);
                 cutoutMaterial.SetInt("_StencilComp", (int)UnityEngine.Rendering.CompareFunction.NotEqual);
             }
